@@ -1,0 +1,7 @@
+namespace TELLERA.Components.Replication
+{
+// ReSharper disable once RedundantExtendsListEntry
+    public class EmailAddressEnumerator : GenericEnumeratorWrapper<EmailAddress>
+    {
+    }
+}

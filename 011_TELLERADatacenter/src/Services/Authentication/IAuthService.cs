@@ -1,0 +1,17 @@
+namespace TELLERA.Datacenter.Services.Authentication
+{
+	/// <summary>
+	/// Adds authentication request polling and reply sending to the base web service contract.
+	/// </summary>
+	public interface IAuthService : ITelleraWebService
+	{
+		#region Methods
+		/// <summary>
+		/// Returns an array, which may be empty when no requests are waiting. Replies go back
+		/// through SendAuthenticationReplies.
+		/// </summary>
+		TELLERA.Datacenter.Legacy.AuthService.AuthenticationRequest[] GetAuthenticationRequests(string String_1, string String_2, int int_3);
+		void SendAuthenticationReplies(string String_1, TELLERA.Datacenter.Legacy.AuthService.AuthenticationReply[] arrayOfAuthenticationReply_2);
+		#endregion
+	}
+}

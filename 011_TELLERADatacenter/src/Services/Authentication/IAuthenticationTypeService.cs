@@ -1,0 +1,15 @@
+using TELLERA.Datacenter.Services.Discovery;
+using RestSharp;
+
+namespace TELLERA.Datacenter.Services.Authentication
+{
+    /// <summary>
+    /// Resolves the sign-in method for a user's e-mail address through a REST endpoint.
+    /// </summary>
+    public interface IAuthenticationTypeService
+    {
+        IDiscoveryService DiscoveryService { get; }
+
+        AuthTypeResult GetAuthenticationType(IRestClient client, string userEmailAddress);
+    }
+}

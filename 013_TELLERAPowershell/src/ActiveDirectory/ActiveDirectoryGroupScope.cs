@@ -1,0 +1,12 @@
+namespace TELLERA.Powershell.ActiveDirectory
+{
+    public enum ActiveDirectoryGroupScope
+    {
+        /// <summary>
+        /// Reach of a directory group within the domain and forest.
+        /// </summary>
+        DomainLocal,
+        Global,
+        Universal
+    }
+}

@@ -1,0 +1,12 @@
+namespace TELLERA.Powershell.Lync
+{
+    public enum EnableArchivingEnum
+    {
+        /// <summary>
+        /// Archiving levels for chat users.
+        /// </summary>
+        None,
+        ImOnly,
+        ImAndWebConf,
+    }
+}

@@ -1,0 +1,7 @@
+namespace TELLERA.Recovery.UI
+{
+	/// <summary>
+	/// Callback with no arguments and no result.
+	/// </summary>
+	public delegate void NextPanelCall();
+}

@@ -1,0 +1,41 @@
+using TELLERA.Components;
+using TELLERA.Datacenter.Client;
+using TELLERA.Datacenter.Utils;
+using TELLERA.Datacenter.Client.ServiceInterfaces;
+using TELLERA.Datacenter.Client;
+using TELLERA.Components.Synchronization.MailScan;
+using TELLERA.Datacenter.Common;
+using TELLERA.Datacenter.Datacontracts;
+using TELLERA.Harvester.HarvesterCore.MessageMatch;
+using TELLERA.Components.OCS;
+using System.ServiceModel;
+using TELLERA.Datacenter.Client.DataContracts;
+using TELLERA.Datacenter.Types;
+using TELLERA.Datacenter.Storage;
+
+namespace TELLERA.Harvester.HarvesterCore
+{
+    /// <summary>
+    /// Hands a task manager and the component context to task code as a pair.
+    /// </summary>
+    public class TaskContext
+    {
+        ITaskManager      m_taskManager;
+        ComponentContext  m_context; 
+        public TaskContext(ITaskManager tm, ComponentContext cm)
+        {
+            m_taskManager = tm;
+            m_context = cm;
+        }
+
+        public ITaskManager TaskManager
+        {
+            get { return m_taskManager; }
+        }
+
+        public ComponentContext Components
+        {
+            get { return m_context; }
+        }
+    }
+} //TELLERA.Harvester.HarvesterCore

@@ -1,0 +1,9 @@
+namespace SinkMessaging
+{
+    public interface IBesMessageServerConfig
+    {
+        int GetMinQuietTimeMs();
+        int GetMaxQuietTimeMs();
+        int GetConnectionTimeoutMs();
+    }
+}

@@ -1,0 +1,9 @@
+namespace SinkMessaging
+{
+    public interface IBesMessageServerTarget
+    {
+        void Stop();
+
+        BesSupport.eSendBesPushResult SendBesPush(RimPushMessage rpm);
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace SinkMessaging
+{
+    public interface ITask
+    {
+        DateTime getRunAtTime();
+        void runTask();
+    }
+}
