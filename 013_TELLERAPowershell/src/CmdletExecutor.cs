@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Management.Automation;
 using System.Management.Automation.Runspaces;
-using TELLERA.Components.Log4net;
 using log4net;
 
 namespace TELLERA.Powershell

@@ -1,5 +1,5 @@
 using System.Text;
-using TELLERA.Powershell.Models;
+using TELLERA.Powershell;
 
 namespace TELLERA.Powershell.Lync
 {

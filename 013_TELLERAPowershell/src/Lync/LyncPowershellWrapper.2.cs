@@ -6,9 +6,8 @@ namespace TELLERA.Powershell.Lync
     using System.Management.Automation;
     using System.Management.Automation.Runspaces;
 
-    using TELLERA.Modals.Lync;
-    using TELLERA.Powershell.Base;
-    using TELLERA.Types.Powershell;
+    using TELLERA.Powershell.Lync;
+    using TELLERA.Powershell;
 
     using log4net;
 
@@ -26,7 +25,7 @@ namespace TELLERA.Powershell.Lync
 
             var poolInfos = new List<LyncPoolInfo>();
             var result = this.ExecuteCmdlet(runspacePool, "Get-CsPool", null, null, true);
-            foreach (var item in result)
+            foreach (dynamic item in result)
             {
                 // Each field is read off a dynamic object, so a property absent from the result
                 // fails only at run time. DynamicResult keeps the whole object for fields not

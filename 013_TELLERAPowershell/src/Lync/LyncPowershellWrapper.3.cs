@@ -1,4 +1,4 @@
-using TELLERA.Powershell.Model;
+using TELLERA.Powershell.Lync;
 using log4net;
 using System.Collections.Generic;
 using System.Management.Automation;

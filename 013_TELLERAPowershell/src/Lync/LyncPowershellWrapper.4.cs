@@ -1,4 +1,4 @@
-using TELLERA.Powershell.Model.Lync;
+using TELLERA.Powershell.Lync;
 using log4net;
 using System;
 using System.Collections.Generic;

@@ -18,7 +18,7 @@ namespace TELLERA.Powershell.Lync
 			var filter = "RegistrarPool -ne $Null";
 			parameters.Add("Filter", filter);
 
-			foreach (var user in ExecuteCmdlet(runspacePool, "Get-CsUser", parameters, null, true))
+			foreach (dynamic user in ExecuteCmdlet(runspacePool, "Get-CsUser", parameters, null, true))
 			{
 				var userInfo = new LyncUserInfo()
 				{

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Management.Automation;
 using System.Management.Automation.Runspaces;
 using log4net;
-using TELLERA.Components.Lync;
+using TELLERA.Powershell.Lync;
 
 namespace TELLERA.Powershell.Lync
 {
@@ -19,7 +19,7 @@ namespace TELLERA.Powershell.Lync
 
             Dictionary<string, object> parameters = new Dictionary<string, object>();
             parameters.Add("LdapFilter", ldapFilter);
-            foreach (var result in base.ExecuteCmdlet(runspacePool, "Get-CsADUser", parameters))
+            foreach (dynamic result in base.ExecuteCmdlet(runspacePool, "Get-CsADUser", parameters))
             {
                 try
                 {

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Management.Automation;
 using System.Management.Automation.Runspaces;
-using TELLERA.Powershell.Lync.Models;
+using TELLERA.Powershell.Lync;
 
 namespace TELLERA.Powershell.Lync
 {

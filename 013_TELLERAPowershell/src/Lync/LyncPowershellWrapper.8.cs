@@ -1,8 +1,7 @@
 using System.Management.Automation;
 using System.Management.Automation.Runspaces;
 using log4net;
-using TELLERA.Components.Extensions;
-using TELLERA.Components.ExtensionMethodClasses;
+using TELLERA.Components.Converters;
 
 namespace TELLERA.Powershell.Lync
 {

@@ -1,7 +1,7 @@
 namespace TELLERA.Powershell.Lync
 {
-    using TELLERA.Common;
-    using TELLERA.Common.Lync;
+    using TELLERA.Powershell;
+    using TELLERA.Powershell.Lync;
     using System.Collections.Generic;
     using System.Management.Automation.Runspaces;
 

@@ -1,5 +1,5 @@
 using System.Collections;
-using TELLERA.Powershell.Models;
+using TELLERA.Powershell;
 
 namespace TELLERA.Powershell.Lync
 {

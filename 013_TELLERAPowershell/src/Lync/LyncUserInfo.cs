@@ -1,4 +1,4 @@
-using TELLERA.Powershell.Models;
+using TELLERA.Powershell;
 
 namespace TELLERA.Powershell.Lync
 {
