@@ -104,6 +104,11 @@ namespace System.Management.Automation
             {
                 return Export(command, org, items, parameters, output, error);
             }
+            string mandatory = verb.Equals("New", StringComparison.OrdinalIgnoreCase) ? "Name" : verb.Equals("Get", StringComparison.OrdinalIgnoreCase) ? null : "Identity";
+            if (mandatory != null && Text(parameters, mandatory) == null)
+            {
+                throw new RuntimeException("Cannot process command because of one or more missing mandatory parameters: " + mandatory + ".");
+            }
             var all = items.OfType<JObject>().ToList();
             string identity = Text(parameters, "Identity");
             if (verb.Equals("New", StringComparison.OrdinalIgnoreCase))
@@ -157,7 +162,7 @@ namespace System.Management.Automation
             if (command.EndsWith("Member", StringComparison.OrdinalIgnoreCase))
             {
                 string member = Text(parameters, "Member");
-                var members = (JArray) found[0]["Members"];
+                var members = found[0]["Members"] as JArray ?? (JArray) (found[0]["Members"] = new JArray());
                 var existing = members.FirstOrDefault(m => string.Equals((string) m, member, StringComparison.OrdinalIgnoreCase));
                 bool add = verb.Equals("Add", StringComparison.OrdinalIgnoreCase);
                 if (add == (existing != null))
@@ -291,7 +296,7 @@ namespace System.Management.Automation
 
         private static bool IsIdentity(JObject item, string identity)
         {
-            return IdentityMembers.Any(m => string.Equals(Text(item, m), identity, StringComparison.OrdinalIgnoreCase));
+            return identity != null && IdentityMembers.Any(m => string.Equals(Text(item, m), identity, StringComparison.OrdinalIgnoreCase));
         }
 
         /// <summary>A switch such as -ArchivingDatabase or -OnLyncServer keeps the objects whose member
