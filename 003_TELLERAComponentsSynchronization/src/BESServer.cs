@@ -99,7 +99,7 @@ namespace TELLERA.Components.Synchronization.BB
         {
             // A server is valid only with a non-empty host and a port from 1 to 65535. The default
             // port of -1 fails this until a port is set.
-            if (Utils.StringUtils.isEmptyOrNull(m_mdsHost))
+            if (Components.Utils.StringUtils.isEmptyOrNull(m_mdsHost))
             {
                 s_logger.Warn("The mdsHost is empty");
                 return false;
@@ -125,7 +125,7 @@ namespace TELLERA.Components.Synchronization.BB
                 ret += "Server Id" + m_serverId + "\n";
                 ret += "Web Server Listen Port: " + m_webServerListenPort + "\n";
                 ret += "Is Push Server: " + m_isPushServer + "\n";
-                ret += "Mds Host: " + (Utils.StringUtils.isEmptyOrNull(m_mdsHost) ? "Empty or Null" : m_mdsHost) + "\n";
+                ret += "Mds Host: " + (Components.Utils.StringUtils.isEmptyOrNull(m_mdsHost) ? "Empty or Null" : m_mdsHost) + "\n";
             }
             catch (Exception)
             {

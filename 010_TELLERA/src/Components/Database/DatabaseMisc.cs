@@ -4,6 +4,7 @@ using System.IO;
 using System.Data.SqlServerCe;
 using System.Diagnostics;
 using log4net;
+using TELLERA.Components.Synchronization.Utils;
 
 namespace TELLERA.Components.Database
 {
@@ -146,9 +147,9 @@ namespace TELLERA.Components.Database
 
                 foreach (string directoryFilePath in Directory.GetFiles(SrcDirectory))
                 {
-                    // Takes the text after the last backslash, e.g. C:\db\dir.sdf gives dir.sdf,
-                    // which is rejoined to the source and destination folders.
-                    string fileName = directoryFilePath.Substring(directoryFilePath.LastIndexOf("\\") + 1);
+                    // Takes the file name, e.g. C:\db\dir.sdf gives dir.sdf, which is rejoined to
+                    // the source and destination folders.
+                    string fileName = Path.GetFileName(directoryFilePath);
                     // Existing destination files are overwritten.
                     File.Copy(SrcDirectory + "\\" + fileName, DstDirectory + "\\" + fileName, true);
                     filesCopied++;

@@ -1,5 +1,3 @@
-using TELLERA.Components.Language;
-using TELLERA.Components.Network;
 using log4net;
 using System;
 using System.Data.SqlServerCe;

@@ -12,7 +12,7 @@ namespace TELLERA.Components.Database
         {
         }
 
-        public TableCreateScript(string tablesql, TableScript.ExecuteCondition whentoExecute, string tablename)
+        public TableCreateScript(string tablesql, ExecuteCondition whentoExecute, string tablename)
             : base(tablesql, whentoExecute, tablename)
         {
         }

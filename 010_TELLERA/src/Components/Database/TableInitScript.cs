@@ -12,7 +12,7 @@ namespace TELLERA.Components.Database
         {
         }
 
-        public TableInitScript(string tablesql, TableScript.ExecuteCondition whentoExecute, string tablename)
+        public TableInitScript(string tablesql, ExecuteCondition whentoExecute, string tablename)
             : base(tablesql, whentoExecute, tablename)
         {
         }

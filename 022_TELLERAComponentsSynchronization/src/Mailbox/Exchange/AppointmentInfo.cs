@@ -774,7 +774,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
                                 // recurr is the 1-based weekday occurrence within the month, with
                                 // the last occurrence mapped to 5. For example, BYMONTH=3 and
                                 // BYDAY=2SU give the second Sunday of March in the given year.
-                                int dayNum = Utils.DateTimeUtils.FindDayOfMonth(year, month, day, recurr);
+                                int dayNum = Components.Utils.DateTimeUtils.FindDayOfMonth(year, month, day, recurr);
                                 start = new DateTime(year, month, dayNum);
 
                                 valid = true;

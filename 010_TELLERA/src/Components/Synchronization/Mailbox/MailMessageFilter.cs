@@ -6,7 +6,7 @@ namespace TELLERA.Components.Synchronization.Mailbox
     /// </summary>
     public class MailMessageFilter
     {
-        private Utils.Range<System.DateTime> m_dateRange;
+        private Components.Utils.Range<System.DateTime> m_dateRange;
         private int m_minimumMessageSize;
         private int m_maximumMessageSize;
         private bool m_searchOnlyMailWithAttachments;
@@ -16,7 +16,7 @@ namespace TELLERA.Components.Synchronization.Mailbox
         /// Sizes are kept as int, so the limits cannot exceed Int32.MaxValue.
         /// </summary>
         public MailMessageFilter(
-            Utils.Range<System.DateTime> dateRange, 
+            Components.Utils.Range<System.DateTime> dateRange, 
             int minimumMessageSize, 
             int maximumMessageSize, 
             bool searchOnlyMailWithAttachments,
@@ -29,7 +29,7 @@ namespace TELLERA.Components.Synchronization.Mailbox
             m_searchOnlyStandardMessageClass = searchOnlyStandardMessageClass;
         }
 
-        public Utils.Range<System.DateTime> DateRange
+        public Components.Utils.Range<System.DateTime> DateRange
         {
             get { return m_dateRange; }
             set { m_dateRange = value; }
