@@ -6,7 +6,7 @@ namespace System.Data.SqlServerCe
 {
     public class SqlCeException : DbException
     {
-        public SqlCeException(string message, Exception inner) : base(message, inner)
+        internal SqlCeException(string message, Exception inner) : base(message, inner)
         {
         }
 
