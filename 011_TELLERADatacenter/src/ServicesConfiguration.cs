@@ -2,6 +2,7 @@ using System;
 using Microsoft.Win32;
 using System.Reflection;
 using TELLERA.Datacenter.Utils;
+using TELLERA.Components.Utils;
 using TELLERA.Datacenter.Legacy.RegistrationService;
 using System.Diagnostics;
 

@@ -24,10 +24,11 @@ namespace TELLERA.Datacenter.Services
 
         protected string WebServiceRelativePath { get; private set; }
 
-        protected BaseWebService(TWebService webserviceObject, string relativePath)
+        protected BaseWebService(TWebService webserviceObject, string relativePath, IServicesConfiguration config)
         {
             WebServiceObject = webserviceObject;
             WebServiceRelativePath = relativePath;
+            WebServiceFullURL = new Uri(config.WebServicesBaseURL.ToString().TrimEnd('/') + relativePath);
         }
 
         public void Disconnect()

@@ -37,5 +37,13 @@ namespace TELLERA.Components.Utils
         /// Cached result, null until it is computed.
         /// </summary>
         protected static bool? _is64BitOs = null;
+
+        /// <summary>
+        /// True when this process runs as 64-bit, so a 32-bit install's keys are under Wow6432Node.
+        /// </summary>
+        public static bool Is64BitProcess
+        {
+            get { return System.Environment.Is64BitProcess; }
+        }
     }
 }

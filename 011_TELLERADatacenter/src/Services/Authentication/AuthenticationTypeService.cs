@@ -74,7 +74,7 @@ namespace TELLERA.Datacenter.Services.Authentication
 
             // Overwrites the caller's client base URL; the same client keeps this URL after the
             // call.
-            client.BaseUrl = authenticationTypeServiceEntryUrl;
+            client.BaseUrl = new Uri(authenticationTypeServiceEntryUrl);
 
             var request = new RestRequest(Method.POST) { RequestFormat = DataFormat.Json };
 

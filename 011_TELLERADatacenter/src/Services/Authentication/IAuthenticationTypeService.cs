@@ -10,6 +10,11 @@ namespace TELLERA.Datacenter.Services.Authentication
     {
         IDiscoveryService DiscoveryService { get; }
 
+        #region GetAuthenticationType
+        /// <summary>
+        /// The caller supplies the RestSharp client, so base URL and settings come from the caller.
+        /// </summary>
         AuthTypeResult GetAuthenticationType(IRestClient client, string userEmailAddress);
+        #endregion
     }
 }

@@ -41,9 +41,9 @@ namespace TELLERA.Datacenter.Services.FolderSync
             {
                 // Creating the directory here means a payload cannot be stored into a directory
                 // that does not exist.
-                if (!Directory.Exists(value))
+                if (!System.IO.Directory.Exists(value))
                 {
-                    Directory.CreateDirectory(value);
+                    System.IO.Directory.CreateDirectory(value);
                 }
                 _workingDirectory = value;
             }

@@ -24,6 +24,18 @@ namespace TELLERA.Datacenter.Services.FolderSync
 		/// <summary>
 		/// TELLERA has processed zip file. Clients will then need to take read only archive for this user
 		/// </summary>
-		Finished = 3
+		Finished = 3,
+		/// <summary>
+		/// Received, as the folder sync state names it
+		/// </summary>
+		UploadForProcessing = Received,
+		/// <summary>
+		/// InProcess, as the folder sync state names it
+		/// </summary>
+		Processing = InProcess,
+		/// <summary>
+		/// Finished, as the uploader names it: the file was archived (or purged since)
+		/// </summary>
+		ArchivedOrPurged = Finished
 	}
 }
