@@ -75,7 +75,7 @@ namespace TELLERA.Components.Synchronization
         {
             try
             {
-                if (!Directory.Exists(Parameters.OutputDirectory))
+                if (!System.IO.Directory.Exists(Parameters.OutputDirectory))
                 {
                     m_logger.Error("OutputDirectory does not exist, unable to read the CapturePolicy report");
                     return false;

@@ -56,7 +56,7 @@ namespace TELLERA.Components.Synchronization
 			{
 				XmlSerializer serializer = new XmlSerializer(typeof(ProviderDefinitionList));
 
-				string[] files = Directory.GetFiles(BasePath, "*.xml");
+				string[] files = System.IO.Directory.GetFiles(BasePath, "*.xml");
 				// An empty folder returns before the flag is set.
 				if (files.Length == 0)
 				{

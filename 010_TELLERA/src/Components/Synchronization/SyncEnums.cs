@@ -82,6 +82,13 @@ namespace TELLERA.Components.Synchronization
         MailScan = 1 << 16,
         StubbingScan = 1 << 17,
         OutlookAuthentication = 1 << 18,
+
+        /// <summary>
+        /// The defaults ProviderRegistry gives a provider that declares none: the data a client
+        /// system syncs, and the device users a hub (BlackBerry server) syncs.
+        /// </summary>
+        ClientSync = Directory | Contacts | Calendar,
+        HubSync = RimUsers,
     }
 
     /// <summary>
@@ -89,6 +96,9 @@ namespace TELLERA.Components.Synchronization
     /// </summary>
     public enum SyncType
     {
+        [XmlEnum("unknown")]
+        Unknown = -1,
+
         /// <summary>
         /// These strings are what the XML holds. Renaming a member keeps stored data readable, but
         /// changing a string here does not.

@@ -29,9 +29,9 @@ namespace TELLERA.Components.Synchronization
             m_retryCount = retryCount;
             m_cleanUp = cleanUp;
             // Creates the directory up front so GetNextFile and GenerateZip can write into it.
-            if (!Directory.Exists(location))
+            if (!System.IO.Directory.Exists(location))
             {
-                Directory.CreateDirectory(location);
+                System.IO.Directory.CreateDirectory(location);
             }
         }
 
@@ -108,11 +108,11 @@ namespace TELLERA.Components.Synchronization
             if (delDirectory)
             {
                 // Removes the directory recursively, including the zip.
-                Directory.Delete(m_location, true);
+                System.IO.Directory.Delete(m_location, true);
             }
             else
             {
-                foreach (string file in Directory.GetFiles(m_location))
+                foreach (string file in System.IO.Directory.GetFiles(m_location))
                 {
 
                     // GetFiles returns full paths, so Combine keeps the returned path unchanged.

@@ -17,6 +17,7 @@ using TELLERA.Datacenter.Services.Directory;
 using log4net;
 using CalendarEntry = TELLERA.Datacenter.Legacy.DirectoryService.CalendarEntry;
 using ContactAccount = TELLERA.Datacenter.Legacy.DirectoryService.ContactAccount;
+using UserAccount = TELLERA.Components.Synchronization.Directory.UserAccount;
 
 namespace TELLERA.Components.Synchronization
 {

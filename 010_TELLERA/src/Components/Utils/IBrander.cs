@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Security;
 
 using TELLERA.Components.Utils;
-using TELLERA.Datacenter.Logging;
 
 namespace TELLERA.Components.Utils
 {

@@ -2,7 +2,6 @@ namespace TELLERA.Components.Utils
 {
     using System;
     using System.Xml;
-    using TELLERA.Datacenter.Logging;
     using log4net;
 
     /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.IO.Compression;
-using TELLERA.Datacenter.Logging;
 using log4net;
     
 namespace TELLERA.Components.Utils

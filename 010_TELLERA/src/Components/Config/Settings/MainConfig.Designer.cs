@@ -3,7 +3,7 @@ namespace TELLERA.Components.Config.Settings {
     /// Application settings for the chunk size and the signing folders.
     /// </summary>
     [global::System.Configuration.SettingsSerializeAs(global::System.Configuration.SettingsSerializeAs.String)]
-    [global::System.Configuration.SettingsProvider(typeof(global::TELLERA.Components.Config.Settings.TelleraSettingsProvider))]
+    [global::System.Configuration.SettingsProvider(typeof(global::TELLERA.Components.Config.TelleraSettingsProvider))]
     public class MainConfig : global::System.Configuration.ApplicationSettingsBase {
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("16384")]
