@@ -14,7 +14,9 @@ namespace TELLERA.Components.Synchronization
 	public class ProviderRegistry
 	{
 		private string m_basePath;
-		private IDictionary m_providers = new HybridDictionary();
+		// Ids are matched without case, as the registry keys that hold their configs are (Mono's
+		// registry lists them in lower case).
+		private IDictionary m_providers = new HybridDictionary(true);
 		private StringCollection m_systemTypes = new StringCollection();
 		private StringCollection m_classTypes = new StringCollection();
 		private Hashtable m_classToSystem = new Hashtable();
