@@ -12,7 +12,7 @@ namespace TELLERA.Components.Replication
         /// Free disk space, in MB, that must remain on the transfer drive.
         /// </summary>
         [RegistryElement("DiskMarginMB")]
-        public long DiskMarginMB { get; set; }
+        public int DiskMarginMB { get; set; }
 
         public static TransferParameters LoadTransferConfigurationData()
         {
