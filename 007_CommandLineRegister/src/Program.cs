@@ -2,6 +2,7 @@ using System;
 using TELLERA.Datacenter;
 using TELLERA.Datacenter.Legacy;
 using TELLERA.Datacenter.Services.Registration;
+using RegistrationService = TELLERA.Datacenter.Legacy.RegistrationService;
 
 /*
  * Program to parse command arguments and use Services manager to register useps object

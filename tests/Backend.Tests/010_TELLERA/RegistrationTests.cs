@@ -8,6 +8,8 @@ namespace Backend.Tests.Core
         [Fact]
         public void LocalRegistrationSavedIsLoadedBack()
         {
+            // The installer writes the root parameters that LocalRegistration loads first.
+            TELLERA.Utils.Registry.TELLERARootRegistryParameters.SaveWebservicesUrl("http://localhost:8080/ws");
             var saved = new LocalRegistration { Key = "REG-123", OrgName = "Example Org", WebServicesUrl = "http://localhost:8080/ws" };
             saved.Save();
 

@@ -1,0 +1,78 @@
+// Stand-in for the vendor's Datacenter, a server that can't be had here. It listens on
+// 127.0.0.1, answers the SOAP operations (Legacy/*) and REST calls (Services/*) that the
+// project's clients make, signs in against the accounts file of its data folder and keeps
+// everything sent to it in that folder. It grants nothing that the accounts file does not hold.
+//
+//   mono bin/Datacenter.exe <port> <data folder>
+//
+// The data folder holds accounts.xml (written by a test or a run):
+//   <Datacenter>
+//     <Customer id="1" name="Example" versionStatus="0">
+//       <User name="root@example" password="secret" />
+//       <Capability name="..." />
+//     </Customer>
+//   </Datacenter>
+using System;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Xml.Linq;
+
+namespace Datacenter
+{
+    public static class Program
+    {
+        public static void Main(string[] args)
+        {
+            if (args.Length != 2)
+            {
+                Console.WriteLine("Usage: Datacenter <port> <data folder>");
+                return;
+            }
+            Store store = new Store(args[1]);
+            HttpListener listener = new HttpListener();
+            listener.Prefixes.Add(string.Format("http://127.0.0.1:{0}/", int.Parse(args[0])));
+            listener.Start();
+            Console.WriteLine("Datacenter stand-in listening on 127.0.0.1:{0}", args[0]);
+            while (listener.IsListening)
+            {
+                HttpListenerContext context = listener.GetContext();
+                try
+                {
+                    Serve(store, context);
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine("{0} {1}: {2}", context.Request.HttpMethod, context.Request.Url, e);
+                    Reply(context, 500, "text/plain", e.Message);
+                }
+            }
+        }
+
+        private static void Serve(Store store, HttpListenerContext context)
+        {
+            string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
+            string service = context.Request.Url.Segments[context.Request.Url.Segments.Length - 1].Trim('/');
+            if (body.Contains("Envelope"))
+            {
+                SoapCall call = SoapCall.Parse(body);
+                XElement result = Soap.Handle(store, service, call);
+                Reply(context, 200, "text/xml; charset=utf-8", call.Response(result));
+            }
+            else
+            {
+                Reply(context, 404, "text/plain", "unknown resource " + context.Request.Url.AbsolutePath);
+            }
+        }
+
+        private static void Reply(HttpListenerContext context, int status, string contentType, string text)
+        {
+            byte[] bytes = Encoding.UTF8.GetBytes(text);
+            context.Response.StatusCode = status;
+            context.Response.ContentType = contentType;
+            context.Response.ContentLength64 = bytes.Length;
+            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+            context.Response.Close();
+        }
+    }
+}

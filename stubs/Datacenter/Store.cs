@@ -1,0 +1,44 @@
+// Part of the Datacenter stand-in: the accounts file and what the clients send, kept in the data folder.
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+
+namespace Datacenter
+{
+    public class Store
+    {
+        private readonly string m_folder;
+        private readonly object m_lock = new object();
+
+        public Store(string folder)
+        {
+            m_folder = folder;
+            Directory.CreateDirectory(folder);
+        }
+
+        public XElement Accounts
+        {
+            get { return XDocument.Load(Path.Combine(m_folder, "accounts.xml")).Root; }
+        }
+
+        /// <summary>The customer whose user signs in with this name and password, or null.</summary>
+        public XElement Login(string user, string password)
+        {
+            return Accounts.Elements("Customer").FirstOrDefault(customer => customer.Elements("User").Any(
+                u => (string) u.Attribute("name") == user && (string) u.Attribute("password") == password));
+        }
+
+        /// <summary>Reads, changes and writes back one kept collection (a file of the data folder) under a lock.</summary>
+        public T Update<T>(string collection, System.Func<XElement, T> change)
+        {
+            lock (m_lock)
+            {
+                string file = Path.Combine(m_folder, collection + ".xml");
+                XElement root = File.Exists(file) ? XDocument.Load(file).Root : new XElement(collection);
+                T result = change(root);
+                root.Save(file);
+                return result;
+            }
+        }
+    }
+}
