@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using TELLERA.Components.WebServices.ExMessaging2013;
 using TELLERA.Components.Synchronization.MailScan;
 using TELLERA.Datacenter.Legacy.MessageService;
 

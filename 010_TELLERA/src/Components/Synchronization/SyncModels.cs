@@ -1,8 +1,8 @@
 using System;
 using System.Collections;
 using TELLERA.Datacenter.Legacy.DirectoryService;
-using TELLERA.Datacenter.Services.DirectoryService;
-using TELLERA.Datacenter.Utilities;
+using TELLERA.Datacenter.Services.Directory;
+using TELLERA.Datacenter.Utils;
 
 namespace TELLERA.Components.Synchronization
 {

@@ -4,9 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
-using TELLERA.Components.Exceptions;
-using TELLERA.Components.Policy;
-using TELLERA.Components.PolicyCapture;
 using TELLERA.Components.Registration;
 using TELLERA.Components.Serialization.Sync;
 using TELLERA.Components.Synchronization.Directory;
@@ -18,6 +15,7 @@ using log4net;
 using CalendarEntry = TELLERA.Datacenter.Legacy.DirectoryService.CalendarEntry;
 using ContactAccount = TELLERA.Datacenter.Legacy.DirectoryService.ContactAccount;
 using UserAccount = TELLERA.Components.Synchronization.Directory.UserAccount;
+using TopologyData = TELLERA.Components.Synchronization.Directory.TopologyData;
 
 namespace TELLERA.Components.Synchronization
 {

@@ -160,6 +160,8 @@ namespace TELLERA.Datacenter.Legacy.LogService {
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.SoapTypeAttribute(Namespace="http://dalronex.com/types/LogService")]
     public partial class StatusEntry {
+        public string name;
+        public bool status;
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.0.30319.18408")]
