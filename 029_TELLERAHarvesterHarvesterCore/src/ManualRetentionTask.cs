@@ -726,7 +726,7 @@ namespace TELLERA.Harvester.HarvesterCore
                     continue;
                 }
 
-                if (service.StubbingStatus != StubStatus.Stubbed)
+                if (service.StubbingStatus != StubStatus.STUBBED)
                 {
                     continue;
                 }
@@ -877,7 +877,7 @@ namespace TELLERA.Harvester.HarvesterCore
                     }
 
                     var stubInfo = (IMailMessageStubbable)mailScanItem.Message.GetService(typeof(IMailMessageStubbable));
-                    if (stubInfo != null && stubInfo.StubbingStatus == StubStatus.Stubbed)
+                    if (stubInfo != null && stubInfo.StubbingStatus == StubStatus.STUBBED)
                     {
                         var info = stubInfo.GetStubIdentity;
                         if (m_logger.IsDebugEnabled)
@@ -920,7 +920,7 @@ namespace TELLERA.Harvester.HarvesterCore
             }
 
             IList<TagInfo> tagInfos = new List<TagInfo>();
-            if (message.TagStatus == TagStatus.Tagged)
+            if (message.TagStatus == TagStatus.TAGGED)
             {
                 tagInfos = message.TagList;
             }

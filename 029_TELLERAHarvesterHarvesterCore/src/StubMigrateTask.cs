@@ -127,11 +127,11 @@ namespace TELLERA.Harvester.HarvesterCore
                 }
 
                 // Messages never stubbed need no migration and are skipped silently.
-                if (mailMsgStubbable.StubbingStatus == StubStatus.NotStubbed)
+                if (mailMsgStubbable.StubbingStatus == StubStatus.NOT_STUBBED)
                 {
                     continue;
                 }
-                else if (mailMsgStubbable.StubbingStatus != StubStatus.Stubbed)
+                else if (mailMsgStubbable.StubbingStatus != StubStatus.STUBBED)
                 {
                     //We do not know why exchange has not stubbed the message
                     m_logger.Error("Message was not stubbed, but was reported by exchange to have been stubbed: " + mailMsgStubbable.TimeReceived + " - " + mailMsgStubbable.Subject);

@@ -112,7 +112,7 @@ namespace TELLERA.Harvester.HarvesterCore {
                     restubRequests.Add(new StubbingMessageRequest(msgItem.User.UserId, msgItem.PartitionId, msgItem.StorageId));
                     continue;
                 }
-                if (stubMessage.StubbingStatus != StubStatus.Stubbed) {
+                if (stubMessage.StubbingStatus != StubStatus.STUBBED) {
                     m_logger.Error("Message was not stubbed, but was reported by exchange to have been stubbed: " + stubMessage.TimeReceived + " - " + stubMessage.Subject);
                     continue;
                 }
@@ -129,7 +129,7 @@ namespace TELLERA.Harvester.HarvesterCore {
                     }
 
                     attachmentFiles = DownloadAttachments(msgItem);
-                    if (stubMessage.UnstubAttachments(attachmentFiles) == UnstubResult.Success) {
+                    if (stubMessage.UnstubAttachments(attachmentFiles) == UnstubResult.UNSTUB_COMPLETE) {
                         restubRequests.Add(new StubbingMessageRequest(msgItem.User.UserId, msgItem.PartitionId, msgItem.StorageId));
 
                     } else {
@@ -165,7 +165,7 @@ namespace TELLERA.Harvester.HarvesterCore {
 
             IEnumerable<IAttachment> attachments = msgItem.Message.Attachments;
             foreach (IAttachment attachment in attachments) {
-                if (attachment.StubbingStatus() == StubStatus.Stubbed) {
+                if (attachment.StubbingStatus() == StubStatus.STUBBED) {
                     MessageAttachmentIdentifier ident = new MessageAttachmentIdentifier(partitionId, msgId, attachment.StubbingHash);
                     requester.AttachmentIds.Add(ident);
                 }

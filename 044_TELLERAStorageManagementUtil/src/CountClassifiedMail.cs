@@ -56,7 +56,7 @@ namespace TELLERA.StorageManagementUtil
                         {
                             // An untagged message is recorded as not tagged under every matching
                             // policy.
-                            if (tMsg.TagStatus != TagStatus.wasTagged)
+                            if (tMsg.TagStatus != TagStatus.TAGGED)
                             {
                                 policy.NotTaggedMessages.Add(tMsg.CalculateHash());
                                 continue;

@@ -31,7 +31,7 @@ namespace TELLERA.StorageManagementUtil
                         mailCount++;
 
                         var stubbable = (IMailMessageStubbable)msg.GetService(typeof(IMailMessageStubbable));
-                        if (stubbable.StubbingStatus == StubStatus.wasStubbed)
+                        if (stubbable.StubbingStatus == StubStatus.STUBBED)
                             stubCount++;
                     }
                     finally

@@ -269,7 +269,7 @@ namespace TELLERA.SyncManager.Core
                     updateText("Finished contact data synchronization ...");
 
                     var waitTime = MANUAL_POLL_TIME; // Running Manually
-                    if (runType == RunType.Scheduled)
+                    if (runType == RunType.SCHEDULED)
                     {
                         waitTime = SCHEDULED_POLL_TIME; // Running through scheduler
                     }

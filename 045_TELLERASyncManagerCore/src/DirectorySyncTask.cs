@@ -108,7 +108,7 @@ namespace TELLERA.SyncManager.Core
 		protected ITaskStatus GetStatus(RunType runType)
 		{
 			// Test runs report through TestStatus so they leave the normal task status alone.
-			return (runType.Equals(RunType.TEST)) ? TestStatus : Status;
+			return (runType.Equals(RunType.MANUAL_NOCOMMIT)) ? TestStatus : Status;
 		}
 
 		#endregion
@@ -356,7 +356,7 @@ namespace TELLERA.SyncManager.Core
 				// The start-time setting is written after polling finishes, so it records when
 				// polling ended, not when the run began.
 				TaskParameters.LastRunStartTime = DateTime.UtcNow;
-				if (!runType.Equals(RunType.TEST))
+				if (!runType.Equals(RunType.MANUAL_NOCOMMIT))
 				{
 					// The round-trip "o" format keeps full precision and offset; test runs never
 					// update this value.

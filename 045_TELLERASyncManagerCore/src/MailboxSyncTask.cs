@@ -39,7 +39,7 @@ namespace TELLERA.SyncManager.Core
         protected Counts            m_counts;
         protected SynchronizationComponent m_syncComponent;
         protected SyncStatusData    m_statusData;
-        protected RunType           m_runType               = RunType.Manual;
+        protected RunType           m_runType               = RunType.MANUAL;
         protected MailboxWorkManager       m_workManager;        
 
         protected abstract DiffSavedResultSet SendMailboxData(ArrayList sendQueue);

@@ -57,7 +57,7 @@ namespace TELLERA.SyncManager.Core
 
                 // Scheduled runs always update all users. ManualRunUpdateMode is read only for
                 // manual runs.
-                if (runType == RunType.Scheduled)
+                if (runType == RunType.SCHEDULED)
                 {
                     m_logger.Debug("Scheduled run - Outlook Authentication update for all users");
                     result = UpdateAllUsers();

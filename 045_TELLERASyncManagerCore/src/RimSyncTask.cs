@@ -42,11 +42,11 @@ namespace TELLERA.SyncManager.Core
             }
             switch (runType)
             {
-                case RunType.TestRun:
+                case RunType.MANUAL_NOCOMMIT:
                     return (String.Format("Processed {0} accounts: {1} additions, {2} changes, {3} deletions would have occurred.  No changes were made.{4}",
                                    taskStatus.TotalAccounts, taskStatus.Additions, taskStatus.Changes, taskStatus.Deletions, ErrorText));
 
-                case RunType.ForcedRun:
+                case RunType.MANUAL_FORCED:
                     return (String.Format("Processed {0} accounts: {1} additions, {2} changes, {3} deletions (forced).{4}",
                                    taskStatus.TotalAccounts, taskStatus.Additions, taskStatus.Changes, taskStatus.Deletions, ErrorText));
 

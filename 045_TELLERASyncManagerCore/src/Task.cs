@@ -274,7 +274,7 @@ namespace TELLERA.SyncManager.Core
                 // Parameters are reloaded from the registry before every run, which throws if
                 // Desc.Parameters is null.
                 ReloadParameters();
-                if (runType.Equals(RunType.Test))
+                if (runType.Equals(RunType.MANUAL_NOCOMMIT))
                 {
                     // The status from before a Test run is kept here so that it can be put back
                     // once the test completes.
@@ -283,8 +283,8 @@ namespace TELLERA.SyncManager.Core
 
                 }
                 // A Test run is recorded as on-demand in the live status.
-                m_currentStatus.SetStarted(runType == RunType.Scheduled ? RunType.Scheduled : RunType.Ondemand);
-                if (runType.Equals(RunType.Test))
+                m_currentStatus.SetStarted(runType == RunType.SCHEDULED ? RunType.SCHEDULED : RunType.MANUAL);
+                if (runType.Equals(RunType.MANUAL_NOCOMMIT))
                 {
                     m_currentTestStatus = new TaskStatus();
                     CopyStatus(m_currentStatus, m_currentTestStatus);
@@ -365,7 +365,7 @@ namespace TELLERA.SyncManager.Core
                 {
                     m_currentStatus.SetCompleted(state);
 
-                    if (!runType.Equals(RunType.Test))
+                    if (!runType.Equals(RunType.MANUAL_NOCOMMIT))
                     {
                         SaveStatus();
 
@@ -435,7 +435,7 @@ namespace TELLERA.SyncManager.Core
                         
                         // An on-demand run that finds a non-zero CurrentSerial reuses that serial
                         // and polls for the earlier job's result instead of starting a new serial.
-                        if (m_currentStatus.CurrentSerial != 0 && RunType.Ondemand == runType)
+                        if (m_currentStatus.CurrentSerial != 0 && RunType.MANUAL == runType)
                         {
                             m_serial = m_currentStatus.CurrentSerial;
 
@@ -470,7 +470,7 @@ namespace TELLERA.SyncManager.Core
 
                             string reason = "Sync is running on a separate process. Please open the SyncManagerService log file for detail report of the sync";
                             // Reset the status and display some messages in console and do the work with a separate process to avoid IIS domain
-                            if (runType == RunType.Test)
+                            if (runType == RunType.MANUAL_NOCOMMIT)
                             {
                                 TaskStatus newStatus = new TaskStatus();
                                 CopyStatus(m_currentStatus, newStatus);
@@ -519,7 +519,7 @@ namespace TELLERA.SyncManager.Core
                             }
                             // A Test run needs a separate status object; the executor and this
                             // task share it, so the caller can read test progress from TestStatus.
-                            if (runType == RunType.Test && taskExecutor.TestStatus == null)
+                            if (runType == RunType.MANUAL_NOCOMMIT && taskExecutor.TestStatus == null)
                             {
                                 TaskStatus newStatus = new TaskStatus();
                                 CopyStatus(m_currentStatus, newStatus);
@@ -577,7 +577,7 @@ namespace TELLERA.SyncManager.Core
                 lock (m_currentStatus)
                 {
                     m_currentStatus.SetCompleted(state);
-                    if (!runType.Equals(RunType.Test))
+                    if (!runType.Equals(RunType.MANUAL_NOCOMMIT))
                     {
                         // CurrentSerial goes back to 0 when the job ends, so the next on-demand
                         // run creates a new serial instead of polling.
@@ -615,7 +615,7 @@ namespace TELLERA.SyncManager.Core
                         TaskStatus executorStatus = ConfigManager.Instance.LoadObject<TaskStatus>("SYNC_TASKS_COMPONENT", Desc.ID + @"\" + "Status", typeof(TaskStatus));
                         m_logger.Debug("Out of process sync " + Desc.ID + " is finished.");
                         m_currentStatus.SetCompleted(executorStatus.State);
-                        if (!runType.Equals(RunType.Test))
+                        if (!runType.Equals(RunType.MANUAL_NOCOMMIT))
                         {
                             CopyStatus(executorStatus, m_currentStatus);
                             
@@ -731,7 +731,7 @@ namespace TELLERA.SyncManager.Core
         private void OnTimerElapsed(ScheduleBasedTimer timer)
         {
             // Scheduled runs happen on the timer's thread and block it until the run ends.
-            StartTask(RunType.Scheduled, true);
+            StartTask(RunType.SCHEDULED, true);
         }
 
         protected bool CheckRegistration()
@@ -776,8 +776,8 @@ namespace TELLERA.SyncManager.Core
                 string rs = TaskContext.SynchronizationComponent.SendScheduleToTELLERA(
                                             Desc.Name,
                                             DateTime.UtcNow,
-                                            RunType.None,
-                                            TaskExecutor.CreateStatusData(RunType.None, Desc, Status),
+                                            RunType.NEVER,
+                                            TaskExecutor.CreateStatusData(RunType.NEVER, Desc, Status),
                                             "Schedule Change");
                 m_logger.Info(rs);
             }

@@ -20,7 +20,7 @@ namespace TELLERA.SyncManager.Core {
 		/// the enum's default value.
 		/// </summary>
 		TaskState		  m_executorProcessState;
-		RunType            m_lastRunType            = RunType.None;
+		RunType            m_lastRunType            = RunType.NEVER;
 		DateTime        m_lastRunTime            = DateTime.MinValue;
 		DateTime        m_lastScheduledRunTime   = DateTime.MinValue; //time that the task was last
 																	 //scheduled to run
@@ -116,7 +116,7 @@ namespace TELLERA.SyncManager.Core {
 			m_text			= "Starting ...";
 
 			//update the time that the task was last scheduled to start by TELLERA Scheduler
-			if (m_lastRunType == RunType.Scheduled) {
+			if (m_lastRunType == RunType.SCHEDULED) {
 				m_lastScheduledRunTime	= m_lastRunTime;
 			}
 		}

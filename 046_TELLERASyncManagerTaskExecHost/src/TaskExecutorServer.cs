@@ -45,7 +45,7 @@ namespace TELLERA.SyncManager.TaskExecHost
             if (args.Length > 1)
                 runType = (RunType)Enum.Parse(typeof(RunType), args[1]);
             else
-                runType = RunType.None;
+                runType = RunType.NEVER;
 
             ComponentContext cc = ComponentContext.newInstance();
 
@@ -91,11 +91,11 @@ namespace TELLERA.SyncManager.TaskExecHost
 
                 // If this is a test run and the TestStatus object is null,
                 // create a TaskStatus and assign it to the TestStatus.
-                if ((runType == RunType.Test) && (taskExecutor.TestStatus == null))
+                if ((runType == RunType.MANUAL_NOCOMMIT) && (taskExecutor.TestStatus == null))
                 {
                     TaskStatus tmpTestStatus = new TaskStatus();
 
-                    tmpTestStatus.Type = RunType.Test;
+                    tmpTestStatus.Type = RunType.MANUAL_NOCOMMIT;
                     tmpTestStatus.State = currentStatus.State;
                     tmpTestStatus.Timestamp = currentStatus.Timestamp;
                     tmpTestStatus.LastScheduledRun = currentStatus.LastScheduledRun;
@@ -205,7 +205,7 @@ namespace TELLERA.SyncManager.TaskExecHost
             // A test run leaves State, Timestamp, the serials and the stored Parameters unchanged.
             // It updates only ExecutorProcessState and the text, so scheduled-run history is not
             // altered by a test.
-            if (!runType.Equals(RunType.Test))
+            if (!runType.Equals(RunType.MANUAL_NOCOMMIT))
             {
                 // This checks the state stored on the status object, not the state returned by the
                 // executor, so LastSerial moves forward only when the status was already marked

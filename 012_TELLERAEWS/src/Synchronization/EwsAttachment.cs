@@ -136,7 +136,7 @@ namespace TELLERA.EWS.Synchronization
             // The status is stored as an int, and a missing property counts as NotStubbed.
             return (StubStatus) GetCustomProperty(
                 "ATTACHMENT_STUBBING_STATUS", 
-                (int)StubStatus.NotStubbed);
+                (int)StubStatus.NOT_STUBBED);
         }
 
         public string StubbingHash
@@ -162,7 +162,7 @@ namespace TELLERA.EWS.Synchronization
         {
             // Attachments already stubbed are never stubbed again.
             return (_attachMethod == MapiAttachMethod.ATTACH_BY_VALUE)
-                && (StubbingStatus() == StubStatus.NotStubbed)
+                && (StubbingStatus() == StubStatus.NOT_STUBBED)
                 && IsSupportedSize(attachThreshold, embeddedThreshold);
         }
 

@@ -489,7 +489,7 @@ namespace TELLERA.EWS.Synchronization
 
         public StubStatus StubbingStatus
         {
-            get { return (StubStatus)TryGetLoadedProperty(LoadedProps.MESSAGE_STUBBING_STATUS, (int)StubStatus.NotStubbed); }
+            get { return (StubStatus)TryGetLoadedProperty(LoadedProps.MESSAGE_STUBBING_STATUS, (int)StubStatus.NOT_STUBBED); }
         }
 
         public bool KeepLocal
@@ -660,7 +660,7 @@ namespace TELLERA.EWS.Synchronization
                 }
             if (stubs.Count == 0)
                 return empty;
-            if (status != StubStatus.StubAttachmentsExist)
+            if (status != StubStatus.STUBBED)
             {
                 var attachmentsWereInvisible = MakeAttachmentsVisible();
                 if (!MarkStubbed(partitionID, storageID, attachmentsWereInvisible, originalSize))
@@ -697,7 +697,7 @@ namespace TELLERA.EWS.Synchronization
                 foreach (var entry in MapiAttachments)
                     using (var att = entry.EwsAttachment)
                     {
-                        if (att.StubbingStatus() == StubStatus.StubAttachmentsExist)
+                        if (att.StubbingStatus() == StubStatus.STUBBED)
                         {
                             foundStubs = true;
 
@@ -738,19 +738,19 @@ namespace TELLERA.EWS.Synchronization
             catch (Exception e)
             {
                 _logger.Error("Error occured unstubbing", e);
-                return UnstubResult.CouldNotUnstub;
+                return UnstubResult.STUBS_REMAIN;
             }
             if (noMatches)
-                return UnstubResult.CouldNotUnstub;
+                return UnstubResult.STUBS_REMAIN;
 
-            _emailMessage.SetProperty(TelleraExtendedProperties.StubbingProperties.MESSAGE_STUBBING_STATUS, StubStatus.NotStubbed);
+            _emailMessage.SetProperty(TelleraExtendedProperties.StubbingProperties.MESSAGE_STUBBING_STATUS, StubStatus.NOT_STUBBED);
             _emailMessage.SetProperty(ExtendedProperties.PR_MESSAGE_CLASS, "IPM.Note");
             RestoreAttachmentVisibility();
             SaveChanges();
 
             if (!foundStubs)
-                return UnstubResult.NothingToUnstub;
-            return UnstubResult.Success;
+                return UnstubResult.NO_STUBS_FOUND;
+            return UnstubResult.UNSTUB_COMPLETE;
         }
 
         /// <summary>
@@ -809,7 +809,7 @@ namespace TELLERA.EWS.Synchronization
             }
             attachment.Name = attachmentName;
             var atsAttachmentStore = GetAttachmentCustomPropertiesStore(attachment);
-            atsAttachmentStore.SetPropertyValue("ATTACHMENT_STUBBING_STATUS", ((int)StubStatus.StubAttachmentsExist).ToString());
+            atsAttachmentStore.SetPropertyValue("ATTACHMENT_STUBBING_STATUS", ((int)StubStatus.STUBBED).ToString());
             atsAttachmentStore.SetPropertyValue("ATTACHMENT_HASH", hash);
             foreach (var prop in props)
             {
@@ -821,7 +821,7 @@ namespace TELLERA.EWS.Synchronization
 
         private bool MarkStubbed(int partitionID, long storageID, bool attachmentsWereInvisible, int originalMessageSize)
         {
-            _emailMessage.SetProperty(TelleraExtendedProperties.StubbingProperties.MESSAGE_STUBBING_STATUS, StubStatus.StubAttachmentsExist);
+            _emailMessage.SetProperty(TelleraExtendedProperties.StubbingProperties.MESSAGE_STUBBING_STATUS, StubStatus.STUBBED);
 
             _emailMessage.SetProperty(TelleraExtendedProperties.StubbingProperties.MESSAGE_ATTACHMENTS_WERE_HIDDEN, attachmentsWereInvisible);
             var msgIdentity = new TelleraMessageIdentity(partitionID, storageID);
@@ -903,7 +903,7 @@ namespace TELLERA.EWS.Synchronization
 
         public TagStatus TagStatus
         {
-            get { return (TagStatus)TryGetLoadedProperty(LoadedProps.MESSAGE_TAGGING_STATUS, (int)TagStatus.NotTagged); }
+            get { return (TagStatus)TryGetLoadedProperty(LoadedProps.MESSAGE_TAGGING_STATUS, (int)TagStatus.NOT_TAGGED); }
         }
 
         public string Tag
@@ -925,7 +925,7 @@ namespace TELLERA.EWS.Synchronization
         public TagStatus TagMessage(TagInfo tagInfo)
         {
             _emailMessage.SetProperty(TelleraExtendedProperties.TaggingProperties.MESSAGE_TAGGING_STATUS,
-                                             TagStatus.Tagged);
+                                             TagStatus.TAGGED);
 
             //For multiple tags keep the current tags
             string tagPropValue = tagInfo.ToString();
@@ -940,7 +940,7 @@ namespace TELLERA.EWS.Synchronization
             _emailMessage.SetProperty(TelleraExtendedProperties.TaggingProperties.MESSAGE_POLICY_TAG, tagPropValue);
 
             SaveChanges();
-            return TagStatus.Tagged;
+            return TagStatus.TAGGED;
         }
 
         public UntagResult UntagMessage()

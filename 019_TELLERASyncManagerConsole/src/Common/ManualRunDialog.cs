@@ -235,7 +235,7 @@ namespace TELLERA.SyncManager.Console.Common
         {
             try
             {
-                bool isAutomatedRun = RunType.Equals(RunType.AUTOMATED); 
+                bool isAutomatedRun = RunType.Equals(RunType.MANUAL_NOCOMMIT); 
                 TaskStatus taskStatus = m_itm.GetTaskStatus(m_taskId, isAutomatedRun);
 
                 ShowTaskStatus(taskStatus);

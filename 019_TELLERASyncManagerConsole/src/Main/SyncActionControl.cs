@@ -164,7 +164,7 @@ namespace TELLERA.SyncManager.Console.Main
 			else
 			{
 				lbl_editSchedule.Text = "Last " 
-					+ ((status.Type == RunType.Manual) ? "manual" : "scheduled" )
+					+ ((status.Type == RunType.MANUAL) ? "manual" : "scheduled" )
 					+ " run on " + status.Timestamp.ToString() + ".";
 			}
 
@@ -350,7 +350,7 @@ namespace TELLERA.SyncManager.Console.Main
 
 		private void btn_syncNow_Click(object sender, System.EventArgs e)
 		{
-			RunType rt = RunType.Manual;
+			RunType rt = RunType.MANUAL;
 			ApplicationState appstate = ApplicationState.getInstance();
 			SynchronizationComponent sc = appstate.componentContext.synchronizationComponent;
 
@@ -361,7 +361,7 @@ namespace TELLERA.SyncManager.Console.Main
 				{
 					// Both a refused check and a failed check only warn. The user can still
 					// proceed, and the authentication task always runs as Manual, never Forced.
-					if ( !sc.CanSyncDirectory(RunType.Manual) && 
+					if ( !sc.CanSyncDirectory(RunType.MANUAL) && 
 						DialogResult.Yes != MessageBox.Show("Warning: You are currently active. If your mailboxes are inaccesible, then Outlook Auth will fail for those users.\r\nDo you wish to proceed anyway?", "Outlook Authentication", MessageBoxButtons.YesNo, MessageBoxIcon.Warning) )
 						return;
 				}
@@ -415,7 +415,7 @@ namespace TELLERA.SyncManager.Console.Main
                             {
                                 form.ShowDialog(this);
                                 if (!form.shouldForce()) return; // exit by declining forced run
-                                else rt = RunType.Forced;        // forced run
+                                else rt = RunType.MANUAL_FORCED;        // forced run
                             }
                         }
                     }
@@ -471,8 +471,8 @@ namespace TELLERA.SyncManager.Console.Main
 				{
 					form.Text = "Test-synchronizing " + m_UIOptions.DisplayName + " ...";
 					form.TaskID = m_UIOptions.Task.ID;
-					form.RunType = RunType.TestRun;
-					TaskStatus startStatus = m_itm.ExecuteTask( m_UIOptions.Task.ID, RunType.TestRun );
+					form.RunType = RunType.MANUAL_NOCOMMIT;
+					TaskStatus startStatus = m_itm.ExecuteTask( m_UIOptions.Task.ID, RunType.MANUAL_NOCOMMIT );
 					if( startStatus.State == TaskState.Error )
 					{
 						MessageBox.Show( this, "Unable to start test-synchronization of " + m_UIOptions.DisplayName

@@ -48,7 +48,7 @@ namespace TELLERA.SyncManager.Console.Wizard.Helpers
             // The task is started and its status is read right away. A task that finishes before
             // this read is neither running nor NotFound, so the poll loop is skipped. Its Result
             // then stays as it was, and it becomes Failure if it was Unknown.
-            taskManager.ExecuteTask(taskToExecute.Task.ID, RunType.RT_USER);
+            taskManager.ExecuteTask(taskToExecute.Task.ID, RunType.MANUAL);
             TELLERA.SyncManager.Core.TaskStatus tStatus = taskManager.GetTaskStatus(taskToExecute.Task.ID);
             if (tStatus.IsRunning() || tStatus.State == TELLERA.SyncManager.Core.TaskState.NotFound)
             {

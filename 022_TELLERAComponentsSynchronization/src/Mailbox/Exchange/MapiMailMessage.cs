@@ -430,7 +430,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
       {
         return (StubStatus)MapiUtility.GetPropertyValue<int>(Message,
           TelleraPropertyMap.GetMappedTag(TELLERANamedProps.StubbingProperties.MESSAGE_STUBBING_STATUS),
-          (int)StubStatus.Available);
+          (int)StubStatus.NOT_STUBBED);
       }
     }
 
@@ -531,7 +531,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
         return false;
       }
 
-      m_message.SetProperty(statusProp, StubStatus.Stubbed);
+      m_message.SetProperty(statusProp, StubStatus.STUBBED);
       m_message.SetProperty(visibleProp, attachmentsWereInvisible);
 
       TelleraMessageIdentity endpoint = new TelleraMessageIdentity(partitionID, storageID);
@@ -694,7 +694,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
         uint statusProp = map.GetMappedTag(TELLERANamedProps.StubbingProperties.ATTACHMENT_STUBBING_STATUS);
         uint hashProp = map.GetMappedTag(TELLERANamedProps.StubbingProperties.ATTACHMENT_HASH);
 
-        att.SetProperty(statusProp, StubStatus.Stubbed);
+        att.SetProperty(statusProp, StubStatus.STUBBED);
         att.SetProperty(hashProp, hash);
         // Preserved properties are written through the TELLERA named-property mapping, so they can be
         // restored after the archived content comes back.
@@ -836,7 +836,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
       }
 
       // Mark the message as stubbed
-      if (originalStubState != StubStatus.Stubbed)
+      if (originalStubState != StubStatus.STUBBED)
       {
         // The hide flag is cleared so the stub links can be seen, and its old value is stored by
         // MarkStubbed so RestoreAttachmentVisibility can put it back.
@@ -962,7 +962,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
           MapiAttachment attachment = attach.MapiAttachment;
           using (attachment)
           {
-            bool isStubbedAttachment = attachment.StubbingStatus() == StubStatus.Stubbed;
+            bool isStubbedAttachment = attachment.StubbingStatus() == StubStatus.STUBBED;
             if (!isStubbedAttachment) continue;
      
             hasStubbedAttachments = true;
@@ -984,9 +984,9 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
               "Add property ATTACHMENT_HASH with value '" + attachment.StubbingHash + "'");
 
             preservablesDict.Add(TELLERANamedProps.StubbingPropIDs.ATTACHMENT_STUBBING_STATUS.ToString(),
-              ((int)StubStatus.Stubbed).ToString());
+              ((int)StubStatus.STUBBED).ToString());
             m_logger.Debug(
-              "Add property ATTACHMENT_STUBBING_STATUS with value '" + ((int)StubStatus.Stubbed).ToString() + "'");
+              "Add property ATTACHMENT_STUBBING_STATUS with value '" + ((int)StubStatus.STUBBED).ToString() + "'");
 
 
             string serializedDictionary = SerializeStringDictionaryAsJson(preservablesDict);
@@ -1042,7 +1042,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
           MapiAttachment attachment = attach.MapiAttachment;
           using (attachment)
           {
-            bool isStubbedAttachment = attachment.StubbingStatus() == StubStatus.Stubbed;
+            bool isStubbedAttachment = attachment.StubbingStatus() == StubStatus.STUBBED;
             if (!isStubbedAttachment) continue;
 
             hasStubbedAttachments = true;
@@ -1101,18 +1101,18 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
       catch (Exception e)
       {
         m_logger.Error(String.Format("Error occured unstubbing"), e);
-        return UnstubResult.Failure;
+        return UnstubResult.STUBS_REMAIN;
       }
 
       // Message-level status, class and visibility are reset only when every stub was restored;
       // any failure leaves the message marked as stubbed and unsaved.
       if (hasUnstubFailed)
       {
-        return UnstubResult.Failure;
+        return UnstubResult.STUBS_REMAIN;
       }
 
       uint prop = TelleraPropertyMap.GetMappedTag(TELLERANamedProps.StubbingProperties.MESSAGE_STUBBING_STATUS);
-      m_message.SetProperty(prop, StubStatus.Available);
+      m_message.SetProperty(prop, StubStatus.NOT_STUBBED);
       m_message.SetProperty(PR_MESSAGE_CLASS_USED_FOR_LRC_FILTERING, "IPM.Note");
 
       RestoreAttachmentVisibility();
@@ -1123,17 +1123,17 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
       // to Available and saved.
       if (!hasStubbedAttachments)
       {
-        return UnstubResult.NoAttachments;
+        return UnstubResult.NO_STUBS_FOUND;
       }
 
       // hasUnstubFailed is always false here because of the earlier return, so this branch always
       // returns Success.
       if (!hasUnstubFailed)
       {
-        return UnstubResult.Success;
+        return UnstubResult.UNSTUB_COMPLETE;
       }
 
-      return UnstubResult.Failure;
+      return UnstubResult.STUBS_REMAIN;
     }
 
     /// <summary>
@@ -1299,7 +1299,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
         if (map.HasUnmappedEntries())
         {
           m_logger.Debug("Could not build entries");
-          return TagStatus.NoAction;
+          return TagStatus.NOT_TAGGED;
         }
       }
 
@@ -1307,17 +1307,17 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
       if (statusProp == PT_ERROR)
       {
         m_logger.Debug("Could not find TELLERANamedProps.StubbingProperties.MESSAGE_TAGGING_STATUS");
-        return TagStatus.NoAction;
+        return TagStatus.NOT_TAGGED;
       }
 
       uint tagProp = map.GetMappedTag(TELLERANamedProps.TaggingProperties.MESSAGE_POLICY_TAG);
       if (tagProp == PT_ERROR)
       {
         m_logger.Debug("Could not find TELLERANamedProps.StubbingProperties.MESSAGE_POLICY_TAG");
-        return TagStatus.NoAction;
+        return TagStatus.NOT_TAGGED;
       }
 
-      m_message.SetProperty(statusProp, TagStatus.Tagged);
+      m_message.SetProperty(statusProp, TagStatus.TAGGED);
       // The new tag goes first, followed by every existing tag with a different tag value, joined
       // by ':'. Entries whose tag is -1 are dropped. Example: new "5" over stored "3:5" writes
       // "5:3".
@@ -1335,7 +1335,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
 
       SaveChanges();
 
-      return TagStatus.Tagged;
+      return TagStatus.TAGGED;
     }
 
     /// <summary>
@@ -1347,7 +1347,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
       {
         return (TagStatus)MapiUtility.GetPropertyValue<int>(Message,
           TelleraTaggingPropertyMap.GetMappedTag(TELLERANamedProps.TaggingProperties.MESSAGE_TAGGING_STATUS),
-          (int)TagStatus.NoAction);
+          (int)TagStatus.NOT_TAGGED);
       }
     }
 

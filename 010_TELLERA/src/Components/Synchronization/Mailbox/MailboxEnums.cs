@@ -44,6 +44,11 @@ namespace TELLERA.Components.Synchronization.Mailbox
         NOT_STUBBED = 0,
         STUBBED = 1,
         SUBMITTED = 2,
+
+        /// <summary>
+        /// A stub whose archived copy is gone: it is reported, there is nothing to restore.
+        /// </summary>
+        Orphan = 3,
     }
 
     /// <summary>
