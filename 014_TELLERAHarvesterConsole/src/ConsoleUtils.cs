@@ -121,7 +121,7 @@ namespace TELLERA.Harvester.Console
 			{
 				// Only scanning providers are offered as mail-scan sources, and other sync types
 				// are dropped.
-				if (pd.SyncType == SyncType.Scanning)
+				if (pd.SyncType == SyncType.MailScan)
 				{
 				 	list.Add(pd);
 				}
@@ -251,7 +251,7 @@ namespace TELLERA.Harvester.Console
 			{
 				throw new ArgumentException(AppResources.ExceptionStubbingTaskProviderNotFound, "providerID");
 			}
-			else if (pd.SyncType != SyncType.Scanning || (pd.Capabilities & ProviderCapabilities.Actionable) == 0)
+			else if (pd.SyncType != SyncType.MailScan || (pd.Capabilities & ProviderCapabilities.Actionable) == 0)
 			{
 				throw new ArgumentException(AppResources.ExceptionStubbingTaskProviderInvalid, "providerID");
 			}
@@ -281,7 +281,7 @@ namespace TELLERA.Harvester.Console
 			{
 				throw new ArgumentException(AppResources.ExceptionManualRetentionTaskProviderNotFound, "providerID");
 			}
-			else if (pd.SyncType != SyncType.Scanning || (pd.Capabilities & ProviderCapabilities.Actionable) == 0)
+			else if (pd.SyncType != SyncType.MailScan || (pd.Capabilities & ProviderCapabilities.Actionable) == 0)
 			{
 				throw new ArgumentException(AppResources.ExceptionManualRetentionTaskProviderInvalid, "providerID");
 			}
@@ -311,7 +311,7 @@ namespace TELLERA.Harvester.Console
 			{
 				throw new ArgumentException(AppResources.ExceptionStubbingTaskProviderNotFound, "providerID");
 			}
-			else if (pd.SyncType != SyncType.Scanning || (pd.Capabilities & ProviderCapabilities.Actionable) == 0)
+			else if (pd.SyncType != SyncType.MailScan || (pd.Capabilities & ProviderCapabilities.Actionable) == 0)
 			{
 				throw new ArgumentException(AppResources.ExceptionStubbingTaskProviderInvalid, "providerID");
 			}

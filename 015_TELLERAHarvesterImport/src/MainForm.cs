@@ -66,7 +66,7 @@ namespace TELLERA.Harvester.Import
                         // The editor mode follows the stored schedule, so a scheduled task opens
                         // in EditScheduled mode.
                         bool forSchedule = task.Schedule.IsScheduled;
-                        MailScanSessionConfigEditorMode mode = forSchedule ? MailScanSessionConfigEditorMode.EditScheduled : MailScanSessionConfigEditorMode.Edit;
+                        MailScanSessionConfigEditorMode mode = forSchedule ? MailScanSessionConfigEditorMode.Started : MailScanSessionConfigEditorMode.NotStarted;
 
                         EditTask(task, mode);
                     }

@@ -98,7 +98,7 @@ namespace TELLERA.Harvester.HarvesterCore
 	    {
             m_audit.DebugFormat(
 		        "Import of {0} messages from {1} to {2} for user {3} {4}", 
-		            scanType == MailScanType.All? "all" : "modified"
+		            scanType == MailScanType.AllItems? "all" : "modified"
 		            , dateRange.Minimum
                     , dateRange.Maximum
                     , user.SystemId, FormatStats( scanState, CurrentStats ), CurrentStats );

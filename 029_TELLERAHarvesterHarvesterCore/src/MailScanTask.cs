@@ -413,7 +413,7 @@ namespace TELLERA.Harvester.HarvesterCore
         {
           _state = ScanState.Aborted;
         }
-        e.Response = MailScanIterationStep.Stop;
+        e.Response = MailScanIterationStep.EndScan;
       }
       SaveState();
 

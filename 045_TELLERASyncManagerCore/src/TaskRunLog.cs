@@ -62,7 +62,7 @@ namespace TELLERA.SyncManager.Core
 			{
 				// Only the limit matching runType can match within each case. The other two checks
 				// are simply false.
-				case Period.DAILY:
+				case Period.DAYS:
 
 					if (runType == TaskRunType.CALENDAR && runs > this.DAY_CALENDAR_RUN_LIMIT)
 					{
@@ -78,7 +78,7 @@ namespace TELLERA.SyncManager.Core
 					}
 					return false;
 
-				case Period.WEEKLY	:
+				case Period.WEEKS	:
 
 					if (runType == TaskRunType.CALENDAR && runs > this.WEEK_CALENDAR_RUN_LIMIT)
 					{
@@ -94,7 +94,7 @@ namespace TELLERA.SyncManager.Core
 					}
 					return false;
 
-				case Period.MONTHLY	:
+				case Period.MONTHS	:
 
 					if (runType == TaskRunType.CALENDAR && runs > this.MONTH_CALENDAR_RUN_LIMIT)
 					{

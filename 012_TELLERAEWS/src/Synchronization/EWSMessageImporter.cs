@@ -108,7 +108,7 @@ namespace TELLERA.EWS.Synchronization
 			ImportTimeStamps (msg, ewsMsg);
 
 			// From and Sender are left unset on drafts.
-			if (_importFolder.FolderType != FolderType.DRAFTS)
+			if (_importFolder.FolderType != FolderType.Drafts)
 			{
 				ImportFromAndSender (msg, ewsMsg);
 			}
@@ -123,7 +123,7 @@ namespace TELLERA.EWS.Synchronization
 
 			// Received-by details are written only for recovered messages, and never in Drafts or
 			// Outbox.
-			if (_importFolder.FolderType != FolderType.DRAFTS && _importFolder.FolderType != FolderType.OUTBOX)
+			if (_importFolder.FolderType != FolderType.Drafts && _importFolder.FolderType != FolderType.Outbox)
 			{
 				if (recoveringMessage)
 				{
@@ -200,7 +200,7 @@ namespace TELLERA.EWS.Synchronization
 			// Drafts also get UNSENT, on top of the read or unread state.
 			var flags = msg.IsRead ? MapiMessageFlags.READ : MapiMessageFlags.UNREAD;
 
-			if (_importFolder.FolderType == FolderType.DRAFTS)
+			if (_importFolder.FolderType == FolderType.Drafts)
 			{
 				flags |= MapiMessageFlags.UNSENT;
 			}
@@ -349,15 +349,15 @@ namespace TELLERA.EWS.Synchronization
 			// for sensitivity below.
 			switch (msg.Importance)
 			{
-				case Importance.HIGH:
+				case Importance.High:
 					ewsMsg.Importance = Microsoft.Exchange.WebServices.Data.Importance.High;
 					break;
 
-				case Importance.NORMAL:
+				case Importance.Normal:
 					ewsMsg.Importance = Microsoft.Exchange.WebServices.Data.Importance.Normal;
 					break;
 
-				case Importance.LOW:
+				case Importance.Low:
 					ewsMsg.Importance = Microsoft.Exchange.WebServices.Data.Importance.Low;
 					break;
 			}

@@ -139,28 +139,28 @@ namespace TELLERA.EWS.Synchronization
             Folder mailFolder;
             switch (folder.FolderType)
             {
-                // Folder types map to well-known folders as OutBox to Drafts, Inbox to Inbox,
-                // MailScan to SentItems and Distribute to DeletedItems.
-                case FolderType.OutBox:
+                // Folder types map to well-known folders as Drafts to Drafts, Inbox to Inbox,
+                // SentItems to SentItems and Trash to DeletedItems.
+                case FolderType.Drafts:
                     mailFolder = folderHelper.BindToWellKnownFolder(WellKnownFolderName.Drafts);
                     break;
                 case FolderType.Inbox:
                     mailFolder = folderHelper.BindToWellKnownFolder(WellKnownFolderName.Inbox);
                     break;
-                case FolderType.MailScan:
+                case FolderType.SentItems:
                     mailFolder = folderHelper.BindToWellKnownFolder(WellKnownFolderName.SentItems);
                     break;
-                case FolderType.Distribute:
+                case FolderType.Trash:
                     mailFolder = folderHelper.BindToWellKnownFolder(WellKnownFolderName.DeletedItems);
                     break;
-                case FolderType.OpenEntryId:
+                case FolderType.UniqueId:
                     // For this type, Name holds the entry id, converted to bytes before opening.
                     mailFolder = folderHelper.OpenByEntryId(ConvertHelper.ConvertByteArray(folder.Name));
                     break;
-                case FolderType.RelativeToIpmSubTree:
+                case FolderType.UserDefined:
                     mailFolder = folderHelper.OpenOrCreateFolder("@PR_IPM_SUBTREE_ENTRYID" + "/" + folder.Name, root);
                     break;
-                case FolderType.RelativeTo:
+                case FolderType.HierarchyCreated:
                     // The parent path is resolved against root and created if missing. Only then
                     // is the child opened beneath it.
                     Folder parentFolder = folderHelper.OpenOrCreateFolder(folder.Parent, root);

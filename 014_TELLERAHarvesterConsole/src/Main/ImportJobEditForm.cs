@@ -68,7 +68,7 @@ namespace TELLERA.Harvester.Console.Main
 
             TaskDesc task = ConsoleUtils.CreateImportJob(providerDesc);
             return new ImportJobEditForm(
-                task, MailScanSessionConfigEditorMode.CreateNewJob);
+                task, MailScanSessionConfigEditorMode.New);
         }
 
         public static ImportJobEditForm CreateUpdateImportJobForm(
@@ -79,8 +79,8 @@ namespace TELLERA.Harvester.Console.Main
             // A started job gets a different editor mode, so the session config editor can
             // restrict what may change.
             MailScanSessionConfigEditorMode mode = (isTaskStarted) ?
-                MailScanSessionConfigEditorMode.UpdateStartedJob :
-                MailScanSessionConfigEditorMode.UpdateNotStartedJob;
+                MailScanSessionConfigEditorMode.Started :
+                MailScanSessionConfigEditorMode.NotStarted;
 
             return new ImportJobEditForm(task, mode);
         }

@@ -184,7 +184,7 @@ namespace TELLERA.SyncManager.Console.Main
                 ProviderDesc provider = utils.FindProvider(
                     "BES",
                     "rimdevice",
-                    SyncType.BES);
+                    SyncType.Rim);
                 // A missing BES provider yields no editor and shows no message.
                 if (provider == null)
                 {

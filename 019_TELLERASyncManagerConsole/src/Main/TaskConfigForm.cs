@@ -564,7 +564,7 @@ namespace TELLERA.SyncManager.Console.Main
 
             if (m_contactsProviderEditors[index] == null)
             {
-                m_contactsProviderEditors[index] = CreateEditor(groupBox_Contacts, platform, SyncType.Contact);
+                m_contactsProviderEditors[index] = CreateEditor(groupBox_Contacts, platform, SyncType.Mailbox);
             }
             if (m_currentContactsEditor != null)
             {
@@ -591,7 +591,7 @@ namespace TELLERA.SyncManager.Console.Main
 
             if (m_calendarProviderEditors[index] == null)
             {
-                m_calendarProviderEditors[index] = CreateEditor(groupBox_Contacts, platform, SyncType.Contact);
+                m_calendarProviderEditors[index] = CreateEditor(groupBox_Contacts, platform, SyncType.Mailbox);
             }
             if (m_currentCalendarEditor != null)
             {

@@ -114,5 +114,14 @@ namespace TELLERA.Components.Synchronization
 
         [XmlEnum("mailscan")]
         MailScan = 3,
+
+        /// <summary>
+        /// The mail scan's two kinds: through each mailbox, or through the deleted items.
+        /// </summary>
+        [XmlEnum("bymailbox")]
+        ByMailbox = 4,
+
+        [XmlEnum("bysoftdelete")]
+        BySoftDelete = 5,
     }
 }

@@ -21,7 +21,7 @@ namespace TELLERA.Components.Synchronization.MailScan.Exchange
 		public MapiMailScanFolder()
 		{
 			m_entryId = string.Empty;
-			m_folderType = FolderType.UserMailbox;
+			m_folderType = FolderType.UserDefined;
 		}
 
 		/// <summary>
@@ -92,7 +92,7 @@ namespace TELLERA.Components.Synchronization.MailScan.Exchange
 		{
 			// User mailbox folders get a fixed display name. Other folder types use their enum
 			// name.
-			string name = m_folderType == FolderType.UserMailbox ? "(user folder)" : m_folderType.ToString();
+			string name = m_folderType == FolderType.UserDefined ? "(user folder)" : m_folderType.ToString();
 			
 			return new MapiFolderInfo(name, EntryId, FolderPath, FolderType);
 		}

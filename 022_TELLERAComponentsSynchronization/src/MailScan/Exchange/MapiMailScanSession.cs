@@ -227,7 +227,7 @@ namespace TELLERA.Components.Synchronization.MailScan.Exchange
 			try
 			{
 				m_isIterating = true;
-				m_scanStep = MailScanIterationStep.None;
+				m_scanStep = MailScanIterationStep.Continue;
 
 				DateTime retentionTime;
 				if (m_config.RetentionInterval == TimeSpan.MaxValue)
@@ -258,7 +258,7 @@ namespace TELLERA.Components.Synchronization.MailScan.Exchange
 
 				if (m_hasUnprocessedSessionState)
 				{
-					m_scanType = MailScanType.Retry;
+					m_scanType = MailScanType.ModifiedItems;
 
 					foreach (TItem item in GetModifiedItemsFromProcessedFolders()) yield return item;
 
@@ -271,7 +271,7 @@ namespace TELLERA.Components.Synchronization.MailScan.Exchange
 				// Scan per the mailbox
 				//----------------
 				
-				m_scanType = MailScanType.Normal;
+				m_scanType = MailScanType.AllItems;
 
 				foreach (TItem item in GetScanItems()) yield return item;
 			}
@@ -361,16 +361,16 @@ namespace TELLERA.Components.Synchronization.MailScan.Exchange
 
 						IEnumerator<TItem> e = GetModifiedMessages(CurrentUser, syncSession, folderInfo, mapiRange, modifiedSince).GetEnumerator();
 
-						// SafeAdvance returns None while items remain. Any other value ends the
-						// loop: Next moves to the following folder, and anything greater stops the
+						// SafeAdvance returns Continue while items remain. Any other value ends the
+						// loop: EndFolder moves to the following folder, and anything greater stops the
 						// mailbox.
-						while ((m_scanStep = SafeAdvance(e, MailScanIterationStep.Next, folderInfo.Name)) == MailScanIterationStep.None)
+						while ((m_scanStep = SafeAdvance(e, MailScanIterationStep.EndFolder, folderInfo.Name)) == MailScanIterationStep.Continue)
 						{
 							yield return e.Current;
 						}
-						// Depends on the enum order, with steps after Next standing for stopping
+						// Depends on the enum order, with steps after EndFolder standing for stopping
 						// the mailbox or the whole scan.
-						if (m_scanStep > MailScanIterationStep.Next) break;
+						if (m_scanStep > MailScanIterationStep.EndFolder) break;
 					}
 
 					//----------------
@@ -401,13 +401,13 @@ namespace TELLERA.Components.Synchronization.MailScan.Exchange
 				// Iterate users
 				//----------------
 					
-				while ((m_scanStep < MailScanIterationStep.Finish) && (m_sessionState.CurrentUserIndex < m_config.Users.Count))
+				while ((m_scanStep < MailScanIterationStep.EndScan) && (m_sessionState.CurrentUserIndex < m_config.Users.Count))
 				{
 					//----------------
 					// Connect and verify mailbox
 					//----------------
 
-					m_scanStep = MailScanIterationStep.None;
+					m_scanStep = MailScanIterationStep.Continue;
 
 					using (MailboxAccessGuard guard = new MailboxAccessGuard(this, CurrentUser))
 					{
@@ -446,7 +446,7 @@ namespace TELLERA.Components.Synchronization.MailScan.Exchange
 										// after a resume only the unfinished folders of this
 										// mailbox are scanned fully.
 										folderList = GetUnprocessedMessageFolders(syncSession);
-										m_scanStep = MailScanIterationStep.None;
+										m_scanStep = MailScanIterationStep.Continue;
 										success = true;
 									}
 									catch (Exception ex)
@@ -499,14 +499,14 @@ namespace TELLERA.Components.Synchronization.MailScan.Exchange
 												m_sessionState.LastImportTime = DateTime.Now;
 
 												IEnumerator<TItem> e = GetAllMessages(CurrentUser, syncSession, folder, mapiRange).GetEnumerator();
-												while ((m_scanStep = SafeAdvance(e, MailScanIterationStep.Next, folder.Name)) == MailScanIterationStep.None)
+												while ((m_scanStep = SafeAdvance(e, MailScanIterationStep.EndFolder, folder.Name)) == MailScanIterationStep.Continue)
 												{
 													yield return e.Current;
 												}
 
 												// A folder cut short by an error is not recorded as
 												// processed, so it is scanned again on resume.
-												if (m_scanStep > MailScanIterationStep.Next) break;
+												if (m_scanStep > MailScanIterationStep.EndFolder) break;
 
 												// Successfully completed a folder
 
@@ -543,7 +543,7 @@ namespace TELLERA.Components.Synchronization.MailScan.Exchange
 				// Advance to next time interval
 				//----------------
 
-				if (m_scanStep == MailScanIterationStep.Finish) break;
+				if (m_scanStep == MailScanIterationStep.EndScan) break;
 
 				// Every user is scanned in each time window. The windows form the outer loop and
 				// the users the inner.
@@ -632,7 +632,7 @@ namespace TELLERA.Components.Synchronization.MailScan.Exchange
 				s_logger.Error("Unable to get messages from folder " + folderName + " for " + CurrentUser, ex);
 				return OnMailboxError(ex);
 			}
-			return MailScanIterationStep.None;
+			return MailScanIterationStep.Continue;
 		}
 		
 		//----------------------------------------
@@ -802,7 +802,7 @@ namespace TELLERA.Components.Synchronization.MailScan.Exchange
 		OnMailboxError(MailboxErrorEventArgs e)
 		{
 			RaiseEvent(EventMailboxError, e);
-			// The handler's Response decides what happens next: None goes on, Next moves on to the
+			// The handler's Response decides what happens next: Continue goes on, EndFolder moves on to the
 			// next folder, and greater steps stop the mailbox or the scan.
 			return e.Response;
 		}

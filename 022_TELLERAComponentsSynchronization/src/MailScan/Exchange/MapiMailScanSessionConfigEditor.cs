@@ -132,10 +132,10 @@ namespace TELLERA.Components.Synchronization.MailScan.Exchange
 			{
 				switch (this.Mode)
 				{
-					case MailScanSessionConfigEditorMode.Create:
-					case MailScanSessionConfigEditorMode.Modify:
+					case MailScanSessionConfigEditorMode.New:
+					case MailScanSessionConfigEditorMode.NotStarted:
 						return true;
-					case MailScanSessionConfigEditorMode.ReadOnly:
+					case MailScanSessionConfigEditorMode.Started:
 						return false;
 					default:
 						return false;

@@ -426,7 +426,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange {
                         // folder; every later segment is placed under the accumulated hierarchy
                         // path.
                         if (hierarchyName == null) {
-                            folder = Folder.CreateUserDefinedFolder(folderName, FolderType.Generic);
+                            folder = Folder.CreateUserDefinedFolder(folderName, FolderType.UserDefined);
                         } else {
                             folder = Folder.CreateHierarchyDefinedFolder(hierarchyPath, folderName);
                         }

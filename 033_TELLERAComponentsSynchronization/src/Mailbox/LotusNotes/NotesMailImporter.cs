@@ -143,7 +143,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.LotusNotes
             {
                 if (msg.TimeReceived == DateTime.MinValue)
                 {
-                    actingFolderType = FolderType.Draft;
+                    actingFolderType = FolderType.Drafts;
                 }
                 else if (msg.From.SMTPAddress == primaryEmail && !IsRecipient(primaryEmail, msg))
                 {
@@ -201,7 +201,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.LotusNotes
                 {
                     // For drafts only the first Date header is dropped; later lines starting with
                     // "Date:" are kept.
-                    bool skipDateHeader = actingFolderType == FolderType.Draft;
+                    bool skipDateHeader = actingFolderType == FolderType.Drafts;
                     // The text is decoded as UTF-8 and split into lines with their line endings
                     // removed.
                     while (sr.Peek() >= 0)

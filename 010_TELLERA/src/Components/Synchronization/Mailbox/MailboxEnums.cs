@@ -16,6 +16,15 @@ namespace TELLERA.Components.Synchronization.Mailbox
         UniqueId = 5,
         Outbox = 6,
         HierarchyCreated = 7,
+
+        /// <summary>
+        /// Folders that mail scans and reports leave out: calendar, tasks and the dumpsters.
+        /// </summary>
+        Calendar = 8,
+        Task = 9,
+        Dumpster = 10,
+        DumpsterSoft = 11,
+        DumpsterAlwaysenabled = 12,
     }
 
     /// <summary>
