@@ -170,7 +170,7 @@ namespace TELLERA.Harvester.Console
             m_splashScreen.UpdateStatus(AppResources.MessageCheckingForNewerVersion);
 
             VersionDetail versionDetail = registrationComponent.checkThisVersionInfo();
-            if (versionDetail.status != VersionStatus.Ok)
+            if (versionDetail.status != VersionStatus.Current)
             {
                 m_splashScreen.IncrementProgress();
                 m_splashScreen.UpdateStatus(AppResources.MessageCheckingForSupportedVersion);
@@ -178,9 +178,9 @@ namespace TELLERA.Harvester.Console
                 using (var form = new NewVersionForm())
                 {
                     VersionData currentVersionInfo = registrationComponent.getCurrentVersionInfo();
-                    // CheckServer marks a required upgrade; every other non-Ok status is treated
+                    // OutOfDate marks a required upgrade; every other non-Current status is treated
                     // as optional.
-                    bool upgradeRequired = versionDetail.status == VersionStatus.CheckServer;
+                    bool upgradeRequired = versionDetail.status == VersionStatus.OutOfDate;
                     form.SetVersionInfo(currentVersionInfo, upgradeRequired);
 
                     // this is just a notice to the user about the new version being available.

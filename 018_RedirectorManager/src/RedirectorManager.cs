@@ -391,11 +391,11 @@ namespace RedirectorManager
 			RegistrationComponent rc = RedirectorManager.Context.registrationComponent;
 
 			VersionDetail versionDetail = rc.checkThisVersionInfo();
-			// Only an EXPIRED status whose dialog is not closed with OK goes on to load. OK on the
+			// Only an OutOfDate status whose dialog is not closed with OK goes on to load. OK on the
 			// dialog, or any other non-current status, disposes the form and stops.
-			if (versionDetail.status != VersionStatus.CURRENT)
+			if (versionDetail.status != VersionStatus.Current)
 			{
-				bool isViolation = (versionDetail.status == VersionStatus.EXPIRED);
+				bool isViolation = (versionDetail.status == VersionStatus.OutOfDate);
 			
 				NewVersionForm nvi = new NewVersionForm();
 				

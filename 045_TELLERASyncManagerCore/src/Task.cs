@@ -753,7 +753,7 @@ namespace TELLERA.SyncManager.Core
         protected bool CheckVersionCompatible()
         {
             VersionDetail details = TaskContext.RegistrationComponent.checkThisVersionInfo();
-            if (details.status == VersionStatus.UNSUPPORTED)
+            if (details.status == VersionStatus.OutOfDate)
             {
                 Status.Text = "This version of SyncManager is no longer supported by TELLERA";
                 m_logger.Error(Status.Text);

@@ -357,12 +357,12 @@ namespace TELLERA.EWS.Synchronization.CalendarSync
             // PatternType of -8240  = 0xdff0 (65296 = 0x10000-0x2020+0x10) means weeks.
             if( patternType >= 8225 ) // Treat this as a day..
             {
-                pattern.RecurrenceType = TELLERA.Components.Synchronization.Mailbox.RecurrenceType.Monthly;
+                pattern.RecurrenceType = TELLERA.Components.Synchronization.Mailbox.RecurrenceType.MonthlyFixed;
                 pattern.DayOfMonth = (int) BitConverter.ToUInt32( sbMysteryData, iSimpleDayOffset );
             }
             else  // Hmmm...probably a week then...
             {
-                pattern.RecurrenceType = TELLERA.Components.Synchronization.Mailbox.RecurrenceType.MonthlyByDay;
+                pattern.RecurrenceType = TELLERA.Components.Synchronization.Mailbox.RecurrenceType.MonthlyDayOfWeek;
                 pattern.DayOrdinal = (int) patternType;
                 // Same offset as the simple day. In this branch the field holds a weekday mask.
                 pattern.DayOfWeekMask = (int) BitConverter.ToUInt32( sbMysteryData, iOrdinalDayOffset );
@@ -425,12 +425,12 @@ namespace TELLERA.EWS.Synchronization.CalendarSync
             // PatternType of -8240  = 0xdff0 (65296 = 0x10000-0x2020+0x10) means weeks.
             if( patternType >= 8225 ) // Treat this as a day..
             {
-                pattern.RecurrenceType = TELLERA.Components.Synchronization.Mailbox.RecurrenceType.Yearly;
+                pattern.RecurrenceType = TELLERA.Components.Synchronization.Mailbox.RecurrenceType.YearlyFixed;
                 pattern.DayOfMonth     = (int) BitConverter.ToUInt32( sbMysteryData, iMonthSimpleDayOffset );
             }
             else  // Hmmm...probably a week then...
             {
-                pattern.RecurrenceType    = TELLERA.Components.Synchronization.Mailbox.RecurrenceType.YearlyByDay;
+                pattern.RecurrenceType    = TELLERA.Components.Synchronization.Mailbox.RecurrenceType.YearlyDayOfWeek;
                 pattern.DayOrdinal        = (int) patternType;
                 pattern.DayOfWeekMask     = (int) BitConverter.ToUInt32( sbMysteryData, iWeekSimpleDayOffset );
 

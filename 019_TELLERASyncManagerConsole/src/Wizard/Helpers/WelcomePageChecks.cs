@@ -88,7 +88,7 @@ namespace TELLERA.SyncManager.Console.Wizard.Helpers
         /// </summary>
         bool UserAcceptsThisVersion(VersionDetail versionDetail)
         {
-            bool isMandatory = versionDetail.status == VersionStatus.New_Mandatory;
+            bool isMandatory = versionDetail.status == VersionStatus.OutOfDate;
 
             /// grab the version data and bring up the version info window
             NewVersionForm form = new NewVersionForm();

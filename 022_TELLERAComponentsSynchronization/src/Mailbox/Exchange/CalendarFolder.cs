@@ -483,7 +483,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
 						pattern.RecurrenceType = RecurrenceType.Weekly;
 						DecodeWeeklyRecurrence(sbMysteryData, adapter, pattern);
 						break;
-					case (int)RecurrenceType.Monthly:  //has recurrence type
+					case (int)RecurrenceType.MonthlyFixed:  //has recurrence type
 						DecodeMonthlyRecurrence(sbMysteryData, adapter, pattern);
 						break;
 					case 4:  //has yearly recurrence type
@@ -580,12 +580,12 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
 			// value is an ordinal, byte 22 is a day-of-week mask, and the block is 4 bytes longer.
 			if (occur >= 0x2021)  // occurs on a specific day (monthly)
 			{
-				pattern.RecurrenceType = RecurrenceType.Monthly;
+				pattern.RecurrenceType = RecurrenceType.MonthlyFixed;
 				pattern.DayOfMonth = (int)BitConverter.ToUInt32(sbMysteryData, kiByteDayOfMonth);
 			}
 			else  // occurs on a day of the week or a ordinal day of the month (day->month)
 			{
-				pattern.RecurrenceType = RecurrenceType.MonthNth;
+				pattern.RecurrenceType = RecurrenceType.MonthlyDayOfWeek;
 				pattern.DayOrdinal = (int)occur;
 				pattern.DayOfWeekMask = (int)BitConverter.ToUInt32(sbMysteryData, kiByteDayOfWeek);
 				kiByteMysteryData += 4;
@@ -645,12 +645,12 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
 
 			if (occur >= (uint)0x2021)	// occurs on a specific day (yearly)
 			{
-				pattern.RecurrenceType = RecurrenceType.Yearly;
+				pattern.RecurrenceType = RecurrenceType.YearlyFixed;
 				pattern.DayOfMonth = (int)BitConverter.ToUInt32(sbMysteryData, kiByteDayOfMonth);
 			}
 			else  // occurs on day->month (monthly) OR day->year (yearly)
 			{
-				pattern.RecurrenceType = RecurrenceType.YearNth;
+				pattern.RecurrenceType = RecurrenceType.YearlyDayOfWeek;
 				pattern.DayOrdinal = (int)occur;
 				pattern.DayOfWeekMask = (int)BitConverter.ToUInt32(sbMysteryData, kiByteDayOfMonth);
 				kiByteMysteryData += 4;
