@@ -645,7 +645,7 @@ namespace TELLERA.SyncManager.Core
 						DirectoryUser dirUser = new DirectoryUser(user.DistinguishedName, user.SystemID, user.EmailAddresses[0],
 							user.DisplayName, user.HomeServerDisplayName, user.HomeServerDistinguishedName, user.HomeStoreDistinguishedName,
 							user.MailboxID, user.MailboxLocation, user.DomainName, user.UserName, user.InLocalOrganization,
-							DListDataType.ACTIVE, user.OnPreExchange2013Server);
+							DListDataType.USER, user.OnPreExchange2013Server);
 
 						if (!DirectoryDB.Instance.SaveData(dirUser))
 						{
@@ -665,7 +665,7 @@ namespace TELLERA.SyncManager.Core
 							dirUser = new DirectoryUser(user.MailboxID, user.SystemID, user.EmailAddresses[0],
 								user.DisplayName, user.HomeServerDisplayName, user.HomeServerDistinguishedName, user.HomeStoreDistinguishedName,
 								user.MailboxID, user.MailboxLocation, user.DomainName, user.UserName, user.InLocalOrganization,
-								DListDataType.ACTIVE, user.OnPreExchange2013Server);
+								DListDataType.USER, user.OnPreExchange2013Server);
 							if (!DirectoryDB.Instance.SaveData(dirUser))
 							{
 								m_logger.Error(String.Format("Error saving user {0}", user.DistinguishedName));

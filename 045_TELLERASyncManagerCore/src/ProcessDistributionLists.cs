@@ -200,12 +200,12 @@ namespace TELLERA.SyncManager.Core
         private DListDataType CheckCustomUserAgainstCapturePolicy(UserAccount user)
         {
             DListDataType memberType = GetMemberType(user);
-            if (m_capturePolicyReport != null && memberType == DListDataType.RecipientMailbox)
+            if (m_capturePolicyReport != null && memberType == DListDataType.USER)
             {
                 if (user.HiddenMailbox || user.DisabledAccount)
                 {
                     if (user.EmailAddresses[0] != null && user.SpecialMailbox && m_capturePolicyReport.IsUserEmailInCapturePolicy(user.EmailAddresses[0].ToString()))
-                        memberType = DListDataType.CatchAllMailBox;
+                        memberType = DListDataType.EXTERNAL_WITH_ENVELOPEJOURNALINGENABLED;
                 }
             }
             return memberType;
@@ -233,7 +233,7 @@ namespace TELLERA.SyncManager.Core
                     // stored with type User.
                     if (user.LegacyExchangeDN != null && !user.LegacyExchangeDN.Equals(user.DistinguishedName))
                     {
-                        dbUser = new DirectoryUser(user.LegacyExchangeDN, user.DistinguishedName, user.EmailAddresses[0], user.DisplayName, user.HomeServerDisplayName, user.HomeServerDistinguishedName, user.HomeStoreDistinguishedName, user.MailboxID, user.MailboxLocation, user.DomainName, user.UserName, user.InLocalOrganization, DListDataType.User, user.OnPreExchange2013Server);                       
+                        dbUser = new DirectoryUser(user.LegacyExchangeDN, user.DistinguishedName, user.EmailAddresses[0], user.DisplayName, user.HomeServerDisplayName, user.HomeServerDistinguishedName, user.HomeStoreDistinguishedName, user.MailboxID, user.MailboxLocation, user.DomainName, user.UserName, user.InLocalOrganization, DListDataType.USER, user.OnPreExchange2013Server);                       
                         if (!DirectoryDB.Instance.SaveData(dbUser))
                         {
                             m_logger.Error(string.Format("Error saving user {0}", user.LegacyExchangeDN));
@@ -254,18 +254,18 @@ namespace TELLERA.SyncManager.Core
         {
             if (IsPublicFolder(user.Notes))
             {
-                return DListDataType.PublicFolder;
+                return DListDataType.FOLDER;
             }
-            return DListDataType.RecipientMailbox;
+            return DListDataType.USER;
         }
 
         private DListDataType GetMemberType(UserAccount user)
         {
             if (IsPublicFolder(user.Notes))
             {
-                return DListDataType.PublicFolder;
+                return DListDataType.FOLDER;
             }
-            return DListDataType.RecipientMailbox;
+            return DListDataType.USER;
         }
 
         /// <summary>
@@ -536,7 +536,7 @@ namespace TELLERA.SyncManager.Core
                     DistributionList pointerDlist = new DistributionList();
                     pointerDlist.DistinguishedName = dlist.LegacyExchangeDN;
                     pointerDlist.LegacyExchangeDN = dlist.DistinguishedName;
-                    pointerDlist.Type = DListDataType.SeeOtherDN;
+                    pointerDlist.Type = DListDataType.POINTER;
                     if (!FullyExpandedDListDB.Instance.SaveData(pointerDlist))
                     {
                         m_logger.Error(string.Format("Error saving pointer to the mailing list {0}", dlist.LegacyExchangeDN));
@@ -674,7 +674,7 @@ namespace TELLERA.SyncManager.Core
                 else if ((o = isEmail(member.DistinguishedName)) != null)
                 {
                     string email = ((String)o).ToLower();
-                    expandedMembers[member.DistinguishedName] = new DistributionListMember(email, email, DListDataType.StoreEmail);
+                    expandedMembers[member.DistinguishedName] = new DistributionListMember(email, email, DListDataType.EMAIL);
                 }
                 else
                 {

@@ -78,7 +78,7 @@ namespace TELLERA.SyncManager.Core
                 GetDLMembers(dlist, members, ignoreGroups, hashtableDLS);
 
                 ProviderDistributionList pdlist = new ProviderDistributionList(dlist);
-                pdlist.DList.Type = DListDataType.DataTypeDistributionListPersonal;
+                pdlist.DList.Type = DListDataType.PDL;
                 pdlist.DList.ReplaceMembers(members.Values);
 
                 // Marked modified only when strictly newer than the last sync; an equal timestamp
@@ -270,13 +270,13 @@ namespace TELLERA.SyncManager.Core
                 DistributionListMember member = (DistributionListMember)pdlist.FullMembers[key];
                 object reference = null;
 
-                if (member.MemberType == DListDataType.DataTypeDistributionListE2KNested)
+                if (member.MemberType == DListDataType.GROUP)
                 {
                     // Nested Exchange lists are kept as single members and are not expanded.
                     expandedMembers[member.DistinguishedName] = member;
                     continue;
                 }
-                else if (member.MemberType == DListDataType.DataTypeDistributionListPersonal)
+                else if (member.MemberType == DListDataType.PDL)
                 {
                     // We have already processed this distribution list we don't need to process it again
                     if (processedGroups.ContainsKey(member.DistinguishedName))
@@ -328,7 +328,7 @@ namespace TELLERA.SyncManager.Core
                     DistributionList dlist = (DistributionList)reference;
 
                     // If we have a nested pointer
-                    if (dlist.Type == DListDataType.DataTypeDistributionListPtr)
+                    if (dlist.Type == DListDataType.POINTER)
                     {
                         // Find the distribution list
                         dlist = isFullyExpandedDList(dlist.LegacyExchangeDN);
@@ -343,7 +343,7 @@ namespace TELLERA.SyncManager.Core
 
                                 // Assumes the resolved list has at least one email address; the
                                 // first one is used as its address.
-                                expandedMembers[dlist.DistinguishedName] = new DistributionListMember(dlist.DistinguishedName, dlist.DisplayName, (string)dlist.EmailAddresses[0], DListDataType.DataTypeDistributionListE2K);
+                                expandedMembers[dlist.DistinguishedName] = new DistributionListMember(dlist.DistinguishedName, dlist.DisplayName, (string)dlist.EmailAddresses[0], DListDataType.GROUP);
                             }
                         }
                         else
@@ -362,7 +362,7 @@ namespace TELLERA.SyncManager.Core
                     // The address is lower-cased and used both as the member name and as the
                     // email.
                     string email = ((string)reference).ToLower();
-                    expandedMembers[member.DistinguishedName] = new DistributionListMember(email, email, DListDataType.DataTypeDistributionListEx);
+                    expandedMembers[member.DistinguishedName] = new DistributionListMember(email, email, DListDataType.EXTERNAL);
                     continue;
                 }
                 else

@@ -43,10 +43,10 @@ namespace TELLERA.EWS.Synchronization
 					switch (oneOffData.AddressType)
 					{
 						case "SMTP":
-							memberType = DListDataType.OneOffSmtpUser;
+							memberType = DListDataType.EMAIL;
 							break;
 						case "EX":
-							memberType = DListDataType.ExchangeMailbox;
+							memberType = DListDataType.USER;
 							break;
 						default:
 							// Members with any other address type are left out of the result
@@ -81,16 +81,16 @@ namespace TELLERA.EWS.Synchronization
 						switch (displayType)
 						{
 							case MapiDisplayType.DT_MAILUSER:
-								memberType = DListDataType.ExchangeMailbox;
+								memberType = DListDataType.USER;
 								break;
 							case MapiDisplayType.DT_DISTLIST:
-								memberType = DListDataType.ExchangeDL;
+								memberType = DListDataType.GROUP;
 								break;
 							case MapiDisplayType.DT_FORUM:
-								memberType = DListDataType.ExchangePublicFolder;
+								memberType = DListDataType.FOLDER;
 								break;
 							case MapiDisplayType.DT_REMOTE_MAILUSER:
-								memberType = DListDataType.ExchangeContact;
+								memberType = DListDataType.CONTACT;
 								break;
 							default:
 								memberType = (DListDataType)(-1);
@@ -112,13 +112,13 @@ namespace TELLERA.EWS.Synchronization
 						address = members[i].Substring(50);
 						if (oneOffData.AddressType == "MAPIPDL")
 						{
-							memberType = DListDataType.PersonalDL;
+							memberType = DListDataType.PDL;
 							address = "00000000" + address.Remove(32, 52).Insert(32, "0100");
 						}
 						else if (oneOffData.AddressType == "SMTP")
 						{
 							address += ":" + oneOffData.Name;
-							memberType = DListDataType.OneOffSmtpDL;
+							memberType = DListDataType.EMAIL;
 						}
 						else continue;
 					}

@@ -82,7 +82,7 @@ namespace TELLERA.Recovery.Archive
 
             foreach (DistributionListMember member in dlist.Members)
             {
-                if (member.MemberType == DListDataType.DT_distribList)
+                if (member.MemberType == DListDataType.GROUP)
                 {
                     if (!m_visitedGroups.Contains(member.DistinguishedName))
                         ExpandMembers(member.DistinguishedName);

@@ -778,7 +778,7 @@ namespace TELLERA.Recovery.Archive
                     }
 
                     // Search for groups within groups
-                    if (member.MemberType == DListDataType.USR_DIST_TELLERA_LIST) // group
+                    if (member.MemberType == DListDataType.GROUP) // group
                     {
                         list.Add(member);
                     }

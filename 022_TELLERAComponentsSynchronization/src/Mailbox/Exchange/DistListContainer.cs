@@ -236,11 +236,11 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
 					{
 							// An Exchange member stored as one-off
 						case "EX":
-							memberType = DListDataType.MailUser;
+							memberType = DListDataType.USER;
 							break;
 							// An Internet member stored as one-off
 						case "SMTP":
-							memberType = DListDataType.OneOff;
+							memberType = DListDataType.EMAIL;
 							break;
 							// Something else - ignore
 						default:
@@ -282,16 +282,16 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
 						switch (displayType)
 						{
 							case MapiDisplayType.DT_MAILUSER:
-								memberType = DListDataType.MailUser;
+								memberType = DListDataType.USER;
 								break;
 							case MapiDisplayType.DT_DISTLIST:
-								memberType = DListDataType.DistributionList;
+								memberType = DListDataType.GROUP;
 								break;
 							case MapiDisplayType.DT_FORUM:
-								memberType = DListDataType.Forum;
+								memberType = DListDataType.FOLDER;
 								break;
 							case MapiDisplayType.DT_REMOTE_MAILUSER:
-								memberType = DListDataType.RemoteMailUser;
+								memberType = DListDataType.EXTERNAL;
 								break;
 							default:
 								memberType = (DListDataType)(-1);
@@ -317,7 +317,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
 						// not from the global address list.
 						if (oneOff.AddressType == "MAPIPDL")
 						{
-							memberType = DListDataType.NestedDistributionList;
+							memberType = DListDataType.GROUP;
 
 							// For a DL we modify the structure to match the EntryID to get the 
 							// GUID of the DL represented in the local database
@@ -325,7 +325,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
 						}
 						else if (oneOff.AddressType == "SMTP")
 						{
-							memberType = DListDataType.Internet;
+							memberType = DListDataType.EMAIL;
 							// SMTP one offs are identified by entry id plus address
 							address += ":" + oneOff.Name;
 						}

@@ -179,7 +179,7 @@ namespace TELLERA.Components.Synchronization.Directory.LotusNotes
                         string memDn = doc.UniversalID.ToLower();
                         string memPrimaryAddress = NotesUtil.GetItemValue(doc, "InternetAddress");
 
-						DistributionListMember dlMember = new DistributionListMember(memDn, memDisplayName, memPrimaryAddress, DListDataType.DistributionList);
+						DistributionListMember dlMember = new DistributionListMember(memDn, memDisplayName, memPrimaryAddress, DListDataType.GROUP);
 						group.AddMember(dlMember);
 					}
 				}
@@ -195,7 +195,7 @@ namespace TELLERA.Components.Synchronization.Directory.LotusNotes
 						string memDn = myString.ToLower();
 						string memPrimaryAddress = myString;
 
-						DistributionListMember dlMember = new DistributionListMember(memDn, memDisplayName, memPrimaryAddress, DListDataType.Other);
+						DistributionListMember dlMember = new DistributionListMember(memDn, memDisplayName, memPrimaryAddress, DListDataType.UNKNOWN);
 						group.AddMember(dlMember);
 					}
 					else
@@ -214,7 +214,7 @@ namespace TELLERA.Components.Synchronization.Directory.LotusNotes
                                 string memDn = foundDoc.UniversalID.ToLower();
                                 string memPrimaryAddress = NotesUtil.GetItemValue(foundDoc, "InternetAddress");
 
-								DistributionListMember dlMember = new DistributionListMember(memDn, memDisplayName, memPrimaryAddress, DListDataType.User);
+								DistributionListMember dlMember = new DistributionListMember(memDn, memDisplayName, memPrimaryAddress, DListDataType.USER);
 								group.AddMember(dlMember);
 							}
 							else
