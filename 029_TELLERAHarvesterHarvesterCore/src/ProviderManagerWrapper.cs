@@ -434,7 +434,7 @@ namespace TELLERA.Harvester.HarvesterCore {
 			}
 		}
 
-        [TELLERA.Components.Serialization.SerializerPersistence(TELLERA.Components.Serialization.SerializerPersistenceMode.ONE_WAY_IMPLICIT)]
+        [TELLERA.Components.Serialization.SerializerPersistence(TELLERA.Components.Serialization.SerializerPersistenceMode.Visible)]
         public DateTime NotBefore {
             get { return m_notBefore; }
             set { m_notBefore = value; }

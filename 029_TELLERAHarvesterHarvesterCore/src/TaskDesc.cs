@@ -63,7 +63,7 @@ namespace TELLERA.Harvester.HarvesterCore
         }
 
         #region persistable properties
-        [SerializerPersistence(SerializerPersistenceMode.REGISTRY)]
+        [SerializerPersistence(SerializerPersistenceMode.Visible)]
         public Schedule Schedule
         {
             get { return m_schedule; }
@@ -94,7 +94,7 @@ namespace TELLERA.Harvester.HarvesterCore
         /// Read-only, always 240 minutes; Task.Stop uses it as the wait between checks that the
         /// host is still alive.
         /// </summary>
-        [SerializerPersistence(SerializerPersistenceMode.TASK_FILE)]
+        [SerializerPersistence(SerializerPersistenceMode.Visible)]
         public TimeSpan WatchdogTimeout
         {
             get { return m_watchdogTimeout; }

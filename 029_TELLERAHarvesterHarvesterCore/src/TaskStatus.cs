@@ -26,7 +26,7 @@ namespace TELLERA.Harvester.HarvesterCore
 		#endregion
 
 		#region IsStarted
-		[SerializerPersistence(SerializerPersistenceMode.VARIABLE)]
+		[SerializerPersistence(SerializerPersistenceMode.Visible)]
 		public bool IsStarted
 		{
 			// Started means progress has been saved at least once; there is no separate flag.
@@ -69,7 +69,7 @@ namespace TELLERA.Harvester.HarvesterCore
 		#region IsRunning
 		bool m_isRunning = false;
 
-		[SerializerPersistence(SerializerPersistenceMode.VARIABLE)]
+		[SerializerPersistence(SerializerPersistenceMode.Visible)]
 		public bool IsRunning
 		{
 			get { return m_isRunning; }
@@ -89,7 +89,7 @@ namespace TELLERA.Harvester.HarvesterCore
 		#region IsExecuting
 		private bool m_isExecuting;
 
-		[SerializerPersistence(SerializerPersistenceMode.VARIABLE)]
+		[SerializerPersistence(SerializerPersistenceMode.Visible)]
 		public bool IsExecuting
 		{
 			get { return m_isExecuting; }
@@ -100,7 +100,7 @@ namespace TELLERA.Harvester.HarvesterCore
 		#region HasErrors
 		private List<DiagnosticMessage> m_errorList = new List<DiagnosticMessage>();
 
-		[SerializerPersistence(SerializerPersistenceMode.VARIABLE)]
+		[SerializerPersistence(SerializerPersistenceMode.Visible)]
 		public bool HasErrors
 		{
 			get { return m_errorList.Count > 0; }
@@ -143,7 +143,7 @@ namespace TELLERA.Harvester.HarvesterCore
         private bool m_stopTask = false;
         private bool m_stopChecked = false;
 
-		[SerializerPersistence(SerializerPersistenceMode.VARIABLE)]
+		[SerializerPersistence(SerializerPersistenceMode.Visible)]
 		public bool StopTask
 		{
 			// Write-only; the task reads the request through StopSignalled so that the check is
@@ -162,7 +162,7 @@ namespace TELLERA.Harvester.HarvesterCore
 			return (m_stopTask);
 		}
 
-		[SerializerPersistence(SerializerPersistenceMode.VARIABLE)]
+		[SerializerPersistence(SerializerPersistenceMode.Visible)]
 		public bool StopChecked
 		{
 			get 
@@ -177,7 +177,7 @@ namespace TELLERA.Harvester.HarvesterCore
 		#endregion
 
 		#region Errors
-		[SerializerPersistence(SerializerPersistenceMode.VARIABLE)]
+		[SerializerPersistence(SerializerPersistenceMode.Visible)]
 		public System.Collections.Generic.IEnumerable<DiagnosticMessage> Errors
 		{
 			get { return m_errorList; }

@@ -20,7 +20,7 @@ namespace PrepareOutlookAuth
         /// <summary>
         /// An array of UserAuthData objects.  Only support nearline mode, which allows for arrays of arbitrary size
         /// </summary>
-        [SerializerPersistenceAttribute(SerializerPersistenceMode.Nearline)]
+        [SerializerPersistenceAttribute(SerializerPersistenceMode.Content)]
         public List<UserAuthData> UserAuthList { get { return m_userAuthList; } set { m_userAuthList = value; } }
 
         /// <summary>

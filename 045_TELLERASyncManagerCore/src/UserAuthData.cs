@@ -51,7 +51,7 @@ namespace TELLERA.SyncManager.Core
         /// <summary>
         /// Persisted as a collection; left null when the parameterless constructor is used.
         /// </summary>
-        [SerializerPersistence(SerializerPersistenceMode.Collection)]
+        [SerializerPersistence(SerializerPersistenceMode.Content)]
         public List<EmailAddress> EmailAddresses { get; set; }
     }
 

@@ -22,7 +22,7 @@ namespace TELLERA.SyncManager.Core
             m_userAuthList = userAuthData;
         }
 
-        [SerializerPersistence(SerializerPersistenceMode.Collection)]
+        [SerializerPersistence(SerializerPersistenceMode.Content)]
         public List<UserAuthData> UserAuthList
         {
             get

@@ -68,7 +68,7 @@ namespace SinkMessaging
         /// <summary>
         /// Get the list of redirector hosts
         /// </summary>
-        [SerializerPersistence(SerializerPersistenceMode.XmlElement)]
+        [SerializerPersistence(SerializerPersistenceMode.Content)]
         public List<RedirectorAgentInfo> RedirectorHosts
         {
             get { return m_redirectorHosts;  }

@@ -84,7 +84,7 @@ namespace TELLERA.Recovery.Archive
 
 		public StubStatus StubbingStatus()
 		{
-			return StubStatus.NotStubbed;
+			return StubStatus.NOT_STUBBED;
 		}
 
 		public void SaveToFile( string fileName )

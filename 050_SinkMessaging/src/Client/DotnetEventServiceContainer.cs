@@ -38,7 +38,7 @@ namespace SinkMessaging.Client
     }
 
     [TELLERA.Components.Serialization.SerializerPersistence
-      (TELLERA.Components.Serialization.SerializerPersistenceMode.Private)]
+      (TELLERA.Components.Serialization.SerializerPersistenceMode.Hidden)]
     public List<ReplicationUser> ReplicationUsers
     {
       get { return m_userList; }
@@ -49,7 +49,7 @@ namespace SinkMessaging.Client
     /// ReplicationUsers are not reflected unless this list is reset to null.
     /// </summary>
     [TELLERA.Components.Serialization.SerializerPersistence
-      (TELLERA.Components.Serialization.SerializerPersistenceMode.Public)]
+      (TELLERA.Components.Serialization.SerializerPersistenceMode.Content)]
     public List<string> Users
     {
       get

@@ -237,7 +237,7 @@ namespace TELLERA.Components.Synchronization.MailScan.Exchange
         /// <summary>
         /// Gets or sets the list of users.
         /// </summary>
-        [SerializerPersistence(SerializerPersistenceMode.Persistent)]
+        [SerializerPersistence(SerializerPersistenceMode.Content)]
         public List<MailScanUser> Users
         {
             get
@@ -376,7 +376,7 @@ namespace TELLERA.Components.Synchronization.MailScan.Exchange
         /// <value>The create folders.</value>
         /// <remarks>Folders should be created before mail is stubbed into them. This can
         /// be used to pre-create folders.</remarks>
-        [SerializerPersistence(SerializerPersistenceMode.NonPersistent)]
+        [SerializerPersistence(SerializerPersistenceMode.Hidden)]
         public List<string> CreateFolders
         {
             get
@@ -394,7 +394,7 @@ namespace TELLERA.Components.Synchronization.MailScan.Exchange
         /// </summary>
         /// <value>If <b>null</b> then every folder is considered, otherwise if the delegate
         /// returns <b>True</b> then the folder is accepted for consideration.</value>
-        [SerializerPersistence(SerializerPersistenceMode.NonPersistent)]
+        [SerializerPersistence(SerializerPersistenceMode.Hidden)]
         public Predicate<String> AcceptFolder
         {
             // A delegate cannot be persisted, so this is null after the config is read back and

@@ -99,7 +99,7 @@ namespace TELLERA.Components.Synchronization.MailScan.Exchange
         /// Kept out of serialization, so a saved state carries the user index and times but no
         /// processed folders.
         /// </summary>
-        [SerializerPersistence( SerializerPersistenceMode.Disabled )]
+        [SerializerPersistence( SerializerPersistenceMode.Hidden )]
         public Collection<MapiMailScanFolder> ProcessedFolders
         {
             get
