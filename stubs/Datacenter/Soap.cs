@@ -14,6 +14,8 @@ namespace Datacenter
             {
                 case "registration":
                     return Registration(store, call);
+                case "auth":
+                    return Auth(store, call);
                 default:
                     throw new NotSupportedException("service " + service + " is not answered");
             }
