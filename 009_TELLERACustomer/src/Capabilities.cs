@@ -749,7 +749,7 @@ namespace TELLERA.Customer
             RegistrationResp registration;
             using (ServicesManager serviceManager = new ServicesManager(new ServicesConfiguration(webservicesUrl)))
             {
-                RegistrationService regService = serviceManager.Registration;
+                IRegistrationService regService = serviceManager.Registration;
                 registration = serviceManager.Registration.registerAuthController(telleraRootUserName, telleraRootPassword, friendlyName, fullMachineName, version);
             }
 
@@ -989,7 +989,7 @@ namespace TELLERA.Customer
             RegistryKey myKey = Registry.LocalMachine;
             ConfigManager port = ConfigManager.Instance;
 
-            string registrationKey = DataProtector.Decrypt(port.GetValue<string>("AUTH_COMPONENT", "registrationKey"));
+            string registrationKey = port.GetValue<string>("AUTH_COMPONENT", "registrationKey");
 
             String name = port.GetValue<string>("AUTH_COMPONENT", "name");
             if (registrationKey != null && registrationKey.Length > 0)

@@ -56,8 +56,13 @@ namespace Datacenter
             if (body.Contains("Envelope"))
             {
                 SoapCall call = SoapCall.Parse(body);
+                call.Site = context.Request.Url.GetLeftPart(UriPartial.Authority);
                 XElement result = Soap.Handle(store, service, call);
                 Reply(context, 200, "text/xml; charset=utf-8", call.Response(result));
+            }
+            else if (store.Download(context.Request.Url.AbsolutePath) != null)
+            {
+                Reply(context, 200, "application/octet-stream", File.ReadAllBytes(store.Download(context.Request.Url.AbsolutePath)));
             }
             else
             {
@@ -67,7 +72,11 @@ namespace Datacenter
 
         private static void Reply(HttpListenerContext context, int status, string contentType, string text)
         {
-            byte[] bytes = Encoding.UTF8.GetBytes(text);
+            Reply(context, status, contentType, Encoding.UTF8.GetBytes(text));
+        }
+
+        private static void Reply(HttpListenerContext context, int status, string contentType, byte[] bytes)
+        {
             context.Response.StatusCode = status;
             context.Response.ContentType = contentType;
             context.Response.ContentLength64 = bytes.Length;

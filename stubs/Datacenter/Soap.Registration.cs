@@ -17,18 +17,25 @@ namespace Datacenter
                 case "registerValdera":
                     return RegisterValdera(store, call.Text(0), call.Text(1), call.Text(2), call.Text(3), call.Text(4));
                 case "unregisterValdera":
-                    return Result(store.Update("valderas", valderas =>
-                    {
-                        XElement valdera = valderas.Elements("Valdera").FirstOrDefault(v => (string) v.Attribute("key") == call.Text(0));
-                        valdera?.Remove();
-                        return valdera != null;
-                    }).ToString().ToLowerInvariant());
+                    return Unregister(store, "valderas", "Valdera", call.Text(0));
+                case "registerAuthController":
+                    return RegisterValdera(store, call.Text(0), call.Text(1), call.Text(2), call.Text(3), "", "auths", "Auth");
+                case "unregisterAuthController":
+                    return Unregister(store, "auths", "Auth", call.Text(0));
+                case "unregisterVaultBox":
+                    return Unregister(store, "vaultboxes", "VaultBox", call.Text(0));
+                case "getCustomerCapabilitiesByLogin":
+                    return CustomerCapabilities(store.Login(call.Text(0), call.Text(1)));
+                case "getBrandingInfo3":
+                    return BrandingInfo(store.Login(call.Text(0), call.Text(1)), call.Site);
                 default:
                     throw new NotSupportedException("operation registration/" + call.Operation + " is not answered");
             }
         }
 
-        private static XElement RegisterValdera(Store store, string user, string password, string name, string address, string port)
+        /// <summary>Registers a VALDERA (or, with another collection, a component such as an Authentication Manager).</summary>
+        private static XElement RegisterValdera(Store store, string user, string password, string name, string address, string port,
+            string collection = "valderas", string element = "Valdera")
         {
             XElement customer = store.Login(user, password);
             if (customer == null)
@@ -36,9 +43,9 @@ namespace Datacenter
                 return Result(new XElement("status", ServerRefusedLogin), new XElement("registrationKey"));
             }
             string customerId = (string) customer.Attribute("id");
-            return store.Update("valderas", valderas =>
+            return store.Update(collection, valderas =>
             {
-                var registered = valderas.Elements("Valdera").Where(v => (string) v.Attribute("customer") == customerId).ToList();
+                var registered = valderas.Elements(element).Where(v => (string) v.Attribute("customer") == customerId).ToList();
                 if (registered.Any(v => string.Equals((string) v.Attribute("name"), name, StringComparison.OrdinalIgnoreCase)))
                 {
                     return Result(new XElement("status", DuplicateName), new XElement("registrationKey"));
@@ -49,10 +56,53 @@ namespace Datacenter
                     return Result(new XElement("status", DuplicateAddress), new XElement("registrationKey"));
                 }
                 string key = Guid.NewGuid().ToString("D").ToUpperInvariant();
-                valderas.Add(new XElement("Valdera", new XAttribute("customer", customerId), new XAttribute("name", name),
+                valderas.Add(new XElement(element, new XAttribute("customer", customerId), new XAttribute("name", name),
                     new XAttribute("address", address), new XAttribute("port", port), new XAttribute("key", key)));
                 return Result(new XElement("status", Success), new XElement("registrationKey", key));
             });
+        }
+
+        private static XElement Unregister(Store store, string collection, string element, string key)
+        {
+            return Result(store.Update(collection, registered =>
+            {
+                XElement found = registered.Elements(element).FirstOrDefault(v => (string) v.Attribute("key") == key);
+                found?.Remove();
+                return found != null;
+            }).ToString().ToLowerInvariant());
+        }
+
+        /// <summary>A LoginResp: the customer's Capability elements (one per value) as name and values.</summary>
+        private static XElement CustomerCapabilities(XElement customer)
+        {
+            if (customer == null)
+            {
+                return Result(new XElement("status", ServerRefusedLogin));
+            }
+            var capabilities = customer.Elements("Capability").GroupBy(c => (string) c.Attribute("name")).ToList();
+            return Result(new XElement("status", Success), Array("capabilities", "t:CustomerCapability", capabilities.Select(c =>
+                new XElement("item", new XElement("capName", c.Key), Array("values", "xsd:string",
+                    c.Select(v => new XElement("item", (string) v.Attribute("value"))).ToList()))).ToList()));
+        }
+
+        /// <summary>A BrandingInfo from the customer's Branding element; its files are downloaded from /branding/customer id.</summary>
+        private static XElement BrandingInfo(XElement customer, string site)
+        {
+            if (customer == null)
+            {
+                return Result(new XElement("status", ServerRefusedLogin));
+            }
+            XElement branding = customer.Element("Branding") ?? new XElement("Branding");
+            return Result(new XElement("status", Success),
+                customer.Element("Branding") == null ? null : new XElement("downloadURL", site + "/branding/" + (string) customer.Attribute("id")),
+                new[] { "abbrvAppName", "fullAppName", "brandName", "installDir" }.Select(n => new XElement(n, (string) branding.Attribute(n) ?? "")));
+        }
+
+        private static XElement Array(string name, string itemType, System.Collections.Generic.ICollection<XElement> items)
+        {
+            return new XElement(name, new XAttribute(XNamespace.Xmlns + "t", "http://dalronex.com/types/RegistrationService"),
+                new XAttribute(XNamespace.Xmlns + "xsd", "http://www.w3.org/2001/XMLSchema"),
+                new XAttribute(XNamespace.Get("http://schemas.xmlsoap.org/soap/encoding/") + "arrayType", itemType + "[" + items.Count + "]"), items);
         }
     }
 }

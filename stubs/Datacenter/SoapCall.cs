@@ -12,6 +12,8 @@ namespace Datacenter
         public string Operation { get; private set; }
         public XNamespace Namespace { get; private set; }
         public XElement[] Parameters { get; private set; }
+        /// <summary>The stand-in's own address as the client called it (scheme, host and port).</summary>
+        public string Site { get; set; }
 
         public static SoapCall Parse(string body)
         {

@@ -28,6 +28,14 @@ namespace Datacenter
                 u => (string) u.Attribute("name") == user && (string) u.Attribute("password") == password));
         }
 
+        /// <summary>The file of the data folder that a download path names (/branding/customer id/file name), or null.</summary>
+        public string Download(string path)
+        {
+            string[] parts = path.Trim('/').Split('/');
+            string file = parts.Length == 3 && parts[0] == "branding" ? Path.Combine(m_folder, parts[0], parts[1], parts[2]) : null;
+            return file != null && File.Exists(file) ? file : null;
+        }
+
         /// <summary>Reads, changes and writes back one kept collection (a file of the data folder) under a lock.</summary>
         public T Update<T>(string collection, System.Func<XElement, T> change)
         {
