@@ -9,9 +9,11 @@
 //   <Datacenter>
 //     <Customer id="1" name="Example" versionStatus="0">
 //       <User name="root@example" password="secret" />
-//       <Capability name="..." />
+//       <Capability name="..." value="..." />   (one element per value)
+//       <Branding brandName="..." abbrvAppName="..." fullAppName="..." installDir="..." />
 //     </Customer>
 //   </Datacenter>
+// and the branding files it serves at /branding/<customer id>/<file> (branding/<customer id>/).
 using System;
 using System.IO;
 using System.Net;

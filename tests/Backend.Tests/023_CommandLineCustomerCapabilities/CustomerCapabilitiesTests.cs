@@ -1,4 +1,6 @@
 using System.IO;
+using System.Linq;
+using System.Xml.Linq;
 using System.IO.Compression;
 using System.Reflection;
 using Microsoft.Win32;
@@ -61,7 +63,7 @@ namespace Backend.Tests.CommandLineCustomerCapabilities
                 ProgramRunner.RunMain(Program, "VALDERA", "root@example", "secret", "valdera1", "host1.example", "9000", url);
                 Assert.Equal("There is already a registered  TELLERA Controller with that address & port.",
                     Fails("VALDERA", "root@example", "secret", "valdera2", "host1.example", "9000", url));
-                string key = System.Xml.Linq.XElement.Parse(Kept(datacenter, "valderas")).Element("Valdera").Attribute("key").Value;
+                string key = XElement.Parse(Kept(datacenter, "valderas")).Element("Valdera").Attribute("key").Value;
                 using (RegistryKey valdera = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\TELLERA\TELLERA\VALDERA"))
                 {
                     valdera.SetValue("RegistrationKey", key);
@@ -88,7 +90,7 @@ namespace Backend.Tests.CommandLineCustomerCapabilities
                 Assert.Equal("There is already a registered Authentication Manager with that name.",
                     Fails("AUTH", "root@example", "secret", "auth1", "host2.example", "1.0.0.0", url));
                 Assert.Equal("Registration failed: could not login.", Fails("AUTH", "root@example", "wrong", "auth2", "host2.example", "1.0.0.0", url));
-                string key = System.Xml.Linq.XElement.Parse(Kept(datacenter, "auths")).Element("Auth").Attribute("key").Value;
+                string key = XElement.Parse(Kept(datacenter, "auths")).Element("Auth").Attribute("key").Value;
                 ConfigManager.Instance.SetValue(ConfigManager.AUTH_COMPONENT, "registrationKey", DataProtector.Encrypt(key));
 
                 ProgramRunner.RunMain(Program, "UNAUTH", url);
@@ -137,6 +139,31 @@ namespace Backend.Tests.CommandLineCustomerCapabilities
                 Assert.DoesNotContain("VaultBox", Kept(datacenter, "vaultboxes"));
                 Assert.Null(VaultBoxParameters.LoadVaultBoxConfigurationData().VBRegistration);
             }
+        }
+
+        [Fact]
+        public void ConfigureIisSetsTheSmtpServiceOfTheMetabaseOnDriveDToRelay()
+        {
+            string folder = ProgramRunner.NewFolder();
+            Directory.CreateDirectory(Path.Combine(folder, "d:"));
+            File.WriteAllText(Path.Combine(folder, "d:", "orig_metabase.xml"), "<configuration><MBProperty MaxMessageSize='1' MaxSessionSize='1' " +
+                "MaxBatchedMessages='1' MaxRecipients='1' HopCount='1' SmartHost='' SmtpLocalDelayExpireMinutes='1' SmtpLocalNDRExpireMinutes='1' " +
+                "SmtpRemoteDelayExpireMinutes='1' SmtpRemoteNDRExpireMinutes='1' DropDirectory='C:\\Drop' /></configuration>");
+            string current = System.Environment.CurrentDirectory;
+            System.Environment.CurrentDirectory = folder;
+            try
+            {
+                ProgramRunner.RunMain(Program, "CONFIGUREIIS");
+            }
+            finally
+            {
+                System.Environment.CurrentDirectory = current;
+            }
+
+            XElement metabase = XElement.Load(Path.Combine(folder, "d:", "MetaBase_storedriver_modified.xml"));
+            Assert.Equal("[127.0.0.99]", (string) metabase.Element("MBProperty").Attribute("SmartHost"));
+            Assert.Null(metabase.Element("MBProperty").Attribute("DropDirectory"));
+            Assert.Equal(5, metabase.Elements("IisSmtpDomain").Count(d => (string) d.Attribute("RouteAction") == "16"));
         }
     }
 }
