@@ -55,17 +55,17 @@ namespace TELLERA.Components.Logging
 
         public static bool InitializeFromRegistry(string fromRegistryKey)
         {
-            return InitializeFromRegistry(fromRegistryKey, GetBestAssemblyName(), "log4net.config");
+            return InitializeFromRegistry(fromRegistryKey, "log4net.config", GetBestAssemblyName());
         }
 
         public static bool InitializeFromRegistry(string fromRegistryKey, System.Reflection.Assembly executingAssembly)
         {
-            return InitializeFromRegistry(fromRegistryKey, executingAssembly.FullName + " (PassedInAssembly)", "log4net.config");
+            return InitializeFromRegistry(fromRegistryKey, "log4net.config", executingAssembly.FullName + " (PassedInAssembly)");
         }
 
         public static bool InitializeFromRegistry(string fromRegistryKey, string log4netConfigFileName)
         {
-            return InitializeFromRegistry(fromRegistryKey, GetBestAssemblyName(), log4netConfigFileName);
+            return InitializeFromRegistry(fromRegistryKey, log4netConfigFileName, GetBestAssemblyName());
         }
 
         public static bool InitializeFromRegistry(string fromRegistryKey, string log4netConfigFileName, System.Reflection.Assembly executingAssembly)
