@@ -22,6 +22,25 @@ namespace LotusNotesWrapper
 
         }
 
+        /// <summary>
+        /// Opens the user's mail file on its server ("server!!file"); throws when Notes refuses.
+        /// </summary>
+        public void LoadDatabase(string server, string password, string file, string userName)
+        {
+            lock (_lockThis)
+            {
+                _context = new marshal_context();
+                _userName = _context.marshal_as(userName);
+                void* db = null;
+                UInt16 result = NSFDbOpen(_context.marshal_as(server + "!!" + file), &db);
+                if (result != NOERROR)
+                {
+                    throw new ApplicationException("Unable to open the Notes database " + server + "!!" + file + ", status " + result);
+                }
+                _notesDB = db;
+            }
+        }
+
         public void UnloadDatabase()
         {
             // The handle is cleared after closing, so a repeated call, such as Dispose after an

@@ -24,6 +24,86 @@ namespace LotusNotesWrapper
             _context = new marshal_context();
         }
 
+        private void Check(UInt16 result, string action)
+        {
+            if (result != NOERROR)
+            {
+                throw new ApplicationException("Unable to " + action + " in the Notes database, status " + result);
+            }
+        }
+
+        private void SetText(string item, string text)
+        {
+            Check(NSFItemSetText(_memo, _context.marshal_as(item), _context.marshal_as(text)), "set " + item);
+        }
+
+        /// <summary>
+        /// Creates a new memo whose headers and body come from the MIME lines.
+        /// </summary>
+        public void CreateMIMEMsg(string[] content)
+        {
+            void* memo = null;
+            Check(NSFNoteCreate(_notesDB.GetDBHandle(), &memo), "create a memo");
+            _memo = memo;
+            SetText("Form", "Memo");
+            void* stream = null;
+            Check(MIMEStreamOpen(_memo, &stream), "open a MIME stream");
+            try
+            {
+                foreach (string line in content)
+                {
+                    Check(MIMEStreamPutLine(_context.marshal_as(line), stream), "write MIME");
+                }
+                Check(MIMEStreamItemize(stream), "itemize MIME");
+            }
+            finally
+            {
+                MIMEStreamClose(stream);
+            }
+        }
+
+        public void SetDeliveredDate(DateTime delivered)
+        {
+            if (_dateFormat == null)
+            {
+                _dateFormat = "yyyy-MM-dd HH:mm:ss";
+            }
+            SetText("DeliveredDate", delivered.ToString(_dateFormat, System.Globalization.CultureInfo.InvariantCulture));
+        }
+
+        public void SetProperties(string fromUserName)
+        {
+            SetText("From", fromUserName);
+        }
+
+        /// <summary>
+        /// Saves the memo; the first save gives it its note id.
+        /// </summary>
+        public void SaveMessage()
+        {
+            Check(NSFNoteUpdate(_memo, 0), "save the memo");
+            _memoID = NSFNoteGetID(_memo);
+        }
+
+        public void MarkAsRead()
+        {
+            Check(NSFDbMarkRead(_notesDB.GetDBHandle(), _notesDB.GetUserNameW(), _memoID), "mark the memo read");
+        }
+
+        public void PutInInbox()
+        {
+            if (_inbox == null)
+            {
+                _inbox = (sbyte*)System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi("($Inbox)");
+            }
+            Check(FolderDocAdd(_notesDB.GetDBHandle(), _inbox, _memoID), "put the memo in the inbox");
+        }
+
+        public void MarkAsCalendarEntry()
+        {
+            SetText("Form", "Appointment");
+        }
+
         public void PutInTrash()
         {
             // Call this before CloseNote, which resets _memoID to 0.
