@@ -1,9 +1,10 @@
 // Stand-in for the Notes C API (nnotes.dll) that the Notes wrapper (034) calls, and the one Win32
 // call beside it (CloseHandle). Only the calls the wrapper makes, doing their work on local data:
 // the database "server!!file" is the folder <NOTES_DATA>/<server>/<file>/ (NOTES_DATA is an
-// environment variable; the folder must exist, as a mail file must), each saved note is
-// notes/<note id>.xml holding its items as text, a soft-deleted note moves to trash/, a folder's
-// notes are listed in folders/<folder name>.txt and a user's read notes in read/<user>.txt.
+// environment variable; names are matched without case; the folder must exist, as a mail file
+// must), each saved note is notes/<note id>.xml holding its items as text, a soft-deleted note
+// moves to trash/, a folder's notes are listed in folders/<folder name>.txt and a user's read
+// notes in read/<user>.txt.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -74,7 +75,11 @@ namespace LotusNotesWrapper
         {
             if (!s_initialized) return ERR_NOT_INITIALIZED;
             string[] path = Text(pathName).Split(new[] { "!!" }, StringSplitOptions.None);
-            string folder = Path.Combine(Environment.GetEnvironmentVariable("NOTES_DATA") ?? ".", path[0], path[path.Length - 1].Replace('\\', '/'));
+            string folder = Environment.GetEnvironmentVariable("NOTES_DATA") ?? ".";
+            // Each part of the server and file name is matched without case, as Notes matches them.
+            foreach (string part in (path[0] + "/" + path[path.Length - 1]).Split(new[] { '/', '\\' }, StringSplitOptions.RemoveEmptyEntries))
+                folder = (Directory.Exists(folder) ? Directory.GetDirectories(folder).FirstOrDefault(d => string.Equals(Path.GetFileName(d), part, StringComparison.OrdinalIgnoreCase)) : null)
+                    ?? Path.Combine(folder, part);
             if (!Directory.Exists(folder)) return ERR_NOEXIST;
             *hDb = Add(new Database { Folder = folder });
             return NOERROR;
@@ -189,8 +194,9 @@ namespace LotusNotesWrapper
         {
             Database db = Get<Database>(hDb);
             if (db == null) return ERR_INVALID_HANDLE;
-            Directory.CreateDirectory(Path.Combine(db.Folder, list));
-            File.AppendAllText(Path.Combine(db.Folder, list, name + ".txt"), noteId + "\n");
+            string file = Path.Combine(db.Folder, list, name + ".txt");
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.AppendAllText(file, noteId + "\n");
             return NOERROR;
         }
 

@@ -1,5 +1,6 @@
 using System;
 using log4net;
+using Domino;
 using TELLERA.Components.Synchronization;
 using TELLERA.Datacenter;
 using TELLERA.Datacenter.Legacy.DirectoryService;
@@ -75,6 +76,23 @@ namespace TELLERA.Components.Synchronization.Directory.LotusNotes
         public ICustomAccountEnumerable GetCustomAccounts(bool office365Enabled)
         {
             return null;
+        }
+
+        /// <summary>
+        /// Notes has no Office 365 users, stores looked up by name or cloud topology.
+        /// </summary>
+        public IUserEnumerable GetOffice365CloudUserAccountEnumerable(string[] attributes, string customLDAPQuery)
+        {
+            return null;
+        }
+
+        public Store GetStore(string mailboxDBName)
+        {
+            return null;
+        }
+
+        public void AddCloudTopology(ref TopologyData td, bool IsOffice365Enabled)
+        {
         }
 
         public string GetEmailAddress(string lookupString)

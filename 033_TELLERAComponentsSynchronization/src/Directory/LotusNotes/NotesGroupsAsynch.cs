@@ -9,7 +9,7 @@ namespace TELLERA.Components.Synchronization.Directory.LotusNotes
 	/// <summary>
 	/// Implements an enumerable collection that does not need to do all of the work before returning
 	/// </summary>
-	public class NotesGroupsAsynch : IDListEnumerable
+	public class NotesGroupsAsynch : IDListEnumerable, IEnumerator
 	{
 		private static readonly ILog logger = LogManager.GetLogger(typeof(NotesGroupsAsynch));
 
@@ -185,8 +185,8 @@ namespace TELLERA.Components.Synchronization.Directory.LotusNotes
 				}
 				else
 				{
-                    string email = NotesUtil.IsValidEmailAddress(myString);
-					if (email != null)
+                    string address = NotesUtil.IsValidEmailAddress(myString);
+					if (address != null)
 					{
 						// we got an e-mail address, not a user or group
 						string memDisplayName = myString;

@@ -9,7 +9,7 @@ namespace TELLERA.Components.Synchronization.Directory.LotusNotes
 	/// <summary>
 	/// Implements an enumerable collection that does not need to do all of the work before returning
 	/// </summary>
-	public class NotesUsersAsynch : IUserEnumerable
+	public class NotesUsersAsynch : IUserEnumerable, IEnumerator
 	{
 		private readonly ILog _logger = LogManager.GetLogger(typeof(NotesUsersAsynch));
 
@@ -127,12 +127,12 @@ namespace TELLERA.Components.Synchronization.Directory.LotusNotes
 			_currentDoc = null;
 		}
 
-		private TELLERA.Components.Synchronization.Directory.LotusNotes.  UserAccount GetCurrentUser()
+		private TELLERA.Components.Synchronization.Directory.UserAccount GetCurrentUser()
 		{
 			if (_currentDoc == null)
 				return null;
 			
-			TELLERA.Components.Synchronization.Directory.LotusNotes.UserAccount user = new TELLERA.Components.Synchronization.Directory.LotusNotes.UserAccount();
+			TELLERA.Components.Synchronization.Directory.UserAccount user = new TELLERA.Components.Synchronization.Directory.UserAccount();
 			NotesResult result = NotesUtil.GetNotesResult(_currentDoc);
 			
 			// The same unique ID serves as both SystemID and DN.

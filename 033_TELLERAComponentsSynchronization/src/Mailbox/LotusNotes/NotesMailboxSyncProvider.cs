@@ -46,7 +46,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.LotusNotes
 
 			try
 			{
-				Domino.NotesSession s = new Domino.NotesSessionClass();
+				Domino.NotesSessionClass s = new Domino.NotesSessionClass();
 				s.Initialize(m_config.Password);
 				session = new NotesMailboxSyncSession(s, user, m_config.Password);
 			}
