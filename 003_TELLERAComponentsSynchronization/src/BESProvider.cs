@@ -8,7 +8,6 @@ using Microsoft.Win32;
 using TELLERA.Components.Synchronization;
 using TELLERA.Components.Utils;
 using TELLERA.Utils.Registry.Serialization;
-using TELLERA.Utils.Serialization;
 
 namespace TELLERA.Components.Synchronization.BB
 {

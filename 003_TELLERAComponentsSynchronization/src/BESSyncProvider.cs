@@ -452,7 +452,7 @@ namespace TELLERA.Components.Synchronization.BB
                 // Servers compatible with version 3.x are matched by BES name and never by id; for
                 // them a name mismatch moves on to the next server. The first match in list order
                 // wins.
-                if (server.CompatVers == BESDatabase.CompatVersion.BES_30x)
+                if (server.CompatVers == BESDatabase.CompatVersion.BES_3_6)
                 {
                     if (! server.BesName.Equals(user.AssociatedBesName))
                     {
