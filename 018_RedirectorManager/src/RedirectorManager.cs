@@ -19,6 +19,7 @@ using TELLERA.Components.Valdera;
 using TELLERA.Components.Utils;
 using TELLERA.Utils.UI;
 using Version=System.Version;
+using TopologyData = TELLERA.Components.Synchronization.Directory.TopologyData;
 
 using TELLERA.Datacenter.Legacy.DirectoryService;
 using TELLERA.Datacenter.Legacy.ValderaService;

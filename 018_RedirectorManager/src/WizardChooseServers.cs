@@ -3,8 +3,6 @@ using System.Collections;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using RedirectorCommon;
-using TELLERA_Management;
 using SMS.Windows.Forms;
 
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using SMS.Windows.Forms;
-using RedirectorCommon;
 
 namespace RedirectorManager
 {

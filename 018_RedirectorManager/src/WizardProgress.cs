@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using RedirectorCommon;
 
 using SMS.Windows.Forms;
 
@@ -96,7 +95,7 @@ namespace RedirectorManager
 		private void InitializeComponent()
 		{
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(WizardProgress));
-            this.genericProgress = new RedirectorManager.GenericProgress();
+            this.genericProgress = new global::RedirectorManager.GenericProgress();
             this.lbl_ProgressDescription = new System.Windows.Forms.Label();
             ((System.ComponentModel.ISupportInitialize)(this.m_headerPicture)).BeginInit();
             this.SuspendLayout();

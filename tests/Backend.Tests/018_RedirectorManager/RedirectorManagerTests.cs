@@ -1,0 +1,59 @@
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using RedirectorManager;
+using TELLERA.Components.Config;
+using TELLERA.Components.Install;
+using Xunit;
+
+namespace Backend.Tests.RedirectorManagerPart
+{
+    public class RedirectorManagerTests
+    {
+        [Fact]
+        public void OptionsAreKeptForTheNextStart()
+        {
+            ConfigManager.Instance.SetValue(ConfigManager.REDIRECTOR_MANAGER_COMPONENT, "ShowResults", 0);
+            Assert.False(ApplicationOptions.GetResultsFromRegistry());
+
+            using (ApplicationOptions options = new ApplicationOptions())
+            {
+                options.Show();
+                options.Controls.OfType<CheckBox>().First(c => c.Text.StartsWith("Show the results")).Checked = true;
+                options.Controls.OfType<Button>().Single(b => b.Text == "OK").PerformClick();
+            }
+
+            Assert.True(ApplicationOptions.CheckRegistry());
+            Assert.True(ApplicationOptions.GetResultsFromRegistry());
+        }
+
+        [Fact]
+        public void SinkLoggingIsSwitchedOnAndOff()
+        {
+            string installDir = ProgramRunner.NewFolder();
+            using (RegistryKey sinkKey = Registry.LocalMachine.CreateSubKey(SinkSetup.SinkRegistryBase))
+            {
+                sinkKey.SetValue("installDir", installDir);
+            }
+            using (GenericProgress progress = new GenericProgress())
+            {
+                SinkSetup.SetSinkDebugging("EX1", "localhost", progress);
+                Assert.Equal(Path.Combine(installDir, "RedirectorSink.log"), LogFile());
+
+                SinkSetup.UnsetSinkDebugging("EX1", "localhost", progress);
+                Assert.Equal("", LogFile());
+                Assert.Equal(new[] { "Turning Redirector Sink logging on for EX1", "Done", "Turning Redirector Sink logging off for EX1", "Done" },
+                    progress.LogList.Cast<string>());
+            }
+        }
+
+        private static string LogFile()
+        {
+            using (RegistryKey logKey = Registry.LocalMachine.OpenSubKey(SinkSetup.LogRegistryBase))
+            {
+                return (string) logKey.GetValue("LogFile");
+            }
+        }
+    }
+}
