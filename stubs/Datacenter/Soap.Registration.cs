@@ -14,6 +14,12 @@ namespace Datacenter
         {
             switch (call.Operation)
             {
+                case "checkClientVersion":
+                    return CheckClientVersion(store, call.Text(0), call.Site);
+                case "getCurrentVersion":
+                    return CurrentVersion(store);
+                case "getCustomerCapabilitiesByKey":
+                    return CustomerCapabilities(CustomerOfKey(store, call.Text(0)));
                 case "registerValdera":
                     return RegisterValdera(store, call.Text(0), call.Text(1), call.Text(2), call.Text(3), call.Text(4));
                 case "unregisterValdera":
@@ -28,6 +34,8 @@ namespace Datacenter
                     return CustomerCapabilities(store.Login(call.Text(0), call.Text(1)));
                 case "getBrandingInfo3":
                     return BrandingInfo(store.Login(call.Text(0), call.Text(1)), call.Site);
+                case "saveClientVersion":
+                    return SaveClientVersion(store, call);
                 default:
                     throw new NotSupportedException("operation registration/" + call.Operation + " is not answered");
             }

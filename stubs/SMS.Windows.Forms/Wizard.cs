@@ -98,13 +98,13 @@ namespace SMS.Windows.Forms
             {
                 return;
             }
-            // A page that works on its own (a progress page) runs once it is shown, then presses
-            // the button it returns.
+            // A page that works on its own (a progress page) runs once it is shown, then goes on
+            // as the button it returns would, even while that button is hidden.
             BeginInvoke((MethodInvoker)delegate
             {
                 if (CurrentPage == page && page.DoAction() == WizardButton.Next)
                 {
-                    m_nextButton.PerformClick();
+                    Move(page.OnWizardNext(), 1);
                 }
             });
         }
