@@ -10,6 +10,10 @@ namespace Datacenter
         /// <summary>Answers one operation of a service (the last segment of the proxy's URL).</summary>
         public static XElement Handle(Store store, string service, SoapCall call)
         {
+            if (service == "valdera" && call.Operation == "getValderaConfigByKey")
+            {
+                return ValderaConfig(store, call.Text(0));
+            }
             switch (service)
             {
                 case "registration":
