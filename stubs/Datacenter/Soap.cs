@@ -14,6 +14,10 @@ namespace Datacenter
             {
                 return ValderaConfig(store, call.Text(0));
             }
+            if (service == "directory" && call.Operation == "getServerInfoForOrgByKey")
+            {
+                return ServerInfo(CustomerOfKey(store, call.Text(0)), call.Text(1));
+            }
             switch (service)
             {
                 case "registration":
