@@ -24,6 +24,8 @@ namespace Backend.Tests.RedirectorManagerPart
             {
                 File.WriteAllText(Path.Combine(datacenter.DataFolder, "valderas.xml"),
                     "<valderas><Valdera customer='1' name='valdera1' address='127.0.0.1' port='9000' key='VALDERA-KEY' /></valderas>");
+                // The shared Datacenter clients keep the address of the stand-in they were first made for.
+                ServicesConfiguration.Default.WebServicesBaseURL = new Uri(datacenter.Url + "/tellera");
                 typeof(ServicesManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
                 ConfigManager config = ConfigManager.Instance;
                 config.SetValue("SYNC_REGISTRATION_COMPONENT", "Registration Key", "SYNC-KEY");
