@@ -151,7 +151,9 @@ namespace TELLERA.Components.Install
 		/// <summary>The server's HKLM: this computer's own, or the remote registry of another.</summary>
 		private static RegistryKey OpenRegistry(string networkAddress)
 		{
-			return IsThisComputer(networkAddress) ? Registry.LocalMachine : RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, networkAddress);
+			return IsThisComputer(networkAddress)
+				? RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default)
+				: RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, networkAddress);
 		}
 
 		/// <summary>A folder of the server: on another server through its administrative share (\\server\C$\...).</summary>
