@@ -10,6 +10,14 @@ namespace Datacenter
         /// <summary>Answers one operation of a service (the last segment of the proxy's URL).</summary>
         public static XElement Handle(Store store, string service, SoapCall call)
         {
+            if (service == "valdera" && call.Operation == "getValderaConfigByKey")
+            {
+                return ValderaConfig(store, call.Text(0));
+            }
+            if (service == "directory" && call.Operation == "getServerInfoForOrgByKey")
+            {
+                return ServerInfo(CustomerOfKey(store, call.Text(0)), call.Text(1));
+            }
             switch (service)
             {
                 case "registration":
