@@ -36,7 +36,7 @@ namespace TELLERA.ReadinessLib
     /// </summary>
     public enum TestCategory
     {
-        AllTestCategories,
+        All,
         HardwarePrerequisitesOnly,
         SoftwarePrerequisitesOnly,
         CommunicationOnly,

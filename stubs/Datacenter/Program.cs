@@ -62,6 +62,12 @@ namespace Datacenter
                 XElement result = Soap.Handle(store, service, call);
                 Reply(context, 200, "text/xml; charset=utf-8", call.Response(result));
             }
+            else if (context.Request.Url.AbsolutePath == "/")
+            {
+                // The site's root sends a browser to the web front end's sign-in.
+                context.Response.Redirect(context.Request.Url.GetLeftPart(UriPartial.Authority) + "/WFE/");
+                context.Response.Close();
+            }
             else if (store.Download(context.Request.Url.AbsolutePath) != null)
             {
                 Reply(context, 200, "application/octet-stream", File.ReadAllBytes(store.Download(context.Request.Url.AbsolutePath)));
