@@ -85,7 +85,7 @@ namespace TELLERA.UI.UserControls.WPF.ViewModels
                 // the current type leaves them consistent. Any type other than Basic or
                 // SingleSignOn counts as unknown.
                 IsBasicAuthentication = value == UserAuthenticationType.Basic;
-                IsSamlAuthentication = value == UserAuthenticationType.SingleSignOn;
+                IsSamlAuthentication = value == UserAuthenticationType.SSO_SAML;
                 IsAuthenticationTypeKnown = IsBasicAuthentication || IsSamlAuthentication;
                 // Known and Unknown are always complements, so views can bind visibility to either
                 // one without a converter.
@@ -528,7 +528,7 @@ namespace TELLERA.UI.UserControls.WPF.ViewModels
             // Only reached when no exception was thrown, so authResponse is always assigned here.
             AuthenticationType = authResponse.UserAuthType;
             Logger.InfoFormat("Determined user {0} has auth type of {1}", EmailAddress, AuthenticationType);
-            if (AuthenticationType == UserAuthenticationType.SingleSignOn)
+            if (AuthenticationType == UserAuthenticationType.SSO_SAML)
             {
                 // SamlAuthUrl changes only for SSO users. For other types it keeps its earlier
                 // value until ResetDiscoveryAndAuthStatus clears it.

@@ -1,0 +1,4 @@
+namespace TELLERA.UI.UserControls.WPF
+{
+    public delegate void ToggleStateEventHandler(object sender, ToggleEventArgs e);
+}
