@@ -16,7 +16,7 @@ using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 using WixWPF;
 using TELLERA.ReadinessLib;
 using TELLERA.Components.Utils;
-using CustomerInfoLib;
+using TELLERA.Customer;
 using System.Windows.Data;
 using LANDETRO.OneMail.Installation.UI.Helpers;
 using System.Windows.Shell;
@@ -955,9 +955,10 @@ namespace LANDETRO.OneMail.Installation.UI
                         {
                             var failedTests = ((ReadinessViewModel)currentWizardPane.Model).FailedTests;
 
-                            // Only WARNING and COMPATIBILITYISSUE results lead to the fail pane.
-                            // Any other failed level goes straight on to the service credentials.
-                            if (failedTests.Count(x => x.ResultLevel == TestResult.Level.WARNING || x.ResultLevel == TestResult.Level.COMPATIBILITYISSUE) > 0)
+                            // Only Error and Warning results lead to the fail pane: an Error must be
+                            // mended, a Warning may be ignored. Any other failed level goes straight
+                            // on to the service credentials.
+                            if (failedTests.Count(x => x.ResultLevel == TestResult.Level.Error || x.ResultLevel == TestResult.Level.Warning) > 0)
                             {
                                 var readinessFailPane = new ReadinessFailPane(wizardUIHandlers);
                                 var currentViewModel = currentWizardPane.Model as ReadinessViewModel;
@@ -965,7 +966,7 @@ namespace LANDETRO.OneMail.Installation.UI
                                 // caption set below is what the ReadinessFailPane branch checks to
                                 // decide between going on and going back.
                                 readinessFailPane.Model = currentViewModel;
-                                if (failedTests.Count(x => x.ResultLevel == TestResult.Level.WARNING) == 0)
+                                if (failedTests.Count(x => x.ResultLevel == TestResult.Level.Error) == 0)
                                 {
                                     // Change the Next button to avoid confusion
                                     currentViewModel.NextText = "Ignore";
