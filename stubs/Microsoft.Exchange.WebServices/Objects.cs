@@ -1,0 +1,328 @@
+// Part of the EWS Managed API stand-in (see MailStore.cs): folders, items and attachments, each a
+// view of an object of the mailbox store with the properties that were asked for loaded.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using ExchangeStandIn;
+using Newtonsoft.Json.Linq;
+
+namespace Microsoft.Exchange.WebServices.Data
+{
+    public class ExtendedProperty
+    {
+        internal ExtendedProperty(ExtendedPropertyDefinition definition, object value) { PropertyDefinition = definition; Value = value; }
+        public ExtendedPropertyDefinition PropertyDefinition { get; private set; }
+        public object Value { get; set; }
+    }
+
+    public class ExtendedPropertyCollection : IEnumerable<ExtendedProperty>
+    {
+        private readonly List<ExtendedProperty> _properties = new List<ExtendedProperty>();
+        internal void Set(ExtendedPropertyDefinition definition, object value)
+        {
+            _properties.RemoveAll(p => p.PropertyDefinition.Key == definition.Key);
+            if (value != null) _properties.Add(new ExtendedProperty(definition, value));
+        }
+        public int Count { get { return _properties.Count; } }
+        public IEnumerator<ExtendedProperty> GetEnumerator() { return _properties.GetEnumerator(); }
+        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
+    }
+
+    public class MimeContent
+    {
+        public MimeContent(string characterSet, byte[] content) { CharacterSet = characterSet; Content = content; }
+        public string CharacterSet { get; set; }
+        public byte[] Content { get; set; }
+        public override string ToString() { return Encoding.UTF8.GetString(Content ?? new byte[0]); }
+    }
+
+    public class MessageBody
+    {
+        public MessageBody(string text) { Text = text; BodyType = BodyType.Text; }
+        public MessageBody(BodyType bodyType, string text) { Text = text; BodyType = bodyType; }
+        public BodyType BodyType { get; set; }
+        public string Text { get; set; }
+        public static implicit operator string(MessageBody body) { return body == null ? null : body.Text; }
+        public static implicit operator MessageBody(string text) { return new MessageBody(text); }
+    }
+
+    /// <summary>Loaded and changed properties of a store object, by store key.</summary>
+    public abstract class ServiceObject
+    {
+        internal readonly Dictionary<string, object> Loaded = new Dictionary<string, object>();
+        internal readonly Dictionary<string, object> Changed = new Dictionary<string, object>();
+        internal readonly ExtendedPropertyCollection Extended = new ExtendedPropertyCollection();
+
+        protected ServiceObject(ExchangeService service) { Service = service; }
+        public ExchangeService Service { get; private set; }
+        public ExtendedPropertyCollection ExtendedProperties { get { return Extended; } }
+
+        internal void LoadFrom(Func<string, JToken> read, IEnumerable<string> keptKeys, PropertySet propertySet)
+        {
+            var wanted = new List<PropertyDefinitionBase>();
+            if (propertySet == null || propertySet.BasePropertySet == BasePropertySet.FirstClassProperties)
+                wanted.AddRange(FirstClass);
+            if (propertySet != null) wanted.AddRange(propertySet);
+            foreach (var p in wanted)
+            {
+                object value = p.Read(read(p.Key));
+                Loaded[p.Key] = value;
+                if (p is ExtendedPropertyDefinition) Extended.Set((ExtendedPropertyDefinition)p, value);
+            }
+        }
+
+        internal abstract IEnumerable<PropertyDefinitionBase> FirstClass { get; }
+
+        public bool TryGetProperty(PropertyDefinitionBase property, out object value)
+        {
+            if (Changed.TryGetValue(property.Key, out value) || Loaded.TryGetValue(property.Key, out value))
+                return value != null;
+            return false;
+        }
+
+        public bool TryGetProperty<T>(PropertyDefinitionBase property, out T value)
+        {
+            object raw;
+            bool found = TryGetProperty(property, out raw) && raw is T;
+            value = found ? (T)raw : default(T);
+            return found;
+        }
+
+        protected T Get<T>(PropertyDefinitionBase property)
+        {
+            object value;
+            if (!TryGetProperty(property, out value) && !Loaded.ContainsKey(property.Key) && !Changed.ContainsKey(property.Key))
+                throw new ServiceObjectPropertyException("You must load or assign this property before you can read its value.", property);
+            return value == null ? default(T) : (T)value;
+        }
+
+        protected void Set(PropertyDefinitionBase property, object value) { Changed[property.Key] = value; }
+
+        public void SetExtendedProperty(ExtendedPropertyDefinition property, object value)
+        {
+            Set(property, value);
+            Extended.Set(property, value);
+        }
+
+        public bool RemoveExtendedProperty(ExtendedPropertyDefinition property)
+        {
+            Set(property, null);
+            Extended.Set(property, null);
+            return true;
+        }
+
+        internal void WriteTo(StoreObject stored)
+        {
+            foreach (var change in Changed) stored.Set(change.Key, change.Value);
+            foreach (var change in Changed) Loaded[change.Key] = change.Value;
+            Changed.Clear();
+        }
+    }
+
+    public class ServiceObjectPropertyException : Exception
+    {
+        public ServiceObjectPropertyException(string message, PropertyDefinitionBase property) : base(message) { PropertyDefinition = property; }
+        public PropertyDefinitionBase PropertyDefinition { get; private set; }
+    }
+
+    public class Folder : ServiceObject
+    {
+        private StoreFolder _stored;
+
+        public Folder(ExchangeService service) : base(service) { }
+
+        internal static Folder FromStore(ExchangeService service, StoreFolder stored, PropertySet propertySet)
+        {
+            var folder = string.Equals((string)stored.Get(Tags.ContainerClass), "IPF.Appointment") ? new CalendarFolder(service) : new Folder(service);
+            folder._stored = stored;
+            folder.LoadFrom(k => k == Tags.Key(Tags.EntryId) ? Convert.ToBase64String(stored.EntryId) : stored.Get(k), stored.Keys, propertySet);
+            return folder;
+        }
+
+        internal override IEnumerable<PropertyDefinitionBase> FirstClass { get { return new[] { FolderSchema.DisplayName, FolderSchema.FolderClass }; } }
+
+        public FolderId Id { get { return _stored == null ? null : new FolderId(Convert.ToBase64String(_stored.EntryId)); } }
+        public FolderId ParentFolderId { get { return _stored == null || _stored.Parent == null ? null : new FolderId(Convert.ToBase64String(_stored.Parent.EntryId)); } }
+        public string DisplayName { get { return Get<string>(FolderSchema.DisplayName); } set { Set(FolderSchema.DisplayName, value); } }
+        public string FolderClass { get { return Get<string>(FolderSchema.FolderClass); } set { Set(FolderSchema.FolderClass, value); } }
+        public int TotalCount { get { return _stored.Items().Count(); } }
+        public int ChildFolderCount { get { return _stored.Children().Count(); } }
+
+        public static Folder Bind(ExchangeService service, FolderId id) { return Bind(service, id, PropertySet.FirstClassProperties); }
+        public static Folder Bind(ExchangeService service, WellKnownFolderName name) { return Bind(service, new FolderId(name)); }
+        public static Folder Bind(ExchangeService service, WellKnownFolderName name, PropertySet propertySet) { return Bind(service, new FolderId(name), propertySet); }
+        public static Folder Bind(ExchangeService service, FolderId id, PropertySet propertySet) { return FromStore(service, service.Resolve(id), propertySet); }
+
+        /// <summary>Creates the folder under the parent, or writes its changes.</summary>
+        public void Save(FolderId parentFolderId)
+        {
+            StoreFolder parent = Service.Resolve(parentFolderId);
+            object name;
+            Changed.TryGetValue(FolderSchema.DisplayName.Key, out name);
+            _stored = parent.CreateChild((string)name);
+            Update();
+        }
+
+        public void Save(WellKnownFolderName parentFolderName) { Save(new FolderId(parentFolderName)); }
+
+        public void Update()
+        {
+            WriteTo(_stored);
+            _stored.Save();
+        }
+
+        public void Load() { LoadFrom(_stored.Get, _stored.Keys, PropertySet.FirstClassProperties); }
+
+        public void Delete(DeleteMode deleteMode) { Directory.Delete(_stored.Dir, true); }
+
+        public FindFoldersResults FindFolders(FolderView view) { return Service.FindFolders(Id, view); }
+        public FindFoldersResults FindFolders(SearchFilter filter, FolderView view) { return Service.FindFolders(Id, filter, view); }
+        public FindItemsResults<Item> FindItems(ItemView view) { return Service.FindItems(Id, view); }
+        public FindItemsResults<Item> FindItems(SearchFilter filter, ItemView view) { return Service.FindItems(Id, filter, view); }
+    }
+
+    public class CalendarFolder : Folder
+    {
+        public CalendarFolder(ExchangeService service) : base(service) { }
+        public static new CalendarFolder Bind(ExchangeService service, WellKnownFolderName name) { return (CalendarFolder)Folder.Bind(service, name); }
+        public static new CalendarFolder Bind(ExchangeService service, FolderId id) { return (CalendarFolder)Folder.Bind(service, id); }
+    }
+
+    public class Item : ServiceObject
+    {
+        internal StoreItem Stored;
+
+        public Item(ExchangeService service) : base(service) { Attachments = new AttachmentCollection(this); }
+
+        internal static Item FromStore(ExchangeService service, StoreItem stored, PropertySet propertySet)
+        {
+            var item = new EmailMessage(service);
+            item.Stored = stored;
+            item.LoadFrom(stored.Value, stored.Keys, propertySet);
+            return item;
+        }
+
+        internal override IEnumerable<PropertyDefinitionBase> FirstClass
+        {
+            get { return new[] { ItemSchema.Subject, ItemSchema.ItemClass, ItemSchema.DateTimeReceived, ItemSchema.DateTimeCreated, ItemSchema.LastModifiedTime, ItemSchema.Body }; }
+        }
+
+        public ItemId Id { get { return Stored == null ? null : new ItemId(Stored.Id); } }
+        public FolderId ParentFolderId { get { return Stored == null ? null : new FolderId(Convert.ToBase64String(Stored.Folder.EntryId)); } }
+        public string Subject { get { return Get<string>(ItemSchema.Subject); } set { Set(ItemSchema.Subject, value); } }
+        public string ItemClass { get { return Get<string>(ItemSchema.ItemClass); } set { Set(ItemSchema.ItemClass, value); } }
+        public DateTime DateTimeReceived { get { return Get<DateTime>(ItemSchema.DateTimeReceived); } }
+        public DateTime DateTimeCreated { get { return Get<DateTime>(ItemSchema.DateTimeCreated); } }
+        public DateTime LastModifiedTime { get { return Get<DateTime>(ItemSchema.LastModifiedTime); } }
+        public MessageBody Body { get { return Get<string>(ItemSchema.Body); } set { Set(ItemSchema.Body, value == null ? null : value.Text); } }
+        public int Size { get { return Stored == null ? 0 : (int)(Stored.Get(Tags.MessageSize) ?? 0); } }
+        public bool HasAttachments { get { return Attachments.Count > 0; } }
+        public AttachmentCollection Attachments { get; private set; }
+
+        public MimeContent MimeContent
+        {
+            get { object mime; return TryGetProperty(ItemSchema.MimeContent, out mime) ? new MimeContent("UTF-8", Encoding.UTF8.GetBytes((string)mime)) : null; }
+            set { Set(ItemSchema.MimeContent, value == null ? null : Encoding.UTF8.GetString(value.Content)); }
+        }
+
+        public static Item Bind(ExchangeService service, ItemId id) { return Bind(service, id, PropertySet.FirstClassProperties); }
+        public static Item Bind(ExchangeService service, ItemId id, PropertySet propertySet)
+        {
+            StoreItem stored = service.Mailbox.FindItem(id.UniqueId);
+            if (stored == null) throw new ServiceResponseException(ServiceError.ErrorItemNotFound, "The specified object was not found in the store.");
+            return FromStore(service, stored, propertySet);
+        }
+
+        public void Load() { Load(PropertySet.FirstClassProperties); }
+        public void Load(PropertySet propertySet) { LoadFrom(Stored.Value, Stored.Keys, propertySet); }
+
+        public void Save(WellKnownFolderName parentFolderName) { Save(new FolderId(parentFolderName)); }
+        public void Save(FolderId parentFolderId)
+        {
+            Stored = Service.Resolve(parentFolderId).NewItem();
+            Update(ConflictResolutionMode.AlwaysOverwrite);
+        }
+
+        public void Update(ConflictResolutionMode conflictResolutionMode)
+        {
+            object mime;
+            if (Changed.TryGetValue(ItemSchema.MimeContent.Key, out mime)) { Stored.Mime = (string)mime; Changed.Remove(ItemSchema.MimeContent.Key); }
+            WriteTo(Stored);
+            Stored.Set("Attachments", Attachments.Count == 0 ? null : JArray.FromObject(Attachments.OfType<FileAttachment>().Select(a => new { a.Id, a.Name, a.ContentType, a.ContentId, a.IsInline, a.Content })));
+            Stored.Set(Tags.HasAttach, Attachments.Count > 0);
+            Stored.Save();
+        }
+
+        public void Delete(DeleteMode deleteMode) { Stored.Delete(); }
+        public Item Move(FolderId destinationFolderId) { Stored.MoveTo(Service.Resolve(destinationFolderId)); return this; }
+    }
+
+    public class EmailMessage : Item
+    {
+        public EmailMessage(ExchangeService service) : base(service) { }
+        public static new EmailMessage Bind(ExchangeService service, ItemId id) { return (EmailMessage)Item.Bind(service, id); }
+        public static new EmailMessage Bind(ExchangeService service, ItemId id, PropertySet propertySet) { return (EmailMessage)Item.Bind(service, id, propertySet); }
+    }
+
+    public abstract class Attachment
+    {
+        public string Id { get; internal set; }
+        public string Name { get; set; }
+        public string ContentType { get; set; }
+        public string ContentId { get; set; }
+        public string ContentLocation { get; set; }
+        public bool IsInline { get; set; }
+        public virtual int Size { get { return 0; } }
+        public void Load() { }
+    }
+
+    public class FileAttachment : Attachment
+    {
+        public byte[] Content { get; internal set; }
+        public override int Size { get { return Content == null ? 0 : Content.Length; } }
+        public void Load(Stream stream) { stream.Write(Content, 0, Content.Length); }
+        public void Load(string fileName) { File.WriteAllBytes(fileName, Content); }
+    }
+
+    public class ItemAttachment<TItem> : Attachment where TItem : Item
+    {
+        public TItem Item { get; internal set; }
+    }
+
+    public class AttachmentCollection : IEnumerable<Attachment>
+    {
+        private readonly List<Attachment> _attachments = new List<Attachment>();
+        private readonly Item _owner;
+        private bool _read;
+        internal AttachmentCollection(Item owner) { _owner = owner; }
+
+        /// <summary>The attachments kept with the stored item, read once.</summary>
+        private List<Attachment> List
+        {
+            get
+            {
+                if (!_read && _owner.Stored != null && _owner.Stored.Get("Attachments") is JArray)
+                    foreach (JObject a in (JArray)_owner.Stored.Get("Attachments"))
+                        _attachments.Add(new FileAttachment { Id = (string)a["Id"], Name = (string)a["Name"], ContentType = (string)a["ContentType"], ContentId = (string)a["ContentId"], IsInline = (bool)a["IsInline"], Content = a["Content"].ToObject<byte[]>() });
+                _read = true;
+                return _attachments;
+            }
+        }
+
+        public int Count { get { return List.Count; } }
+        public Attachment this[int index] { get { return List[index]; } }
+        public FileAttachment AddFileAttachment(string fileName) { return AddFileAttachment(Path.GetFileName(fileName), File.ReadAllBytes(fileName)); }
+        public FileAttachment AddFileAttachment(string name, byte[] content)
+        {
+            var attachment = new FileAttachment { Id = Guid.NewGuid().ToString("N"), Name = name, Content = content };
+            List.Add(attachment);
+            return attachment;
+        }
+        public bool Remove(Attachment attachment) { return List.Remove(attachment); }
+        public IEnumerator<Attachment> GetEnumerator() { return List.GetEnumerator(); }
+        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
+    }
+}
