@@ -116,7 +116,7 @@ namespace Microsoft.Exchange.WebServices.Data
 
         internal void WriteTo(StoreObject stored)
         {
-            foreach (var change in Changed) stored.Set(change.Key, change.Value);
+            foreach (var change in Changed) stored.Set(change.Key, change.Value is EmailAddressCollection ? ((EmailAddressCollection)change.Value).ToArray() : change.Value);
             foreach (var change in Changed) Loaded[change.Key] = change.Value;
             Changed.Clear();
         }
@@ -220,6 +220,7 @@ namespace Microsoft.Exchange.WebServices.Data
         public MessageBody Body { get { return Get<string>(ItemSchema.Body); } set { Set(ItemSchema.Body, value == null ? null : value.Text); } }
         public int Size { get { return Stored == null ? 0 : (int)(Stored.Get(Tags.MessageSize) ?? 0); } }
         public bool HasAttachments { get { return Attachments.Count > 0; } }
+        public bool IsAssociated { get { return Get<bool>(ItemSchema.IsAssociated); } set { Set(ItemSchema.IsAssociated, value); } }
         public AttachmentCollection Attachments { get; private set; }
 
         public MimeContent MimeContent
@@ -235,6 +236,9 @@ namespace Microsoft.Exchange.WebServices.Data
             if (stored == null) throw new ServiceResponseException(ServiceError.ErrorItemNotFound, "The specified object was not found in the store.");
             return FromStore(service, stored, propertySet);
         }
+
+        /// <summary>A loaded property's value; one not loaded throws.</summary>
+        public object this[PropertyDefinitionBase property] { get { return Get<object>(property); } }
 
         public void Load() { Load(PropertySet.FirstClassProperties); }
         public void Load(PropertySet propertySet) { LoadFrom(Stored.Value, Stored.Keys, propertySet); }
@@ -260,9 +264,42 @@ namespace Microsoft.Exchange.WebServices.Data
         public Item Move(FolderId destinationFolderId) { Stored.MoveTo(Service.Resolve(destinationFolderId)); return this; }
     }
 
+    public class EmailAddress
+    {
+        public EmailAddress() { }
+        public EmailAddress(string name, string address) { Name = name; Address = address; }
+        public string Name { get; set; }
+        public string Address { get; set; }
+        public override string ToString() { return Name + " <" + Address + ">"; }
+    }
+
+    public class EmailAddressCollection : IEnumerable<EmailAddress>
+    {
+        private readonly List<EmailAddress> _addresses = new List<EmailAddress>();
+        public EmailAddressCollection() { }
+        internal EmailAddressCollection(IEnumerable<EmailAddress> addresses) { _addresses.AddRange(addresses); }
+        public int Count { get { return _addresses.Count; } }
+        public EmailAddress this[int index] { get { return _addresses[index]; } }
+        public void Add(EmailAddress address) { _addresses.Add(address); }
+        public EmailAddress Add(string name, string address) { var a = new EmailAddress(name, address); _addresses.Add(a); return a; }
+        public IEnumerator<EmailAddress> GetEnumerator() { return _addresses.GetEnumerator(); }
+        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
+    }
+
     public class EmailMessage : Item
     {
         public EmailMessage(ExchangeService service) : base(service) { }
+
+        /// <summary>The recipients; a new message starts with none and keeps what is added.</summary>
+        public EmailAddressCollection ToRecipients
+        {
+            get
+            {
+                object value;
+                if (!TryGetProperty(EmailMessageSchema.ToRecipients, out value)) Set(EmailMessageSchema.ToRecipients, value = new EmailAddressCollection());
+                return (EmailAddressCollection)value;
+            }
+        }
         public static new EmailMessage Bind(ExchangeService service, ItemId id) { return (EmailMessage)Item.Bind(service, id); }
         public static new EmailMessage Bind(ExchangeService service, ItemId id, PropertySet propertySet) { return (EmailMessage)Item.Bind(service, id, propertySet); }
     }

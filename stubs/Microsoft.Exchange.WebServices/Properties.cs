@@ -23,6 +23,7 @@ namespace Microsoft.Exchange.WebServices.Data
             if (t == typeof(byte[])) return Convert.FromBase64String((string)token);
             if (t == typeof(DateTime)) return token.ToObject<DateTime>();
             if (t == typeof(byte[][])) return token.ToObject<string[]>().Select(Convert.FromBase64String).ToArray();
+            if (t == typeof(EmailAddressCollection)) return new EmailAddressCollection(token.ToObject<EmailAddress[]>());
             return token.ToObject(t);
         }
     }
@@ -121,12 +122,13 @@ namespace Microsoft.Exchange.WebServices.Data
         public static readonly PropertyDefinition LastModifiedTime = new PropertyDefinition("LastModifiedTime", Tags.Key(Tags.LastModificationTime), typeof(DateTime));
         public static readonly PropertyDefinition Body = new PropertyDefinition("Body", Tags.Key(Tags.Body), typeof(string));
         public static readonly PropertyDefinition MimeContent = new PropertyDefinition("MimeContent", "Mime", typeof(string));
+        public static readonly PropertyDefinition IsAssociated = new PropertyDefinition("IsAssociated", "IsAssociated", typeof(bool));
         public static readonly PropertyDefinition Attachments = new PropertyDefinition("Attachments", "Attachments", typeof(string));
     }
 
     public static class EmailMessageSchema
     {
-        public static readonly PropertyDefinition ToRecipients = new PropertyDefinition("ToRecipients", "ToRecipients", typeof(string[]));
+        public static readonly PropertyDefinition ToRecipients = new PropertyDefinition("ToRecipients", "ToRecipients", typeof(EmailAddressCollection));
     }
 
     public class PropertySet : IEnumerable<PropertyDefinitionBase>

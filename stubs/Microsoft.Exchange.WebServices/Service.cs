@@ -33,6 +33,11 @@ namespace Microsoft.Exchange.WebServices.Data
         public ServiceError ErrorCode { get; private set; }
     }
 
+    public class AutodiscoverLocalException : Exception
+    {
+        public AutodiscoverLocalException(string message) : base(message) { }
+    }
+
     public class ExchangeService
     {
         public ExchangeService() : this(ExchangeVersion.Exchange2010_SP2) { }
@@ -81,11 +86,26 @@ namespace Microsoft.Exchange.WebServices.Data
             return folder;
         }
 
+        /// <summary>
+        /// Autodiscover: a mailbox of the store is served at the store's own EWS address; any
+        /// other address is not found.
+        /// </summary>
+        public void AutodiscoverUrl(string emailAddress) { AutodiscoverUrl(emailAddress, null); }
+
+        public void AutodiscoverUrl(string emailAddress, Func<string, bool> validateRedirectionUrlCallback)
+        {
+            if (!MailStore.Mailboxes().Contains((emailAddress ?? "").ToLowerInvariant()))
+                throw new AutodiscoverLocalException("The Autodiscover service couldn't be located.");
+            Url = new Uri(System.IO.Path.Combine(MailStore.Root, "EWS", "Exchange.asmx"));
+        }
+
         public FindItemsResults<Item> FindItems(FolderId parentFolderId, ItemView view) { return FindItems(parentFolderId, null, view); }
 
         public FindItemsResults<Item> FindItems(FolderId parentFolderId, SearchFilter filter, ItemView view)
         {
-            IEnumerable<StoreItem> found = Resolve(parentFolderId).Items().Where(i => filter == null || filter.Matches(i.Value));
+            bool associated = view.Traversal == ItemTraversal.Associated;
+            IEnumerable<StoreItem> found = Resolve(parentFolderId).Items()
+                .Where(i => ((bool?)i.Get("IsAssociated") ?? false) == associated && (filter == null || filter.Matches(i.Value)));
             foreach (var order in view.OrderBy)
             {
                 var o = order;
@@ -236,6 +256,7 @@ namespace Microsoft.Exchange.WebServices.Data
         public ServiceResult Result { get; internal set; }
         public ServiceError ErrorCode { get; internal set; }
         public string ErrorMessage { get; internal set; }
+        public IDictionary<string, string> ErrorDetails { get { return new Dictionary<string, string>(); } }
     }
 
     public class GetItemResponse : ServiceResponse

@@ -3,7 +3,7 @@ namespace Microsoft.Exchange.WebServices.Data
 {
     public enum ServiceError
     {
-        ErrorADOperation, ErrorADSessionFilter, ErrorADUnavailable, ErrorAccessDenied, ErrorAccountDisabled,
+        ErrorADOperation, ErrorMimeContentInvalidBase64String, ErrorWin32InteropError, ErrorADSessionFilter, ErrorADUnavailable, ErrorAccessDenied, ErrorAccountDisabled,
         ErrorAddDelegatesFailed, ErrorAddressSpaceNotFound, ErrorAffectedTaskOccurrencesRequired,
         ErrorAttachmentSizeLimitExceeded, ErrorAutoDiscoverFailed, ErrorAvailabilityConfigNotFound,
         ErrorBatchProcessingStopped, ErrorCalendarCannotMoveOrCopyOccurrence,

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using Microsoft.Exchange.WebServices.Data;
 using TELLERA.Components.Synchronization;
-using TELLERA.EWS.Synchronization.TelleraExtendedProperties;
+using static TELLERA.EWS.TelleraExtendedProperties;
 
 namespace TELLERA.EWS.Synchronization
 {

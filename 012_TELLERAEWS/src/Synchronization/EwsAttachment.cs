@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using TELLERA.Components.Synchronization.Mailbox;
 using Microsoft.Exchange.WebServices.Data;
+using MapiAttachMethod = TELLERA.Components.Synchronization.Mailbox.Exchange.MapiAttachMethod;
 
 namespace TELLERA.EWS.Synchronization
 {

@@ -1,5 +1,6 @@
 using TELLERA.Components.Synchronization.Mailbox;
 using Microsoft.Exchange.WebServices.Data;
+using MapiAttachMethod = TELLERA.Components.Synchronization.Mailbox.Exchange.MapiAttachMethod;
 
 namespace TELLERA.EWS.Synchronization
 {

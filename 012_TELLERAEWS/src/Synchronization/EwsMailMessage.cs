@@ -8,6 +8,7 @@ using TELLERA.Components.Synchronization.Mailbox;
 using TELLERA.Utils.Collections;
 using log4net;
 using Microsoft.Exchange.WebServices.Data;
+using MapiAttachMethod = TELLERA.Components.Synchronization.Mailbox.Exchange.MapiAttachMethod;
 
 using IExWSExtendedPropertyProvider = TELLERA.Components.Synchronization.IExtendedPropertyProvider;
 using IMapiMessageStubable = TELLERA.Components.Synchronization.Mailbox.IMailMessageStubbable;
@@ -19,7 +20,7 @@ using GenericAlgs = TELLERA.Utils.Collections.Algorithms;
 namespace TELLERA.EWS.Synchronization
 {
     [System.Diagnostics.DebuggerDisplay("TimeReceived: {TimeReceived}, Subject: {Subject}")]
-    public class EwsMailMessage : IMapiMessageStubable, IMapiMessageTaggable, IArchivableMessage
+    public class EwsMailMessage : IMapiMessageStubable, IMapiMessageTaggable, IArchivableMessage, IExWSExtendedPropertyProvider
     {
         private class EmailMessageWrapper
         {

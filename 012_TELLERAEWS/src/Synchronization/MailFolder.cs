@@ -7,6 +7,7 @@ using TELLERA.Components.Synchronization.MailScan;
 using TELLERA.Components.Utils;
 using log4net;
 using Microsoft.Exchange.WebServices.Data;
+using Folder = Microsoft.Exchange.WebServices.Data.Folder;
 
 namespace TELLERA.EWS.Synchronization
 {

@@ -52,7 +52,7 @@ namespace TELLERA.Components.Synchronization.Directory.Exchange
 				string key = storeDN;
 				string[] propertiesToLoad = new string[] { "mail", "displayName", "distinguishedname" };
 
-				List<SearchResult> res = UserFinder.GetExchangeStoreUsers(key, propertiesToLoad);
+				IEnumerable<SearchResult> res = UserFinder.GetExchangeStoreUsers(key, propertiesToLoad);
 				foreach (SearchResult sr in res)
 				{
 					// Users without a primary address are logged and left out, since the set holds

@@ -193,16 +193,16 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
 		/// </summary>
 		private static readonly uint[] outlookPropTypes = new uint[]
 			{
-			    (uint)PropTypes.PT_UNICODE,
-			    (uint)PropTypes.PT_SYSTIME,
-			    (uint)PropTypes.PT_BOOLEAN,
-			    (uint)PropTypes.PT_BOOLEAN,
-			    (uint)PropTypes.PT_LONG,
-			    (uint)PropTypes.PT_BINARY,
-			    (uint)PropTypes.PT_SYSTIME,
-			    (uint)PropTypes.PT_SYSTIME,
-			    (uint)PropTypes.PT_UNICODE,
-			    (uint)PropTypes.PT_SYSTIME,
+			    (uint)MapiPropTagTypes.PT_UNICODE,
+			    (uint)MapiPropTagTypes.PT_SYSTIME,
+			    (uint)MapiPropTagTypes.PT_BOOLEAN,
+			    (uint)MapiPropTagTypes.PT_BOOLEAN,
+			    (uint)MapiPropTagTypes.PT_LONG,
+			    (uint)MapiPropTagTypes.PT_BINARY,
+			    (uint)MapiPropTagTypes.PT_SYSTIME,
+			    (uint)MapiPropTagTypes.PT_SYSTIME,
+			    (uint)MapiPropTagTypes.PT_UNICODE,
+			    (uint)MapiPropTagTypes.PT_SYSTIME,
 			};
 
 		// Reminder properties come from the common property set
@@ -214,8 +214,8 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
 
 		private static readonly uint[] outlookPropTypes2 = new uint[]
 			{
-			    (uint)PropTypes.PT_LONG,
-			    (uint)PropTypes.PT_BOOLEAN,
+			    (uint)MapiPropTagTypes.PT_LONG,
+			    (uint)MapiPropTagTypes.PT_BOOLEAN,
 			};
 
 		/// <summary>

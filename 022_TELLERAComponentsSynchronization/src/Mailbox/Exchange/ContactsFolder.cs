@@ -166,7 +166,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
 				{
 					// Every named contact property is requested as a Unicode string, so only
 					// string-typed properties belong in outlookProps.
-					props[contactsProps.Length + i] = prop | (uint)PropTypes.PT_UNICODE;
+					props[contactsProps.Length + i] = prop | (uint)MapiPropTagTypes.PT_UNICODE;
 				}
 			}
 

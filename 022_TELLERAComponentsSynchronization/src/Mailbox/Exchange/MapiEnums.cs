@@ -21,7 +21,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
         Yearly = 13
     }
 
-    internal enum MapiAttachMethod : uint
+    public enum MapiAttachMethod : uint
     {
         NO_ATTACHMENT = 0,
         ATTACH_BY_VALUE = 1,
