@@ -1,0 +1,80 @@
+using System;
+using System.IO;
+using ExchangeStandIn;
+using log4net;
+using MapiWrapper;
+using Microsoft.Exchange.WebServices.Data;
+using TELLERA.Components.Config;
+using TELLERA.Components.Synchronization;
+using TELLERA.Components.Synchronization.Mailbox.Exchange;
+using TELLERA.EWS;
+using TELLERA.EWS.Synchronization;
+using Xunit;
+
+namespace Backend.Tests.Exchange
+{
+    /// <summary>
+    /// The Exchange providers (012+022) as the core's ProviderManager loads them from bin/Providers,
+    /// over the Exchange stand-in's mailbox store in a folder of the test's own.
+    /// </summary>
+    public class ExchangeProviderTests
+    {
+        private static ProviderManager NewProviderManager()
+        {
+            Environment.SetEnvironmentVariable("EXCHANGE_STORE", ProgramRunner.NewFolder());
+            ConfigManager.Instance.SetValue("PROVIDERS_COMPONENT", "ProviderDirectory", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Providers"));
+            return new ProviderManager();
+        }
+
+        [Fact]
+        public void EwsSettingsFromTheProviderConfigReachTheMailboxAndTheOutlookTokenIsStoredOnce()
+        {
+            var manager = NewProviderManager();
+            var config = (EWSProviderConfig)manager.CreateProviderConfig("EWS.Mailbox");
+            config.EWSTimeOut = 30000;
+            Assert.True(manager.SaveProviderConfig("EWS.Mailbox", config));
+            var loaded = (EWSProviderConfig)manager.LoadProviderConfig("EWS.Mailbox");
+            Assert.Equal("TELLERA.EWS.Synchronization.EWSProviderConfigEditor, TELLERA.EWS", loaded.EditorTypeName);
+            EwsGlobalSettings.TimeOut = loaded.EWSTimeOut;
+            MailStore.OpenMailbox("ann@contoso.local");
+
+            ExchangeService service = new EwsMailboxConnection().CreateExchangeServiceToImpersonateUser("ann@contoso.local", null);
+            Assert.Equal(30000, service.Timeout);
+            Assert.NotNull(service.Url);
+            using (var store = new EWSAuthTokenStore(service))
+            {
+                Assert.False(store.HasToken());
+                store.StoreToken("token-1");
+                store.StoreToken("token-2");
+                Assert.True(store.HasToken());
+            }
+            var hidden = service.FindItems(WellKnownFolderName.Inbox, new ItemView(10) { Traversal = ItemTraversal.Associated });
+            Assert.Equal(1, hidden.TotalCount);
+            Assert.Equal(0, service.FindItems(WellKnownFolderName.Inbox, new ItemView(10)).TotalCount);
+            Assert.Throws<AutodiscoverLocalException>(() => new EwsMailboxConnection().CreateExchangeServiceToImpersonateUser("bob@contoso.local", null));
+        }
+
+        [Fact]
+        public void MapiProfileOfTheMailboxProviderIsCreatedAndLogsOn()
+        {
+            var manager = NewProviderManager();
+            Assert.Equal(SyncCapabilities.MailScan | SyncCapabilities.StubbingScan, manager.GetProviderDesc("E2K.MailScan").Capabilities);
+            Assert.Equal("E2K.Mailbox", manager.GetCompatibleProviderDesc("E2K.MailScan", SyncType.Mailbox).ID);
+            var config = (MapiProviderConfig)manager.CreateProviderConfig("E2K.Mailbox");
+            config.Profile = "TELLERA-ROT";
+            Assert.True(manager.SaveProviderConfig("E2K.Mailbox", config));
+            Assert.Equal("TELLERA-ROT", ((MapiProviderConfig)manager.LoadProviderConfig("E2K.Mailbox")).Profile);
+            MailStore.OpenMailbox("svc@contoso.local");
+
+            var connection = new CMapiConnectionClass();
+            Assert.Throws<System.Runtime.InteropServices.COMException>(() => connection.Logon(config.Profile, 0));
+            var profile = new MAPIProfileROTConfigurationData { ProfileName = config.Profile, ExchangeServerName = "ex01", MailboxName = "svc" };
+            Assert.True(RotProfile.CreateRotProfile(profile, LogManager.GetLogger(typeof(ExchangeProviderTests)), connection));
+
+            Assert.Equal("ex01", MapiProfileRegistryData.LoadROTConfigurationFromRegistry().ExchangeServerName);
+            connection.Logon(config.Profile, 0);
+            IMailbox mailbox = connection.OpenMailbox("/o=contoso/cn=Microsoft Private MDB", "/o=contoso/ou=Exchange/cn=Recipients/cn=svc");
+            Assert.Equal("Inbox", mailbox.OpenInbox().Name);
+        }
+    }
+}
