@@ -17,7 +17,6 @@ namespace MapiWrapper
     /// <summary>HRESULTs the wrapper fails with, as COMException error codes.</summary>
     public enum HR
     {
-        MAPI_E_CALL_FAILED = unchecked((int)0x80004005),
         MAPI_E_NOT_FOUND = unchecked((int)0x8004010F),
         MAPI_E_LOGON_FAILED = unchecked((int)0x80040111),
         MAPI_E_UNCONFIGURED = unchecked((int)0x8004011C),

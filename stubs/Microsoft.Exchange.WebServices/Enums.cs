@@ -31,7 +31,6 @@ namespace Microsoft.Exchange.WebServices.Data
     public enum ConflictResolutionMode { NeverOverwrite, AutoResolve, AlwaysOverwrite }
     public enum BasePropertySet { IdOnly, FirstClassProperties }
     public enum ServiceResult { Success, Warning, Error }
-    public enum DeleteMode { HardDelete, SoftDelete, MoveToDeletedItems }
     public enum IdFormat { EwsLegacyId, EwsId, EntryId, HexEntryId, StoreId, OwaId }
     public enum BodyType { HTML, Text }
 }

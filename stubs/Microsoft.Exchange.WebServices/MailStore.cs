@@ -215,14 +215,6 @@ namespace ExchangeStandIn
             System.IO.File.WriteAllText(_file, new JObject { ["Mime"] = Mime, ["Properties"] = Props }.ToString());
         }
 
-        public void Delete() { System.IO.File.Delete(_file); }
-
-        public void MoveTo(StoreFolder target)
-        {
-            string file = Path.Combine(target.Dir, Path.GetFileName(_file));
-            System.IO.File.Move(_file, file);
-        }
-
         /// <summary>Reads the store's own properties (entry ids), then the kept ones.</summary>
         public JToken Value(string key)
         {

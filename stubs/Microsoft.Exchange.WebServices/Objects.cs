@@ -107,13 +107,6 @@ namespace Microsoft.Exchange.WebServices.Data
             Extended.Set(property, value);
         }
 
-        public bool RemoveExtendedProperty(ExtendedPropertyDefinition property)
-        {
-            Set(property, null);
-            Extended.Set(property, null);
-            return true;
-        }
-
         internal void WriteTo(StoreObject stored)
         {
             foreach (var change in Changed) stored.Set(change.Key, change.Value is EmailAddressCollection ? ((EmailAddressCollection)change.Value).ToArray() : change.Value);
@@ -148,8 +141,6 @@ namespace Microsoft.Exchange.WebServices.Data
         public FolderId ParentFolderId { get { return _stored == null || _stored.Parent == null ? null : new FolderId(Convert.ToBase64String(_stored.Parent.EntryId)); } }
         public string DisplayName { get { return Get<string>(FolderSchema.DisplayName); } set { Set(FolderSchema.DisplayName, value); } }
         public string FolderClass { get { return Get<string>(FolderSchema.FolderClass); } set { Set(FolderSchema.FolderClass, value); } }
-        public int TotalCount { get { return _stored.Items().Count(); } }
-        public int ChildFolderCount { get { return _stored.Children().Count(); } }
 
         public static Folder Bind(ExchangeService service, FolderId id) { return Bind(service, id, PropertySet.FirstClassProperties); }
         public static Folder Bind(ExchangeService service, WellKnownFolderName name) { return Bind(service, new FolderId(name)); }
@@ -168,15 +159,13 @@ namespace Microsoft.Exchange.WebServices.Data
 
         public void Save(WellKnownFolderName parentFolderName) { Save(new FolderId(parentFolderName)); }
 
-        public void Update()
+        private void Update()
         {
             WriteTo(_stored);
             _stored.Save();
         }
 
         public void Load() { LoadFrom(_stored.Get, _stored.Keys, PropertySet.FirstClassProperties); }
-
-        public void Delete(DeleteMode deleteMode) { Directory.Delete(_stored.Dir, true); }
 
         public FindFoldersResults FindFolders(FolderView view) { return Service.FindFolders(Id, view); }
         public FindFoldersResults FindFolders(SearchFilter filter, FolderView view) { return Service.FindFolders(Id, filter, view); }
@@ -219,7 +208,6 @@ namespace Microsoft.Exchange.WebServices.Data
         public DateTime LastModifiedTime { get { return Get<DateTime>(ItemSchema.LastModifiedTime); } }
         public MessageBody Body { get { return Get<string>(ItemSchema.Body); } set { Set(ItemSchema.Body, value == null ? null : value.Text); } }
         public int Size { get { return Stored == null ? 0 : (int)(Stored.Get(Tags.MessageSize) ?? 0); } }
-        public bool HasAttachments { get { return Attachments.Count > 0; } }
         public bool IsAssociated { get { return Get<bool>(ItemSchema.IsAssociated); } set { Set(ItemSchema.IsAssociated, value); } }
         public AttachmentCollection Attachments { get; private set; }
 
@@ -260,8 +248,6 @@ namespace Microsoft.Exchange.WebServices.Data
             Stored.Save();
         }
 
-        public void Delete(DeleteMode deleteMode) { Stored.Delete(); }
-        public Item Move(FolderId destinationFolderId) { Stored.MoveTo(Service.Resolve(destinationFolderId)); return this; }
     }
 
     public class EmailAddress
@@ -350,7 +336,6 @@ namespace Microsoft.Exchange.WebServices.Data
         }
 
         public int Count { get { return List.Count; } }
-        public Attachment this[int index] { get { return List[index]; } }
         public FileAttachment AddFileAttachment(string fileName) { return AddFileAttachment(Path.GetFileName(fileName), File.ReadAllBytes(fileName)); }
         public FileAttachment AddFileAttachment(string name, byte[] content)
         {

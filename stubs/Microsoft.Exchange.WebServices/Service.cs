@@ -1,5 +1,5 @@
 // Part of the EWS Managed API stand-in (see MailStore.cs): the service and its calls, answered
-// from the mailbox store. The mailbox is the impersonated user's, else the credentials' user's.
+// from the mailbox store, for the impersonated user's mailbox.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -17,14 +17,6 @@ namespace Microsoft.Exchange.WebServices.Data
         public ImpersonatedUserId(ConnectingIdType idType, string id) { IdType = idType; Id = id; }
         public ConnectingIdType IdType { get; set; }
         public string Id { get; set; }
-    }
-
-    public class WebCredentials
-    {
-        public WebCredentials(string user, string password) { Credentials = new NetworkCredential(user, password); }
-        public WebCredentials(string user, string password, string domain) { Credentials = new NetworkCredential(user, password, domain); }
-        public WebCredentials(ICredentials credentials) { Credentials = credentials; }
-        public ICredentials Credentials { get; private set; }
     }
 
     public class ServiceResponseException : Exception
@@ -45,7 +37,6 @@ namespace Microsoft.Exchange.WebServices.Data
 
         public ExchangeVersion RequestedServerVersion { get; private set; }
         public Uri Url { get; set; }
-        public WebCredentials Credentials { get; set; }
         public bool UseDefaultCredentials { get; set; }
         public ImpersonatedUserId ImpersonatedUserId { get; set; }
         public int Timeout { get; set; }
@@ -53,20 +44,15 @@ namespace Microsoft.Exchange.WebServices.Data
         public bool TraceEnabled { get; set; }
         public TraceFlags TraceFlags { get; set; }
 
-        /// <summary>The mailbox this service works on.</summary>
+        /// <summary>The mailbox this service works on: the impersonated user's.</summary>
         internal StoreFolder Mailbox
         {
-            get
-            {
-                string smtp = ImpersonatedUserId != null ? ImpersonatedUserId.Id
-                    : Credentials != null ? ((NetworkCredential)Credentials.Credentials).UserName : null;
-                return MailStore.OpenMailbox(smtp);
-            }
+            get { return MailStore.OpenMailbox(ImpersonatedUserId == null ? null : ImpersonatedUserId.Id); }
         }
 
         internal StoreFolder Resolve(FolderId id)
         {
-            StoreFolder mailbox = id.Mailbox != null ? MailStore.OpenMailbox(id.Mailbox.Address) : Mailbox;
+            StoreFolder mailbox = Mailbox;
             StoreFolder folder;
             if (id.FolderName.HasValue)
             {
@@ -159,12 +145,6 @@ namespace Microsoft.Exchange.WebServices.Data
         }
     }
 
-    public class Mailbox
-    {
-        public Mailbox(string address) { Address = address; }
-        public string Address { get; set; }
-    }
-
     public abstract class ServiceId
     {
         public string UniqueId { get; set; }
@@ -177,9 +157,7 @@ namespace Microsoft.Exchange.WebServices.Data
     {
         public FolderId(string uniqueId) { UniqueId = uniqueId; }
         public FolderId(WellKnownFolderName folderName) { FolderName = folderName; }
-        public FolderId(WellKnownFolderName folderName, Mailbox mailbox) { FolderName = folderName; Mailbox = mailbox; }
         public WellKnownFolderName? FolderName { get; private set; }
-        public Mailbox Mailbox { get; private set; }
         public override string ToString() { return FolderName.HasValue ? FolderName.ToString() : UniqueId; }
         public static implicit operator FolderId(WellKnownFolderName folderName) { return new FolderId(folderName); }
     }
@@ -276,10 +254,6 @@ namespace Microsoft.Exchange.WebServices.Data
         internal void Add(T response) { _responses.Add(response); }
         public int Count { get { return _responses.Count; } }
         public T this[int index] { get { return _responses[index]; } }
-        public ServiceResult OverallResult
-        {
-            get { return _responses.Any(r => r.Result == ServiceResult.Error) ? ServiceResult.Error : _responses.Any(r => r.Result == ServiceResult.Warning) ? ServiceResult.Warning : ServiceResult.Success; }
-        }
         public IEnumerator<T> GetEnumerator() { return _responses.GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }
