@@ -51,7 +51,9 @@ namespace Backend.Tests.Exchange
             var hidden = service.FindItems(WellKnownFolderName.Inbox, new ItemView(10) { Traversal = ItemTraversal.Associated });
             Assert.Equal(1, hidden.TotalCount);
             Assert.Equal(0, service.FindItems(WellKnownFolderName.Inbox, new ItemView(10)).TotalCount);
+            // An address that Autodiscover does not know fails, unless the EWS address is already known.
             Assert.Throws<AutodiscoverLocalException>(() => new EwsMailboxConnection().CreateExchangeServiceToImpersonateUser("bob@contoso.local", null));
+            Assert.Equal(service.Url, new EwsMailboxConnection().CreateExchangeServiceToImpersonateUser("bob@contoso.local", service.Url).Url);
         }
 
         [Fact]
