@@ -16,6 +16,15 @@ namespace TELLERA.Components.Synchronization.Mailbox
         UniqueId = 5,
         Outbox = 6,
         HierarchyCreated = 7,
+
+        /// <summary>
+        /// Folders that mail scans and reports leave out: calendar, tasks and the dumpsters.
+        /// </summary>
+        Calendar = 8,
+        Task = 9,
+        Dumpster = 10,
+        DumpsterSoft = 11,
+        DumpsterAlwaysenabled = 12,
     }
 
     /// <summary>
@@ -44,6 +53,11 @@ namespace TELLERA.Components.Synchronization.Mailbox
         NOT_STUBBED = 0,
         STUBBED = 1,
         SUBMITTED = 2,
+
+        /// <summary>
+        /// A stub whose archived copy is gone: it is reported, there is nothing to restore.
+        /// </summary>
+        Orphan = 3,
     }
 
     /// <summary>
