@@ -310,7 +310,9 @@ namespace Microsoft.Exchange.WebServices.Data
         public void Load(string fileName) { File.WriteAllBytes(fileName, Content); }
     }
 
-    public class ItemAttachment<TItem> : Attachment where TItem : Item
+    public abstract class ItemAttachment : Attachment { }
+
+    public class ItemAttachment<TItem> : ItemAttachment where TItem : Item
     {
         public TItem Item { get; internal set; }
     }

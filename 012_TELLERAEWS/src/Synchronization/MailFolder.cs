@@ -96,7 +96,7 @@ namespace TELLERA.EWS.Synchronization
                 {
                     string name = folders[folder];
                     Components.Synchronization.Mailbox.Folder telleraFolder = parent == null
-                        ? Components.Synchronization.Mailbox.Folder.CreateUserDefinedFolder(name)
+                        ? Components.Synchronization.Mailbox.Folder.CreateUserDefinedFolder(name, FolderType.UserDefined)
                         : Components.Synchronization.Mailbox.Folder.CreateHierarchyDefinedFolder(hierarchy, name);
 
                     try
@@ -385,7 +385,7 @@ namespace TELLERA.EWS.Synchronization
             var composite = new SearchFilter.SearchFilterCollection(LogicalOperator.And,
                 new SearchFilter.IsEqualTo(ExtendedProperties.PR_HASATTACH, true),
                 new SearchFilter.Exists(TelleraExtendedProperties.StubbingProperties.MESSAGE_STUBBING_STATUS),
-                new SearchFilter.IsNotEqualTo(TelleraExtendedProperties.StubbingProperties.MESSAGE_STUBBING_STATUS, (uint)MessageStubbingStatus.NotStubbed),
+                new SearchFilter.IsNotEqualTo(TelleraExtendedProperties.StubbingProperties.MESSAGE_STUBBING_STATUS, (uint)StubStatus.NOT_STUBBED),
                 new SearchFilter.IsNotEqualTo(ExtendedProperties.PR_MESSAGE_CLASS, NOTE_MESSAGE_CLASS));
 
             var messages = _folderHelper.FindAllItems(_folder.Id, loadedPropertySet, composite);
