@@ -220,6 +220,7 @@ namespace ExchangeStandIn
         {
             if (key == Tags.Key(Tags.EntryId)) return Convert.ToBase64String(EntryId);
             if (key == Tags.Key(Tags.ParentEntryId)) return Convert.ToBase64String(Folder.EntryId);
+            if (key == "Mime") return Mime;
             return Get(key);
         }
     }

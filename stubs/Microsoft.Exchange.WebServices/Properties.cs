@@ -123,7 +123,7 @@ namespace Microsoft.Exchange.WebServices.Data
         public static readonly PropertyDefinition Body = new PropertyDefinition("Body", Tags.Key(Tags.Body), typeof(string));
         public static readonly PropertyDefinition MimeContent = new PropertyDefinition("MimeContent", "Mime", typeof(string));
         public static readonly PropertyDefinition IsAssociated = new PropertyDefinition("IsAssociated", "IsAssociated", typeof(bool));
-        public static readonly PropertyDefinition Attachments = new PropertyDefinition("Attachments", "Attachments", typeof(string));
+        public static readonly PropertyDefinition Attachments = new PropertyDefinition("Attachments", "Attachments", typeof(object));
     }
 
     public static class EmailMessageSchema

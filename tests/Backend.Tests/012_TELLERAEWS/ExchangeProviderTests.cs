@@ -1,15 +1,19 @@
 using System;
 using System.IO;
+using System.Linq;
 using ExchangeStandIn;
 using log4net;
 using MapiWrapper;
 using Microsoft.Exchange.WebServices.Data;
 using TELLERA.Components.Config;
 using TELLERA.Components.Synchronization;
+using TELLERA.Components.Synchronization.Mailbox;
 using TELLERA.Components.Synchronization.Mailbox.Exchange;
+using TELLERA.Components.Utils;
 using TELLERA.EWS;
 using TELLERA.EWS.Synchronization;
 using Xunit;
+using MailboxFolder = TELLERA.Components.Synchronization.Mailbox.Folder;
 
 namespace Backend.Tests.Exchange
 {
@@ -54,6 +58,32 @@ namespace Backend.Tests.Exchange
             // An address that Autodiscover does not know fails, unless the EWS address is already known.
             Assert.Throws<AutodiscoverLocalException>(() => new EwsMailboxConnection().CreateExchangeServiceToImpersonateUser("bob@contoso.local", null));
             Assert.Equal(service.Url, new EwsMailboxConnection().CreateExchangeServiceToImpersonateUser("bob@contoso.local", service.Url).Url);
+        }
+
+        [Fact]
+        public void EwsMailboxServiceListsTheMessageFoldersAndTheirMessagesAreRead()
+        {
+            NewProviderManager();
+            MailStore.OpenMailbox("ann@contoso.local");
+            ExchangeService service = new EwsMailboxConnection().CreateExchangeServiceToImpersonateUser("ann@contoso.local", null);
+            var message = new EmailMessage(service) { Subject = "Quarterly report" };
+            message.MimeContent = new MimeContent("UTF-8", System.Text.Encoding.UTF8.GetBytes("Subject: Quarterly report\r\n\r\nFigures attached.\r\n"));
+            message.Save(WellKnownFolderName.Inbox);
+            var folderHelper = new FolderHelper(service, "ann@contoso.local");
+
+            MailFolder.CreateFolder("Inbox/Projects", folderHelper);
+            var folders = new EwsMailboxService(folderHelper).GetMessageFolders(new[] { FolderType.Dumpster });
+
+            Assert.Equal(new[] { @"\Deleted Items", @"\Drafts", @"\Inbox", @"\Inbox\Projects", @"\Outbox", @"\Sent Items" },
+                folders.Select(f => f.FolderPath).OrderBy(p => p, StringComparer.Ordinal));
+            Assert.Equal(FolderType.Inbox, folders.Single(f => f.FolderPath == @"\Inbox").FolderType);
+            Assert.Equal(FolderType.UniqueId, folders.Single(f => f.FolderPath == @"\Inbox\Projects").FolderType);
+            var filter = new MailMessageFilter(new Range<DateTime>(DateTime.MinValue, DateTime.MaxValue), 0, 0, false, true);
+            IMailMessage read = MailFolder.GetMailFolder(MailboxFolder.Inbox, folderHelper).GetMessages(filter).Single();
+            Assert.Equal("Quarterly report", read.Subject);
+            var mime = new MemoryStream();
+            read.WriteMimeMessage(mime);
+            Assert.Contains("Figures attached.", System.Text.Encoding.UTF8.GetString(mime.ToArray()));
         }
 
         [Fact]
