@@ -58,31 +58,6 @@ namespace MapiWrapper
         }
     }
 
-    /// <summary>The mailbox's named property ids, kept in "namedprops.json" of the mailbox.</summary>
-    internal class NamedProps
-    {
-        private readonly string _file;
-        private readonly JObject _map;
-        private NamedProps(string file) { _file = file; _map = File.Exists(file) ? JObject.Parse(File.ReadAllText(file)) : new JObject(); }
-        public static NamedProps Load(StoreFolder mailbox) { return new NamedProps(Path.Combine(mailbox.MailboxDir, "namedprops.json")); }
-
-        public string KeyOf(int id) { return _map.Properties().Where(p => (int)p.Value == id).Select(p => p.Name).FirstOrDefault(); }
-
-        /// <summary>Returns the tags (id in the upper half) of the names, 10 for a name that is not mapped.</summary>
-        public uint[] Map(Guid propertySet, uint[] ids, bool create)
-        {
-            var tags = new uint[ids.Length];
-            for (int i = 0; i < ids.Length; i++)
-            {
-                string key = "{" + propertySet.ToString().ToUpperInvariant() + "}:0x" + ids[i].ToString("X4");
-                if (_map[key] == null && create) _map[key] = 0x8000 + _map.Count;
-                tags[i] = _map[key] == null ? 10u : (uint)(int)_map[key] << 16;
-            }
-            File.WriteAllText(_file, _map.ToString());
-            return tags;
-        }
-    }
-
     public interface IPropertyContainer
     {
         object GetProperty(object propTag);
@@ -400,7 +375,14 @@ namespace MapiWrapper
         {
             var tags = propTags.Cast<object>().Select(Convert.ToUInt32).ToArray();
             var mailbox = ((PropertyContainer)owner).StoreMailbox;
-            _rows = items.Select(i => (IRow)new Row(tags.Select(t => new MapiMessage(i, mailbox).GetProperty(t)).ToArray())).ToList();
+            _rows = items.Select(i => (IRow)new Row(tags.Select(t => Column(new MapiMessage(i, mailbox).GetProperty(t), t)).ToArray())).ToList();
+        }
+
+        /// <summary>A string or binary column the message has no value for reads as an empty string.</summary>
+        private static object Column(object value, uint tag)
+        {
+            uint type = tag & 0xFFFF;
+            return value ?? (type == 0x001E || type == 0x001F || type == 0x0102 ? "" : null);
         }
 
         public bool MoveNext() { return ++_index < _rows.Count; }

@@ -19,7 +19,7 @@ namespace ExchangeStandIn
     {
         public const int MessageClass = 0x001A, Subject = 0x0037, DeliveryTime = 0x0E06, MessageSize = 0x0E08,
             ParentEntryId = 0x0E09, HasAttach = 0x0E1B, EntryId = 0x0FFF, DisplayName = 0x3001,
-            CreationTime = 0x3007, LastModificationTime = 0x3008, ContainerClass = 0x3613, Body = 0x1000;
+            CreationTime = 0x3007, LastModificationTime = 0x3008, ContainerClass = 0x3613, Body = 0x1000, RecordKey = 0x0FF9;
         public static string Key(int id) { return "0x" + id.ToString("X4"); }
     }
 
@@ -212,16 +212,48 @@ namespace ExchangeStandIn
             if (Get(Tags.DeliveryTime) == null) Set(Tags.DeliveryTime, DateTime.UtcNow);
             if (Get(Tags.MessageClass) == null) Set(Tags.MessageClass, "IPM.Note");
             Set(Tags.MessageSize, (Mime ?? "").Length);
+            NamedProps.Load(Folder).Register(Keys.Where(k => k.StartsWith("{")));
             System.IO.File.WriteAllText(_file, new JObject { ["Mime"] = Mime, ["Properties"] = Props }.ToString());
         }
 
         /// <summary>Reads the store's own properties (entry ids), then the kept ones.</summary>
         public JToken Value(string key)
         {
-            if (key == Tags.Key(Tags.EntryId)) return Convert.ToBase64String(EntryId);
+            if (key == Tags.Key(Tags.EntryId) || key == Tags.Key(Tags.RecordKey)) return Convert.ToBase64String(EntryId);
             if (key == Tags.Key(Tags.ParentEntryId)) return Convert.ToBase64String(Folder.EntryId);
             if (key == "Mime") return Mime;
             return Get(key);
+        }
+    }
+
+    /// <summary>
+    /// The mailbox's named properties ("{set}:0xid") and the MAPI ids they are mapped to, kept in
+    /// "namedprops.json" of the mailbox. A name is mapped once any item holds it, or when MAPI asks
+    /// for it to be created.
+    /// </summary>
+    public class NamedProps
+    {
+        private readonly string _file;
+        private readonly JObject _map;
+        private NamedProps(string file) { _file = file; _map = System.IO.File.Exists(file) ? JObject.Parse(System.IO.File.ReadAllText(file)) : new JObject(); }
+        public static NamedProps Load(StoreFolder inMailbox) { return new NamedProps(Path.Combine(inMailbox.MailboxDir, "namedprops.json")); }
+
+        public string KeyOf(int id) { return _map.Properties().Where(p => (int)p.Value == id).Select(p => p.Name).FirstOrDefault(); }
+
+        public void Register(IEnumerable<string> keys)
+        {
+            int count = _map.Count;
+            foreach (var key in keys)
+                if (_map[key] == null) _map[key] = 0x8000 + _map.Count;
+            if (_map.Count != count) System.IO.File.WriteAllText(_file, _map.ToString());
+        }
+
+        /// <summary>Returns the tags (id in the upper half) of the names, 10 for a name that is not mapped.</summary>
+        public uint[] Map(Guid propertySet, uint[] ids, bool create)
+        {
+            var keys = ids.Select(id => "{" + propertySet.ToString().ToUpperInvariant() + "}:0x" + id.ToString("X4")).ToArray();
+            if (create) Register(keys);
+            return keys.Select(k => _map[k] == null ? 10u : (uint)(int)_map[k] << 16).ToArray();
         }
     }
 }

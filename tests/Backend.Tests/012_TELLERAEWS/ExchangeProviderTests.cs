@@ -7,6 +7,7 @@ using MapiWrapper;
 using Microsoft.Exchange.WebServices.Data;
 using TELLERA.Components.Config;
 using TELLERA.Components.Synchronization;
+using TELLERA.Components.Synchronization.Directory;
 using TELLERA.Components.Synchronization.Mailbox;
 using TELLERA.Components.Synchronization.Mailbox.Exchange;
 using TELLERA.Components.Utils;
@@ -87,7 +88,7 @@ namespace Backend.Tests.Exchange
         }
 
         [Fact]
-        public void MapiProfileOfTheMailboxProviderIsCreatedAndLogsOn()
+        public void MapiProfileOfTheMailboxProviderIsMadeAndTheContactsDirectoryIsReadOverMapi()
         {
             var manager = NewProviderManager();
             Assert.Equal(SyncCapabilities.MailScan | SyncCapabilities.StubbingScan, manager.GetProviderDesc("E2K.MailScan").Capabilities);
@@ -97,6 +98,12 @@ namespace Backend.Tests.Exchange
             Assert.True(manager.SaveProviderConfig("E2K.Mailbox", config));
             Assert.Equal("TELLERA-ROT", ((MapiProviderConfig)manager.LoadProviderConfig("E2K.Mailbox")).Profile);
             MailStore.OpenMailbox("svc@contoso.local");
+            // A contact, as Outlook keeps it: display name, and the first e-mail address as a named property.
+            var ews = new EwsMailboxConnection().CreateExchangeServiceToImpersonateUser("svc@contoso.local", null);
+            var contact = new EmailMessage(ews) { ItemClass = "IPM.Contact" };
+            contact.SetExtendedProperty(new ExtendedPropertyDefinition(0x3001, MapiPropertyType.String), "Bob Smith");
+            contact.SetExtendedProperty(new ExtendedPropertyDefinition(DefaultExtendedPropertySet.Address, 0x8083, MapiPropertyType.String), "bob@fabrikam.com");
+            contact.Save(WellKnownFolderName.Contacts);
 
             var connection = new CMapiConnectionClass();
             Assert.Throws<System.Runtime.InteropServices.COMException>(() => connection.Logon(config.Profile, 0));
@@ -106,7 +113,13 @@ namespace Backend.Tests.Exchange
             Assert.Equal("ex01", MapiProfileRegistryData.LoadROTConfigurationFromRegistry().ExchangeServerName);
             connection.Logon(config.Profile, 0);
             IMailbox mailbox = connection.OpenMailbox("/o=contoso/cn=Microsoft Private MDB", "/o=contoso/ou=Exchange/cn=Recipients/cn=svc");
-            Assert.Equal("Inbox", mailbox.OpenInbox().Name);
+            using (var contacts = new ContactsFolder(mailbox))
+            {
+                var read = contacts.GetAllContacts().Cast<ContactAccount>().Single();
+                Assert.Equal("Bob Smith", read.name);
+                Assert.Equal("bob@fabrikam.com", read.emailAddresses.First());
+                Assert.Equal(1, contacts.GetCountOfContacts());
+            }
         }
     }
 }

@@ -24,16 +24,15 @@ namespace TELLERA.Components.Interop
         }
 
         /// <summary>
-        /// Enumerates COM objects, releasing each one once the caller has moved past it.
+        /// Enumerates a COM enumeration and releases the enumerator at its end; the caller releases
+        /// each item it is given.
         /// </summary>
         public static IEnumerable<T> NewEnum<T>(IEnumerator enumerator)
         {
-            while (enumerator.MoveNext())
+            using (Create(enumerator))
             {
-                using (Create(enumerator.Current))
-                {
+                while (enumerator.MoveNext())
                     yield return (T)enumerator.Current;
-                }
             }
         }
 

@@ -218,7 +218,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
                 // Close is called while the reference is still live, then the runtime wrapper is
                 // released and the field cleared.
                 m_message.Close();
-                Marshal.ReleaseComObject(m_message);
+                TELLERA.Components.Interop.ComScope.Create(m_message).Dispose();
                 m_message = null;
             }
 

@@ -70,10 +70,10 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
 				finally
 				{
 					subFolder.Close();
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(subFolder);
+                    ComScope.Create(subFolder).Dispose();
 				}
 			}
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(childList);
+            ComScope.Create(childList).Dispose();
 
 			return count;
 		}
@@ -106,7 +106,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
 					}
                     // Each row is released as soon as it has been converted, which keeps the
                     // number of open COM objects to one row at a time.
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(row);
+                    ComScope.Create(row).Dispose();
 				}
 			}
 			catch (UnmappedPropertyException ex)
@@ -118,7 +118,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
 				if (rows != null)
 				{
 					rows.Close();
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(rows);
+                    ComScope.Create(rows).Dispose();
 				}
 			}
             MapiWrapper.IFolders childFolders = folder.ChildFolders;
@@ -140,10 +140,10 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
 				finally
 				{
 					child.Close();
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(child);
+                    ComScope.Create(child).Dispose();
 				}
 			}
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(childFolders);
+            ComScope.Create(childFolders).Dispose();
 		}
 	}
 
@@ -198,7 +198,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
 		public void Dispose()
 		{
 			m_folder.Close();
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(m_folder);
+            ComScope.Create(m_folder).Dispose();
 		}
 		#endregion
 	}
