@@ -294,10 +294,10 @@ namespace TELLERA.Components.Synchronization.Directory.Exchange
 						// The current server and store fields are filled in before OnUserResult,
 						// which copies them onto the account. This overwrites any state left over
 						// from an enumeration.
-						m_curMsgStoreDistinguishedName = result.ReadRequiredSingleValuedProp(HomeMDBPropName);
+						m_curMsgStoreDistinguishedName = GeneralADHelper.ReadRequiredSingleValuedProp(result, HomeMDBPropName);
 						m_curMsgStoreLegacyExchangeDN = GetStoreLegacyDN(m_curMsgStoreDistinguishedName);
 
-						string exchangeVersion = result.ReadSingleValuedLongPropAsString(MSExchVersionPropName);
+						string exchangeVersion = GeneralADHelper.ReadSingleValuedLongPropAsString(result, MSExchVersionPropName);
 						m_curServerPreExchange2013Server = ExchangeEnvironmentFinder.IsUserInPreExchange2013Server(exchangeVersion);
 						string serverDN = GetStoreOwningServer(m_curMsgStoreDistinguishedName);
 						m_curServerDisplayName = GeneralADHelper.GetServerDisplayNameFromExchangeDistinguishedServerName(serverDN);
@@ -347,9 +347,9 @@ namespace TELLERA.Components.Synchronization.Directory.Exchange
 							return null;
 						}
 
-						m_curMsgStoreDistinguishedName = result.ReadRequiredSingleValuedProp(HomeMDBPropName);
+						m_curMsgStoreDistinguishedName = GeneralADHelper.ReadRequiredSingleValuedProp(result, HomeMDBPropName);
 						m_curMsgStoreLegacyExchangeDN = GetStoreLegacyDN(m_curMsgStoreDistinguishedName);
-						string exchangeVersion = result.ReadSingleValuedLongPropAsString(MSExchVersionPropName);
+						string exchangeVersion = GeneralADHelper.ReadSingleValuedLongPropAsString(result, MSExchVersionPropName);
 						m_curServerPreExchange2013Server = ExchangeEnvironmentFinder.IsUserInPreExchange2013Server(exchangeVersion);
 						string serverDN = GetStoreOwningServer(m_curMsgStoreDistinguishedName);
 						m_curServerDisplayName = GeneralADHelper.GetServerDisplayNameFromExchangeDistinguishedServerName(serverDN);

@@ -168,7 +168,7 @@ namespace TELLERA.Components.Synchronization.Directory.Exchange
 					return false;	// Return false to prevent moving to another server.
 				}
 
-				if ((m_restriction == UserEnumRestriction.None)
+				if ((m_restriction == UserEnumRestriction.All)
 					&& !serverEnumeratorMoveNext())
 				{
 					return false;
