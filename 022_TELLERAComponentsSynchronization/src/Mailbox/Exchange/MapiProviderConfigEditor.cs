@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
-using ApplicationManager = TELLERA.Components.Utils.DesktopApplicationManager;
 using TELLERA.Components.Utils;
 using TELLERA.Components.Synchronization;
 using TELLERA.Components.Synchronization.Directory;
