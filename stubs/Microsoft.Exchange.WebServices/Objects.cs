@@ -188,7 +188,8 @@ namespace Microsoft.Exchange.WebServices.Data
 
         internal static Item FromStore(ExchangeService service, StoreItem stored, PropertySet propertySet)
         {
-            var item = new EmailMessage(service);
+            var item = string.Equals((string)stored.Get(Tags.MessageClass), "IPM.DistList", StringComparison.OrdinalIgnoreCase)
+                ? (Item)new ContactGroup(service) : new EmailMessage(service);
             item.Stored = stored;
             item.LoadFrom(stored.Value, stored.Keys, propertySet);
             return item;
@@ -288,6 +289,13 @@ namespace Microsoft.Exchange.WebServices.Data
         }
         public static new EmailMessage Bind(ExchangeService service, ItemId id) { return (EmailMessage)Item.Bind(service, id); }
         public static new EmailMessage Bind(ExchangeService service, ItemId id, PropertySet propertySet) { return (EmailMessage)Item.Bind(service, id, propertySet); }
+    }
+
+    /// <summary>An Outlook contact group (personal distribution list).</summary>
+    public class ContactGroup : Item
+    {
+        public ContactGroup(ExchangeService service) : base(service) { }
+        public string DisplayName { get { return Get<string>(ContactGroupSchema.DisplayName); } set { Set(ContactGroupSchema.DisplayName, value); } }
     }
 
     public abstract class Attachment

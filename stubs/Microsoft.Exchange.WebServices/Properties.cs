@@ -126,6 +126,11 @@ namespace Microsoft.Exchange.WebServices.Data
         public static readonly PropertyDefinition Attachments = new PropertyDefinition("Attachments", "Attachments", typeof(object));
     }
 
+    public static class ContactGroupSchema
+    {
+        public static readonly PropertyDefinition DisplayName = new PropertyDefinition("DisplayName", Tags.Key(Tags.DisplayName), typeof(string));
+    }
+
     public static class EmailMessageSchema
     {
         public static readonly PropertyDefinition ToRecipients = new PropertyDefinition("ToRecipients", "ToRecipients", typeof(EmailAddressCollection));
