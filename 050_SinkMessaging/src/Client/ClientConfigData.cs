@@ -18,7 +18,7 @@ namespace SinkMessaging.Client
 
         public ClientConfigData(string component)
         {
-            ConfigManager cm = ConfigManager.Instance;
+            TELLERA.Components.Config.ConfigManager cm = TELLERA.Components.Config.ConfigManager.Instance;
             int version = cm.GetValue<int>(component, REG_VALUE_VERSION);
             string suffix = cm.GetValue<string>(component, REG_VALUE_REWRITE_SUFFIX);
             string value = cm.GetValue<string>(component, REG_VALUE_VALDERA_ADDRESSES);
@@ -32,7 +32,7 @@ namespace SinkMessaging.Client
 
         public static int GetVersionFromRegistry(string component)
         {
-            ConfigManager cm = ConfigManager.Instance;
+            TELLERA.Components.Config.ConfigManager cm = TELLERA.Components.Config.ConfigManager.Instance;
             return cm.GetValue<int>(component, REG_VALUE_VERSION);
         }
 
@@ -74,7 +74,7 @@ namespace SinkMessaging.Client
                 valderaString.AppendFormat("{0},{1}:{2};", valderaInfo.name, valderaInfo.address, valderaInfo.port);
             }
             
-            ConfigManager cm = ConfigManager.Instance;
+            TELLERA.Components.Config.ConfigManager cm = TELLERA.Components.Config.ConfigManager.Instance;
             cm.SetValue(component, REG_VALUE_VALDERA_ADDRESSES, valderaString.ToString());
             cm.SetValue(component, REG_VALUE_REWRITE_SUFFIX, RewriteSuffix);
             cm.SetValue(component, REG_VALUE_VERSION, ConfigVersion);

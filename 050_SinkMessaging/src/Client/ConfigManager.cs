@@ -2,7 +2,6 @@ using System;
 using System.Net.Configuration;
 using System.Collections.Generic;
 using System.Linq;
-using TELLERA.Components.Enterprise;
 using TELLERA.Components.Collections;
 using System.IO;
 using System.Xml;
@@ -16,7 +15,6 @@ using System.DirectoryServices;
 using TELLERA.Utils.Collections;
 using System.ServiceModel;
 using TELLERA.Components;
-using TELLERA.Components.Container;
 using TELLERA.Components.Serialization;
 using TELLERA.Components.Utils;
 
@@ -689,7 +687,7 @@ namespace SinkMessaging.Client
                 }
 
                 // newValderaSet now holds only the configured servers that had no live connection.
-                foreach (var valderaInfo in newValderaSet)
+                foreach (ValderaInfo valderaInfo in newValderaSet)
                 {
                     var conn = new ValderaConnection(this, valderaInfo);
                     // If Create fails, the connection is disposed and not kept. The server stays

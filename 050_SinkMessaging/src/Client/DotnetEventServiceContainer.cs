@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
 using log4net;
-using TELLERA.Collections.Interface;
-using TELLERA.Exchange.Pattern.Event;
-using TELLERA.Exchange.Pattern.Event.Datacenter;
-using TELLERA.Exchange.Extensibility.EventInfo;
 
 
 namespace SinkMessaging.Client

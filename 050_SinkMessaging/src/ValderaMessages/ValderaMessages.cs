@@ -1,5 +1,4 @@
 using System;
-using SinkMessaging.Common.Utility;
 
 
 # region valderaCustomerIdRequest
