@@ -23,6 +23,8 @@ namespace Datacenter
                         valdera?.Remove();
                         return valdera != null;
                     }).ToString().ToLowerInvariant());
+                case "saveClientVersion":
+                    return SaveClientVersion(store, call);
                 default:
                     throw new NotSupportedException("operation registration/" + call.Operation + " is not answered");
             }

@@ -14,6 +14,8 @@ namespace Datacenter
             {
                 case "registration":
                     return Registration(store, call);
+                case "valdera":
+                    return Valdera(store, call);
                 default:
                     throw new NotSupportedException("service " + service + " is not answered");
             }
