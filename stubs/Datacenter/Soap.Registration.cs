@@ -50,7 +50,7 @@ namespace Datacenter
                 {
                     return Result(new XElement("status", DuplicateAddress), new XElement("registrationKey"));
                 }
-                string key = Guid.NewGuid().ToString("D").ToUpperInvariant();
+                string key = customerId + "." + Guid.NewGuid().ToString("D").ToUpperInvariant();
                 valderas.Add(new XElement("Valdera", new XAttribute("customer", customerId), new XAttribute("name", name),
                     new XAttribute("address", address), new XAttribute("port", port), new XAttribute("key", key)));
                 return Result(new XElement("status", Success), new XElement("registrationKey", key));
