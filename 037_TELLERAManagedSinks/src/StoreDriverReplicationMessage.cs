@@ -14,7 +14,7 @@ using log4net;
 using TELLERA.Components.Replication;
 using TELLERA.Components.Valdera;
 using TELLERA.Components.Utils;
-using TELLERA.Datacenter.Services.Registration.CustomerCapabilities;
+using CUST_CAPTURE_MODE = TELLERA.Datacenter.Services.Registration.CustomerCapabilities.CUST_CAPTURE_MODE;
 using TELLERA.Utils.Mail;
 
 namespace TELLERA.ManagedSinks

@@ -49,7 +49,12 @@ namespace TELLERA.Components.Registration
         {
             EventSinkOnly               = 1,
             Hybrid                      = 2,
-            OnPremiseJournalingOnly     = 3
+            OnPremiseJournalingOnly     = 3,
+            OnPremisesJournal           = EventSinkOnly,
+            MessageCaptureBoth          = Hybrid,
+            MessageCaptureLocal         = OnPremiseJournalingOnly,
+            HEADER                      = 4,
+            MESSAGE                     = 5
         }
 
         private Capabilities()
