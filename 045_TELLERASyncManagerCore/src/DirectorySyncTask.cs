@@ -108,7 +108,7 @@ namespace TELLERA.SyncManager.Core
 		protected ITaskStatus GetStatus(RunType runType)
 		{
 			// Test runs report through TestStatus so they leave the normal task status alone.
-			return (runType.Equals(RunType.TEST)) ? TestStatus : Status;
+			return (runType.Equals(RunType.MANUAL_NOCOMMIT)) ? TestStatus : Status;
 		}
 
 		#endregion
@@ -356,7 +356,7 @@ namespace TELLERA.SyncManager.Core
 				// The start-time setting is written after polling finishes, so it records when
 				// polling ended, not when the run began.
 				TaskParameters.LastRunStartTime = DateTime.UtcNow;
-				if (!runType.Equals(RunType.TEST))
+				if (!runType.Equals(RunType.MANUAL_NOCOMMIT))
 				{
 					// The round-trip "o" format keeps full precision and offset; test runs never
 					// update this value.
@@ -645,7 +645,7 @@ namespace TELLERA.SyncManager.Core
 						DirectoryUser dirUser = new DirectoryUser(user.DistinguishedName, user.SystemID, user.EmailAddresses[0],
 							user.DisplayName, user.HomeServerDisplayName, user.HomeServerDistinguishedName, user.HomeStoreDistinguishedName,
 							user.MailboxID, user.MailboxLocation, user.DomainName, user.UserName, user.InLocalOrganization,
-							DListDataType.ACTIVE, user.OnPreExchange2013Server);
+							DListDataType.USER, user.OnPreExchange2013Server);
 
 						if (!DirectoryDB.Instance.SaveData(dirUser))
 						{
@@ -665,7 +665,7 @@ namespace TELLERA.SyncManager.Core
 							dirUser = new DirectoryUser(user.MailboxID, user.SystemID, user.EmailAddresses[0],
 								user.DisplayName, user.HomeServerDisplayName, user.HomeServerDistinguishedName, user.HomeStoreDistinguishedName,
 								user.MailboxID, user.MailboxLocation, user.DomainName, user.UserName, user.InLocalOrganization,
-								DListDataType.ACTIVE, user.OnPreExchange2013Server);
+								DListDataType.USER, user.OnPreExchange2013Server);
 							if (!DirectoryDB.Instance.SaveData(dirUser))
 							{
 								m_logger.Error(String.Format("Error saving user {0}", user.DistinguishedName));
