@@ -394,6 +394,8 @@ namespace TELLERA.ManagedSinks
                 return;
             }
 
+            m_isDisposed = true;
+
             try
             {
                 if ( m_processedSuccessfully )
@@ -420,8 +422,6 @@ namespace TELLERA.ManagedSinks
                 m_msg.Dispose();
                 base.Dispose();
             }
-
-            m_isDisposed = true;
 
             base.Dispose( isDisposing );
         }
