@@ -7,6 +7,7 @@ using System.ServiceModel;
 using System.Threading;
 using SinkMessaging.WCF;
 using TELLERA.Components.Config;
+using TELLERA.Components.Registration;
 using Xunit;
 using SinkConfig = SinkMessaging.Client.ConfigManager;
 
@@ -34,6 +35,8 @@ namespace Backend.Tests.Valdera
                 "<EventSinkConfig version='2'><Address>a@example.com</Address></EventSinkConfig>" +
                 "<ExchangeServer dn='" + SinkDn + "' />" +
                 "<RimPush message='1' pin='2100000a' besServer='" + besUrl + "' data='x-note:hello' /></Customer></Datacenter>");
+            // The VALDERA runs where the product is installed and registered.
+            new LocalRegistration { Key = "1.KEY", OrgName = "Example" }.Save();
             File.WriteAllText(Path.Combine(m_datacenter.DataFolder, "valderas.xml"),
                 "<valderas><Valdera customer='1' name='valdera1' address='127.0.0.1' port='" + Port + "' key='1.KEY' /></valderas>");
             string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CommandLine.exe");
