@@ -19,8 +19,8 @@ namespace Datacenter
 {
     public static partial class Soap
     {
-        private static readonly XNamespace SoapEncoding = "http://schemas.xmlsoap.org/soap/encoding/";
-        private static readonly XNamespace XsiNs = "http://www.w3.org/2001/XMLSchema-instance";
+        private static readonly XNamespace SoapEnc = "http://schemas.xmlsoap.org/soap/encoding/";
+        private static readonly XNamespace XsiNamespace = "http://www.w3.org/2001/XMLSchema-instance";
 
         // Legacy.ValderaService.RimDataResponse.status
         private const int RimKnown = 1, RimUnknown = 2;
@@ -31,17 +31,17 @@ namespace Datacenter
             switch (call.Operation)
             {
                 case "getRimConfig":
-                    return GetRimConfig(store, customer, Resolve(call.Parameters[1]));
+                    return GetRimConfig(store, customer, Referenced(call.Parameters[1]));
                 case "sendServerData":
                     store.Update("servers", servers =>
                     {
                         servers.Elements("Servers").Where(s => (string) s.Attribute("key") == call.Text(0)).Remove();
                         servers.Add(new XElement("Servers", new XAttribute("key", call.Text(0)),
-                            Resolve(call.Parameters[3]).Elements().Select(Resolve).Select(s => new XElement("Server",
+                            Referenced(call.Parameters[3]).Elements().Select(Referenced).Select(s => new XElement("Server",
                                 s.Elements().Select(e => new XAttribute(e.Name.LocalName, e.Value))))));
                         return true;
                     });
-                    return StringArray(customer == null ? new string[0]
+                    return EncodedStrings(customer == null ? new string[0]
                         : customer.Elements("ExchangeServer").Select(s => (string) s.Attribute("dn")));
                 default:
                     throw new NotSupportedException("operation valdera/" + call.Operation + " is not answered");
@@ -75,8 +75,8 @@ namespace Datacenter
                 return Result(new XElement("status", RimUnknown));
             }
             XElement result = Result(new XElement("status", RimKnown),
-                new XAttribute(XNamespace.Xmlns + "soapenc", SoapEncoding), new XAttribute(XNamespace.Xmlns + "xsd", "http://www.w3.org/2001/XMLSchema"));
-            XElement valdera = Changed(customer, "ValderaConfig", request, "valderaConfigVersion");
+                new XAttribute(XNamespace.Xmlns + "soapenc", SoapEnc), new XAttribute(XNamespace.Xmlns + "xsd", "http://www.w3.org/2001/XMLSchema"));
+            XElement valdera = ChangedConfig(customer, "ValderaConfig", request, "valderaConfigVersion");
             string customerId = (string) customer.Attribute("id");
             if (valdera != null)
             {
@@ -84,26 +84,26 @@ namespace Datacenter
                     .Where(v => (string) v.Attribute("customer") == customerId).ToList());
                 result.Add(new XElement("valderaConfig", new XElement("versionNumber", (string) valdera.Attribute("version")),
                     new XElement("rewriteSuffix", (string) valdera.Attribute("rewriteSuffix")),
-                    StringArray(registered.Select(v => (string) v.Attribute("address")), "addrs"),
-                    StringArray(registered.Select(v => (string) v.Attribute("name")), "names"),
-                    Array("ports", "xsd:int", registered.Select(v => (string) v.Attribute("port")))));
+                    EncodedStrings(registered.Select(v => (string) v.Attribute("address")), "addrs"),
+                    EncodedStrings(registered.Select(v => (string) v.Attribute("name")), "names"),
+                    EncodedList("ports", "xsd:int", registered.Select(v => (string) v.Attribute("port")))));
             }
-            XElement sink = Changed(customer, "EventSinkConfig", request, "sinkConfigVersion");
+            XElement sink = ChangedConfig(customer, "EventSinkConfig", request, "sinkConfigVersion");
             if (sink != null)
             {
                 result.Add(new XElement("eventSinkConfig", new XElement("versionNumber", (string) sink.Attribute("version")),
-                    StringArray(sink.Elements("Address").Select(a => a.Value), "rewriteAddrs")));
+                    EncodedStrings(sink.Elements("Address").Select(a => a.Value), "rewriteAddrs")));
             }
-            XElement replication = Changed(customer, "ReplicationConfig", request, "replicationConfigVersion");
+            XElement replication = ChangedConfig(customer, "ReplicationConfig", request, "replicationConfigVersion");
             if (replication != null)
             {
                 result.Add(new XElement("replicationConfig", new XElement("customerID", (string) customer.Attribute("id")),
                     new XElement("versionNumber", (string) replication.Attribute("version")),
-                    StringArray(replication.Elements("User").Select(u => u.Value), "enabledUsers"),
-                    new XElement("replicationServers", new XAttribute(XsiNs + "type", "soapenc:Array"),
-                        new XAttribute(SoapEncoding + "arrayType", "types:ReplicationServer[" + replication.Elements("Server").Count() + "]"),
+                    EncodedStrings(replication.Elements("User").Select(u => u.Value), "enabledUsers"),
+                    new XElement("replicationServers", new XAttribute(XsiNamespace + "type", "soapenc:Array"),
+                        new XAttribute(SoapEnc + "arrayType", "types:ReplicationServer[" + replication.Elements("Server").Count() + "]"),
                         new XAttribute(XNamespace.Xmlns + "types", "http://dalronex.com/types/ValderaService"),
-                        replication.Elements("Server").Select(s => new XElement("item", new XAttribute(XsiNs + "type", "types:ReplicationServer"),
+                        replication.Elements("Server").Select(s => new XElement("item", new XAttribute(XsiNamespace + "type", "types:ReplicationServer"),
                             new XElement("serverInternalName", (string) s.Attribute("name")),
                             new XElement("vaultBoxAddress", (string) s.Attribute("vaultBox")))))));
             }
@@ -123,39 +123,39 @@ namespace Datacenter
             if (pushes.Count > 0)
             {
                 result.Add(new XElement("rimConfig",
-                    Array("pushMessages", "xsd:int", pushes.Select(p => (string) p.Attribute("message"))),
-                    StringArray(pushes.Select(p => (string) p.Attribute("pin")), "pushPins"),
-                    StringArray(pushes.Select(p => (string) p.Attribute("besServer")), "besServers"),
-                    StringArray(pushes.Select(p => (string) p.Attribute("data")), "pushData")));
+                    EncodedList("pushMessages", "xsd:int", pushes.Select(p => (string) p.Attribute("message"))),
+                    EncodedStrings(pushes.Select(p => (string) p.Attribute("pin")), "pushPins"),
+                    EncodedStrings(pushes.Select(p => (string) p.Attribute("besServer")), "besServers"),
+                    EncodedStrings(pushes.Select(p => (string) p.Attribute("data")), "pushData")));
             }
             return result;
         }
 
         /// <summary>The customer's configuration element of this name, when its version is not the one the VALDERA holds.</summary>
-        private static XElement Changed(XElement customer, string name, XElement request, string versionField)
+        private static XElement ChangedConfig(XElement customer, string name, XElement request, string versionField)
         {
             XElement config = customer.Element(name);
             return config != null && (string) config.Attribute("version") != request.Element(versionField).Value ? config : null;
         }
 
         /// <summary>An RPC/encoded value that stands elsewhere in the body (href="#id") is read from there.</summary>
-        private static XElement Resolve(XElement element)
+        private static XElement Referenced(XElement element)
         {
             string href = (string) element.Attribute("href");
             return href == null ? element : element.Document.Descendants().First(e => (string) e.Attribute("id") == href.Substring(1));
         }
 
-        private static XElement StringArray(IEnumerable<string> items, string name = "result")
+        private static XElement EncodedStrings(IEnumerable<string> items, string name = "result")
         {
-            return Array(name, "xsd:string", items);
+            return EncodedList(name, "xsd:string", items);
         }
 
-        private static XElement Array(string name, string type, IEnumerable<string> items)
+        private static XElement EncodedList(string name, string type, IEnumerable<string> items)
         {
             List<string> list = items.ToList();
-            return new XElement(name, new XAttribute(XNamespace.Xmlns + "soapenc", SoapEncoding),
+            return new XElement(name, new XAttribute(XNamespace.Xmlns + "soapenc", SoapEnc),
                 new XAttribute(XNamespace.Xmlns + "xsd", "http://www.w3.org/2001/XMLSchema"),
-                new XAttribute(XsiNs + "type", "soapenc:Array"), new XAttribute(SoapEncoding + "arrayType", type + "[" + list.Count + "]"),
+                new XAttribute(XsiNamespace + "type", "soapenc:Array"), new XAttribute(SoapEnc + "arrayType", type + "[" + list.Count + "]"),
                 list.Select(item => new XElement("item", item)));
         }
     }
