@@ -16,6 +16,8 @@ namespace Datacenter
                     return Registration(store, call);
                 case "valdera":
                     return Valdera(store, call);
+                case "auth":
+                    return Auth(store, call);
                 default:
                     throw new NotSupportedException("service " + service + " is not answered");
             }
