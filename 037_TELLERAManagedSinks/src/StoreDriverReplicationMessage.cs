@@ -14,7 +14,7 @@ using log4net;
 using TELLERA.Components.Replication;
 using TELLERA.Components.Valdera;
 using TELLERA.Components.Utils;
-using TELLERA.Datacenter.Services.Registration.CustomerCapabilities;
+using CUST_CAPTURE_MODE = TELLERA.Datacenter.Services.Registration.CustomerCapabilities.CUST_CAPTURE_MODE;
 using TELLERA.Utils.Mail;
 
 namespace TELLERA.ManagedSinks
@@ -394,6 +394,8 @@ namespace TELLERA.ManagedSinks
                 return;
             }
 
+            m_isDisposed = true;
+
             try
             {
                 if ( m_processedSuccessfully )
@@ -420,8 +422,6 @@ namespace TELLERA.ManagedSinks
                 m_msg.Dispose();
                 base.Dispose();
             }
-
-            m_isDisposed = true;
 
             base.Dispose( isDisposing );
         }

@@ -42,19 +42,5 @@ namespace Datacenter
         {
             return store.Accounts.Elements("Customer").FirstOrDefault(c => c.Elements("Key").Any(k => (string) k.Attribute("value") == key));
         }
-
-        // The same as the VALDERA service's (another helper's Soap.Valdera.cs): keep one at merge.
-        private static XElement SaveClientVersion(Store store, SoapCall call)
-        {
-            store.Update("valderas", valderas =>
-            {
-                foreach (XElement valdera in valderas.Elements("Valdera").Where(v => (string) v.Attribute("key") == call.Text(0)))
-                {
-                    valdera.SetAttributeValue("version", call.Text(1));
-                }
-                return true;
-            });
-            return null;
-        }
     }
 }

@@ -22,6 +22,8 @@ namespace Datacenter
             {
                 case "registration":
                     return Registration(store, call);
+                case "valdera":
+                    return Valdera(store, call);
                 case "auth":
                     return Auth(store, call);
                 default:
