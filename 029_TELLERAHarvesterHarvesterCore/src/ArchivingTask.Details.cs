@@ -1,4 +1,3 @@
-using TELLERA.Components.Synchronization.Mail;
 using TELLERA.Components.Synchronization.MailScan;
 using System;
 

@@ -311,7 +311,7 @@ namespace TELLERA.Harvester.HarvesterCore
 
 		private void SaveState(IMailScanSessionState sessionState)
 		{
-			Status.SetState(sessionState);
+			Status.SetState((ICloneable)sessionState);
 		}
 
 		#region IDisposable implementation taken from http://msdn.microsoft.com/en-us/library/b1yfkh5e.aspx

@@ -89,6 +89,26 @@ namespace TELLERA.Harvester.HarvesterCore
             get { return m_msgItem.Message.SMTPID; }
         }
 
+        public override IEnumerable<string> Recipients
+        {
+            get
+            {
+                foreach (var rec in m_msgItem.Recipients)
+                    yield return rec.SMTPAddress;
+            }
+        }
+
+        /// <summary>
+        /// Reports to the Datacenter's log service that the diagnostic message passed the Harvester.
+        /// </summary>
+        protected override void ReportDiagnosticMessage(CustomerVaultBoxInformation cvbi, string address, string msgTag)
+        {
+            if (cvbi != null)
+                TELLERA.Components.ComponentContext.newInstance().logComponent.LogDiagnosticMessage(cvbi.RegistrationKey, msgTag, MailExtractorName, Environment.MachineName, DateTime.UtcNow.ToString("r"));
+            else
+                Logger.Error("No customer vault box information for this diagnostic message");
+        }
+
         protected override void WriteContentStream(Stream stream, uint bufferSize)
 		{
 			if (stream == null)

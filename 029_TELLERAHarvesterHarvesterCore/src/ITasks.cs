@@ -6,7 +6,6 @@ namespace TELLERA.Harvester.HarvesterCore
 
 	using TELLERA.Utils;
 	using TELLERA.Utils.Collections;
-	using TELLERA.Utils.Worker;
 
 	using TELLERA.Components;
 

@@ -476,6 +476,19 @@ namespace TELLERA.Harvester.HarvesterCore
       _statsDAO.SaveStats(stats);
     }
 
+    /// <summary>
+    /// Adds the stats gathered since the last call to the user's stored stats and saves them; the
+    /// current stats start again from zero.
+    /// </summary>
+    private void AccumulateStats(MailScanUser user)
+    {
+      TStats stats = _previousStats ?? new TStats();
+      stats.Add(CurrentStats);
+      SaveStats(user, stats);
+      _previousStats = stats;
+      _currentStats = null;
+    }
+
     // return new or previous stats for the user
     private TStats LoadStats(MailScanUser user)
     {

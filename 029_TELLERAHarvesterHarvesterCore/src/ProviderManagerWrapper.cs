@@ -6,7 +6,6 @@ namespace TELLERA.Harvester.HarvesterCore {
 	using log4net;
 
 	using TELLERA.Components;
-	using TELLERA.Components.DalroNex;
 	using TELLERA.Components.Synchronization;
 
 

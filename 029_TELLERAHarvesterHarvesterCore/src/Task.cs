@@ -206,7 +206,7 @@ namespace TELLERA.Harvester.HarvesterCore
         string m_taskDirectory; //folder where task's settings are stored
 
         const string PARMS_KEY_NAME = "Parameters";
-        const string TASK_PROCESS_NAME = "HarvesterTaskHost";
+        const string TASK_PROCESS_NAME = "HarvesterTaskHost.exe";
         #endregion
     }
 }

@@ -1,17 +1,8 @@
 using TELLERA.Components;
-using TELLERA.Datacenter.Client;
 using TELLERA.Datacenter.Utils;
-using TELLERA.Datacenter.Client.ServiceInterfaces;
-using TELLERA.Datacenter.Client;
 using TELLERA.Components.Synchronization.MailScan;
-using TELLERA.Datacenter.Common;
-using TELLERA.Datacenter.Datacontracts;
 using TELLERA.Harvester.HarvesterCore.MessageMatch;
-using TELLERA.Components.OCS;
 using System.ServiceModel;
-using TELLERA.Datacenter.Client.DataContracts;
-using TELLERA.Datacenter.Types;
-using TELLERA.Datacenter.Storage;
 
 namespace TELLERA.Harvester.HarvesterCore
 {

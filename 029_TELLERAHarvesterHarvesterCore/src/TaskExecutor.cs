@@ -1,8 +1,7 @@
  using System;
  using log4net;
- using TaskStatus = TELLERA.Harvester.HarvesterCore.TaskManager.TaskStatus;
+ using TaskStatus = TELLERA.Harvester.HarvesterCore.TaskStatus;
  using TELLERA.Datacenter;
- using TELLERA.Framework;
 
 namespace TELLERA.Harvester.HarvesterCore
 {

@@ -54,7 +54,7 @@ namespace TELLERA.Harvester.HarvesterCore
             ApplicationData data = ApplicationData.GetInstance();
 
             //load task files
-            IList<Task> tasks = data.LoadTaskFiles(m_taskFileList);
+            IEnumerable<Task> tasks = data.LoadTaskFiles(m_taskFileList);
             foreach (Task t in tasks)
             {
                 m_tasks.Add(t.Desc.ID, t);

@@ -120,7 +120,9 @@ namespace TELLERA.Harvester.HarvesterCore
 
 		#region Completion
 		private CompletionStatus m_completion = CompletionStatus.Pending;
-		public enum CompletionStatus {Pending, Success, Failed, Cancelled}
+		// Undetermined (the console host's word) and Activated (the monitor's) name the same
+		// not-yet-finished state as Pending.
+		public enum CompletionStatus {Pending, Success, Failed, Cancelled, Undetermined = Pending, Activated = Pending}
 		
 		public CompletionStatus Completion
 		{

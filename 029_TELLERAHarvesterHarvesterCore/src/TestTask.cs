@@ -1,7 +1,4 @@
 using TELLERA.Harvester;
-using TELLERA.Harvester.Descriptors;
-using TELLERA.Harvester.Parameters;
-using TELLERA.Harvester.ParameterTypes;
 using System;
 
 namespace TELLERA.Harvester.HarvesterCore

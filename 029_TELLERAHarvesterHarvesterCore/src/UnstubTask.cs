@@ -8,16 +8,13 @@ namespace TELLERA.Harvester.HarvesterCore {
     using TELLERA.Components.Synchronization;
     using TELLERA.Components.Synchronization.MailScan;
     using TELLERA.Components.Synchronization.Mailbox;
-    using TELLERA.Datacenter.Legacy.OrphanService;
 
     using TELLERA.Harvester.HarvesterCore.MessageMatch;
     using TELLERA.Utils;
     using TELLERA.Utils.Collections;
-    using TELLERA.Utils.Diagnostics;
     using TELLERA.Datacenter.Legacy.MessageService;
 
     using log4net;
-    using TELLERA.Datacenter.Services.StsService.Exchange;
 
     /// <summary>
     /// Restores archived attachments into one mailbox's stubbed messages, then reports the restored

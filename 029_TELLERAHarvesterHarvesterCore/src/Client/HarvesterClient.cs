@@ -4,15 +4,12 @@ using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Tcp;
 using System.Runtime.Remoting.Contexts;
 
-using TELLERA.Utilities;
-using TELLERA.Utilities.Collections;
 
 using TELLERA.Components;
 using TELLERA.Components.Config;
 using TELLERA.Components.Synchronization;
 
 using TELLERA.Datacenter.Services;
-using TELLERA.Datacenter.Services.Security;
 
 using log4net;
 using log4net.Config;

@@ -5,8 +5,6 @@ using log4net;
 using TELLERA.Components;
 using TELLERA.Components.Config;
 using TELLERA.Harvester.HarvesterCore.MessageMatch;
-using TELLERA.Harvester.HarvesterCore.NHibernate.Cfg;
-using TELLERA.Utilities.Collections;
 
 using NHibernate;
 using NHibernate.Cfg;
@@ -339,7 +337,7 @@ namespace TELLERA.Harvester.HarvesterCore.Database
         {
             int results = -1;
             // Now get a count of rows
-            using (IDbCommand command = session.Connection.CreateCommand())
+            using (var command = session.Connection.CreateCommand())
             {
                 // Enlists the raw ADO.NET command in the session's transaction so it runs on the
                 // same connection within the same unit of work.

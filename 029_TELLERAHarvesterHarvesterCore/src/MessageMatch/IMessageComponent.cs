@@ -49,8 +49,7 @@ namespace TELLERA.Harvester.HarvesterCore.MessageMatch {
     }
 
     /// <summary>
-    /// Error is -1 and the value 4 is not used, so neither the values nor the names can be taken as
-    /// a contiguous range.
+    /// Error is -1, so neither the values nor the names can be taken as a contiguous range.
     /// </summary>
     public enum MessageImportStatus {
 		Error = -1,
@@ -74,6 +73,10 @@ namespace TELLERA.Harvester.HarvesterCore.MessageMatch {
 		/// used as a match for the situation specified by CopyOperationEnum.
 		/// </summary>
 		FoundWithHashMismatch = 3,
+		/// <summary>
+		/// The message was found for the users requested.
+		/// </summary>
+		PresentForSpecifiedUsers = 4,
 		/// <summary>
 		/// The message was found, but for different users than the ones requested.
 		/// </summary>

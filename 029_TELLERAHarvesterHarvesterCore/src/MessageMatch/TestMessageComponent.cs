@@ -1,5 +1,4 @@
 namespace TELLERA.Harvester.HarvesterCore.MessageMatch {
-    using TELLERA.Components.DalroNex;
     using TELLERA.Components.Registration;
 
     using TELLERA.Datacenter.Legacy.MessageService;

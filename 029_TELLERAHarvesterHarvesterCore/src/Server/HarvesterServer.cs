@@ -7,7 +7,6 @@ using System.Runtime.Remoting.Channels.Ipc;
 using log4net;
 using TELLERA.Harvester.HarvesterCore.Settings;
 
-using TELLERA.Components.Networking;
 using TELLERA.Components;
 using System.Runtime.Serialization.Formatters;
 using System.Runtime.Remoting.Channels.Tcp;
@@ -47,6 +46,8 @@ namespace TELLERA.Harvester.HarvesterCore.Server
          IDictionary props = new System.Collections.Generic.Dictionary<string, string>();
          props["port"] = "0";
          props["name"] = CHANNEL_NAME;
+         // The console and the task hosts run on this machine: listen on, and publish, the loopback address.
+         props["bindTo"] = "127.0.0.1";
          TcpServerChannel channel = new TcpServerChannel(props, provider);
          ChannelServices.RegisterChannel(channel, false);
 

@@ -132,7 +132,7 @@ namespace TELLERA.Utils.Collections
         /// </summary>
         /// <param name="items">Source collection.</param>
         /// <param name="action">Method to call for each item in the enumerable collection.</param>
-        public static void ForEach<TItem>(IEnumerable<TItem> items, Action<TItem> action)
+        public static void ForEach<TItem>(this IEnumerable<TItem> items, Action<TItem> action)
         {
             if (items == null)
                 throw new ArgumentNullException("items");

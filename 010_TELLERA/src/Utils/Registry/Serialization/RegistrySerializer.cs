@@ -177,6 +177,9 @@ namespace TELLERA.Utils.Registry.Serialization
 
             // call overloaded version of Serialize with registry key
             Serialize(obj, subKey);
+            // Written through at once, as Windows does (Mono keeps the key's file dirty for a few
+            // seconds), so a process started next reads the object.
+            subKey.Flush();
         }
 
         ///<summary>
