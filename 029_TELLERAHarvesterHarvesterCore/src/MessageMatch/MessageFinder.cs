@@ -117,12 +117,13 @@ namespace TELLERA.Harvester.HarvesterCore.MessageMatch
                         int zi = 0;
                         foreach (string uniqueId in messageUniqueIDs)
                         {
-                            // On a miss, TryGetValue writes default(MessageImportStatus) into
-                            // report, and that value replaces the NotFound placed in this slot
-                            // earlier. Results follow input order, so duplicate ids each get the
-                            // same mapped value.
-                            reportMap.TryGetValue(uniqueId, out report);
-                            result[zi++] = report;
+                            // A miss keeps the NotFound placed in this slot earlier. Results
+                            // follow input order, so duplicate ids each get the same mapped value.
+                            if (reportMap.TryGetValue(uniqueId, out report))
+                            {
+                                result[zi] = report;
+                            }
+                            zi++;
                         }
                     }
                 }

@@ -1,0 +1,72 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Microsoft.Win32;
+
+namespace Backend.Tests.HarvesterCore
+{
+    /// <summary>
+    /// What an installed VaultBox holds for the Harvester: the Datacenter stand-in, the sync
+    /// registration and the vault box key in the registry (written through, as the Harvester's own
+    /// processes read them), and a task file for an import through a provider that is not there.
+    /// </summary>
+    public sealed class HarvesterInstall : IDisposable
+    {
+        private readonly DatacenterStandIn m_datacenter = new DatacenterStandIn(
+            "<Datacenter><Customer id='1' name='Example'><User name='root@example' password='secret' /></Customer></Datacenter>");
+
+        public string Folder { get; private set; }
+        public string TaskFile { get; private set; }
+
+        public HarvesterInstall()
+        {
+            string root = Environment.Is64BitProcess ? @"Software\Wow6432Node\TELLERA\TELLERA" : @"Software\TELLERA\TELLERA";
+            Write(root, null, null);
+            Write(root + @"\Sync Manager\Registration", "Registration Key", "REG-1");
+            Write(root + @"\VaultBox", "VBRegistration", "VB-1");
+            Folder = ProgramRunner.NewFolder();
+            TaskFile = Path.Combine(Folder, "import1.taskdesc.xml");
+            File.WriteAllText(TaskFile,
+                "<TaskDesc><ID>import1</ID><Category>Import</Category><Name>Import 1</Name>" +
+                "<ExecutorImplType>TELLERA.Harvester.HarvesterCore.ImportTask, TELLERA.Harvester.HarvesterCore</ExecutorImplType>" +
+                "<Schedule><TimesOfDay>" + string.Concat(new string[7].Select(d => "<Item>16777215</Item>")) + "</TimesOfDay></Schedule>" +
+                "<ParamsType>TELLERA.Harvester.HarvesterCore.ImportTaskParameters, TELLERA.Harvester.HarvesterCore</ParamsType>" +
+                "<Parameters><MailScanProviderID>NoSuch.MailScan</MailScanProviderID></Parameters></TaskDesc>");
+        }
+
+        private static void Write(string path, string name, string value)
+        {
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(path))
+            {
+                if (name != null)
+                {
+                    key.SetValue(name, value);
+                }
+                key.Flush();
+            }
+        }
+
+        /// <summary>Runs a program of bin/ as its own process in the task file's folder and returns its output.</summary>
+        public string Run(string program, string arguments)
+        {
+            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, program + ".exe");
+            using (Process process = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" " + arguments)
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                WorkingDirectory = Folder,
+            }))
+            {
+                string output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return output;
+            }
+        }
+
+        public void Dispose()
+        {
+            m_datacenter.Dispose();
+        }
+    }
+}

@@ -1,0 +1,51 @@
+using System;
+using System.IO;
+using System.Linq;
+using TELLERA.Harvester.HarvesterCore;
+using Xunit;
+
+namespace Backend.Tests.HarvesterCore
+{
+    /// <summary>The Harvester's task plumbing (028's console host, 031's task host) and its local databases.</summary>
+    public class HarvesterTests
+    {
+        [Fact]
+        public void CommandRunsTheTaskFileInTheTaskHostAndRecordsItsFailureBesideTheFile()
+        {
+            using (HarvesterInstall install = new HarvesterInstall())
+            {
+                Assert.Contains("Task completed with status Failed", install.Run("HarvesterCommand", "import1.taskdesc.xml"));
+
+                string status = File.ReadAllText(Path.Combine(install.Folder, "import1.taskstatus.xml"));
+                Assert.Contains("<Completion>Failed</Completion>", status);
+                Assert.Contains("<IsScheduled>False</IsScheduled>", File.ReadAllText(install.TaskFile));
+            }
+        }
+
+        [Fact]
+        public void TaskHostRunsATaskFileDirectlyAndFailsWithoutItsProvider()
+        {
+            using (HarvesterInstall install = new HarvesterInstall())
+            {
+                string output = install.Run("HarvesterTaskHost", "@import1.taskdesc.xml");
+                Assert.Contains("Could not retrieve Mail Scan Provider for the task", output);
+                Assert.Contains("Task finished: Failed", output);
+            }
+        }
+
+        [Fact]
+        public void StatisticsAreKeptPerTaskAndUser()
+        {
+            string task = Guid.NewGuid().ToString("N");
+            StatsDAO<ImportStats> stats = StatTracker.GetStatsDAO<ImportStats>(task);
+            stats.SaveStats(new ImportStats { Name = "ann", MessagesImported = 3 });
+            stats.SaveStats(new ImportStats { Name = "bob", MessagesImported = 5 });
+            StatTracker.GetStatsDAO<ImportStats>(Guid.NewGuid().ToString("N")).SaveStats(new ImportStats { Name = "ann", MessagesImported = 7 });
+
+            Assert.Equal(3, stats.GetUserStats("ann").MessagesImported);
+            Assert.Equal(new[] { "ann", "bob" }, stats.GetTaskStats().Select(s => s.Name).OrderBy(n => n));
+            Assert.Equal(2, stats.ClearTaskStats());
+            Assert.Empty(stats.GetTaskStats());
+        }
+    }
+}
