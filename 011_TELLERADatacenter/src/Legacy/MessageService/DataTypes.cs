@@ -175,18 +175,31 @@ namespace TELLERA.Datacenter.Legacy.MessageService {
     [System.Xml.Serialization.SoapTypeAttribute(Namespace="http://dalronex.com/types/MessageService")]
     public partial class ManualClassificationPolicyResponse {
 
-        private string tagField;
+        private int tagField;
+
+        private int versionField;
 
         private string folderField;
 
         private int retainDaysField;
 
-        public string tag {
+        private bool createFolderField;
+
+        public int tag {
             get {
                 return this.tagField;
             }
             set {
                 this.tagField = value;
+            }
+        }
+
+        public int version {
+            get {
+                return this.versionField;
+            }
+            set {
+                this.versionField = value;
             }
         }
 
@@ -205,6 +218,15 @@ namespace TELLERA.Datacenter.Legacy.MessageService {
             }
             set {
                 this.retainDaysField = value;
+            }
+        }
+
+        public bool createFolder {
+            get {
+                return this.createFolderField;
+            }
+            set {
+                this.createFolderField = value;
             }
         }
     }
@@ -226,7 +248,7 @@ namespace TELLERA.Datacenter.Legacy.MessageService {
 
         private string subjectField;
 
-        private string tagField;
+        private int tagField;
 
         private string infoField;
 
@@ -275,7 +297,7 @@ namespace TELLERA.Datacenter.Legacy.MessageService {
             }
         }
 
-        public string tag {
+        public int tag {
             get {
                 return this.tagField;
             }
