@@ -80,7 +80,7 @@ namespace TELLERA.Harvester.HarvesterCommandLine
                         // A restart is triggered only when the process is gone yet no completion
                         // was recorded, so a normal finish is never rerun.
                         if (m_autoRestart && taskManager.ProcessHasExited(taskDesc.ID)
-                            && taskStatus.Completion == TaskStatus.CompletionStatus.Undetermined)
+                            && taskStatus.Completion == TaskStatus.CompletionStatus.Pending)
                         {
                             Console.WriteLine("Harvester Task Process exited unexpectedly. Restarting.");
                             Console.WriteLine("Suspending Harvester Task...");
@@ -91,7 +91,7 @@ namespace TELLERA.Harvester.HarvesterCommandLine
                             taskManager.RunOnSchedule(taskDesc.ID);
                             Console.WriteLine("Harvester Task Restarted.");
                         }
-                    } while (taskStatus.Completion == TaskStatus.CompletionStatus.Undetermined);
+                    } while (taskStatus.Completion == TaskStatus.CompletionStatus.Pending);
                     Console.WriteLine("Task completed with status " + taskStatus.Completion);
                 }
                 else

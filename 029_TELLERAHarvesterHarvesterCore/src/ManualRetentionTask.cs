@@ -661,7 +661,7 @@ namespace TELLERA.Harvester.HarvesterCore
                     long storageId = match.storageID;
                     // Only messages the local cache lists as in the vault are tagged; the data
                     // center ids are used even when they differ from the cache.
-                    if (localResult.Status == MessageImportStatus.InVault)
+                    if (localResult.Status == MessageImportStatus.Found)
                     {
                         if (partitionId != localResult.PartitionId || storageId != localResult.StorageId)
                         {

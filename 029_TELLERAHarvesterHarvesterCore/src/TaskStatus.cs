@@ -120,9 +120,7 @@ namespace TELLERA.Harvester.HarvesterCore
 
 		#region Completion
 		private CompletionStatus m_completion = CompletionStatus.Pending;
-		// Undetermined (the console host's word) and Activated (the monitor's) name the same
-		// not-yet-finished state as Pending.
-		public enum CompletionStatus {Pending, Success, Failed, Cancelled, Undetermined = Pending, Activated = Pending}
+		public enum CompletionStatus {Pending, Success, Failed, Cancelled}
 		
 		public CompletionStatus Completion
 		{

@@ -14,6 +14,8 @@ namespace Datacenter
             {
                 case "registration":
                     return Registration(store, call);
+                case "message":
+                    return Message(store, call);
                 default:
                     throw new NotSupportedException("service " + service + " is not answered");
             }

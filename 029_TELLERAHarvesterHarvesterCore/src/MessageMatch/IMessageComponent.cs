@@ -58,10 +58,6 @@ namespace TELLERA.Harvester.HarvesterCore.MessageMatch {
 		/// </summary>
 		Found = 0,
 		/// <summary>
-		/// The message is in the vault (the manual retention task's word for Found).
-		/// </summary>
-		InVault = Found,
-		/// <summary>
 		/// The message was submitted to the datacenter for processing.
 		/// </summary>
 		Submitted = 1,

@@ -9,29 +9,36 @@ namespace Backend.Tests.HarvesterCore
     /// <summary>
     /// What an installed VaultBox holds for the Harvester: the Datacenter stand-in, the sync
     /// registration and the vault box key in the registry (written through, as the Harvester's own
-    /// processes read them), and a task file for an import through a provider that is not there.
+    /// processes read them), and a task file.
     /// </summary>
     public sealed class HarvesterInstall : IDisposable
     {
-        private readonly DatacenterStandIn m_datacenter = new DatacenterStandIn(
-            "<Datacenter><Customer id='1' name='Example'><User name='root@example' password='secret' /></Customer></Datacenter>");
+        private readonly DatacenterStandIn m_datacenter;
 
         public string Folder { get; private set; }
         public string TaskFile { get; private set; }
 
-        public HarvesterInstall()
+        /// <summary>An import (ImportTask) through a mail scan provider that is not there, and no Datacenter data.</summary>
+        public HarvesterInstall() : this("ImportTask", "Import", "<Customer id='1' name='Example' />")
         {
+        }
+
+        /// <summary>A task of this executor (and its parameters) through a provider that is not there; the vault box is the customer's.</summary>
+        public HarvesterInstall(string executor, string category, string customer)
+        {
+            m_datacenter = new DatacenterStandIn("<Datacenter>" + customer + "</Datacenter>");
+            File.WriteAllText(Path.Combine(m_datacenter.DataFolder, "vaultboxes.xml"), "<vaultboxes><VaultBox customer='1' key='VB-1' /></vaultboxes>");
             string root = Environment.Is64BitProcess ? @"Software\Wow6432Node\TELLERA\TELLERA" : @"Software\TELLERA\TELLERA";
             Write(root, null, null);
             Write(root + @"\Sync Manager\Registration", "Registration Key", "REG-1");
             Write(root + @"\VaultBox", "VBRegistration", "VB-1");
             Folder = ProgramRunner.NewFolder();
-            TaskFile = Path.Combine(Folder, "import1.taskdesc.xml");
+            TaskFile = Path.Combine(Folder, "task1.taskdesc.xml");
             File.WriteAllText(TaskFile,
-                "<TaskDesc><ID>import1</ID><Category>Import</Category><Name>Import 1</Name>" +
-                "<ExecutorImplType>TELLERA.Harvester.HarvesterCore.ImportTask, TELLERA.Harvester.HarvesterCore</ExecutorImplType>" +
+                "<TaskDesc><ID>task1</ID><Category>" + category + "</Category><Name>Task 1</Name>" +
+                "<ExecutorImplType>TELLERA.Harvester.HarvesterCore." + executor + ", TELLERA.Harvester.HarvesterCore</ExecutorImplType>" +
                 "<Schedule><TimesOfDay>" + string.Concat(new string[7].Select(d => "<Item>16777215</Item>")) + "</TimesOfDay></Schedule>" +
-                "<ParamsType>TELLERA.Harvester.HarvesterCore.ImportTaskParameters, TELLERA.Harvester.HarvesterCore</ParamsType>" +
+                "<ParamsType>TELLERA.Harvester.HarvesterCore." + executor + "Parameters, TELLERA.Harvester.HarvesterCore</ParamsType>" +
                 "<Parameters><MailScanProviderID>NoSuch.MailScan</MailScanProviderID></Parameters></TaskDesc>");
         }
 

@@ -14,9 +14,9 @@ namespace Backend.Tests.HarvesterCore
         {
             using (HarvesterInstall install = new HarvesterInstall())
             {
-                Assert.Contains("Task completed with status Failed", install.Run("HarvesterCommand", "import1.taskdesc.xml"));
+                Assert.Contains("Task completed with status Failed", install.Run("HarvesterCommand", "task1.taskdesc.xml"));
 
-                string status = File.ReadAllText(Path.Combine(install.Folder, "import1.taskstatus.xml"));
+                string status = File.ReadAllText(Path.Combine(install.Folder, "task1.taskstatus.xml"));
                 Assert.Contains("<Completion>Failed</Completion>", status);
                 Assert.Contains("<IsScheduled>False</IsScheduled>", File.ReadAllText(install.TaskFile));
             }
@@ -27,9 +27,28 @@ namespace Backend.Tests.HarvesterCore
         {
             using (HarvesterInstall install = new HarvesterInstall())
             {
-                string output = install.Run("HarvesterTaskHost", "@import1.taskdesc.xml");
+                string output = install.Run("HarvesterTaskHost", "@task1.taskdesc.xml");
                 Assert.Contains("Could not retrieve Mail Scan Provider for the task", output);
                 Assert.Contains("Task finished: Failed", output);
+            }
+        }
+
+        [Fact]
+        public void ManualRetentionAsksTheDatacenterForItsPoliciesAndWaitsWhileThereAreNone()
+        {
+            const string customer = "<Customer id='1' name='Example'><ManualClassification userID='7' systemID='ann@contoso.local'>" +
+                "<Policy tag='3' version='1' folder='Inbox\\Keep' retainDays='365' createFolder='true' /></ManualClassification></Customer>";
+            using (HarvesterInstall install = new HarvesterInstall("ManualRetentionTask", "ManualRetention", customer))
+            {
+                string output = install.Run("HarvesterTaskHost", "@task1.taskdesc.xml");
+                Assert.Contains("Could not retrieve Mail Scan Provider for the task", output);
+                Assert.Contains("Task finished: Failed", output);
+            }
+            using (HarvesterInstall install = new HarvesterInstall("ManualRetentionTask", "ManualRetention", "<Customer id='1' name='Example' />"))
+            {
+                string output = install.Run("HarvesterTaskHost", "@task1.taskdesc.xml");
+                Assert.Contains("Data center reported no manual policies", output);
+                Assert.Contains("Task finished: Pending", output);
             }
         }
 
