@@ -57,18 +57,25 @@ namespace Backend.Tests.HarvesterCore
         /// <summary>Runs a program of bin/ as its own process in the task file's folder and returns its output.</summary>
         public string Run(string program, string arguments)
         {
-            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, program + ".exe");
-            using (Process process = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" " + arguments)
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                WorkingDirectory = Folder,
-            }))
+            using (Process process = Start(program, arguments))
             {
                 string output = process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
                 return output;
             }
+        }
+
+        /// <summary>Starts a program of bin/ as its own process in the task file's folder, its input and output redirected.</summary>
+        public Process Start(string program, string arguments)
+        {
+            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, program + ".exe");
+            return Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" " + arguments)
+            {
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                WorkingDirectory = Folder,
+            });
         }
 
         public void Dispose()

@@ -1,7 +1,9 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using TELLERA.Harvester.HarvesterCore;
+using TELLERA.Harvester.HarvesterCore.Client;
 using Xunit;
 
 namespace Backend.Tests.HarvesterCore
@@ -19,6 +21,34 @@ namespace Backend.Tests.HarvesterCore
                 string status = File.ReadAllText(Path.Combine(install.Folder, "task1.taskstatus.xml"));
                 Assert.Contains("<Completion>Failed</Completion>", status);
                 Assert.Contains("<IsScheduled>False</IsScheduled>", File.ReadAllText(install.TaskFile));
+            }
+        }
+
+        [Fact]
+        public void CommandServesTheConsoleItsTasksUntilEnter()
+        {
+            using (HarvesterInstall install = new HarvesterInstall())
+            using (Process server = install.Start("HarvesterCommand", ""))
+            {
+                Assert.Equal("Loaded saved tasks into Harvester. Press Enter to quit.", server.StandardOutput.ReadLine());
+                using (HarvesterClient client = new HarvesterClient())
+                {
+                    Assert.True(client.Initialize());
+                    string id = Guid.NewGuid().ToString("N");
+                    TaskDesc desc = new TaskDesc(id, TaskCategory.Import, "Import", new Schedule(), "TELLERA.Harvester.HarvesterCore.ImportTask, TELLERA.Harvester.HarvesterCore",
+                        "TELLERA.Harvester.HarvesterCore.ImportTaskParameters, TELLERA.Harvester.HarvesterCore") { Parameters = new ImportTaskParameters() };
+                    Assert.True(client.TaskManager.SaveTask(desc));
+                    string file = Path.Combine(ApplicationData.GetInstance().SettingsPath, id + ".taskdesc.xml");
+                    Assert.True(File.Exists(file));
+
+                    Assert.True(client.TaskManager.Activate(id));
+                    Assert.Equal(id, client.TaskManager.GetActiveTask(TaskCategory.Import));
+                    Assert.True(client.TaskManager.Deactivate(id));
+                    Assert.True(client.TaskManager.DeleteTask(id));
+                    Assert.False(File.Exists(file));
+                }
+                server.StandardInput.WriteLine();
+                Assert.True(server.WaitForExit(30000));
             }
         }
 
