@@ -72,7 +72,7 @@ namespace TELLERA.Harvester.HarvesterCommandLine
                     }
                     do
                     {
-                        // Poll every 5 seconds until the completion status leaves Undetermined;
+                        // Poll every 5 seconds until the completion status leaves Pending;
                         // without auto-restart, a dead process with no status keeps this loop
                         // waiting.
                         Thread.Sleep(5000);
