@@ -4,6 +4,8 @@ using System.IO;
 using System.Linq;
 using TELLERA.Harvester.HarvesterCore;
 using TELLERA.Harvester.HarvesterCore.Client;
+using TELLERA.Harvester.HarvesterCore.Database;
+using TELLERA.Harvester.HarvesterCore.MessageMatch;
 using Xunit;
 
 namespace Backend.Tests.HarvesterCore
@@ -79,6 +81,38 @@ namespace Backend.Tests.HarvesterCore
                 string output = install.Run("HarvesterTaskHost", "@task1.taskdesc.xml");
                 Assert.Contains("Data center reported no manual policies", output);
                 Assert.Contains("Task finished: Pending", output);
+            }
+        }
+
+        [Fact]
+        public void MessageCacheReportsCachedMessagesAndNotFoundForTheOthers()
+        {
+            using (new HarvesterInstall())
+            {
+                // In a domain of its own, as the Datacenter client it connects is kept for the process.
+                AppDomain domain = AppDomain.CreateDomain("message cache", null, AppDomain.CurrentDomain.SetupInformation);
+                try
+                {
+                    domain.DoCallBack(FindStatusOfACachedAndAnUncachedMessage);
+                    Assert.Equal("Submitted,NotFound", domain.GetData("statuses"));
+                }
+                finally
+                {
+                    AppDomain.Unload(domain);
+                }
+            }
+        }
+
+        private static void FindStatusOfACachedAndAnUncachedMessage()
+        {
+            string known = Guid.NewGuid().ToString("N");
+            using (MessageCacheRecordset cache = new MessageCacheRecordset(MessageCacheDatabaseInstancer.Instance.Database))
+            {
+                cache.SaveItems(new[] { new MessageCacheData { MessageID = known, ImportStatus = MessageImportStatus.Submitted } });
+            }
+            using (MessageFinder finder = new MessageFinder(TELLERA.Components.ComponentContext.newInstance(), "VB-1"))
+            {
+                AppDomain.CurrentDomain.SetData("statuses", string.Join(",", finder.FindStatusByUniqueIDs(new[] { known, Guid.NewGuid().ToString("N") })));
             }
         }
 
