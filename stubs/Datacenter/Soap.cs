@@ -26,6 +26,8 @@ namespace Datacenter
                     return Valdera(store, call);
                 case "auth":
                     return Auth(store, call);
+                case "message":
+                    return Message(store, call);
                 default:
                     throw new NotSupportedException("service " + service + " is not answered");
             }

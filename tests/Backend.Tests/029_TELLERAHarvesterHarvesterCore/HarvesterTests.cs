@@ -1,0 +1,134 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using TELLERA.Harvester.HarvesterCore;
+using TELLERA.Harvester.HarvesterCore.Client;
+using TELLERA.Harvester.HarvesterCore.Database;
+using TELLERA.Harvester.HarvesterCore.MessageMatch;
+using Xunit;
+
+namespace Backend.Tests.HarvesterCore
+{
+    /// <summary>The Harvester's task plumbing (028's console host, 031's task host) and its local databases.</summary>
+    public class HarvesterTests
+    {
+        [Fact]
+        public void CommandRunsTheTaskFileInTheTaskHostAndRecordsItsFailureBesideTheFile()
+        {
+            using (HarvesterInstall install = new HarvesterInstall())
+            {
+                Assert.Contains("Task completed with status Failed", install.Run("HarvesterCommand", "task1.taskdesc.xml"));
+
+                string status = File.ReadAllText(Path.Combine(install.Folder, "task1.taskstatus.xml"));
+                Assert.Contains("<Completion>Failed</Completion>", status);
+                Assert.Contains("<IsScheduled>False</IsScheduled>", File.ReadAllText(install.TaskFile));
+            }
+        }
+
+        [Fact]
+        public void CommandServesTheConsoleItsTasksUntilEnter()
+        {
+            using (HarvesterInstall install = new HarvesterInstall())
+            using (Process server = install.Start("HarvesterCommand", ""))
+            {
+                Assert.Equal("Loaded saved tasks into Harvester. Press Enter to quit.", server.StandardOutput.ReadLine());
+                using (HarvesterClient client = new HarvesterClient())
+                {
+                    Assert.True(client.Initialize());
+                    string id = Guid.NewGuid().ToString("N");
+                    TaskDesc desc = new TaskDesc(id, TaskCategory.Import, "Import", new Schedule(), "TELLERA.Harvester.HarvesterCore.ImportTask, TELLERA.Harvester.HarvesterCore",
+                        "TELLERA.Harvester.HarvesterCore.ImportTaskParameters, TELLERA.Harvester.HarvesterCore") { Parameters = new ImportTaskParameters() };
+                    Assert.True(client.TaskManager.SaveTask(desc));
+                    string file = Path.Combine(ApplicationData.GetInstance().SettingsPath, id + ".taskdesc.xml");
+                    Assert.True(File.Exists(file));
+
+                    Assert.True(client.TaskManager.Activate(id));
+                    Assert.Equal(id, client.TaskManager.GetActiveTask(TaskCategory.Import));
+                    Assert.True(client.TaskManager.Deactivate(id));
+                    Assert.True(client.TaskManager.DeleteTask(id));
+                    Assert.False(File.Exists(file));
+                }
+                server.StandardInput.WriteLine();
+                Assert.True(server.WaitForExit(30000));
+            }
+        }
+
+        [Fact]
+        public void TaskHostRunsATaskFileDirectlyAndFailsWithoutItsProvider()
+        {
+            using (HarvesterInstall install = new HarvesterInstall())
+            {
+                string output = install.Run("HarvesterTaskHost", "@task1.taskdesc.xml");
+                Assert.Contains("Could not retrieve Mail Scan Provider for the task", output);
+                Assert.Contains("Task finished: Failed", output);
+            }
+        }
+
+        [Fact]
+        public void ManualRetentionAsksTheDatacenterForItsPoliciesAndWaitsWhileThereAreNone()
+        {
+            const string customer = "<Customer id='1' name='Example'><ManualClassification userID='7' systemID='ann@contoso.local'>" +
+                "<Policy tag='3' version='1' folder='Inbox\\Keep' retainDays='365' createFolder='true' /></ManualClassification></Customer>";
+            using (HarvesterInstall install = new HarvesterInstall("ManualRetentionTask", "ManualRetention", customer))
+            {
+                string output = install.Run("HarvesterTaskHost", "@task1.taskdesc.xml");
+                Assert.Contains("Could not retrieve Mail Scan Provider for the task", output);
+                Assert.Contains("Task finished: Failed", output);
+            }
+            using (HarvesterInstall install = new HarvesterInstall("ManualRetentionTask", "ManualRetention", "<Customer id='1' name='Example' />"))
+            {
+                string output = install.Run("HarvesterTaskHost", "@task1.taskdesc.xml");
+                Assert.Contains("Data center reported no manual policies", output);
+                Assert.Contains("Task finished: Pending", output);
+            }
+        }
+
+        [Fact]
+        public void MessageCacheReportsCachedMessagesAndNotFoundForTheOthers()
+        {
+            using (new HarvesterInstall())
+            {
+                // In a domain of its own, as the Datacenter client it connects is kept for the process.
+                AppDomain domain = AppDomain.CreateDomain("message cache", null, AppDomain.CurrentDomain.SetupInformation);
+                try
+                {
+                    domain.DoCallBack(FindStatusOfACachedAndAnUncachedMessage);
+                    Assert.Equal("Submitted,NotFound", domain.GetData("statuses"));
+                }
+                finally
+                {
+                    AppDomain.Unload(domain);
+                }
+            }
+        }
+
+        private static void FindStatusOfACachedAndAnUncachedMessage()
+        {
+            string known = Guid.NewGuid().ToString("N");
+            using (MessageCacheRecordset cache = new MessageCacheRecordset(MessageCacheDatabaseInstancer.Instance.Database))
+            {
+                cache.SaveItems(new[] { new MessageCacheData { MessageID = known, ImportStatus = MessageImportStatus.Submitted } });
+            }
+            using (MessageFinder finder = new MessageFinder(TELLERA.Components.ComponentContext.newInstance(), "VB-1"))
+            {
+                AppDomain.CurrentDomain.SetData("statuses", string.Join(",", finder.FindStatusByUniqueIDs(new[] { known, Guid.NewGuid().ToString("N") })));
+            }
+        }
+
+        [Fact]
+        public void StatisticsAreKeptPerTaskAndUser()
+        {
+            string task = Guid.NewGuid().ToString("N");
+            StatsDAO<ImportStats> stats = StatTracker.GetStatsDAO<ImportStats>(task);
+            stats.SaveStats(new ImportStats { Name = "ann", MessagesImported = 3 });
+            stats.SaveStats(new ImportStats { Name = "bob", MessagesImported = 5 });
+            StatTracker.GetStatsDAO<ImportStats>(Guid.NewGuid().ToString("N")).SaveStats(new ImportStats { Name = "ann", MessagesImported = 7 });
+
+            Assert.Equal(3, stats.GetUserStats("ann").MessagesImported);
+            Assert.Equal(new[] { "ann", "bob" }, stats.GetTaskStats().Select(s => s.Name).OrderBy(n => n));
+            Assert.Equal(2, stats.ClearTaskStats());
+            Assert.Empty(stats.GetTaskStats());
+        }
+    }
+}
