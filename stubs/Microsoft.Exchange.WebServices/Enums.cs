@@ -33,4 +33,6 @@ namespace Microsoft.Exchange.WebServices.Data
     public enum ServiceResult { Success, Warning, Error }
     public enum IdFormat { EwsLegacyId, EwsId, EntryId, HexEntryId, StoreId, OwaId }
     public enum BodyType { HTML, Text }
+    public enum ChangeType { Create, Update, Delete, ReadFlagChange }
+    public enum SyncFolderItemsScope { NormalItems, NormalAndAssociatedItems }
 }

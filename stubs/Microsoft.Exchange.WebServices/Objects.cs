@@ -131,7 +131,9 @@ namespace Microsoft.Exchange.WebServices.Data
         {
             var folder = string.Equals((string)stored.Get(Tags.ContainerClass), "IPF.Appointment") ? new CalendarFolder(service) : new Folder(service);
             folder._stored = stored;
-            folder.LoadFrom(k => k == Tags.Key(Tags.EntryId) ? Convert.ToBase64String(stored.EntryId) : stored.Get(k), stored.Keys, propertySet);
+            folder.LoadFrom(k => k == Tags.Key(Tags.EntryId) ? Convert.ToBase64String(stored.EntryId)
+                : k == Tags.Key(Tags.ParentEntryId) ? (stored.Parent == null ? null : Convert.ToBase64String(stored.Parent.EntryId))
+                : k == Tags.Key(Tags.StoreEntryId) ? Convert.ToBase64String(MailStore.EntryIdOf(stored.Mailbox + "/")) : stored.Get(k), stored.Keys, propertySet);
             return folder;
         }
 
@@ -205,6 +207,7 @@ namespace Microsoft.Exchange.WebServices.Data
         public string Subject { get { return Get<string>(ItemSchema.Subject); } set { Set(ItemSchema.Subject, value); } }
         public string ItemClass { get { return Get<string>(ItemSchema.ItemClass); } set { Set(ItemSchema.ItemClass, value); } }
         public DateTime DateTimeReceived { get { return Get<DateTime>(ItemSchema.DateTimeReceived); } }
+        public DateTime DateTimeSent { get { return Get<DateTime>(ItemSchema.DateTimeSent); } }
         public DateTime DateTimeCreated { get { return Get<DateTime>(ItemSchema.DateTimeCreated); } }
         public DateTime LastModifiedTime { get { return Get<DateTime>(ItemSchema.LastModifiedTime); } }
         public MessageBody Body { get { return Get<string>(ItemSchema.Body); } set { Set(ItemSchema.Body, value == null ? null : value.Text); } }

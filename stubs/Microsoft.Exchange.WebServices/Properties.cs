@@ -111,6 +111,8 @@ namespace Microsoft.Exchange.WebServices.Data
     {
         public static readonly PropertyDefinition DisplayName = new PropertyDefinition("DisplayName", Tags.Key(Tags.DisplayName), typeof(string));
         public static readonly PropertyDefinition FolderClass = new PropertyDefinition("FolderClass", Tags.Key(Tags.ContainerClass), typeof(string));
+        public static readonly PropertyDefinition Id = new PropertyDefinition("Id", Tags.Key(Tags.EntryId), typeof(string));
+        public static readonly PropertyDefinition ParentFolderId = new PropertyDefinition("ParentFolderId", Tags.Key(Tags.ParentEntryId), typeof(string));
     }
 
     public static class ItemSchema
@@ -118,6 +120,7 @@ namespace Microsoft.Exchange.WebServices.Data
         public static readonly PropertyDefinition Subject = new PropertyDefinition("Subject", Tags.Key(Tags.Subject), typeof(string));
         public static readonly PropertyDefinition ItemClass = new PropertyDefinition("ItemClass", Tags.Key(Tags.MessageClass), typeof(string));
         public static readonly PropertyDefinition DateTimeReceived = new PropertyDefinition("DateTimeReceived", Tags.Key(Tags.DeliveryTime), typeof(DateTime));
+        public static readonly PropertyDefinition DateTimeSent = new PropertyDefinition("DateTimeSent", Tags.Key(Tags.ClientSubmitTime), typeof(DateTime));
         public static readonly PropertyDefinition DateTimeCreated = new PropertyDefinition("DateTimeCreated", Tags.Key(Tags.CreationTime), typeof(DateTime));
         public static readonly PropertyDefinition LastModifiedTime = new PropertyDefinition("LastModifiedTime", Tags.Key(Tags.LastModificationTime), typeof(DateTime));
         public static readonly PropertyDefinition Body = new PropertyDefinition("Body", Tags.Key(Tags.Body), typeof(string));

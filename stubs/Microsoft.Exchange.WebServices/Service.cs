@@ -30,7 +30,7 @@ namespace Microsoft.Exchange.WebServices.Data
         public AutodiscoverLocalException(string message) : base(message) { }
     }
 
-    public class ExchangeService
+    public partial class ExchangeService
     {
         public ExchangeService() : this(ExchangeVersion.Exchange2010_SP2) { }
         public ExchangeService(ExchangeVersion version) { RequestedServerVersion = version; Timeout = 100000; }
@@ -160,6 +160,7 @@ namespace Microsoft.Exchange.WebServices.Data
         public WellKnownFolderName? FolderName { get; private set; }
         public override string ToString() { return FolderName.HasValue ? FolderName.ToString() : UniqueId; }
         public static implicit operator FolderId(WellKnownFolderName folderName) { return new FolderId(folderName); }
+        public static implicit operator FolderId(string uniqueId) { return new FolderId(uniqueId); }
     }
 
     public class ItemId : ServiceId
