@@ -53,7 +53,9 @@ namespace Datacenter
 
         private static void Serve(Store store, HttpListenerContext context)
         {
-            string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
+            var raw = new MemoryStream();
+            context.Request.InputStream.CopyTo(raw);
+            string body = Encoding.UTF8.GetString(raw.ToArray());
             string service = context.Request.Url.Segments[context.Request.Url.Segments.Length - 1].Trim('/');
             if (body.Contains("Envelope"))
             {
@@ -61,6 +63,10 @@ namespace Datacenter
                 call.Site = context.Request.Url.GetLeftPart(UriPartial.Authority);
                 XElement result = Soap.Handle(store, service, call);
                 Reply(context, 200, "text/xml; charset=utf-8", call.Response(result));
+            }
+            else if (context.Request.Url.AbsolutePath.Contains("/foldersync/services/"))
+            {
+                Rest.FolderSync(store, context, raw.ToArray());
             }
             else if (context.Request.Url.AbsolutePath == "/")
             {

@@ -16,6 +16,11 @@ namespace Datacenter
             Directory.CreateDirectory(folder);
         }
 
+        public string Folder
+        {
+            get { return m_folder; }
+        }
+
         public XElement Accounts
         {
             get { return XDocument.Load(Path.Combine(m_folder, "accounts.xml")).Root; }

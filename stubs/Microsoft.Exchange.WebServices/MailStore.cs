@@ -18,7 +18,7 @@ namespace ExchangeStandIn
     public static class Tags
     {
         public const int MessageClass = 0x001A, Subject = 0x0037, DeliveryTime = 0x0E06, MessageSize = 0x0E08,
-            ParentEntryId = 0x0E09, StoreEntryId = 0x0FFB, ClientSubmitTime = 0x0039, HasAttach = 0x0E1B, EntryId = 0x0FFF, DisplayName = 0x3001,
+            ParentEntryId = 0x0E09, StoreEntryId = 0x0FFB, ClientSubmitTime = 0x0039, FolderPathName = 0x66B5, HasAttach = 0x0E1B, EntryId = 0x0FFF, DisplayName = 0x3001,
             CreationTime = 0x3007, LastModificationTime = 0x3008, ContainerClass = 0x3613, Body = 0x1000, RecordKey = 0x0FF9;
         public static string Key(int id) { return "0x" + id.ToString("X4"); }
     }

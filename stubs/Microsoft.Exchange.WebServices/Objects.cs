@@ -133,7 +133,8 @@ namespace Microsoft.Exchange.WebServices.Data
             folder._stored = stored;
             folder.LoadFrom(k => k == Tags.Key(Tags.EntryId) ? Convert.ToBase64String(stored.EntryId)
                 : k == Tags.Key(Tags.ParentEntryId) ? (stored.Parent == null ? null : Convert.ToBase64String(stored.Parent.EntryId))
-                : k == Tags.Key(Tags.StoreEntryId) ? Convert.ToBase64String(MailStore.EntryIdOf(stored.Mailbox + "/")) : stored.Get(k), stored.Keys, propertySet);
+                : k == Tags.Key(Tags.StoreEntryId) ? Convert.ToBase64String(MailStore.EntryIdOf(stored.Mailbox + "/"))
+                : k == Tags.Key(Tags.FolderPathName) ? string.Concat(stored.RelativePath.Split('/').Skip(1).Select(p => "\uFFFE" + p)) : stored.Get(k), stored.Keys, propertySet);
             return folder;
         }
 
