@@ -29,8 +29,9 @@ namespace TELLERA.FolderSync.Core
 
         /// <summary>
         /// The kept state of the user (a new one when none is kept), its retention and its sequence
-        /// id brought up to the datacenter's. When the datacenter asks for the folders in error only,
-        /// the items of those folders are synced again from the start.
+        /// id brought up to the datacenter's. A full reset drops the kept hierarchy and folder states;
+        /// when the datacenter asks for the folders in error only, the items of those folders are
+        /// synced again from the start.
         /// </summary>
         public static UserSyncState GetUserSyncState(IFolderSyncWebService fsws, TELLERAUserToSync uts, FolderSyncMetadata fsm)
         {
@@ -39,7 +40,11 @@ namespace TELLERA.FolderSync.Core
             uss.PrimarySmtpEmailAddress = user.PrimaryEmail;
             uss.OldestRetention = user.RetentionDays > 0 ? DateTime.Now.AddDays(-user.RetentionDays) : DateTime.MinValue;
             uss.SequenceId = Math.Max(uss.SequenceId, uts.SequenceIdFromDatacenter);
-            if (uts.FolderSyncDataResetMode == FolderSyncDataResetMode.ResetFolderSyncDataErrorOnly)
+            if (uts.FolderSyncDataResetMode == FolderSyncDataResetMode.ResetFolderSyncDataFully)
+            {
+                uss.ResetFolderSyncData(uss.SequenceId);
+            }
+            else if (uts.FolderSyncDataResetMode == FolderSyncDataResetMode.ResetFolderSyncDataErrorOnly)
             {
                 TELLERAFolderSyncStates inError = fsws.GetUserFolderSyncStates(user.UserId, user.PrimaryEmail, true);
                 foreach (FolderSyncStateResponse folder in inError.FolderSyncStates ?? new FolderSyncStateResponse[0])
