@@ -1,6 +1,3 @@
-using TELLERA.DataLayer;
-using TELLERA.DataLayer.Enum;
-using TELLERA.DataLayer.Models;
 using TELLERA.LyncArchive.Common;
 using TELLERA.LyncArchive.Metadata;
 using TELLERA.Utils;

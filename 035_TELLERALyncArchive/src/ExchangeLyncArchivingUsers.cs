@@ -1,4 +1,5 @@
 using TELLERA.Powershell.Lync;
+using TELLERA.Powershell;
 using log4net;
 using System;
 using System.Collections.Generic;

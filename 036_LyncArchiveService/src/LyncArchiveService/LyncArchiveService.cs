@@ -4,7 +4,6 @@ using System.ServiceProcess;
 using System.Threading;
 using log4net;
 using TELLERA.Datacenter.Services.InstantMessage;
-using TELLERA.Datacenter.Services.Objects;
 using TELLERA.Datacenter.Services.Discovery;
 using TELLERA.Datacenter.Services;
 using TELLERA.LyncArchive;
