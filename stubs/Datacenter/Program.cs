@@ -68,6 +68,9 @@ namespace Datacenter
                 context.Response.Redirect(context.Request.Url.GetLeftPart(UriPartial.Authority) + "/WFE/");
                 context.Response.Close();
             }
+            else if (Rest.InstantMessage(store, context))
+            {
+            }
             else if (store.Download(context.Request.Url.AbsolutePath) != null)
             {
                 Reply(context, 200, "application/octet-stream", File.ReadAllBytes(store.Download(context.Request.Url.AbsolutePath)));
@@ -78,7 +81,7 @@ namespace Datacenter
             }
         }
 
-        private static void Reply(HttpListenerContext context, int status, string contentType, string text)
+        internal static void Reply(HttpListenerContext context, int status, string contentType, string text)
         {
             Reply(context, status, contentType, Encoding.UTF8.GetBytes(text));
         }
