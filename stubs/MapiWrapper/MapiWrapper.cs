@@ -97,7 +97,7 @@ namespace MapiWrapper
         public static void Save(JObject all) { Directory.CreateDirectory(MailStore.Root); System.IO.File.WriteAllText(File, all.ToString()); }
     }
 
-    public interface IMapiConnection
+    public partial interface IMapiConnection
     {
         void InitializeMapi();
         void UninitializeMapi();
@@ -112,7 +112,7 @@ namespace MapiWrapper
         void EditProfileForRPCOverHttp(string profileName, string exchangeServer, string mailbox, string proxyServer, uint authenticationScheme, bool sslEnabled);
     }
 
-    public class CMapiConnectionClass : IMapiConnection
+    public partial class CMapiConnectionClass : IMapiConnection
     {
         private string _profile;
 
@@ -236,7 +236,7 @@ namespace MapiWrapper
         public Folders(IEnumerable<IFolder> folders) : base(folders) { }
     }
 
-    public interface IFolder : IPropertyContainer
+    public partial interface IFolder : IPropertyContainer
     {
         object Name { get; }
         IFolders ChildFolders { get; }
@@ -252,7 +252,7 @@ namespace MapiWrapper
         void Close();
     }
 
-    public class Folder : PropertyContainer, IFolder
+    public partial class Folder : PropertyContainer, IFolder
     {
         private readonly StoreFolder _folder;
         private readonly Mailbox _mailbox;
@@ -327,14 +327,14 @@ namespace MapiWrapper
         public void Close() { }
     }
 
-    public interface IMapiMessage : IPropertyContainer
+    public partial interface IMapiMessage : IPropertyContainer
     {
         string Subject { get; set; }
         void Save();
         void Close();
     }
 
-    public class MapiMessage : PropertyContainer, IMapiMessage
+    public partial class MapiMessage : PropertyContainer, IMapiMessage
     {
         private readonly StoreItem _item;
         private readonly StoreFolder _mailbox;

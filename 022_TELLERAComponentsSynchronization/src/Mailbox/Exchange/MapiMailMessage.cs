@@ -78,7 +78,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
 
       if (m_message != null)
       {
-        Marshal.ReleaseComObject(m_message);
+        ComScope.Create(m_message).Dispose();
         m_message = null;
       }
     }

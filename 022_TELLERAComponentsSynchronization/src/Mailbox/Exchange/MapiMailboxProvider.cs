@@ -311,7 +311,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
                     {
                         this._connROT.Logoff();
                         // Release
-                        Marshal.ReleaseComObject(this._connROT);
+                        TELLERA.Components.Interop.ComScope.Create(this._connROT).Dispose();
                         this._connROT = null;
                         logger.Debug("Completed logging off and completed calling ReleaseComObject on the ROT MapiConnection");
                     }
@@ -319,7 +319,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
                     if (this._connROH != null)
                     {
                         this._connROH.Logoff();
-                        Marshal.ReleaseComObject(this._connROH);
+                        TELLERA.Components.Interop.ComScope.Create(this._connROH).Dispose();
                         this._connROH = null;
                         logger.Debug("Completed logging off and completed calling ReleaseComObject on the ROH MapiConnection");
                     }

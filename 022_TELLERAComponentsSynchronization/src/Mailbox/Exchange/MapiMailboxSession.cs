@@ -4,7 +4,6 @@ using System.Collections.Specialized;
 using System.Collections.Generic;
 using log4net;
 using MapiWrapper;
-using TELLERA.Utils.Cs;
 using TELLERA.Components.Interop;
 using System.ComponentModel.Design;
 using TELLERA.Components.Synchronization.MailScan;
@@ -759,7 +758,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange {
             /// </summary>
             public void Dispose() {
                 if (m_folder != null) {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(m_folder);
+                    ComScope.Create(m_folder).Dispose();
                     m_folder = null;
                 }
             }
@@ -779,8 +778,8 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange {
                 
                 IResultSet results = m_folder.GetAssociatedObjects(
                     new uint[] {
-                        MapiPropTags.PR_ENTRYID, 
-                        MapiPropTags.PR_SUBJECT
+                        (uint)MapiPropTags.PR_ENTRYID, 
+                        (uint)MapiPropTags.PR_SUBJECT
                     }
                 );
                 
@@ -815,7 +814,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange {
 
                 message.SetProperty(this.m_propId, authToken);
                 // Marking the message hidden keeps the token out of the user's normal views.
-                message.SetProperty(MapiPropTags.PR_HIDDEN, true);
+                message.SetProperty(MapiPropTags.PR_ATTR_HIDDEN, true);
                 message.SetProperty(MapiPropTags.PR_MESSAGE_CLASS, "IPC.DalroNex.ExtensionInternal");
                 
                 // Nothing is persisted until Save is called; without it the token is lost when the

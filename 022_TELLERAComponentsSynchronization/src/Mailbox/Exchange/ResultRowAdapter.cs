@@ -34,6 +34,13 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
         }
 
         /// <summary>
+        /// A row whose entry id is its first column.
+        /// </summary>
+        public ResultRowAdapter(IRow row, IFolder parentFolder) : this(row, parentFolder, 0)
+        {
+        }
+
+        /// <summary>
         /// Returns the message that this row represents
         /// </summary>
         public IMapiMessage MapiMessage
