@@ -51,7 +51,7 @@ namespace TELLERA.Components.IO
 
         public void CopyTo(IStream pstm, long cb, IntPtr pcbRead, IntPtr pcbWritten)
         {
-            byte[] buffer = new byte[(int)Math.Min(cb, m_stream.Length)];
+            byte[] buffer = new byte[(int)Math.Min(cb, m_stream.Length - m_stream.Position)];
             int read = m_stream.Read(buffer, 0, buffer.Length);
             pstm.Write(buffer, read, IntPtr.Zero);
             if (pcbRead != IntPtr.Zero)
