@@ -11,6 +11,11 @@ namespace TELLERA.EWS
 	public class OutlookCalendarExtendedProps
 	{
 		/// <summary>
+		/// Values of RECURRENCE_TYPE, as AppointmentInfo.RecurrenceType writes them.
+		/// </summary>
+		public enum RecurrenceType { NonRecurring = 0, Day = 1, Week = 2, Month = 3, Year = 4 }
+
+		/// <summary>
 		/// Location of the appointment or event.
 		/// </summary>
 		public static readonly ExtendedPropertyDefinition LOCATION = new ExtendedPropertyDefinition(DefaultExtendedPropertySet.Appointment, 0x8208, MapiPropertyType.String);

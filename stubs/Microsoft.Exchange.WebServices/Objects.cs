@@ -178,6 +178,14 @@ namespace Microsoft.Exchange.WebServices.Data
         public CalendarFolder(ExchangeService service) : base(service) { }
         public static new CalendarFolder Bind(ExchangeService service, WellKnownFolderName name) { return (CalendarFolder)Folder.Bind(service, name); }
         public static new CalendarFolder Bind(ExchangeService service, FolderId id) { return (CalendarFolder)Folder.Bind(service, id); }
+
+        /// <summary>The appointments of the folder that overlap the view's span.</summary>
+        public FindItemsResults<Appointment> FindAppointments(CalendarView view)
+        {
+            var found = Service.Resolve(Id).Items().Where(i => Appointment.Time(i, Appointment.StartKey) < view.EndDate && Appointment.Time(i, Appointment.EndKey) > view.StartDate)
+                .Take(view.MaxItemsReturned).Select(i => (Appointment)Item.FromStore(Service, i, view.PropertySet)).ToList();
+            return new FindItemsResults<Appointment>(found, found.Count, null);
+        }
     }
 
     public class Item : ServiceObject
@@ -189,7 +197,7 @@ namespace Microsoft.Exchange.WebServices.Data
         internal static Item FromStore(ExchangeService service, StoreItem stored, PropertySet propertySet)
         {
             var item = string.Equals((string)stored.Get(Tags.MessageClass), "IPM.DistList", StringComparison.OrdinalIgnoreCase)
-                ? (Item)new ContactGroup(service) : new EmailMessage(service);
+                ? (Item)new ContactGroup(service) : string.Equals((string)stored.Folder.Get(Tags.ContainerClass), "IPF.Appointment") ? new Appointment(service) : new EmailMessage(service);
             item.Stored = stored;
             item.LoadFrom(stored.Value, stored.Keys, propertySet);
             return item;
@@ -273,7 +281,7 @@ namespace Microsoft.Exchange.WebServices.Data
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }
 
-    public class EmailMessage : Item
+    public partial class EmailMessage : Item
     {
         public EmailMessage(ExchangeService service) : base(service) { }
 
@@ -325,7 +333,7 @@ namespace Microsoft.Exchange.WebServices.Data
         public TItem Item { get; internal set; }
     }
 
-    public class AttachmentCollection : IEnumerable<Attachment>
+    public partial class AttachmentCollection : IEnumerable<Attachment>
     {
         private readonly List<Attachment> _attachments = new List<Attachment>();
         private readonly Item _owner;

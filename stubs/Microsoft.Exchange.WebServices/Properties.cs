@@ -131,7 +131,7 @@ namespace Microsoft.Exchange.WebServices.Data
         public static readonly PropertyDefinition DisplayName = new PropertyDefinition("DisplayName", Tags.Key(Tags.DisplayName), typeof(string));
     }
 
-    public static class EmailMessageSchema
+    public static partial class EmailMessageSchema
     {
         public static readonly PropertyDefinition ToRecipients = new PropertyDefinition("ToRecipients", "ToRecipients", typeof(EmailAddressCollection));
     }

@@ -4,6 +4,7 @@ using System.IO;
 using devBiz.Groupware;
 using Microsoft.Exchange.WebServices.Data;
 using TELLERA.Components.Utils;
+using TELLERA.Components.Synchronization.Mailbox.Exchange;
 using log4net;
 using TimeZoneInfo = TELLERA.Components.Utils.TimeZoneInfo;
 

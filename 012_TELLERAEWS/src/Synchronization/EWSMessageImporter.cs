@@ -6,6 +6,7 @@ using TELLERA.Components.IO;
 using TELLERA.Components.Mail;
 using TELLERA.Components.Synchronization.Directory;
 using TELLERA.Components.Synchronization.Mailbox;
+using TELLERA.Components.Synchronization.Mailbox.Exchange;
 using TELLERA.EWS.Common;
 using log4net;
 using Microsoft.Exchange.WebServices.Data;
@@ -284,17 +285,17 @@ namespace TELLERA.EWS.Synchronization
 
 		private static void ImportRecipients(IMailMessage msg, EmailMessage ewsMsg)
 		{
-			foreach (var recipient in msg.To)
+			foreach (Address recipient in msg.To)
 			{
 				ewsMsg.ToRecipients.Add (new EmailAddress (recipient.Name, recipient.SMTPAddress));
 			}
 
-			foreach (var recipient in msg.CC)
+			foreach (Address recipient in msg.CC)
 			{
 				ewsMsg.CcRecipients.Add (new EmailAddress (recipient.Name, recipient.SMTPAddress));
 			}
 
-			foreach (var recipient in msg.BCC)
+			foreach (Address recipient in msg.BCC)
 			{
 				ewsMsg.BccRecipients.Add (new EmailAddress (recipient.Name, recipient.SMTPAddress));
 			}
@@ -371,7 +372,7 @@ namespace TELLERA.EWS.Synchronization
 					ewsMsg.Sensitivity = Microsoft.Exchange.WebServices.Data.Sensitivity.Normal;
 					break;
 
-				case Sensitivity.CONFIDENTIAL:
+				case Sensitivity.COMPANY_CONFIDENTIAL:
 					ewsMsg.Sensitivity = Microsoft.Exchange.WebServices.Data.Sensitivity.Confidential;
 					break;
 

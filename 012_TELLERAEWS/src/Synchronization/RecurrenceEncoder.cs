@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using TELLERA.Components.Utils;
+using TELLERA.Components.Synchronization.Mailbox.Exchange;
 using log4net;
 using iCalendar = devBiz.Groupware.iCalendar;
 using FrequencyType = devBiz.Groupware.FrequencyType;

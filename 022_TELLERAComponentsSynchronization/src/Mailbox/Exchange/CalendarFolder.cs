@@ -294,10 +294,10 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
 			// SeriesEndTime and IsRecurring are read from Properties, so GetPropertiesToQuery must
 			// have mapped them first.
 			folder.AddRestriction(Properties[(int)CalendarPropIndex.SeriesEndTime],
-			                      (uint) RelOp.RES_GT,
+			                      (uint) MapiRelOp.GT,
 			                      _baseDate);
 			folder.AddRestriction(Properties[(int)CalendarPropIndex.IsRecurring],
-			                      (uint) RelOp.RES_EQ,
+			                      (uint) MapiRelOp.EQ,
 			                      true);
 		}
 
@@ -309,10 +309,10 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
 		{
 			folder.RestrictIpmClass(CALENDAR_MESSAGE_CLASS);
 			folder.AddRestriction(Properties[(int) CalendarPropIndex.End],
-			                      (uint) RelOp.RES_GT,
+			                      (uint) MapiRelOp.GT,
 			                      _baseDate);
 			folder.AddRestriction(Properties[(int) CalendarPropIndex.IsRecurring],
-			                      (uint) RelOp.RES_EQ,
+			                      (uint) MapiRelOp.EQ,
 			                      false);
 		}
 

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 
-using jallaTia.Groupware;
+using devBiz.Groupware;
 using TELLERA.Components.Converters;
 
 namespace TELLERA.Components.Synchronization.Mailbox.Exchange

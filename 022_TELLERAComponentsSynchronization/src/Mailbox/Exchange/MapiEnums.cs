@@ -2,7 +2,11 @@ using System;
 
 namespace TELLERA.Components.Synchronization.Mailbox.Exchange
 {
-    public enum AppointmentTypeEnum
+    /// <summary>
+    /// The appointment types under their MAPI numbering; the importers classify with the fuller
+    /// AppointmentTypeEnum of AppointmentInfo.cs.
+    /// </summary>
+    public enum MapiAppointmentTypeEnum
     {
         OccurrenceRequest = 0,
         OccurrenceCancellation = 1,
@@ -134,6 +138,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
     [Flags]
     internal enum MapiMessageFlags
     {
+        UNREAD = 0x0000,
         READ = 0x0001,
         UNMODIFIED = 0x0002,
         SUBMIT = 0x0004,

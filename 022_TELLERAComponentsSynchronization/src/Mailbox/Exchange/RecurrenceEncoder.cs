@@ -98,7 +98,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
                     DaysOfWeek days = DayOfWeekInfo.ConvertRfc2445ToDaysOfWeek(info.RecurrenceRule.ByDay);
                     // A weekly rule whose days are exactly Monday through Friday is encoded the
                     // same way as a daily every-weekday rule.
-                    if(days == DaysOfWeek.Weekday)
+                    if(days == DaysOfWeek.WeekDays)
                     {
                         encoder = new DailyEveryWeekdayEncoder(info, calendar);
                     }
@@ -654,7 +654,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
 
             protected override DaysOfWeek DaysOfWeek
             {
-                get { return DaysOfWeek.Weekday; }
+                get { return DaysOfWeek.WeekDays; }
             }
         }
 
