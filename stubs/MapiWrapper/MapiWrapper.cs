@@ -327,14 +327,14 @@ namespace MapiWrapper
         public void Close() { }
     }
 
-    public interface IMapiMessage : IPropertyContainer
+    public partial interface IMapiMessage : IPropertyContainer
     {
         string Subject { get; set; }
         void Save();
         void Close();
     }
 
-    public class MapiMessage : PropertyContainer, IMapiMessage
+    public partial class MapiMessage : PropertyContainer, IMapiMessage
     {
         private readonly StoreItem _item;
         private readonly StoreFolder _mailbox;

@@ -5,11 +5,14 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using ExchangeStandIn;
+using log4net;
+using MapiWrapper;
 using Microsoft.Exchange.WebServices.Data;
 using Microsoft.Win32;
 using TELLERA.Components.Synchronization;
 using TELLERA.Components.Synchronization.Directory;
 using TELLERA.Components.Synchronization.Mailbox;
+using TELLERA.Components.Synchronization.Mailbox.Exchange;
 using TELLERA.EWS;
 using TELLERA.EWS.Synchronization;
 using TELLERA.EWS.Synchronization.CalendarSync;
@@ -43,8 +46,8 @@ namespace Backend.Tests.Exchange
             "DTSTART;TZID=W. Europe Standard Time:20270119T100000\r\nDTEND;TZID=W. Europe Standard Time:20270119T110000\r\nEND:VEVENT\r\n" +
             "END:VCALENDAR\r\n";
 
-        [Fact]
-        public void MeetingRequestImportedIntoTheCalendarIsReadBackAsARecurringCalendarEntry()
+        /// <summary>Restores the meeting request into Ann's calendar through the EWS message importer.</summary>
+        private static FolderHelper ImportMeeting()
         {
             Environment.SetEnvironmentVariable("EXCHANGE_STORE", ProgramRunner.NewFolder());
             // Windows' own time zone of the meeting, where the importer looks it up.
@@ -63,7 +66,14 @@ namespace Backend.Tests.Exchange
             using (var importer = new EWSMessageImporter(calendar, new UserAccount { MailboxID = "ann", DisplayName = "Ann" }, folderHelper))
                 importer.ImportMessage(new RestoredMeeting(), true);
 
-            CalendarFolder calendarFolder = folderHelper.GetCalendarFolder();
+            return folderHelper;
+        }
+
+        [Fact]
+        public void MeetingRequestImportedIntoTheCalendarIsReadBackAsARecurringCalendarEntry()
+        {
+            var folderHelper = ImportMeeting();
+            Microsoft.Exchange.WebServices.Data.CalendarFolder calendarFolder = folderHelper.GetCalendarFolder();
             Appointment appointment = calendarFolder.FindAppointments(new CalendarView(new DateTime(2027, 1, 1), new DateTime(2027, 2, 1))).Single();
             CalendarEntry entry = AppointmentConverter.ConvertAppointment(appointment, new DateTime(2026, 12, 1), calendarFolder);
 
@@ -80,6 +90,33 @@ namespace Backend.Tests.Exchange
             // The deleted Monday and the moved one leave the series; the moved one was not stored as its own item.
             Assert.Equal(new[] { new DateTime(2027, 1, 11), new DateTime(2027, 1, 18) },
                 entry.RecurrencePattern.Exceptions.Cast<RecurrenceException>().Select(e => e.ExceptionTime.Date));
+        }
+
+        [Fact]
+        public void CalendarOverMapiReadsTheImportedSeriesAsTheCalendarSyncSendsIt()
+        {
+            // The accepted request stays in the calendar as the appointment, with the series' end (the tenth Monday).
+            Item request = ImportMeeting().GetCalendarFolder().FindItems(new ItemView(10)).Single();
+            request.ItemClass = "IPM.Appointment";
+            request.SetExtendedProperty(OutlookCalendarExtendedProps.SERIES_END_TIME, new DateTime(2027, 3, 8, 10, 0, 0, DateTimeKind.Utc));
+            request.Update(ConflictResolutionMode.AlwaysOverwrite);
+            var connection = new CMapiConnectionClass();
+            var profile = new MAPIProfileROTConfigurationData { ProfileName = "TELLERA-ROT", ExchangeServerName = "ex01", MailboxName = "ann" };
+            Assert.True(RotProfile.CreateRotProfile(profile, LogManager.GetLogger(typeof(CalendarTests)), connection));
+            connection.Logon(profile.ProfileName, 0);
+            IMailbox mailbox = connection.OpenMailbox("/o=contoso/cn=Microsoft Private MDB", "/o=contoso/ou=Exchange/cn=Recipients/cn=ann");
+
+            using (var calendar = new TELLERA.Components.Synchronization.Mailbox.Exchange.CalendarFolder(mailbox) { BaseDate = new DateTime(2026, 12, 1) })
+            {
+                CalendarEntry entry = calendar.GetAllCalendarEntries().Cast<CalendarEntry>().Single();
+                Assert.Equal("Team sync", entry.Subject);
+                Assert.Equal(new DateTime(2027, 1, 4, 9, 0, 0), entry.StartTime);
+                Assert.True(entry.IsRecurringEvent);
+                Assert.Equal(RecurrenceType.Weekly, entry.RecurrencePattern.RecurrenceType);
+                Assert.Equal(0x02, entry.RecurrencePattern.DayOfWeekMask);
+                Assert.Equal(2, entry.RecurrencePattern.Exceptions.Count);
+                Assert.Equal(1, calendar.GetCountOfCalendarEntries());
+            }
         }
 
         /// <summary>The meeting request as the recovery hands it over: its only part is the iCalendar.</summary>
