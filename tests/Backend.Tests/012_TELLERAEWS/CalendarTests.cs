@@ -95,6 +95,7 @@ namespace Backend.Tests.Exchange
         [Fact]
         public void CalendarOverMapiReadsTheImportedSeriesAsTheCalendarSyncSendsIt()
         {
+            DateTime started = DateTime.UtcNow.AddSeconds(-1);
             // The accepted request stays in the calendar as the appointment, with the series' end (the tenth Monday).
             Item request = ImportMeeting().GetCalendarFolder().FindItems(new ItemView(10)).Single();
             request.ItemClass = "IPM.Appointment";
@@ -116,6 +117,10 @@ namespace Backend.Tests.Exchange
                 Assert.Equal(0x02, entry.RecurrencePattern.DayOfWeekMask);
                 Assert.Equal(2, entry.RecurrencePattern.Exceptions.Count);
                 Assert.Equal(1, calendar.GetCountOfCalendarEntries());
+                // What a diff run sends: new since the last sync, and nothing changed after now.
+                Assert.True(entry.CreatedTime > started && entry.LastModifiedTime >= entry.CreatedTime);
+                Assert.Equal(entry.EntryID, calendar.GetModifiedCalendarEntries(started).Cast<CalendarEntry>().Single().EntryID);
+                Assert.Empty(calendar.GetModifiedCalendarEntries(DateTime.UtcNow.AddMinutes(1)));
             }
         }
 
