@@ -62,12 +62,12 @@ namespace MapiWrapper
 
         public IResultSet QueryAttachments(Array propTags)
         {
-            return new Table(All().Select(a => (IRow)new Row(propTags.Cast<object>().Select(a.GetProperty).ToArray())));
+            return new Table(All().Select(a => (IRow)new Row(propTags.Cast<object>().Select(a.GetProperty).ToArray())).Concat(OccurrenceRows(propTags)));
         }
 
         public IMessageAttachment OpenAttachment(uint attachmentNumber)
         {
-            var found = All().FirstOrDefault(a => a.Number == attachmentNumber);
+            var found = (IMessageAttachment)All().FirstOrDefault(a => a.Number == attachmentNumber) ?? OpenOccurrence(attachmentNumber);
             if (found == null) throw Mapi.Error(HR.MAPI_E_NOT_FOUND, "No attachment " + attachmentNumber);
             return found;
         }
