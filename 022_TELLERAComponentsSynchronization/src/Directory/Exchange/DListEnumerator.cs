@@ -9,7 +9,6 @@ using log4net;
 
 using TELLERA.Utils.Collections;
 using TELLERA.Components.Converters;
-using TELLERA.Utils.Exchange;
 
 namespace TELLERA.Components.Synchronization.Directory.Exchange
 {

@@ -1,9 +1,7 @@
 using System;
 using System.DirectoryServices;
-using TELLERA.LDAP.Config;
 using TELLERA.Components.ActiveDirectory;
 using TELLERA.Utils;
-using TELLERA.Utils.Net;
 using TELLERA.Components.Synchronization.Directory;
 using log4net;
 using System.Collections.Generic;
