@@ -59,6 +59,8 @@ namespace System.DirectoryServices.AccountManagement
 
     public class AuthenticablePrincipal : Principal
     {
+        /// <summary>Whether the account is enabled (userAccountControl without ACCOUNTDISABLE), null when not known.</summary>
+        public bool? Enabled { get; set; }
     }
 
     public class UserPrincipal : AuthenticablePrincipal
@@ -70,11 +72,13 @@ namespace System.DirectoryServices.AccountManagement
         {
             string filter = string.Format("(&(objectClass=user)({0}={1}))", Attributes[(int) identityType], identityValue);
             using (DirectoryEntry root = new DirectoryEntry("LDAP://" + context.Name))
-            using (DirectorySearcher searcher = new DirectorySearcher(root, filter, new[] { "sAMAccountName", "distinguishedName" }))
+            using (DirectorySearcher searcher = new DirectorySearcher(root, filter, new[] { "sAMAccountName", "distinguishedName", "userAccountControl" }))
             {
                 SearchResult found = searcher.FindOne();
+                ResultPropertyValueCollection control = found == null ? null : found.Properties["userAccountControl"];
                 return found == null ? null : new UserPrincipal
                 {
+                    Enabled = control.Count == 0 ? (bool?) null : (Convert.ToInt32(control[0]) & 2) == 0,
                     SamAccountName = (string) found.Properties["sAMAccountName"][0],
                     DistinguishedName = (string) found.Properties["distinguishedName"][0],
                 };

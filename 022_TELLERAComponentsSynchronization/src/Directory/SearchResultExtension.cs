@@ -246,7 +246,7 @@ namespace TELLERA.Components.Synchronization.Directory
             try
             {
                 ResultPropertyValueCollection components = result.Properties["msExchHideFromAddressLists"];
-                return ((components != null) && (components.Count > 0) && ((bool)components[0]));
+                return ((components != null) && (components.Count > 0) && Convert.ToBoolean(components[0]));
             }
             catch (Exception)
             {
@@ -413,7 +413,7 @@ namespace TELLERA.Components.Synchronization.Directory
                     ResultPropertyValueCollection components = result.Properties["userAccountControl"];
                     account.DisabledAccount = (components != null)
                         && (components.Count > 0)
-                        && (((int)(components[0]) & 0x00000002) != 0);
+                        && ((Convert.ToInt32(components[0]) & 0x00000002) != 0);
                 }
                 catch
                 {

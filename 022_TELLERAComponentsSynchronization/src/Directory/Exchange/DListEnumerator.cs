@@ -514,7 +514,7 @@ namespace TELLERA.Components.Synchronization.Directory.Exchange
 			try
 			{
 				// Hidden lists are still returned with DisplayList 0; an absent flag shows them.
-				dlist.DisplayList = (Boolean)result.Properties["msExchHideFromAddressLists"][0] ? 0 : 1;
+				dlist.DisplayList = Convert.ToBoolean(result.Properties["msExchHideFromAddressLists"][0]) ? 0 : 1;
 			}
 			catch (Exception)
 			{
@@ -553,6 +553,15 @@ namespace TELLERA.Components.Synchronization.Directory.Exchange
 				//this function takes care of all the members including the ones defined in ranges
 				//see http://support.microsoft.com/kb/281044 for more details
 				GetAllMembers(result.GetDirectoryEntry(), dlist);
+				// A directory without ranged reads (an LDAP server other than AD) answers no range;
+				// its search result already holds every member.
+				if (dlist.Members.Length == 0)
+				{
+					foreach (Object mem in members)
+					{
+						dlist.AddMember(new DistributionListMember(((string)mem).ToLower()));
+					}
+				}
 			}
 
 

@@ -880,7 +880,7 @@ namespace TELLERA.Components.Synchronization.Directory.Exchange
                     {
                         // A missing heuristics value or one that is not an int falls through,
                         // leaving -1.
-                        isClustered = (int)entry.Properties["heuristics"][0];
+                        isClustered = Convert.ToInt32(entry.Properties["heuristics"][0]);
                     }
                     catch (Exception exc)
                     {
@@ -973,9 +973,9 @@ namespace TELLERA.Components.Synchronization.Directory.Exchange
                         // Newer servers keep their roles in msExchCurrentServerRoles and older
                         // ones in msExchServerRole. If the value cannot be read the role stays 0.
                         if (server.isE2k7() || server.isE2k10() || server.isExchange2013())
-                            serverRole = (int)entry.Properties["msExchCurrentServerRoles"][0];
+                            serverRole = Convert.ToInt32(entry.Properties["msExchCurrentServerRoles"][0]);
                         else
-                            serverRole = (int)entry.Properties["msExchServerRole"][0];
+                            serverRole = Convert.ToInt32(entry.Properties["msExchServerRole"][0]);
                     }
                     catch (Exception exc)
                     {
