@@ -13,7 +13,8 @@
 //       <Branding brandName="..." abbrvAppName="..." fullAppName="..." installDir="..." />
 //     </Customer>
 //   </Datacenter>
-// and the branding files it serves at /branding/<customer id>/<file> (branding/<customer id>/).
+// and the branding files it serves at /branding/<customer id>/<file> (branding/<customer id>/),
+// and the recovery archives at /recovery/<customer id>/<file> (see Soap.Recovery.cs).
 using System;
 using System.IO;
 using System.Net;
@@ -68,7 +69,7 @@ namespace Datacenter
                 context.Response.Redirect(context.Request.Url.GetLeftPart(UriPartial.Authority) + "/WFE/");
                 context.Response.Close();
             }
-            else if (store.Download(context.Request.Url.AbsolutePath) != null)
+            else if (store.Download(context.Request.Url.AbsolutePath) != null && store.MayDownload(context.Request.Url.AbsolutePath, context.Request.Headers["Authorization"]))
             {
                 Reply(context, 200, "application/octet-stream", File.ReadAllBytes(store.Download(context.Request.Url.AbsolutePath)));
             }

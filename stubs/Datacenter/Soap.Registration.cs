@@ -30,6 +30,9 @@ namespace Datacenter
                     return Unregister(store, "auths", "Auth", call.Text(0));
                 case "unregisterVaultBox":
                     return Unregister(store, "vaultboxes", "VaultBox", call.Text(0));
+                case "login":
+                case "login2":
+                case "login3":
                 case "getCustomerCapabilitiesByLogin":
                     return CustomerCapabilities(store.Login(call.Text(0), call.Text(1)));
                 case "getBrandingInfo3":

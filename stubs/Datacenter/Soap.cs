@@ -26,6 +26,8 @@ namespace Datacenter
                     return Valdera(store, call);
                 case "auth":
                     return Auth(store, call);
+                case "recovery":
+                    return Recovery(store, call);
                 default:
                     throw new NotSupportedException("service " + service + " is not answered");
             }

@@ -28,12 +28,29 @@ namespace Datacenter
                 u => (string) u.Attribute("name") == user && (string) u.Attribute("password") == password));
         }
 
-        /// <summary>The file of the data folder that a download path names (/branding/customer id/file name), or null.</summary>
+        /// <summary>The file of the data folder that a download path names (/branding or /recovery/customer id/file name), or null.</summary>
         public string Download(string path)
         {
             string[] parts = path.Trim('/').Split('/');
-            string file = parts.Length == 3 && parts[0] == "branding" ? Path.Combine(m_folder, parts[0], parts[1], parts[2]) : null;
+            string file = parts.Length == 3 && (parts[0] == "branding" || parts[0] == "recovery") ? Path.Combine(m_folder, parts[0], parts[1], parts[2]) : null;
             return file != null && File.Exists(file) ? file : null;
+        }
+
+        /// <summary>Branding files are open; a recovery file only to a user of its customer (HTTP Basic: user:password).</summary>
+        public bool MayDownload(string path, string authorization)
+        {
+            string[] parts = path.Trim('/').Split('/');
+            if (parts[0] != "recovery")
+            {
+                return true;
+            }
+            if (authorization == null || !authorization.StartsWith("Basic "))
+            {
+                return false;
+            }
+            string[] credentials = System.Text.Encoding.UTF8.GetString(System.Convert.FromBase64String(authorization.Substring(6))).Split(new[] { ':' }, 2);
+            XElement customer = credentials.Length == 2 ? Login(credentials[0], credentials[1]) : null;
+            return customer != null && (string) customer.Attribute("id") == parts[1];
         }
 
         /// <summary>Reads, changes and writes back one kept collection (a file of the data folder) under a lock.</summary>
