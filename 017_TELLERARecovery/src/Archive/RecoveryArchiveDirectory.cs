@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using TELLERA.Components.Database;
-using TELLERA.Components.Interface;
 using TELLERA.Components.Synchronization.Directory;
 using TELLERA.Components.Utils;
 using log4net;

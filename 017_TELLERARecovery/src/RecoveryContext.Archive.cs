@@ -1,0 +1,38 @@
+using System;
+using TELLERA.Recovery.Archive;
+
+namespace TELLERA.Recovery
+{
+    /// <summary>
+    /// The archive the wizard opened: its directory (the index of its mailboxes).
+    /// </summary>
+    public partial class RecoveryContext
+    {
+        public RecoveryArchiveDirectory ArchiveDirectory { get; private set; }
+
+        /// <summary>
+        /// Opens an archive's index file (downloaded or local) into a new archive directory kept in
+        /// workDir; the one open before is closed. On failure the message says why.
+        /// </summary>
+        public bool OpenArchiveFile(string archiveFileName, string contentUrl, string workDir, out string message)
+        {
+            try
+            {
+                RecoveryArchiveDirectory directory = new RecoveryArchiveDirectory();
+                directory.Open(archiveFileName, workDir, null);
+                if (ArchiveDirectory != null)
+                {
+                    ArchiveDirectory.Close();
+                }
+                ArchiveDirectory = directory;
+                message = null;
+                return true;
+            }
+            catch (Exception ex)
+            {
+                message = "Unable to open recovery archive " + archiveFileName + ": " + ex.Message;
+                return false;
+            }
+        }
+    }
+}
