@@ -52,7 +52,26 @@ namespace Backend.Tests.Valdera
             {
                 Thread.Sleep(100);
             }
-            Thread.Sleep(500);
+            // ... and serves its query service once it has started it.
+            for (int i = 0; i < 300 && !Listening(Dns.GetHostName(), 8000); i++)
+            {
+                Thread.Sleep(100);
+            }
+        }
+
+        private static bool Listening(string host, int port)
+        {
+            try
+            {
+                using (new TcpClient(host, port))
+                {
+                    return true;
+                }
+            }
+            catch (SocketException)
+            {
+                return false;
+            }
         }
 
         public static int FreePort()
