@@ -5,7 +5,7 @@ using System;
 namespace TELLERA.VaultBoxMonitor.Core
 {
     /// <summary>
-    /// Reports true only while a ManualRetention task exists and its status is Activated.
+    /// Reports true only while a ManualRetention task exists and its status is Pending (not finished).
     /// </summary>
     internal class ManualRetentionTaskMonitor : SelfClockedMonitor
     {
@@ -41,7 +41,7 @@ namespace TELLERA.VaultBoxMonitor.Core
                     var status = client.TaskManager.GetTaskStatus(taskToken);
                     // A null status is treated as not active.
                     return (status != null)
-                        && (status.Completion == Harvester.HarvesterCore.TaskStatus.CompletionStatus.Activated);
+                        && (status.Completion == Harvester.HarvesterCore.TaskStatus.CompletionStatus.Pending);
                 }
             }
             catch (Exception ex)

@@ -44,9 +44,9 @@ namespace TELLERA.VaultBoxMonitor.Core
                     }
 
                     TaskStatus status = harvester.TaskManager.GetTaskStatus(taskId);
-                    // A null status or any completion state other than InProgress counts as not
+                    // A null status or any completion state other than Pending counts as not
                     // healthy.
-                    return status != null && status.Completion == TaskStatus.CompletionStatus.InProgress;
+                    return status != null && status.Completion == TaskStatus.CompletionStatus.Pending;
                 }
             }
             catch (Exception e)
