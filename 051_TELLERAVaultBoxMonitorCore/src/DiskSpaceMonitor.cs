@@ -72,6 +72,11 @@ namespace TELLERA.VaultBoxMonitor.Core
 
             // Initialize drive info object
             string driveRoot = Path.GetPathRoot(compressionDirectory);
+            // Under Mono on Unix the root is "/", which DriveInfo takes as the root file system.
+            if (driveRoot == "/")
+            {
+                return new DriveInfo(driveRoot);
+            }
             // Only drive-letter roots such as "C:\" are accepted; UNC roots are longer than three
             // characters and yield null, so the check reports false.
             if ((driveRoot != null) && (driveRoot.Length == 3))

@@ -28,6 +28,8 @@ namespace Datacenter
                     return Auth(store, call);
                 case "message":
                     return Message(store, call);
+                case "log":
+                    return Log(store, call);
                 default:
                     throw new NotSupportedException("service " + service + " is not answered");
             }
