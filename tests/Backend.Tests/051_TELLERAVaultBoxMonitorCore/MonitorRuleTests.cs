@@ -18,12 +18,21 @@ namespace Backend.Tests.VaultBoxMonitor
             string folder = ProgramRunner.NewFolder();
             ConfigManager.Instance.SaveObject(ConfigManager.STORE_DRIVER_COMPONENT,
                 new StoreDriverParameters { CompressionDirectory = folder }, typeof(StoreDriverParameters));
-            ConfigManager.Instance.SetValue(ConfigManager.TRANSFER_SERVICE_COMPONENT, "DiskMarginMB", 1);
-            Assert.True(Sample("DiskSpaceMonitor"));
+            int margin = ConfigManager.Instance.GetValue(ConfigManager.TRANSFER_SERVICE_COMPONENT, "DiskMarginMB", 0);
+            try
+            {
+                ConfigManager.Instance.SetValue(ConfigManager.TRANSFER_SERVICE_COMPONENT, "DiskMarginMB", 1);
+                Assert.True(Sample("DiskSpaceMonitor"));
 
-            long freeMB = new DriveInfo("/").AvailableFreeSpace / 1048576;
-            ConfigManager.Instance.SetValue(ConfigManager.TRANSFER_SERVICE_COMPONENT, "DiskMarginMB", (int) freeMB + 100);
-            Assert.False(Sample("DiskSpaceMonitor"));
+                long freeMB = new DriveInfo("/").AvailableFreeSpace / 1048576;
+                ConfigManager.Instance.SetValue(ConfigManager.TRANSFER_SERVICE_COMPONENT, "DiskMarginMB", (int) freeMB + 100);
+                Assert.False(Sample("DiskSpaceMonitor"));
+            }
+            finally
+            {
+                // The Harvester's mail scans check the same margin.
+                ConfigManager.Instance.SetValue(ConfigManager.TRANSFER_SERVICE_COMPONENT, "DiskMarginMB", margin);
+            }
         }
 
         [Fact]

@@ -29,16 +29,6 @@ namespace Backend.Tests.VaultBoxMonitor
             using (Process server = harvester.Start("HarvesterCommand", ""))
             {
                 server.StandardOutput.ReadLine();
-                using (HarvesterClient client = new HarvesterClient())
-                {
-                    // An active stubbing task that has not finished; no user classification task.
-                    Assert.True(client.Initialize());
-                    string id = Guid.NewGuid().ToString("N");
-                    Assert.True(client.TaskManager.SaveTask(new TaskDesc(id, TaskCategory.Stubbing, "Stubbing", new Schedule(),
-                        "TELLERA.Harvester.HarvesterCore.ImportTask, TELLERA.Harvester.HarvesterCore",
-                        "TELLERA.Harvester.HarvesterCore.ImportTaskParameters, TELLERA.Harvester.HarvesterCore") { Parameters = new ImportTaskParameters() }));
-                    Assert.True(client.TaskManager.Activate(id));
-                }
                 ConfigManager.Instance.SaveObject(ConfigManager.STORE_DRIVER_COMPONENT,
                     new StoreDriverParameters { CompressionDirectory = ProgramRunner.NewFolder() }, typeof(StoreDriverParameters));
                 ConfigManager.Instance.SetValue(ConfigManager.TRANSFER_SERVICE_COMPONENT, "DiskMarginMB", 1);
@@ -52,6 +42,7 @@ namespace Backend.Tests.VaultBoxMonitor
                 AppDomain domain = AppDomain.CreateDomain("m1vbmon", null, AppDomain.CurrentDomain.SetupInformation);
                 try
                 {
+                    domain.DoCallBack(ActivateStubbingTask);
                     domain.DoCallBack(() => Call(s_service = new VaultBoxMonitorService(), "OnStart", new object[] { new string[0] }));
                     string log = Path.Combine(datacenter.DataFolder, "log.xml");
                     // The first sample comes a minute after the start, as do the Harvester tasks' checks.
@@ -80,6 +71,23 @@ namespace Backend.Tests.VaultBoxMonitor
                     server.StandardInput.WriteLine();
                     server.WaitForExit(30000);
                 }
+            }
+        }
+
+        /// <summary>
+        /// An active stubbing task that has not finished; no user classification task. (Done apart
+        /// from the tests' domain, whose registry would keep this Harvester's address.)
+        /// </summary>
+        private static void ActivateStubbingTask()
+        {
+            using (HarvesterClient client = new HarvesterClient())
+            {
+                Assert.True(client.Initialize());
+                string id = Guid.NewGuid().ToString("N");
+                Assert.True(client.TaskManager.SaveTask(new TaskDesc(id, TaskCategory.Stubbing, "Stubbing", new Schedule(),
+                    "TELLERA.Harvester.HarvesterCore.ImportTask, TELLERA.Harvester.HarvesterCore",
+                    "TELLERA.Harvester.HarvesterCore.ImportTaskParameters, TELLERA.Harvester.HarvesterCore") { Parameters = new ImportTaskParameters() }));
+                Assert.True(client.TaskManager.Activate(id));
             }
         }
 
