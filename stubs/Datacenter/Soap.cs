@@ -30,6 +30,8 @@ namespace Datacenter
                     return Message(store, call);
                 case "recovery":
                     return Recovery(store, call);
+                case "log":
+                    return Log(store, call);
                 default:
                     throw new NotSupportedException("service " + service + " is not answered");
             }
