@@ -196,6 +196,7 @@ namespace MAPICDORpcHttpConfig.CmdLine
 
         private void Run()
         {
+            InitializeLog4Net.Verbose = LogVerbose;
             try
             {
                 var config = new RpcHttpConfigurationHelper();
