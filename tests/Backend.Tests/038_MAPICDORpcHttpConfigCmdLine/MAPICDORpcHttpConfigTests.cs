@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using Microsoft.Win32;
-using TELLERA.Components.Logging;
 using Xunit;
 
 namespace Backend.Tests.MAPICDORpcHttpConfig
@@ -34,6 +33,19 @@ namespace Backend.Tests.MAPICDORpcHttpConfig
             using (RegistryKey key = Registry.CurrentUser.OpenSubKey(Subsystem))
             {
                 return key == null ? null : (string)key.GetValue(ProxyMap);
+            }
+        }
+
+        /// <summary>Runs the program and returns what it added to its log (bin/logs/MAPICDORpcHttpConfig.log).</summary>
+        private static string Logged(out string output, params string[] args)
+        {
+            string log = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "logs", "MAPICDORpcHttpConfig.log");
+            long start = File.Exists(log) ? new FileInfo(log).Length : 0;
+            output = ProgramRunner.RunMain("MAPICDORpcHttpConfig", args);
+            using (var stream = new FileStream(log, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            {
+                stream.Seek(start, SeekOrigin.Begin);
+                return new StreamReader(stream).ReadToEnd();
             }
         }
 
@@ -72,13 +84,14 @@ namespace Backend.Tests.MAPICDORpcHttpConfig
             using (var autodiscover = new AutodiscoverListener(Exch + Exhttp))
             {
                 string address = "admin@localhost:" + autodiscover.Port;
-                string output = ProgramRunner.RunMain("MAPICDORpcHttpConfig", "-p", address);
+                string output;
+                string log = Logged(out output, "-p", address);
                 Assert.Equal(address, autodiscover.Requested);
                 Assert.Contains("The domain is: localhost:" + autodiscover.Port, output);
                 Assert.Contains("\tExchange Server Name: mbx1.lab.example", output);
                 Assert.Contains("\tMailbox Name        : " + address, output);
                 Assert.Null(ProxyMapValue());
-                Assert.False(InitializeLog4Net.Verbose);
+                Assert.DoesNotContain(" DEBUG ", log);
             }
         }
 
@@ -87,10 +100,11 @@ namespace Backend.Tests.MAPICDORpcHttpConfig
         {
             using (var autodiscover = new AutodiscoverListener(Exch + Exhttp))
             {
-                string output = ProgramRunner.RunMain("MAPICDORpcHttpConfig", "-v", "-d", "x.com, *.y.com", "-p", "admin@localhost:" + autodiscover.Port, "-w");
+                string output;
+                string log = Logged(out output, "-v", "-d", "x.com, *.y.com", "-p", "admin@localhost:" + autodiscover.Port, "-w");
                 Assert.Contains("Completed writing MAPI CDO - RPC over HTTP configuring to the registry", output);
                 Assert.Equal("x.com,*.y.com,localhost:" + autodiscover.Port + "=https://mail.lab.example,NTLM,Kerberos,True", ProxyMapValue());
-                Assert.True(InitializeLog4Net.Verbose);
+                Assert.Contains("DEBUG TELLERA.EWS.AutodiscoverPOX - \tType: EXHTTP", log);
             }
         }
 
