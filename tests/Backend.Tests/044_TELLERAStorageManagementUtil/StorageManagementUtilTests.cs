@@ -1,0 +1,103 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Windows.Forms;
+using Backend.Tests.Exchange;
+using log4net;
+using MapiWrapper;
+using Microsoft.Exchange.WebServices.Data;
+using TELLERA.Components.Config;
+using TELLERA.Components.Registration;
+using TELLERA.Components.Synchronization;
+using TELLERA.Components.Synchronization.Directory;
+using TELLERA.Components.Synchronization.Directory.Exchange;
+using TELLERA.Components.Synchronization.Mailbox.Exchange;
+using TELLERA.Datacenter;
+using TELLERA.EWS;
+using TELLERA.StorageManagementUtil;
+using TELLERA.StorageManagementUtil.UI;
+using Xunit;
+
+namespace Backend.Tests.StorageManagementUtil
+{
+    /// <summary>The storage management wizard as its start makes it, over the Exchange directory (slapd) and mailbox (MAPI) providers.</summary>
+    public class StorageManagementUtilTests
+    {
+        private static T Find<T>(Control form, string name) where T : Control
+        {
+            return (T)form.Controls.Find(name, true).Single();
+        }
+
+        private static void Click(Form form, string text)
+        {
+            form.Controls.OfType<Button>().Single(b => b.Text == text).PerformClick();
+        }
+
+        [Fact]
+        public void ChosenReportsRunOverTheChosenMailboxAndTheResultsAreSaved()
+        {
+            XDisplay.Ensure();
+            using (var ad = new ActiveDirectoryStandIn("dc=contoso,dc=local", E2KDirectoryProviderTests.Directory))
+            {
+                // The Sync Manager has configured the Exchange providers; ann's mailbox holds two messages.
+                TELLERA.Utils.Registry.TELLERARootRegistryParameters.SaveWebservicesUrl("http://127.0.0.1:1/tellera");
+                new LocalRegistration { Key = "1.KEY", OrgName = "Contoso" }.Save();
+                Environment.SetEnvironmentVariable("EXCHANGE_STORE", ProgramRunner.NewFolder());
+                ConfigManager.Instance.SetValue("PROVIDERS_COMPONENT", "ProviderDirectory", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Providers"));
+                var manager = new ProviderManager();
+                var directory = (E2KDirectoryProviderConfig)manager.CreateProviderConfig("E2K.Directory");
+                directory.Server = "127.0.0.1";
+                directory.Port = ad.Port;
+                directory.TreeString = "contoso.local";
+                Assert.True(manager.SaveProviderConfig("E2K.Directory", directory));
+                var mailbox = (MapiProviderConfig)manager.CreateProviderConfig("E2K.Mailbox");
+                mailbox.Profile = "TELLERA-ROT";
+                Assert.True(manager.SaveProviderConfig("E2K.Mailbox", mailbox));
+                ExchangeEnvironmentData.SaveExchangeEnvironmentData(new ExchangeEnvironmentData { PreExchange2013Found = true });
+                var profile = new MAPIProfileROTConfigurationData { ProfileName = mailbox.Profile, ExchangeServerName = "ex1", MailboxName = "svc" };
+                Assert.True(RotProfile.CreateRotProfile(profile, LogManager.GetLogger(GetType()), new CMapiConnectionClass()));
+                ExchangeStandIn.MailStore.OpenMailbox("ann@contoso.local");
+                var ews = new EwsMailboxConnection().CreateExchangeServiceToImpersonateUser("ann@contoso.local", null);
+                foreach (string subject in new[] { "Lunch", "Report" })
+                {
+                    new EmailMessage(ews) { Subject = subject, MimeContent = new MimeContent("UTF-8", Encoding.UTF8.GetBytes("Subject: " + subject + "\r\n\r\nHi\r\n")) }.Save(WellKnownFolderName.Inbox);
+                }
+
+                using (StorageManagementUtilWizard wizard = StorageManagementUtilApp.CreateWizard())
+                {
+                    wizard.Show();
+                    Assert.Equal("Ann Lee", Find<DataGridView>(wizard, "_userGrid").Rows.Cast<DataGridViewRow>().Single().Cells[2].Value);
+                    Find<CheckBox>(wizard, "_selectAllUsersCB").Checked = true;
+                    Click(wizard, "Next >");
+                    Find<CheckBox>(wizard, "_allMailCB").Checked = true;
+                    Find<CheckBox>(wizard, "_stubbedMailCB").Checked = true;
+                    Click(wizard, "Next >");
+                    var results = (ResultsPage)wizard.GetPage("results");
+                    for (DateTime end = DateTime.Now.AddSeconds(60); results.Results == null && DateTime.Now < end; )
+                    {
+                        Application.DoEvents();
+                    }
+                    Click(wizard, "Next >");
+                    string text = Find<TextBox>(wizard, "_resultsTextBox").Text;
+                    Assert.Contains("Ann Lee", text);
+                    Assert.Contains("Total message count: 2", text);
+                    Assert.Contains("Total stored message count: 0", text);
+
+                    // Save Results: the dialog's OK writes the file; then the wizard closes without asking again.
+                    string saved = Path.Combine(ProgramRunner.NewFolder(), "results.txt");
+                    Find<Control>(wizard, "_saveButton");
+                    var dialog = (SaveFileDialog)typeof(ResultsPage).GetField("_saveFileDialog", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(results);
+                    dialog.FileName = saved;
+                    typeof(ResultsPage).GetMethod("SaveFileDialogFileOk", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(results, new object[] { dialog, new System.ComponentModel.CancelEventArgs() });
+                    Assert.Equal(text, File.ReadAllText(saved));
+                    Click(wizard, "Finish");
+                    Assert.False(wizard.Visible);
+                }
+            }
+            typeof(ServicesManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            typeof(ServicesConfiguration).GetField("webservicesUrl", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ServicesConfiguration.Default, null);
+        }
+    }
+}
