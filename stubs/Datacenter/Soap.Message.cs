@@ -5,6 +5,10 @@
 //   <ManualClassification userID="7" systemID="ann@contoso.local">
 //     <Policy tag="3" version="1" folder="Inbox\Keep" retainDays="365" createFolder="true" />
 //   </ManualClassification>
+// and its storage (stubbing) policies with their users, policy 0 holding the users in none:
+//   <StubbingPolicy policyID="2" policyName="Older than 30 days" ageThreshold="30" inlineSizeThreshold="1024" attachmentSizeThreshold="1024">
+//     <User userID="7" systemID="ann@contoso.local" />
+//   </StubbingPolicy>
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,6 +24,8 @@ namespace Datacenter
             {
                 case "retrieveManualClassificationUsers":
                     return ManualClassificationUsers(CustomerOfVaultBox(store, call.Text(0)));
+                case "retrieveStubbingUsers":
+                    return StubbingUsers(CustomerOfVaultBox(store, call.Text(0)), Items(call, 1).Select(i => i.Value).ToList());
                 default:
                     throw new NotSupportedException("operation message/" + call.Operation + " is not answered");
             }
@@ -42,6 +48,25 @@ namespace Datacenter
                 MessageArray("policies", "ManualClassificationPolicyResponse", user.Elements("Policy").Select(policy => new XElement("item",
                     new[] { "tag", "version", "folder", "retainDays", "createFolder" }.Where(n => policy.Attribute(n) != null)
                         .Select(n => new XElement(n, (string) policy.Attribute(n))))).ToList()))).ToList());
+        }
+
+        /// <summary>The storage policies that hold any of these users, each with only those users.</summary>
+        private static XElement StubbingUsers(XElement customer, ICollection<string> systemIds)
+        {
+            var policies = customer == null ? new List<XElement>() : customer.Elements("StubbingPolicy").ToList();
+            return MessageArray("result", "StubbingPolicyUserInfoResponse", policies.Select(policy => new { policy, users = policy.Elements("User")
+                .Where(u => systemIds.Contains((string) u.Attribute("systemID"))).ToList() }).Where(p => p.users.Count > 0).Select(p => new XElement("item",
+                new[] { "policyID", "policyName", "ageThreshold", "inlineSizeThreshold", "attachmentSizeThreshold" }.Where(n => p.policy.Attribute(n) != null)
+                    .Select(n => new XElement(n, (string) p.policy.Attribute(n))),
+                PrimitiveArray("userIDs", "int", p.users.Select(u => (string) u.Attribute("userID"))),
+                PrimitiveArray("systemIDs", "string", p.users.Select(u => (string) u.Attribute("systemID"))))).ToList());
+        }
+
+        private static XElement PrimitiveArray(string name, string type, IEnumerable<string> values)
+        {
+            var items = values.Select(v => new XElement("item", v)).ToList();
+            return new XElement(name, new XAttribute(XNamespace.Xmlns + "xsd", "http://www.w3.org/2001/XMLSchema"),
+                new XAttribute(XNamespace.Get("http://schemas.xmlsoap.org/soap/encoding/") + "arrayType", "xsd:" + type + "[" + items.Count + "]"), items);
         }
 
         private static XElement MessageArray(string name, string itemType, ICollection<XElement> items)

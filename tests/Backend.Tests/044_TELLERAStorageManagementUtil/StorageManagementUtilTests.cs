@@ -10,6 +10,7 @@ using MapiWrapper;
 using Microsoft.Exchange.WebServices.Data;
 using TELLERA.Components.Config;
 using TELLERA.Components.Registration;
+using TELLERA.Components.Replication;
 using TELLERA.Components.Synchronization;
 using TELLERA.Components.Synchronization.Directory;
 using TELLERA.Components.Synchronization.Directory.Exchange;
@@ -38,11 +39,17 @@ namespace Backend.Tests.StorageManagementUtil
         [Fact]
         public void ChosenReportsRunOverTheChosenMailboxAndTheResultsAreSaved()
         {
+            ResetDatacenterClients();
             XDisplay.Ensure();
+            const string Ann = "cn=ann,cn=recipients,ou=first administrative group,o=contoso";
             using (var ad = new ActiveDirectoryStandIn("dc=contoso,dc=local", E2KDirectoryProviderTests.Directory))
+            using (var datacenter = new DatacenterStandIn("<Datacenter><Customer id='1' name='Contoso'>" +
+                "<ManualClassification userID='7' systemID='" + Ann + "'><Policy tag='3' version='1' folder='\\Inbox' /></ManualClassification>" +
+                "<StubbingPolicy policyID='2' policyName='Everything' ageThreshold='0'><User userID='7' systemID='" + Ann + "' /></StubbingPolicy></Customer></Datacenter>"))
             {
-                // The Sync Manager has configured the Exchange providers; ann's mailbox holds two messages.
-                TELLERA.Utils.Registry.TELLERARootRegistryParameters.SaveWebservicesUrl("http://127.0.0.1:1/tellera");
+                // The Sync Manager has configured the Exchange providers, the vault box is registered; ann's mailbox holds two messages.
+                File.WriteAllText(Path.Combine(datacenter.DataFolder, "vaultboxes.xml"), "<vaultboxes><VaultBox customer='1' key='VB-1' /></vaultboxes>");
+                VaultBoxParameters.SaveVaultBoxConfigurationData(new VaultBoxParameters { VBRegistration = "VB-1" });
                 new LocalRegistration { Key = "1.KEY", OrgName = "Contoso" }.Save();
                 Environment.SetEnvironmentVariable("EXCHANGE_STORE", ProgramRunner.NewFolder());
                 ConfigManager.Instance.SetValue("PROVIDERS_COMPONENT", "ProviderDirectory", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Providers"));
@@ -73,6 +80,9 @@ namespace Backend.Tests.StorageManagementUtil
                     Click(wizard, "Next >");
                     Find<CheckBox>(wizard, "_allMailCB").Checked = true;
                     Find<CheckBox>(wizard, "_stubbedMailCB").Checked = true;
+                    Find<CheckBox>(wizard, "_unstubbedMailCB").Checked = true;
+                    Find<CheckBox>(wizard, "_classifiedMailCB").Checked = true;
+                    Find<CheckBox>(wizard, "_dateRangeCB").Checked = true;
                     Click(wizard, "Next >");
                     var results = (ResultsPage)wizard.GetPage("results");
                     for (DateTime end = DateTime.Now.AddSeconds(60); results.Results == null && DateTime.Now < end; )
@@ -84,6 +94,9 @@ namespace Backend.Tests.StorageManagementUtil
                     Assert.Contains("Ann Lee", text);
                     Assert.Contains("Total message count: 2", text);
                     Assert.Contains("Total stored message count: 0", text);
+                    Assert.Contains("Storage Policy: Everything" + Environment.NewLine + "Total not stored message count: 2", text);
+                    Assert.Contains("Total messages not tagged: 2", text);
+                    Assert.Contains("Total outside date range message count: 0", text);
 
                     // Save Results: the dialog's OK writes the file; then the wizard closes without asking again.
                     string saved = Path.Combine(ProgramRunner.NewFolder(), "results.txt");
@@ -96,6 +109,12 @@ namespace Backend.Tests.StorageManagementUtil
                     Assert.False(wizard.Visible);
                 }
             }
+            ResetDatacenterClients();
+        }
+
+        /// <summary>The shared Datacenter clients are made again from the registry.</summary>
+        private static void ResetDatacenterClients()
+        {
             typeof(ServicesManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             typeof(ServicesConfiguration).GetField("webservicesUrl", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ServicesConfiguration.Default, null);
         }
