@@ -9,6 +9,8 @@ namespace TELLERA.SyncManager.Core
 	using TELLERA.Components.Synchronization.Directory;
 	using TELLERA.Components.Synchronization.Mailbox;
 	using TELLERA.Datacenter.Legacy.DirectoryService;
+	using UserAccount = TELLERA.Components.Synchronization.Directory.UserAccount;
+	using CalendarEntry = TELLERA.Components.Synchronization.Mailbox.CalendarEntry;
 
 	/// <summary>
 	/// Syncs one mailbox calendar per user, sending either all entries in the look-back window or

@@ -12,6 +12,8 @@ using TELLERA.Components.Synchronization.Directory;
 using TELLERA.Components.Synchronization.Mailbox;
 
 using TELLERA.Datacenter.Legacy.DirectoryService;
+using UserAccount = TELLERA.Components.Synchronization.Directory.UserAccount;
+using ContactAccount = TELLERA.Components.Synchronization.Mailbox.ContactAccount;
 using TELLERA.Utils.Mail;
 using System.Text;
 
@@ -255,7 +257,6 @@ namespace TELLERA.SyncManager.Core
                         FlushDataInQueue();
                     }
 
-                    var result =
                         m_syncComponent.FinishContactData(m_serial, Desc.Name, runType, m_contactFileManager,
                             m_params.RetryCount, m_params.SendTimeout);
                     m_syncComponent.FinishDataSend(m_serial, Desc.Name, (int) LegacySyncType.Contacts,

@@ -9,6 +9,8 @@ using TELLERA.Components.Synchronization;
 using TELLERA.Components.Synchronization.Directory;
 using TELLERA.Components.Utils;
 using TELLERA.Datacenter.Legacy.DirectoryService;
+using UserAccount = TELLERA.Components.Synchronization.Directory.UserAccount;
+using TopologyData = TELLERA.Components.Synchronization.Directory.TopologyData;
 using TELLERA.Utils;
 using TELLERA.Utils.Collections;
 using TELLERA.Utils.Registry;

@@ -4,7 +4,6 @@ namespace TELLERA.SyncManager.Core
     using TELLERA.Components.Synchronization.Directory;
     using TELLERA.Components.Synchronization;
     using System.Collections;
-    using TELLERA.Components.Exchange;
 
     /// <summary>
     /// A per-user bundle of mailbox items waiting to be queued and sent.

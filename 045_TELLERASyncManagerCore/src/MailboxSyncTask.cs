@@ -7,12 +7,12 @@ using TELLERA.Components.Synchronization;
 using TELLERA.Components.Synchronization.Directory;
 using TELLERA.Components.Synchronization.Mailbox;
 using TELLERA.SyncManager.Mailbox;
-using TELLERA.Components.Exceptions;
 using TELLERA.Components.Database;
 using TELLERA.Components.Config;
 using TELLERA.Utils.Registry;
 using TELLERA.Components.Utils;
 using TELLERA.Datacenter.Legacy.DirectoryService;
+using UserAccount = TELLERA.Components.Synchronization.Directory.UserAccount;
 
 namespace TELLERA.SyncManager.Core
 {

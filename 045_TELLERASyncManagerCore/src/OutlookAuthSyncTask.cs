@@ -1,7 +1,6 @@
 using System;
 
 using TELLERA.Components.Synchronization;
-using TELLERA.Components.Telemetry;
 
 namespace TELLERA.SyncManager.Core
 {

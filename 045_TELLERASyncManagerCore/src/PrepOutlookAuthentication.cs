@@ -767,7 +767,7 @@ namespace TELLERA.SyncManager.Core
 
         private void GetAllUsers(UserAuthSet userAuthSet)
         {
-            using (IUserEnumerable enumerable = m_directoryProvider.GetUserAccountEnumerable())
+            using (IUserEnumerable enumerable = m_directoryProvider.GetUserAccountEnumerable(new string[0]))
             {
                 foreach (UserAccount account in enumerable.Adapt())
                 {
@@ -938,7 +938,7 @@ namespace TELLERA.SyncManager.Core
             // network addresses, not display names.
             TopologyData topologyData = m_directoryProvider.GetTopology();
 
-            foreach (Server server in topologyData.Servers)
+            foreach (TELLERA.Components.Synchronization.Directory.Server server in topologyData.Servers)
             {
                 if (server.networkAddress != null)
                 {
@@ -985,11 +985,11 @@ namespace TELLERA.SyncManager.Core
         /// <summary>
         /// A server for which the provider returns no enumerable is left out without logging.
         /// </summary>
-        private void AddServerToEnumerable(Server server)
+        private void AddServerToEnumerable(TELLERA.Components.Synchronization.Directory.Server server)
         {
             IUserEnumerable userEnumerable = null;
 
-            userEnumerable = m_directoryProvider.GetUserAccountsByServer(server);
+            userEnumerable = m_directoryProvider.GetUserAccountsByServer(server, new string[0]);
             if (userEnumerable != null)
             {
                 m_serverEnumerableCollection.Add(userEnumerable);

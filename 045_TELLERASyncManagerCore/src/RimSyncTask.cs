@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using TELLERA.Components.Synchronization;
 using TELLERA.Components.Synchronization.MobileDevice;
 using TELLERA.Datacenter.Legacy.DirectoryService;
+using ChunkResults = TELLERA.Components.Synchronization.ChunkResults;
 using TELLERA.Utils.Collections;
 
 namespace TELLERA.SyncManager.Core

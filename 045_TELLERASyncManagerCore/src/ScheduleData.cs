@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using TELLERA.Components;
+using TaskPeriod = TELLERA.Components.Synchronization.Period;
 
 namespace TELLERA.SyncManager.Core  {
 

@@ -3,7 +3,6 @@ using System.IO;
 using System.Threading;
 using System.Diagnostics;
 using System.Reflection;
-using TELLERA.Datacenter.Services.SyncManagerService;
 using TELLERA.Datacenter.Services.Registration;
 using TELLERA.Utils.Registry;
 using TELLERA.Components.Config;

@@ -3,7 +3,6 @@ using System;
 using log4net;
 
 using TELLERA.Components.Synchronization;
-using TELLERA.Components.Exceptions;
 
 namespace TELLERA.SyncManager.Core
 {

@@ -6,15 +6,8 @@ using System.Security.Principal;
 
 using log4net;
 
-using Filter = TELLERA.Components.Synchronization.Filter;
 using Period = TELLERA.Components.Synchronization.Period;
-using ProviderTableEntry = TELLERA.Components.Synchronization.ProviderTableEntry;
 using ProviderDesc = TELLERA.Components.Synchronization.ProviderDesc;
-using ExecutorProcessDesc = TELLERA.Components.Synchronization.ExecutorProcessDesc;
-using ProviderDescList = TELLERA.Components.Synchronization.ProviderDescList;
-using AgentDescList = TELLERA.Components.Synchronization.AgentDescList;
-using ISynchronizationComponent = TELLERA.Components.Synchronization.ISynchronizationComponent;
-using SyncGroupMemberParameterTransformer = TELLERA.Components.Synchronization.SyncGroupMemberParameterTransformer;
 using IProviderManager = TELLERA.Components.Synchronization.IProviderManager;
 using RunType = TELLERA.Components.Synchronization.RunType;
 

@@ -8,7 +8,6 @@ using log4net;
 using TELLERA.Components.Config;
 using TELLERA.Components.Logging;
 using TELLERA.Components.Synchronization;
-using TELLERA.Components.Update;
 
 using TELLERA.SyncManager.Core;
 using TELLERA.Components;
