@@ -18,8 +18,14 @@ namespace Datacenter
             {
                 return ServerInfo(CustomerOfKey(store, call.Text(0)), call.Text(1));
             }
+            if (service == "registration" && call.Operation == "loginUsingRegistration")
+            {
+                return LoginUsingRegistration(store, call);
+            }
             switch (service)
             {
+                case "directory":
+                    return Directory(store, call);
                 case "registration":
                     return Registration(store, call);
                 case "valdera":
