@@ -41,7 +41,7 @@ namespace Datacenter
                 HttpListenerContext context = listener.GetContext();
                 try
                 {
-                    Serve(store, context);
+                    Serve(store, context, args[1]);
                 }
                 catch (Exception e)
                 {
@@ -51,9 +51,11 @@ namespace Datacenter
             }
         }
 
-        private static void Serve(Store store, HttpListenerContext context)
+        private static void Serve(Store store, HttpListenerContext context, string folder)
         {
-            string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
+            MemoryStream raw = new MemoryStream();
+            context.Request.InputStream.CopyTo(raw);
+            string body = Encoding.UTF8.GetString(raw.ToArray());
             string service = context.Request.Url.Segments[context.Request.Url.Segments.Length - 1].Trim('/');
             if (body.Contains("Envelope"))
             {
@@ -61,6 +63,11 @@ namespace Datacenter
                 call.Site = context.Request.Url.GetLeftPart(UriPartial.Authority);
                 XElement result = Soap.Handle(store, service, call);
                 Reply(context, 200, "text/xml; charset=utf-8", call.Response(result));
+            }
+            else if (context.Request.Url.AbsolutePath.StartsWith("/xfile/"))
+            {
+                Upload.Save(store, folder, context.Request.Url.AbsolutePath, context.Request.ContentType, raw.ToArray());
+                Reply(context, 200, "text/plain", "");
             }
             else if (context.Request.Url.AbsolutePath == "/")
             {

@@ -52,6 +52,28 @@ namespace Datacenter
                         return true;
                     });
                     return Result("Schedule of " + call.Text(0) + " logged");
+                case "canSyncDirectoryData":
+                case "canSyncContactData":
+                    Customer(store, call.Text(0));
+                    return Result("true");
+                case "getSyncronizationAttributes":
+                    Customer(store, call.Text(0));
+                    return Result(new XAttribute(XNamespace.Xmlns + "dir", DirectoryTypes), new XAttribute(XNamespace.Xmlns + "soapenc", SoapEncoding),
+                        new XAttribute(XsiType, "soapenc:Array"), new XAttribute(SoapEncoding + "arrayType", "dir:AttributeData[0]"));
+                case "sendAvailableAttributes":
+                    Customer(store, call.Text(0));
+                    return null;
+                case "finishedDistributionListData2":
+                    Customer(store, call.Text(0));
+                    return Result("No distribution lists sent");
+                case "getSyncStatus":
+                    // A sync is processed once it has ended: status 2 (done) with what was uploaded for it, else 1 (in progress).
+                    Customer(store, call.Text(0));
+                    XElement ended = store.Update("syncs", syncs => syncs.Elements("Sync").LastOrDefault(s => (string) s.Attribute("key") == call.Text(0)
+                        && (string) s.Attribute("serial") == call.Text(1) && (string) s.Attribute("state") == "ended"));
+                    return Result(new XElement("status", ended == null ? 1 : 2), new XElement("errMsg", ended == null ? "" :
+                        "Processed " + string.Join(", ", store.Update("uploads", u => u.Elements("Upload").Where(f => (string) f.Attribute("key") == call.Text(0)
+                            && (string) f.Attribute("serial") == call.Text(1)).Select(f => (string) f.Attribute("type") + " " + (string) f.Attribute("file")).ToList()))));
                 case "sendRimData":
                     return SendRimData(store, call.Text(0), Referenced(call.Parameters[1]));
                 case "finishedRimChunks":
@@ -100,6 +122,8 @@ namespace Datacenter
             });
             return ChunkResult(additions, changes, 0, mappings.Length);
         }
+
+        private static readonly XNamespace DirectoryTypes = "http://vendor.example/types/DirectoryService";
 
         private static XElement ChunkResult(int additions, int changes, int deletions, int total)
         {
