@@ -27,7 +27,7 @@ namespace TELLERA.SyncManager.Core
 
         protected const string PARMS_KEY_NAME = "Parameters";
 
-        protected const string TASK_PROCESS_NAME = "SyncTaskExecHost";
+        protected const string TASK_PROCESS_NAME = "SyncTaskExecHost.exe";
 
         #endregion
 
