@@ -12,7 +12,7 @@ namespace Backend.Tests.SyncManager
 {
     /// <summary>
     /// The Syncmgrsvc service under mono-service: it serves its task manager over .NET Remoting (found through
-    /// the registry by SyncManagerClient, as the console finds it), and checks the version with the
+    /// the registry by SyncManagerClient, as the console finds it, with its task-status and provider managers), and checks the version with the
     /// Datacenter before it runs a task on demand.
     /// </summary>
     public class SyncManagerServiceTests
@@ -56,6 +56,8 @@ namespace Backend.Tests.SyncManager
                     }
                     Assert.Equal(TaskState.Failed, status.State);
                     Assert.Equal("This version of SyncManager is no longer supported by TELLERA", status.Text);
+                    Assert.Equal(TaskState.Failed, client.TaskStatusManager.GetTaskStatusState("rim"));
+                    Assert.Equal("BlackBerry Enterprise Server", client.ProviderManager.GetProviderDesc("BES.Rim").Name);
                     client.Dispose();
                 }
                 finally
