@@ -3,7 +3,6 @@ using System.IO;
 using System.Threading;
 using System.Diagnostics;
 using System.Reflection;
-using TELLERA.Datacenter.Services.SyncManagerService;
 using TELLERA.Datacenter.Services.Registration;
 using TELLERA.Utils.Registry;
 using TELLERA.Components.Config;
@@ -28,7 +27,7 @@ namespace TELLERA.SyncManager.Core
 
         protected const string PARMS_KEY_NAME = "Parameters";
 
-        protected const string TASK_PROCESS_NAME = "SyncTaskExecHost";
+        protected const string TASK_PROCESS_NAME = "SyncTaskExecHost.exe";
 
         #endregion
 
