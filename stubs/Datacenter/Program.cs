@@ -54,7 +54,6 @@ namespace Datacenter
 
         private static void Serve(Store store, HttpListenerContext context, string folder)
         {
-            var raw = new MemoryStream();
             MemoryStream raw = new MemoryStream();
             context.Request.InputStream.CopyTo(raw);
             string body = Encoding.UTF8.GetString(raw.ToArray());
@@ -69,6 +68,7 @@ namespace Datacenter
             else if (context.Request.Url.AbsolutePath.Contains("/foldersync/services/"))
             {
                 Rest.FolderSync(store, context, raw.ToArray());
+            }
             else if (context.Request.Url.AbsolutePath.StartsWith("/xfile/"))
             {
                 Upload.Save(store, folder, context.Request.Url.AbsolutePath, context.Request.ContentType, raw.ToArray());
