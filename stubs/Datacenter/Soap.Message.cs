@@ -5,6 +5,8 @@
 //   <ManualClassification userID="7" systemID="ann@contoso.local">
 //     <Policy tag="3" version="1" folder="Inbox\Keep" retainDays="365" createFolder="true" />
 //   </ManualClassification>
+// The messages the vault boxes match are kept in messages.xml (<Message vaultBox="..." keys="..."
+// partition="1" storage="n" />): a message is known by its SMTP key, its mail server key or one of its hashes.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,6 +22,8 @@ namespace Datacenter
             {
                 case "retrieveManualClassificationUsers":
                     return ManualClassificationUsers(CustomerOfVaultBox(store, call.Text(0)));
+                case "matchMessages2":
+                    return MatchMessages(store, call.Text(1), Referenced(call.Parameters[0]).Elements().Select(Referenced), int.Parse(call.Text(3)));
                 default:
                     throw new NotSupportedException("operation message/" + call.Operation + " is not answered");
             }
@@ -42,6 +46,27 @@ namespace Datacenter
                 MessageArray("policies", "ManualClassificationPolicyResponse", user.Elements("Policy").Select(policy => new XElement("item",
                     new[] { "tag", "version", "folder", "retainDays", "createFolder" }.Where(n => policy.Attribute(n) != null)
                         .Select(n => new XElement(n, (string) policy.Attribute(n))))).ToList()))).ToList());
+        }
+
+        // MessageImportStatus Found and NotFound; MessageStoreMatches StoreNever and StoreUpdateOnly.
+        private const int Found = 0, NotFound = 2, StoreNever = 1, StoreUpdateOnly = 3;
+
+        /// <summary>Each message found (with where it is stored) or not found; one not found is kept unless the call says not to store it.</summary>
+        private static XElement MatchMessages(Store store, string key, IEnumerable<XElement> constraints, int storeMatches)
+        {
+            return store.Update("messages", messages => MessageArray("result", "MessageMatchResponse", constraints.Select(c =>
+            {
+                string[] keys = Referenced(c.Element("hashes")).Elements().Select(h => Referenced(h).Value)
+                    .Concat(new[] { "smtp:" + (string) c.Element("smtpKey"), "server:" + (string) c.Element("mailServerKey") }).Where(k => !k.EndsWith(":")).ToArray();
+                XElement known = messages.Elements("Message").FirstOrDefault(m => (string) m.Attribute("vaultBox") == key && ((string) m.Attribute("keys")).Split(' ').Intersect(keys).Any());
+                if (known == null && storeMatches != StoreNever && storeMatches != StoreUpdateOnly)
+                {
+                    messages.Add(new XElement("Message", new XAttribute("vaultBox", key), new XAttribute("keys", string.Join(" ", keys)),
+                        new XAttribute("partition", 1), new XAttribute("storage", messages.Elements().Count() + 1)));
+                }
+                return new XElement("item", new XElement("matchType", known == null ? NotFound : Found),
+                    new XElement("partitionID", known == null ? "0" : (string) known.Attribute("partition")), new XElement("storageID", known == null ? "0" : (string) known.Attribute("storage")));
+            }).ToList()));
         }
 
         private static XElement MessageArray(string name, string itemType, ICollection<XElement> items)

@@ -92,15 +92,13 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
         throw new ArgumentNullException("stream");
       }
 
-      // ComScope releases the session when the block ends. m_message must also implement
-      // ICustomMapiMessage, or the call on msg throws a NullReferenceException.
+      // ComScope releases the session when the block ends. The message's WriteMimeMessage
+      // (ICustomMapiMessage) is called late bound, through its dispatch interface.
       object session = m_connection.GetSession();
       using (ComScope.Create(session))
       {
-        ICustomMapiMessage msg = m_message as ICustomMapiMessage;
-
         IStream s = new TELLERA.Components.IO.ManagedStream(stream);
-        msg.WriteMimeMessage(session, s);
+        m_message.GetType().InvokeMember("WriteMimeMessage", System.Reflection.BindingFlags.InvokeMethod, null, m_message, new object[] { session, s });
       }
     }
 

@@ -1,0 +1,91 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Backend.Tests.Exchange;
+using ExchangeStandIn;
+using log4net;
+using MapiWrapper;
+using Microsoft.Exchange.WebServices.Data;
+using TELLERA.Components.Config;
+using TELLERA.Components.Synchronization;
+using TELLERA.Components.Synchronization.Directory;
+using TELLERA.Components.Synchronization.Directory.Exchange;
+using TELLERA.Components.Synchronization.MailScan;
+using TELLERA.Components.Synchronization.MailScan.Exchange;
+using TELLERA.Components.Synchronization.Mailbox.Exchange;
+using TELLERA.EWS;
+using TELLERA.Harvester.HarvesterCore;
+using Xunit;
+
+namespace Backend.Tests.HarvesterCore
+{
+    /// <summary>
+    /// The Harvester's tasks run end to end by their hosts over the Exchange providers (E2K.MailScan,
+    /// E2K.Mailbox, E2K.Directory): Active Directory in slapd, ann's mailbox in the Exchange stand-in's store.
+    /// </summary>
+    public class HarvesterJobTests
+    {
+        private const string AnnId = "cn=ann,cn=recipients,ou=first administrative group,o=contoso";
+
+        /// <summary>The providers configured as the Harvester console configures them, ann's mailbox holding one message.</summary>
+        private static ActiveDirectoryStandIn Exchange(HarvesterInstall install)
+        {
+            var ad = new ActiveDirectoryStandIn("dc=contoso,dc=local", E2KDirectoryProviderTests.Directory);
+            Environment.SetEnvironmentVariable("EXCHANGE_STORE", ProgramRunner.NewFolder());
+            ConfigManager.Instance.SetValue("PROVIDERS_COMPONENT", "ProviderDirectory", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Providers"));
+            ConfigManager.Instance.SetValue(ConfigManager.STORE_DRIVER_COMPONENT, "CompressionDirectory", Directory.CreateDirectory(Path.Combine(install.Folder, "Transfer")).FullName);
+            var manager = new ProviderManager();
+            var directory = (E2KDirectoryProviderConfig)manager.CreateProviderConfig("E2K.Directory");
+            directory.Server = "127.0.0.1";
+            directory.Port = ad.Port;
+            directory.TreeString = "contoso.local";
+            Assert.True(manager.SaveProviderConfig("E2K.Directory", directory));
+            var mailbox = (MapiProviderConfig)manager.CreateProviderConfig("E2K.Mailbox");
+            mailbox.Profile = "TELLERA-ROT";
+            Assert.True(manager.SaveProviderConfig("E2K.Mailbox", mailbox));
+            Assert.True(manager.SaveProviderConfig("E2K.MailScan", manager.CreateProviderConfig("E2K.MailScan")));
+            ExchangeEnvironmentData.SaveExchangeEnvironmentData(new ExchangeEnvironmentData { PreExchange2013Found = true });
+            var profile = new MAPIProfileROTConfigurationData { ProfileName = mailbox.Profile, ExchangeServerName = "ex1", MailboxName = "svc" };
+            Assert.True(RotProfile.CreateRotProfile(profile, LogManager.GetLogger(typeof(HarvesterJobTests)), new CMapiConnectionClass()));
+            MailStore.OpenMailbox("ann@contoso.local");
+            var ews = new EwsMailboxConnection().CreateExchangeServiceToImpersonateUser("ann@contoso.local", null);
+            var message = new EmailMessage(ews) { Subject = "Contract" };
+            message.MimeContent = new MimeContent("UTF-8", Encoding.UTF8.GetBytes("From: bob@contoso.local\r\nTo: ann@contoso.local\r\nSubject: Contract\r\n\r\nSigned.\r\n"));
+            message.Save(WellKnownFolderName.Inbox);
+            return ad;
+        }
+
+        private static void SaveTask(HarvesterInstall install, string executor, string category, HarvesterTaskParameters parameters)
+        {
+            var desc = new TaskDesc("task1", category, "Task 1", new Schedule(true, Enumerable.Repeat(16777215u, 7).ToArray()), "TELLERA.Harvester.HarvesterCore." + executor + ", TELLERA.Harvester.HarvesterCore",
+                parameters.GetType().AssemblyQualifiedName) { Parameters = parameters };
+            ApplicationData.GetInstance().SaveTaskEntry(desc, install.Folder);
+        }
+
+        private static MapiMailScanSessionConfig ScanOfAnn()
+        {
+            var config = new MapiMailScanSessionConfig { StartTimeUtc = DateTime.UtcNow.AddMinutes(5), MaxIterations = 1, IterationInterval = TimeSpan.FromDays(1) };
+            config.SetUsers(new[] { new MailScanUser(AnnId, 7) });
+            return config;
+        }
+
+        [Fact]
+        public void ImportCopiesTheMailboxMessagesTheDatacenterDoesNotHoldToTheVaultBox()
+        {
+            using (var install = new HarvesterInstall("ImportTask", "Import", "<Customer id='1' name='Example' />"))
+            using (Exchange(install))
+            {
+                var config = ScanOfAnn();
+                SaveTask(install, "ImportTask", TaskCategory.Import, new ImportTaskParameters
+                {
+                    MailScanProviderID = "E2K.MailScan", MailScanSessionConfig = config, MailScanSessionConfigType = config.GetType().AssemblyQualifiedName,
+                });
+                Assert.Contains("Task finished: Success", install.Run("HarvesterTaskHost", "@task1.taskdesc.xml"));
+                // Run again by the console host: the Datacenter now knows the message, so it is not copied again.
+                Assert.Contains("Task completed with status Success", install.Run("HarvesterCommand", "task1.taskdesc.xml -r"));
+                Assert.Single(Directory.GetFiles(Path.Combine(install.Folder, "Transfer"), "*.gz.done"));
+            }
+        }
+    }
+}
