@@ -484,6 +484,7 @@ namespace TELLERA.Harvester.HarvesterCore
     {
       TStats stats = _previousStats ?? new TStats();
       stats.Add(CurrentStats);
+      stats.Add(CurrentStats.Status);
       SaveStats(user, stats);
       _previousStats = stats;
       _currentStats = null;

@@ -6,7 +6,8 @@
 //     <Policy tag="3" version="1" folder="Inbox\Keep" retainDays="365" createFolder="true" />
 //   </ManualClassification>
 // The messages the vault boxes match are kept in messages.xml (<Message vaultBox="..." keys="..."
-// partition="1" storage="n" />): a message is known by its SMTP key, its mail server key or one of its hashes.
+// recipients="..." partition="1" storage="n" />): a message is known by its SMTP key, its mail server key
+// or one of its hashes, and kept for the recipients (user ids) the vault boxes name.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -48,24 +49,35 @@ namespace Datacenter
                         .Select(n => new XElement(n, (string) policy.Attribute(n))))).ToList()))).ToList());
         }
 
-        // MessageImportStatus Found and NotFound; MessageStoreMatches StoreNever and StoreUpdateOnly.
-        private const int Found = 0, NotFound = 2, StoreNever = 1, StoreUpdateOnly = 3;
+        // MessageImportStatus Found, NotFound, PresentForSpecifiedUsers, NotPresentForSpecifiedUsers; MessageStoreMatches StoreNever, StoreUpdateOnly.
+        private const int Found = 0, NotFound = 2, Present = 4, NotPresent = 5, StoreNever = 1, StoreUpdateOnly = 3;
 
-        /// <summary>Each message found (with where it is stored) or not found; one not found is kept unless the call says not to store it.</summary>
+        /// <summary>
+        /// Each message not found, found (with where it is stored), or, when the call names recipients, found for all of them
+        /// or not; a message or recipient not found is kept unless the call says not to store it.
+        /// </summary>
         private static XElement MatchMessages(Store store, string key, IEnumerable<XElement> constraints, int storeMatches)
         {
+            bool keep = storeMatches != StoreNever && storeMatches != StoreUpdateOnly;
             return store.Update("messages", messages => MessageArray("result", "MessageMatchResponse", constraints.Select(c =>
             {
                 string[] keys = Referenced(c.Element("hashes")).Elements().Select(h => Referenced(h).Value)
                     .Concat(new[] { "smtp:" + (string) c.Element("smtpKey"), "server:" + (string) c.Element("mailServerKey") }).Where(k => !k.EndsWith(":")).ToArray();
+                string[] recipients = Referenced(c.Element("recipientIds")).Elements().Select(r => Referenced(r).Value).ToArray();
                 XElement known = messages.Elements("Message").FirstOrDefault(m => (string) m.Attribute("vaultBox") == key && ((string) m.Attribute("keys")).Split(' ').Intersect(keys).Any());
-                if (known == null && storeMatches != StoreNever && storeMatches != StoreUpdateOnly)
+                int status = known == null ? NotFound : recipients.Length == 0 ? Found
+                    : recipients.Except(((string) known.Attribute("recipients")).Split(' ')).Any() ? NotPresent : Present;
+                if (known == null && keep)
                 {
-                    messages.Add(new XElement("Message", new XAttribute("vaultBox", key), new XAttribute("keys", string.Join(" ", keys)),
-                        new XAttribute("partition", 1), new XAttribute("storage", messages.Elements().Count() + 1)));
+                    messages.Add(known = new XElement("Message", new XAttribute("vaultBox", key), new XAttribute("keys", string.Join(" ", keys)),
+                        new XAttribute("recipients", ""), new XAttribute("partition", 1), new XAttribute("storage", messages.Elements().Count() + 1)));
                 }
-                return new XElement("item", new XElement("matchType", known == null ? NotFound : Found),
-                    new XElement("partitionID", known == null ? "0" : (string) known.Attribute("partition")), new XElement("storageID", known == null ? "0" : (string) known.Attribute("storage")));
+                if (known != null && keep)
+                {
+                    known.SetAttributeValue("recipients", string.Join(" ", ((string) known.Attribute("recipients")).Split(' ').Union(recipients).Where(r => r != "")));
+                }
+                return new XElement("item", new XElement("matchType", status), new XElement("partitionID", status == NotFound ? "0" : (string) known.Attribute("partition")),
+                    new XElement("storageID", status == NotFound ? "0" : (string) known.Attribute("storage")));
             }).ToList()));
         }
 

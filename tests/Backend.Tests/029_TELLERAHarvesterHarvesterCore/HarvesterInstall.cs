@@ -28,6 +28,7 @@ namespace Backend.Tests.HarvesterCore
         {
             m_datacenter = new DatacenterStandIn("<Datacenter>" + customer + "</Datacenter>");
             File.WriteAllText(Path.Combine(m_datacenter.DataFolder, "vaultboxes.xml"), "<vaultboxes><VaultBox customer='1' key='VB-1' /></vaultboxes>");
+            File.WriteAllText(Path.Combine(m_datacenter.DataFolder, "valderas.xml"), "<valderas><Valdera customer='1' key='VAL-1' /></valderas>");
             string root = Environment.Is64BitProcess ? @"Software\Wow6432Node\TELLERA\TELLERA" : @"Software\TELLERA\TELLERA";
             Write(root, null, null);
             Write(root + @"\Sync Manager\Registration", "Registration Key", "REG-1");

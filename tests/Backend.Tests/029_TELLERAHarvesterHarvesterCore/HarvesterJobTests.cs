@@ -35,6 +35,7 @@ namespace Backend.Tests.HarvesterCore
             Environment.SetEnvironmentVariable("EXCHANGE_STORE", ProgramRunner.NewFolder());
             ConfigManager.Instance.SetValue("PROVIDERS_COMPONENT", "ProviderDirectory", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Providers"));
             ConfigManager.Instance.SetValue(ConfigManager.STORE_DRIVER_COMPONENT, "CompressionDirectory", Directory.CreateDirectory(Path.Combine(install.Folder, "Transfer")).FullName);
+            ConfigManager.Instance.SetValue("HARVESTER_CONFIG_DEBUG_COMPONENT", "DisableStatisticsClearance", false);
             var manager = new ProviderManager();
             var directory = (E2KDirectoryProviderConfig)manager.CreateProviderConfig("E2K.Directory");
             directory.Server = "127.0.0.1";
@@ -85,6 +86,25 @@ namespace Backend.Tests.HarvesterCore
                 // Run again by the console host: the Datacenter now knows the message, so it is not copied again.
                 Assert.Contains("Task completed with status Success", install.Run("HarvesterCommand", "task1.taskdesc.xml -r"));
                 Assert.Single(Directory.GetFiles(Path.Combine(install.Folder, "Transfer"), "*.gz.done"));
+            }
+        }
+
+        [Fact]
+        public void ArchivingScansTheArchiveUsersOfTheDatacenterAndKeepsTheirStatistics()
+        {
+            const string customer = "<Customer id='1' name='Example'><ReplicationConfig version='1'><User>ann@contoso.local</User></ReplicationConfig></Customer>";
+            using (var install = new HarvesterInstall("ArchivingTask", "Archiving", customer))
+            using (Exchange(install))
+            {
+                ConfigManager.Instance.SetValues("VALDERA_COMPONENT", new System.Collections.Generic.Dictionary<string, string> { { "name", "valdera1" }, { "port", "9100" }, { "registrationKey", "VAL-1" } });
+                SaveTask(install, "ArchivingTask", "Archiving", new ArchivingTaskParameters { MailScanProviderID = "E2K.MailScan" });
+
+                string output = install.Run("HarvesterTaskHost", "@task1.taskdesc.xml");
+                // Archiving goes on (Pending). A MAPI message cannot be marked archived (only EWS messages are archivable): it is visited only.
+                Assert.Contains("Task finished: Pending", output);
+                Assert.Contains("does not support archivable interface", output);
+                Assert.Contains("Processed 1 of 1 mailboxes: 1 succeeded, 0 failed", output);
+                Assert.Contains("\"" + AnnId + "\",Completed,1,0,0,0", output);
             }
         }
     }
