@@ -7,7 +7,9 @@
 //   </ManualClassification>
 // The messages the vault boxes match are kept in messages.xml (<Message vaultBox="..." keys="..."
 // recipients="..." partition="1" storage="n" />): a message is known by its SMTP key, its mail server key
-// or one of its hashes, and kept for the recipients (user ids) the vault boxes name.
+// or one of its hashes, and kept for the recipients (user ids) the vault boxes name. The classifications
+// (tags) the vault boxes send are kept in classifications.xml (<Classification vaultBox="..." partitionID="1"
+// storageID="n" userID="7" tag="3" ... />).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -23,6 +25,14 @@ namespace Datacenter
             {
                 case "retrieveManualClassificationUsers":
                     return ManualClassificationUsers(CustomerOfVaultBox(store, call.Text(0)));
+                case "tagMessages":
+                    store.Update("classifications", kept =>
+                    {
+                        kept.Add(Referenced(call.Parameters[1]).Elements().Select(Referenced).Select(r => new XElement("Classification", new XAttribute("vaultBox", call.Text(0)),
+                            r.Elements().Where(e => e.Attribute("href") == null).Select(e => new XAttribute(e.Name.LocalName, e.Value)))));
+                        return true;
+                    });
+                    return null;
                 case "matchMessages2":
                     return MatchMessages(store, call.Text(1), Referenced(call.Parameters[0]).Elements().Select(Referenced), int.Parse(call.Text(3)));
                 default:
@@ -49,12 +59,12 @@ namespace Datacenter
                         .Select(n => new XElement(n, (string) policy.Attribute(n))))).ToList()))).ToList());
         }
 
-        // MessageImportStatus Found, NotFound, PresentForSpecifiedUsers, NotPresentForSpecifiedUsers; MessageStoreMatches StoreNever, StoreUpdateOnly.
-        private const int Found = 0, NotFound = 2, Present = 4, NotPresent = 5, StoreNever = 1, StoreUpdateOnly = 3;
+        // MessageImportStatus Found, NotFound, NotPresentForSpecifiedUsers; MessageStoreMatches StoreNever, StoreUpdateOnly.
+        private const int Found = 0, NotFound = 2, NotPresent = 5, StoreNever = 1, StoreUpdateOnly = 3;
 
         /// <summary>
-        /// Each message not found, found (with where it is stored), or, when the call names recipients, found for all of them
-        /// or not; a message or recipient not found is kept unless the call says not to store it.
+        /// Each message not found, found (with where it is stored), or found but not for all the recipients the call names;
+        /// a message or recipient not found is kept unless the call says not to store it.
         /// </summary>
         private static XElement MatchMessages(Store store, string key, IEnumerable<XElement> constraints, int storeMatches)
         {
@@ -65,8 +75,7 @@ namespace Datacenter
                     .Concat(new[] { "smtp:" + (string) c.Element("smtpKey"), "server:" + (string) c.Element("mailServerKey") }).Where(k => !k.EndsWith(":")).ToArray();
                 string[] recipients = Referenced(c.Element("recipientIds")).Elements().Select(r => Referenced(r).Value).ToArray();
                 XElement known = messages.Elements("Message").FirstOrDefault(m => (string) m.Attribute("vaultBox") == key && ((string) m.Attribute("keys")).Split(' ').Intersect(keys).Any());
-                int status = known == null ? NotFound : recipients.Length == 0 ? Found
-                    : recipients.Except(((string) known.Attribute("recipients")).Split(' ')).Any() ? NotPresent : Present;
+                int status = known == null ? NotFound : recipients.Except(((string) known.Attribute("recipients")).Split(' ')).Any() ? NotPresent : Found;
                 if (known == null && keep)
                 {
                     messages.Add(known = new XElement("Message", new XAttribute("vaultBox", key), new XAttribute("keys", string.Join(" ", keys)),

@@ -17,6 +17,7 @@ namespace Backend.Tests.HarvesterCore
 
         public string Folder { get; private set; }
         public string TaskFile { get; private set; }
+        public string DataFolder { get { return m_datacenter.DataFolder; } }
 
         /// <summary>An import (ImportTask) through a mail scan provider that is not there, and no Datacenter data.</summary>
         public HarvesterInstall() : this("ImportTask", "Import", "<Customer id='1' name='Example' />")

@@ -107,5 +107,26 @@ namespace Backend.Tests.HarvesterCore
                 Assert.Contains("\"" + AnnId + "\",Completed,1,0,0,0", output);
             }
         }
+
+        [Fact]
+        public void ManualRetentionTagsTheMessagesOfThePolicyFolders()
+        {
+            const string customer = "<Customer id='1' name='Example'><ManualClassification userID='7' systemID='" + AnnId + "'>" +
+                "<Policy tag='3' version='1' folder='Inbox' retainDays='365' createFolder='false' /></ManualClassification></Customer>";
+            using (var install = new HarvesterInstall("ManualRetentionTask", "ManualRetention", customer))
+            using (Exchange(install))
+            {
+                SaveTask(install, "ManualRetentionTask", "ManualRetention", new ManualRetentionTaskParameters { MailScanProviderID = "E2K.MailScan" });
+
+                // First copied to the vault box, then matched with the Datacenter, then tagged (Messages Tagged, Messages Imported, Errors).
+                string output = install.Run("HarvesterTaskHost", "@task1.taskdesc.xml");
+                Assert.Contains("Task finished: Pending", output);
+                Assert.Contains("\"" + AnnId + "\",Completed,0,1,0", output);
+                Assert.Contains("\"" + AnnId + "\",Completed,0,0,0", install.Run("HarvesterTaskHost", "@task1.taskdesc.xml"));
+                output = install.Run("HarvesterTaskHost", "@task1.taskdesc.xml");
+                Assert.Contains("\"" + AnnId + "\",Completed,1,0,0", output);
+                Assert.Contains("userID=\"7\" partitionID=\"1\" storageID=\"1\" smtpID=\"\" subject=\"Contract\" tag=\"3\"", File.ReadAllText(Path.Combine(install.DataFolder, "classifications.xml")));
+            }
+        }
     }
 }
