@@ -85,7 +85,7 @@ namespace Backend.Tests.HarvesterCore
         }
 
         [Fact]
-        public void MessageCacheReportsCachedMessagesAndNotFoundForTheOthers()
+        public void MessageCacheReportsTheLatestCachedStatusAndNotFoundForTheOthers()
         {
             using (new HarvesterInstall())
             {
@@ -94,7 +94,7 @@ namespace Backend.Tests.HarvesterCore
                 try
                 {
                     domain.DoCallBack(FindStatusOfACachedAndAnUncachedMessage);
-                    Assert.Equal("Submitted,NotFound", domain.GetData("statuses"));
+                    Assert.Equal("Found,NotFound", domain.GetData("statuses"));
                 }
                 finally
                 {
@@ -109,6 +109,8 @@ namespace Backend.Tests.HarvesterCore
             using (MessageCacheRecordset cache = new MessageCacheRecordset(MessageCacheDatabaseInstancer.Instance.Database))
             {
                 cache.SaveItems(new[] { new MessageCacheData { MessageID = known, ImportStatus = MessageImportStatus.Submitted } });
+                // A later answer for the same message replaces the cached one.
+                cache.SaveItems(new[] { new MessageCacheData { MessageID = known, ImportStatus = MessageImportStatus.Found } });
             }
             using (MessageFinder finder = new MessageFinder(TELLERA.Components.ComponentContext.newInstance(), "VB-1"))
             {
