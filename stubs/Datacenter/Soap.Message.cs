@@ -9,6 +9,11 @@
 //   <StubbingPolicy policyID="2" policyName="Older than 30 days" ageThreshold="30" inlineSizeThreshold="1024" attachmentSizeThreshold="1024">
 //     <User userID="7" systemID="ann@contoso.local" />
 //   </StubbingPolicy>
+// The messages the vault boxes match are kept in messages.xml (<Message vaultBox="..." keys="..."
+// recipients="..." partition="1" storage="n" />): a message is known by its SMTP key, its mail server key
+// or one of its hashes, and kept for the recipients (user ids) the vault boxes name. The classifications
+// (tags) the vault boxes send are kept in classifications.xml (<Classification vaultBox="..." partitionID="1"
+// storageID="n" userID="7" tag="3" ... />).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -26,6 +31,16 @@ namespace Datacenter
                     return ManualClassificationUsers(CustomerOfVaultBox(store, call.Text(0)));
                 case "retrieveStubbingUsers":
                     return StubbingUsers(CustomerOfVaultBox(store, call.Text(0)), Items(call, 1).Select(i => i.Value).ToList());
+                case "tagMessages":
+                    store.Update("classifications", kept =>
+                    {
+                        kept.Add(Referenced(call.Parameters[1]).Elements().Select(Referenced).Select(r => new XElement("Classification", new XAttribute("vaultBox", call.Text(0)),
+                            r.Elements().Where(e => e.Attribute("href") == null).Select(e => new XAttribute(e.Name.LocalName, e.Value)))));
+                        return true;
+                    });
+                    return null;
+                case "matchMessages2":
+                    return MatchMessages(store, call.Text(1), Referenced(call.Parameters[0]).Elements().Select(Referenced), int.Parse(call.Text(3)));
                 default:
                     throw new NotSupportedException("operation message/" + call.Operation + " is not answered");
             }
@@ -67,6 +82,37 @@ namespace Datacenter
             var items = values.Select(v => new XElement("item", v)).ToList();
             return new XElement(name, new XAttribute(XNamespace.Xmlns + "xsd", "http://www.w3.org/2001/XMLSchema"),
                 new XAttribute(XNamespace.Get("http://schemas.xmlsoap.org/soap/encoding/") + "arrayType", "xsd:" + type + "[" + items.Count + "]"), items);
+        }
+
+        // MessageImportStatus Found, NotFound, NotPresentForSpecifiedUsers; MessageStoreMatches StoreNever, StoreUpdateOnly.
+        private const int Found = 0, NotFound = 2, NotPresent = 5, StoreNever = 1, StoreUpdateOnly = 3;
+
+        /// <summary>
+        /// Each message not found, found (with where it is stored), or found but not for all the recipients the call names;
+        /// a message or recipient not found is kept unless the call says not to store it.
+        /// </summary>
+        private static XElement MatchMessages(Store store, string key, IEnumerable<XElement> constraints, int storeMatches)
+        {
+            bool keep = storeMatches != StoreNever && storeMatches != StoreUpdateOnly;
+            return store.Update("messages", messages => MessageArray("result", "MessageMatchResponse", constraints.Select(c =>
+            {
+                string[] keys = Referenced(c.Element("hashes")).Elements().Select(h => Referenced(h).Value)
+                    .Concat(new[] { "smtp:" + (string) c.Element("smtpKey"), "server:" + (string) c.Element("mailServerKey") }).Where(k => !k.EndsWith(":")).ToArray();
+                string[] recipients = Referenced(c.Element("recipientIds")).Elements().Select(r => Referenced(r).Value).ToArray();
+                XElement known = messages.Elements("Message").FirstOrDefault(m => (string) m.Attribute("vaultBox") == key && ((string) m.Attribute("keys")).Split(' ').Intersect(keys).Any());
+                int status = known == null ? NotFound : recipients.Except(((string) known.Attribute("recipients")).Split(' ')).Any() ? NotPresent : Found;
+                if (known == null && keep)
+                {
+                    messages.Add(known = new XElement("Message", new XAttribute("vaultBox", key), new XAttribute("keys", string.Join(" ", keys)),
+                        new XAttribute("recipients", ""), new XAttribute("partition", 1), new XAttribute("storage", messages.Elements().Count() + 1)));
+                }
+                if (known != null && keep)
+                {
+                    known.SetAttributeValue("recipients", string.Join(" ", ((string) known.Attribute("recipients")).Split(' ').Union(recipients).Where(r => r != "")));
+                }
+                return new XElement("item", new XElement("matchType", status), new XElement("partitionID", status == NotFound ? "0" : (string) known.Attribute("partition")),
+                    new XElement("storageID", status == NotFound ? "0" : (string) known.Attribute("storage")));
+            }).ToList()));
         }
 
         private static XElement MessageArray(string name, string itemType, ICollection<XElement> items)

@@ -1,0 +1,132 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Backend.Tests.Exchange;
+using ExchangeStandIn;
+using log4net;
+using MapiWrapper;
+using Microsoft.Exchange.WebServices.Data;
+using TELLERA.Components.Config;
+using TELLERA.Components.Synchronization;
+using TELLERA.Components.Synchronization.Directory;
+using TELLERA.Components.Synchronization.Directory.Exchange;
+using TELLERA.Components.Synchronization.MailScan;
+using TELLERA.Components.Synchronization.MailScan.Exchange;
+using TELLERA.Components.Synchronization.Mailbox.Exchange;
+using TELLERA.EWS;
+using TELLERA.Harvester.HarvesterCore;
+using Xunit;
+
+namespace Backend.Tests.HarvesterCore
+{
+    /// <summary>
+    /// The Harvester's tasks run end to end by their hosts over the Exchange providers (E2K.MailScan,
+    /// E2K.Mailbox, E2K.Directory): Active Directory in slapd, ann's mailbox in the Exchange stand-in's store.
+    /// </summary>
+    public class HarvesterJobTests
+    {
+        private const string AnnId = "cn=ann,cn=recipients,ou=first administrative group,o=contoso";
+
+        /// <summary>The providers configured as the Harvester console configures them, ann's mailbox holding one message.</summary>
+        private static ActiveDirectoryStandIn Exchange(HarvesterInstall install)
+        {
+            var ad = new ActiveDirectoryStandIn("dc=contoso,dc=local", E2KDirectoryProviderTests.Directory);
+            Environment.SetEnvironmentVariable("EXCHANGE_STORE", ProgramRunner.NewFolder());
+            ConfigManager.Instance.SetValue("PROVIDERS_COMPONENT", "ProviderDirectory", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Providers"));
+            ConfigManager.Instance.SetValue(ConfigManager.STORE_DRIVER_COMPONENT, "CompressionDirectory", Directory.CreateDirectory(Path.Combine(install.Folder, "Transfer")).FullName);
+            ConfigManager.Instance.SetValue("HARVESTER_CONFIG_DEBUG_COMPONENT", "DisableStatisticsClearance", false);
+            var manager = new ProviderManager();
+            var directory = (E2KDirectoryProviderConfig)manager.CreateProviderConfig("E2K.Directory");
+            directory.Server = "127.0.0.1";
+            directory.Port = ad.Port;
+            directory.TreeString = "contoso.local";
+            Assert.True(manager.SaveProviderConfig("E2K.Directory", directory));
+            var mailbox = (MapiProviderConfig)manager.CreateProviderConfig("E2K.Mailbox");
+            mailbox.Profile = "TELLERA-ROT";
+            Assert.True(manager.SaveProviderConfig("E2K.Mailbox", mailbox));
+            Assert.True(manager.SaveProviderConfig("E2K.MailScan", manager.CreateProviderConfig("E2K.MailScan")));
+            ExchangeEnvironmentData.SaveExchangeEnvironmentData(new ExchangeEnvironmentData { PreExchange2013Found = true });
+            var profile = new MAPIProfileROTConfigurationData { ProfileName = mailbox.Profile, ExchangeServerName = "ex1", MailboxName = "svc" };
+            Assert.True(RotProfile.CreateRotProfile(profile, LogManager.GetLogger(typeof(HarvesterJobTests)), new CMapiConnectionClass()));
+            MailStore.OpenMailbox("ann@contoso.local");
+            var ews = new EwsMailboxConnection().CreateExchangeServiceToImpersonateUser("ann@contoso.local", null);
+            var message = new EmailMessage(ews) { Subject = "Contract" };
+            message.MimeContent = new MimeContent("UTF-8", Encoding.UTF8.GetBytes("From: bob@contoso.local\r\nTo: ann@contoso.local\r\nSubject: Contract\r\n\r\nSigned.\r\n"));
+            message.Save(WellKnownFolderName.Inbox);
+            return ad;
+        }
+
+        private static void SaveTask(HarvesterInstall install, string executor, string category, HarvesterTaskParameters parameters)
+        {
+            var desc = new TaskDesc("task1", category, "Task 1", new Schedule(true, Enumerable.Repeat(16777215u, 7).ToArray()), "TELLERA.Harvester.HarvesterCore." + executor + ", TELLERA.Harvester.HarvesterCore",
+                parameters.GetType().AssemblyQualifiedName) { Parameters = parameters };
+            ApplicationData.GetInstance().SaveTaskEntry(desc, install.Folder);
+        }
+
+        private static MapiMailScanSessionConfig ScanOfAnn()
+        {
+            var config = new MapiMailScanSessionConfig { StartTimeUtc = DateTime.UtcNow.AddMinutes(5), MaxIterations = 1, IterationInterval = TimeSpan.FromDays(1) };
+            config.SetUsers(new[] { new MailScanUser(AnnId, 7) });
+            return config;
+        }
+
+        [Fact]
+        public void ImportCopiesTheMailboxMessagesTheDatacenterDoesNotHoldToTheVaultBox()
+        {
+            using (var install = new HarvesterInstall("ImportTask", "Import", "<Customer id='1' name='Example' />"))
+            using (Exchange(install))
+            {
+                var config = ScanOfAnn();
+                SaveTask(install, "ImportTask", TaskCategory.Import, new ImportTaskParameters
+                {
+                    MailScanProviderID = "E2K.MailScan", MailScanSessionConfig = config, MailScanSessionConfigType = config.GetType().AssemblyQualifiedName,
+                });
+                Assert.Contains("Task finished: Success", install.Run("HarvesterTaskHost", "@task1.taskdesc.xml"));
+                // Run again by the console host: the Datacenter now knows the message, so it is not copied again.
+                Assert.Contains("Task completed with status Success", install.Run("HarvesterCommand", "task1.taskdesc.xml -r"));
+                Assert.Single(Directory.GetFiles(Path.Combine(install.Folder, "Transfer"), "*.gz.done"));
+            }
+        }
+
+        [Fact]
+        public void ArchivingScansTheArchiveUsersOfTheDatacenterAndKeepsTheirStatistics()
+        {
+            const string customer = "<Customer id='1' name='Example'><ReplicationConfig version='1'><User>ann@contoso.local</User></ReplicationConfig></Customer>";
+            using (var install = new HarvesterInstall("ArchivingTask", "Archiving", customer))
+            using (Exchange(install))
+            {
+                ConfigManager.Instance.SetValues("VALDERA_COMPONENT", new System.Collections.Generic.Dictionary<string, string> { { "name", "valdera1" }, { "port", "9100" }, { "registrationKey", "VAL-1" } });
+                SaveTask(install, "ArchivingTask", "Archiving", new ArchivingTaskParameters { MailScanProviderID = "E2K.MailScan" });
+
+                string output = install.Run("HarvesterTaskHost", "@task1.taskdesc.xml");
+                // Archiving goes on (Pending). A MAPI message cannot be marked archived (only EWS messages are archivable): it is visited only.
+                Assert.Contains("Task finished: Pending", output);
+                Assert.Contains("does not support archivable interface", output);
+                Assert.Contains("Processed 1 of 1 mailboxes: 1 succeeded, 0 failed", output);
+                Assert.Contains("\"" + AnnId + "\",Completed,1,0,0,0", output);
+            }
+        }
+
+        [Fact]
+        public void ManualRetentionTagsTheMessagesOfThePolicyFolders()
+        {
+            const string customer = "<Customer id='1' name='Example'><ManualClassification userID='7' systemID='" + AnnId + "'>" +
+                "<Policy tag='3' version='1' folder='Inbox' retainDays='365' createFolder='false' /></ManualClassification></Customer>";
+            using (var install = new HarvesterInstall("ManualRetentionTask", "ManualRetention", customer))
+            using (Exchange(install))
+            {
+                SaveTask(install, "ManualRetentionTask", "ManualRetention", new ManualRetentionTaskParameters { MailScanProviderID = "E2K.MailScan" });
+
+                // First copied to the vault box, then matched with the Datacenter, then tagged (Messages Tagged, Messages Imported, Errors).
+                string output = install.Run("HarvesterTaskHost", "@task1.taskdesc.xml");
+                Assert.Contains("Task finished: Pending", output);
+                Assert.Contains("\"" + AnnId + "\",Completed,0,1,0", output);
+                Assert.Contains("\"" + AnnId + "\",Completed,0,0,0", install.Run("HarvesterTaskHost", "@task1.taskdesc.xml"));
+                output = install.Run("HarvesterTaskHost", "@task1.taskdesc.xml");
+                Assert.Contains("\"" + AnnId + "\",Completed,1,0,0", output);
+                Assert.Contains("userID=\"7\" partitionID=\"1\" storageID=\"1\" smtpID=\"\" subject=\"Contract\" tag=\"3\"", File.ReadAllText(Path.Combine(install.DataFolder, "classifications.xml")));
+            }
+        }
+    }
+}
