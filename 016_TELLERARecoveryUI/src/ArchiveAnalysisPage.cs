@@ -8,15 +8,10 @@ using System.ComponentModel;
 using System.Diagnostics;
 
 using log4net;
-using TELLERA.Components.Synchronization.Exceptions;
-using TELLERA.Recovery.Control;
 using TELLERA.Components.Synchronization;
-using TELLERA.Components.Synchronization.Database;
 using TELLERA.Components.Synchronization.Directory;
 using TELLERA.Components.Database;
 using TELLERA.Recovery.Archive;
-using TELLERA.Recovery.Map;
-using TELLERA.Recovery.Synchronization;
 using TELLERA.Components;
 
 namespace TELLERA.Recovery.UI {

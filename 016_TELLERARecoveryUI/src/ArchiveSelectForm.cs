@@ -84,7 +84,7 @@ namespace TELLERA.Recovery.UI
 
             // Only the buttons are hidden. The checked one, activation by default, still decides
             // the type below.
-            if (ActiveMailboxSupport == CustomerCapabilities.ACTIVE_MAILBOX_SUPPORT.NO_ACTIVE_MAILBOX_SUPPORT)
+            if (ActiveMailboxSupport == CustomerCapabilities.ACTIVE_MAILBOX_SUPPORT.None)
             {
                 rb_activationRecovery.Hide();
                 rb_activeRecovery.Hide();

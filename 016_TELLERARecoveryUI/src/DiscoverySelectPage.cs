@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using log4net;
 using log4net.Config;
-using TELLERA.Exchange.Provider;
 
 namespace TELLERA.Recovery.UI
 {

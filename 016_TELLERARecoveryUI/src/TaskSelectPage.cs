@@ -4,9 +4,6 @@ using System.Drawing;
 using System.Data;
 using System.Windows.Forms;
 
-using TELLERA.Recovery.Mailboxes;
-using TELLERA.Components.Branding;
-using TELLERA.Common;
 
 namespace TELLERA.Recovery.UI
 {

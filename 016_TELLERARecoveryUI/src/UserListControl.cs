@@ -10,7 +10,6 @@ namespace TELLERA.Recovery.UI
     /// Raised with an empty string to clear the status, or with a notice when the list is cut
     /// short.
     /// </summary>
-    public delegate void UserListStatusChange(string str);
 
     /// <summary>
     /// Summary description for UserListView.

@@ -10,6 +10,9 @@ namespace TELLERA.Recovery
     {
         public RecoveryArchiveDirectory ArchiveDirectory { get; private set; }
 
+        /// <summary>The opened archive's content, which the import reads the users' archives from.</summary>
+        public IArchiveImage ArchiveImage { get; set; }
+
         /// <summary>
         /// Opens an archive's index file (downloaded or local) into a new archive directory kept in
         /// workDir; the one open before is closed. On failure the message says why.
