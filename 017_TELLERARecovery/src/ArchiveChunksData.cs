@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using log4net;
-using ADODB;
 using System.Threading.Tasks;
 
 namespace TELLERA.Recovery

@@ -1,6 +1,7 @@
 using System.Collections;
 
 using TELLERA.Components.Synchronization.Directory;
+using TELLERA.Recovery.Archive;
 
 namespace TELLERA.Recovery
 {
@@ -14,19 +15,9 @@ namespace TELLERA.Recovery
             m_server = server;
         }
 
-        internal static void AddMailboxes(Server server, ArrayList mailboxes)
-        {
-            foreach (Store store in server.stores)
-            {
-                mailboxes.AddRange(ArchiveDirectory.GetMailboxesOnStore(store));
-            }
-        }
-
         public override IEnumerator GetEnumerator()
         {
-            ArrayList mailboxes = new ArrayList();
-            AddMailboxes(m_server, mailboxes);
-            return mailboxes.GetEnumerator();
+            return new ServerUsersEnumerator(m_server);
         }
     }
 }

@@ -1,6 +1,7 @@
 using System.Collections;
 
 using TELLERA.Components.Synchronization.Directory;
+using TELLERA.Recovery.Archive;
 
 namespace TELLERA.Recovery
 {
@@ -16,12 +17,7 @@ namespace TELLERA.Recovery
 
         public override IEnumerator GetEnumerator()
         {
-            ArrayList mailboxes = new ArrayList();
-            foreach (Server server in m_site.servers)
-            {
-                ServerSet.AddMailboxes(server, mailboxes);
-            }
-            return mailboxes.GetEnumerator();
+            return new SiteUsersEnumerator(m_site);
         }
     }
 }

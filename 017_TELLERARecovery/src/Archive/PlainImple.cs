@@ -7,7 +7,6 @@ using System.Threading;
 using System.Threading.Tasks;
 
 using TELLERA.Components.IO;
-using TELLERA.Components.ServerMgmt;
 using TELLERA.Utils.Collections;
 using TELLERA.Components.Synchronization.Directory;
 
