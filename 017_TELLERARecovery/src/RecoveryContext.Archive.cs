@@ -4,7 +4,8 @@ using TELLERA.Recovery.Archive;
 namespace TELLERA.Recovery
 {
     /// <summary>
-    /// The archive the wizard opened: its directory (the index of its mailboxes).
+    /// The archive the wizard opened: its directory (the index of its mailboxes) and, for a
+    /// Datacenter archive, its content (the users' archives).
     /// </summary>
     public partial class RecoveryContext
     {
@@ -28,6 +29,12 @@ namespace TELLERA.Recovery
                     ArchiveDirectory.Close();
                 }
                 ArchiveDirectory = directory;
+                if (contentUrl != null)
+                {
+                    ArchiveImage = directory.Format == ArchiveFormat.RECOVERY_ARCHIVE_25
+                        ? (IArchiveImage) new RemoteArchiveImage25(contentUrl, workDir)
+                        : new RemoteArchiveImage60(contentUrl, workDir);
+                }
                 message = null;
                 return true;
             }

@@ -78,9 +78,9 @@ namespace Datacenter
             else if (Rest.InstantMessage(store, context))
             {
             }
-            else if (store.Download(context.Request.Url.AbsolutePath) != null && store.MayDownload(context.Request.Url.AbsolutePath, context.Request.Headers["Authorization"]))
+            else if (store.Download(DownloadPath(context.Request)) != null && store.MayDownload(context.Request.Url.AbsolutePath, context.Request.Headers["Authorization"]))
             {
-                Reply(context, 200, "application/octet-stream", File.ReadAllBytes(store.Download(context.Request.Url.AbsolutePath)));
+                Reply(context, 200, "application/octet-stream", File.ReadAllBytes(store.Download(DownloadPath(context.Request))));
             }
             else
             {
@@ -100,6 +100,13 @@ namespace Datacenter
             context.Response.ContentLength64 = bytes.Length;
             context.Response.OutputStream.Write(bytes, 0, bytes.Length);
             context.Response.Close();
+        }
+
+        /// <summary>A user's archive of a recovery archive's content (?userId=N) is the file N.zip in the content's folder.</summary>
+        private static string DownloadPath(HttpListenerRequest request)
+        {
+            string user = request.QueryString["userId"];
+            return request.Url.AbsolutePath + (user != null ? "/" + user + ".zip" : "");
         }
     }
 }

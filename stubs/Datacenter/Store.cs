@@ -37,7 +37,7 @@ namespace Datacenter
         public string Download(string path)
         {
             string[] parts = path.Trim('/').Split('/');
-            string file = parts.Length == 3 && (parts[0] == "branding" || parts[0] == "recovery") ? Path.Combine(m_folder, parts[0], parts[1], parts[2]) : null;
+            string file = parts.Length == 3 && (parts[0] == "branding" || parts[0] == "recovery") || parts.Length == 4 && parts[0] == "recovery" ? Path.Combine(m_folder, Path.Combine(parts)) : null;
             return file != null && File.Exists(file) ? file : null;
         }
 

@@ -173,6 +173,7 @@ namespace TELLERA.Recovery.Archive
         public RemoteArchiveImage60(string dataUrl, string workDir, string privateXmlKey):
             base(dataUrl, workDir)
         {
+            SetDataUrl(dataUrl);
             m_privateKey = new RSAPrivateKey(privateXmlKey);
         }
 
