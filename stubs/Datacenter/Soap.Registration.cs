@@ -37,6 +37,9 @@ namespace Datacenter
                     return CustomerCapabilities(store.Login(call.Text(0), call.Text(1)));
                 case "getBrandingInfo3":
                     return BrandingInfo(store.Login(call.Text(0), call.Text(1)), call.Site);
+                case "getPrivateXmlKey":
+                    XElement customer = store.Login(call.Text(0), call.Text(1));
+                    return Result(customer == null ? "" : (string) customer.Element("PrivateKey") ?? "");
                 case "saveClientVersion":
                     return SaveClientVersion(store, call);
                 default:
