@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.IO.Compression;
 using System.Security.Cryptography;
 using System.Text;
@@ -14,7 +16,7 @@ namespace Backend.Tests.Recovery
     public class ArchiveImageTests
     {
         private const string Accounts =
-            "<Datacenter><Customer id='7' name='Example'><User name='root@example' password='secret' />" +
+            "<Datacenter><Customer id='7' name='Example'><User name='root@example' password='secret' /><PrivateKey>{0}</PrivateKey>" +
             "<Archive name='March' file='march.tellera' content='march.content' mailboxes='1' messages='2' type='1' /></Customer></Datacenter>";
 
         public ArchiveImageTests()
@@ -23,13 +25,16 @@ namespace Backend.Tests.Recovery
             ConfigManager.Instance.SetValue("SYNC_REGISTRATION_COMPONENT", "Org Name", "Example");
         }
 
-        /// <summary>Import: each user's archive is downloaded from the archive's content with the user's credentials, its messages decrypted with the customer's key and read with their flags.</summary>
+        /// <summary>Opening an archive and importing: its index gives the mailboxes; each user's archive is downloaded from the archive's content with the user's credentials, its messages decrypted with the customer's key (from the Datacenter) and read with their flags.</summary>
         [Fact]
         public void AUsersEncryptedArchiveIsDownloadedAndItsMessagesRead()
         {
-            using (DatacenterStandIn datacenter = new DatacenterStandIn(Accounts))
             using (RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(1024))
+            using (DatacenterStandIn datacenter = new DatacenterStandIn(string.Format(Accounts, System.Security.SecurityElement.Escape(KeyXml(rsa)))))
             {
+                typeof(TELLERA.Datacenter.ServicesManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+                typeof(TELLERA.Datacenter.ServicesConfiguration).GetField("webservicesUrl", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(TELLERA.Datacenter.ServicesConfiguration.Default, null);
+                typeof(RecoveryContext).GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
                 string content = Path.Combine(datacenter.DataFolder, "recovery", "7", "march.content");
                 Directory.CreateDirectory(content);
                 using (ZipArchive zip = ZipFile.Open(Path.Combine(content, "3.zip"), ZipArchiveMode.Create))
@@ -37,11 +42,16 @@ namespace Backend.Tests.Recovery
                     AddEncrypted(zip, rsa, "inbox/1.host:2,RS", "From: Bob <bob@example>\r\nTo: Ann <ann@example>\r\nSubject: Hello\r\nMessage-ID: <1@example>\r\n\r\nHi Ann\r\n");
                     AddEncrypted(zip, rsa, "trash/2.host:2,", "From: Ann <ann@example>\r\nSubject: Old\r\n\r\nold\r\n");
                 }
-                RecoveryContext.Instance.Options.Username = "root@example";
-                RecoveryContext.Instance.Options.Password = "secret";
-                MailboxDesc ann = new MailboxDesc("3\tMailboxes/3/item\t/o=example/cn=ann\tEX\tann@example\tAnn\t2\t100\t", false);
+                RecoveryContext context = RecoveryContext.Instance;
+                context.Options.Username = "root@example";
+                context.Options.Password = "secret";
+                string index = Path.Combine(ProgramRunner.NewFolder(), "march.tellera");
+                File.WriteAllText(index, "TELLERA Active Recovery Archive 6.0\nMailbox Type\n3\tMailboxes/3/item\t/o=example/cn=ann\tEX\tann@example\tAnn\t2\t100\t\n");
+                string error;
+                Assert.True(context.OpenArchiveFile(index, datacenter.Url + "/recovery/7/march.content", ProgramRunner.NewFolder(), out error), error);
+                MailboxDesc ann = Assert.Single(context.ArchiveDirectory.Mailboxes.Values.Cast<MailboxDesc>());
+                IArchiveImage image = context.ArchiveImage;
 
-                using (RemoteArchiveImage60 image = new RemoteArchiveImage60(datacenter.Url + "/recovery/7/march.content", ProgramRunner.NewFolder(), KeyXml(rsa)))
                 using (IUserArchive archive = image.GetUserArchive(ann))
                 {
                     Assert.False(archive.HasErrors);
