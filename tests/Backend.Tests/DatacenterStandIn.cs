@@ -4,7 +4,9 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Reflection;
 using Microsoft.Win32;
+using TELLERA.Datacenter;
 
 namespace Backend.Tests
 {
@@ -41,6 +43,10 @@ namespace Backend.Tests
                 key.SetValue("WebservicesUrl", Url + "/tellera");
                 key.SetValue("DiscoveryServiceUrl", Url + "/discovery");
             }
+            // A program started in this process reads the addresses anew, as a new process would.
+            typeof(ServicesManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            typeof(ServicesConfiguration).GetField("webservicesUrl", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ServicesConfiguration.Default, null);
+            typeof(ServicesConfiguration).GetField("discoveryServiceUrl", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ServicesConfiguration.Default, null);
         }
 
         public void Dispose()

@@ -7,7 +7,6 @@ using System.Threading;
 using System.Threading.Tasks;
 
 using TELLERA.Components.IO;
-using TELLERA.Components.ServerMgmt;
 using TELLERA.Utils.Collections;
 using TELLERA.Components.Synchronization.Directory;
 
@@ -174,6 +173,7 @@ namespace TELLERA.Recovery.Archive
         public RemoteArchiveImage60(string dataUrl, string workDir, string privateXmlKey):
             base(dataUrl, workDir)
         {
+            SetDataUrl(dataUrl);
             m_privateKey = new RSAPrivateKey(privateXmlKey);
         }
 
