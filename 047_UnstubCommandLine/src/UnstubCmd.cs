@@ -4,8 +4,6 @@ namespace UnstubCommandLine
     using TELLERA.Components.Logging;
     using TELLERA.Components.Synchronization;
     using TELLERA.Components.Utils;
-    using TELLERA.Components.Utils.Exceptions;
-    using TELLERA.Exchange;
     using TELLERA.Harvester.UnstubCore;
     using System;
     using System.IO;
