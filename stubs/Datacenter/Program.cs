@@ -78,6 +78,9 @@ namespace Datacenter
             else if (Rest.InstantMessage(store, context))
             {
             }
+            else if (Rest.Attachment(store, context))
+            {
+            }
             else if (store.Download(context.Request.Url.AbsolutePath) != null && store.MayDownload(context.Request.Url.AbsolutePath, context.Request.Headers["Authorization"]))
             {
                 Reply(context, 200, "application/octet-stream", File.ReadAllBytes(store.Download(context.Request.Url.AbsolutePath)));

@@ -5,6 +5,8 @@
 //   <ManualClassification userID="7" systemID="ann@contoso.local">
 //     <Policy tag="3" version="1" folder="Inbox\Keep" retainDays="365" createFolder="true" />
 //   </ManualClassification>
+// and the users under stubbing, with the policy they are in (0: none):
+//   <StubbingUser userID="7" systemID="cn=ann,cn=recipients,ou=exchange,o=contoso" policyID="0" />
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,6 +22,10 @@ namespace Datacenter
             {
                 case "retrieveManualClassificationUsers":
                     return ManualClassificationUsers(CustomerOfVaultBox(store, call.Text(0)));
+                case "retrieveStubbingUsers":
+                    return StubbingUsers(CustomerOfVaultBox(store, call.Text(0)), Referenced(call.Parameters[1]).Elements().Select(e => Referenced(e).Value));
+                case "unstubMessages":
+                    return Unstubbed(store, call.Text(0), Referenced(call.Parameters[1]).Elements().Select(Referenced));
                 default:
                     throw new NotSupportedException("operation message/" + call.Operation + " is not answered");
             }
@@ -42,6 +48,27 @@ namespace Datacenter
                 MessageArray("policies", "ManualClassificationPolicyResponse", user.Elements("Policy").Select(policy => new XElement("item",
                     new[] { "tag", "version", "folder", "retainDays", "createFolder" }.Where(n => policy.Attribute(n) != null)
                         .Select(n => new XElement(n, (string) policy.Attribute(n))))).ToList()))).ToList());
+        }
+
+        /// <summary>One answer per stubbing policy that holds any of these users (policy 0 holds those in none).</summary>
+        private static XElement StubbingUsers(XElement customer, IEnumerable<string> systemIds)
+        {
+            var users = customer == null ? new List<XElement>() : customer.Elements("StubbingUser").Where(u => systemIds.Contains((string) u.Attribute("systemID"))).ToList();
+            return MessageArray("result", "StubbingPolicyUserInfoResponse", users.GroupBy(u => (string) u.Attribute("policyID")).Select(policy => new XElement("item",
+                new XElement("policyID", policy.Key),
+                EncodedList("userIDs", "xsd:int", policy.Select(u => (string) u.Attribute("userID"))),
+                EncodedList("systemIDs", "xsd:string", policy.Select(u => (string) u.Attribute("systemID"))))).ToList());
+        }
+
+        /// <summary>Keeps the messages the vault box reports restored (unstubbed.xml).</summary>
+        private static XElement Unstubbed(Store store, string key, IEnumerable<XElement> requests)
+        {
+            return store.Update("unstubbed", unstubbed =>
+            {
+                unstubbed.Add(requests.Select(r => new XElement("Message", new XAttribute("vaultbox", key),
+                    r.Elements().Select(e => new XAttribute(e.Name.LocalName, e.Value)))));
+                return (XElement) null;
+            });
         }
 
         private static XElement MessageArray(string name, string itemType, ICollection<XElement> items)

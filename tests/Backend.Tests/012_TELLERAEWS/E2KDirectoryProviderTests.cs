@@ -38,7 +38,7 @@ namespace Backend.Tests.Exchange
                 "legacyExchangeDN", Legacy + "/cn=Recipients/cn=" + nick, "homeMDB", store, "userAccountControl", control);
         }
 
-        private static readonly string Directory =
+        internal static readonly string Directory =
             "dn: dc=contoso,dc=local\nobjectClass: organization\nobjectClass: dcObject\ndc: contoso\no: contoso\n\n" +
             Entry(Config, "container", "cn", "Configuration") +
             Entry("cn=Contoso," + Config, "msExchOrganizationContainer", "cn", "Contoso") +
