@@ -67,7 +67,8 @@ namespace Backend.Tests.Unstub
             new TELLERA.Components.Registration.LocalRegistration { Key = "1.KEY", OrgName = "Contoso" }.Save();
 
             // The providers as the Harvester's configuration leaves them.
-            Environment.SetEnvironmentVariable("EXCHANGE_STORE", ProgramRunner.NewFolder());
+            StoreFolder = ProgramRunner.NewFolder();
+            Environment.SetEnvironmentVariable("EXCHANGE_STORE", StoreFolder);
             ConfigManager.Instance.SetValue("PROVIDERS_COMPONENT", "ProviderDirectory", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Providers"));
             var manager = new ProviderManager();
             var directory = (E2KDirectoryProviderConfig)manager.CreateProviderConfig("E2K.Directory");
@@ -99,6 +100,9 @@ namespace Backend.Tests.Unstub
             Directory.CreateDirectory(vault);
             File.WriteAllBytes(Path.Combine(vault, "report.pdf"), Report);
         }
+
+        /// <summary>The mailbox store of the Exchange stand-in.</summary>
+        public string StoreFolder { get; private set; }
 
         /// <summary>The inbox message with its attachments as the mailbox provider reads it now.</summary>
         public IMailMessageStubbable InboxMessage()
