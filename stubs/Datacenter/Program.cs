@@ -42,7 +42,7 @@ namespace Datacenter
                 HttpListenerContext context = listener.GetContext();
                 try
                 {
-                    Serve(store, context);
+                    Serve(store, context, args[1]);
                 }
                 catch (Exception e)
                 {
@@ -52,9 +52,9 @@ namespace Datacenter
             }
         }
 
-        private static void Serve(Store store, HttpListenerContext context)
+        private static void Serve(Store store, HttpListenerContext context, string folder)
         {
-            var raw = new MemoryStream();
+            MemoryStream raw = new MemoryStream();
             context.Request.InputStream.CopyTo(raw);
             string body = Encoding.UTF8.GetString(raw.ToArray());
             string service = context.Request.Url.Segments[context.Request.Url.Segments.Length - 1].Trim('/');
@@ -68,6 +68,11 @@ namespace Datacenter
             else if (context.Request.Url.AbsolutePath.Contains("/foldersync/services/"))
             {
                 Rest.FolderSync(store, context, raw.ToArray());
+            }
+            else if (context.Request.Url.AbsolutePath.StartsWith("/xfile/"))
+            {
+                Upload.Save(store, folder, context.Request.Url.AbsolutePath, context.Request.ContentType, raw.ToArray());
+                Reply(context, 200, "text/plain", "");
             }
             else if (context.Request.Url.AbsolutePath == "/")
             {

@@ -5,8 +5,11 @@
 //   <ManualClassification userID="7" systemID="ann@contoso.local">
 //     <Policy tag="3" version="1" folder="Inbox\Keep" retainDays="365" createFolder="true" />
 //   </ManualClassification>
-// and the users under stubbing, with the policy they are in (0: none):
-//   <StubbingUser userID="7" systemID="cn=ann,cn=recipients,ou=exchange,o=contoso" policyID="0" />
+// and its storage (stubbing) policies with their users, policy 0 holding the users in none:
+//   <StubbingPolicy policyID="2" policyName="Older than 30 days" ageThreshold="30" inlineSizeThreshold="1024" attachmentSizeThreshold="1024">
+//     <User userID="7" systemID="ann@contoso.local" />
+//   </StubbingPolicy>
+// The messages a vault box reports unstubbed are kept in unstubbed.xml.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -23,9 +26,9 @@ namespace Datacenter
                 case "retrieveManualClassificationUsers":
                     return ManualClassificationUsers(CustomerOfVaultBox(store, call.Text(0)));
                 case "retrieveStubbingUsers":
-                    return StubbingUsers(CustomerOfVaultBox(store, call.Text(0)), Referenced(call.Parameters[1]).Elements().Select(e => Referenced(e).Value));
+                    return StubbingUsers(CustomerOfVaultBox(store, call.Text(0)), Items(call, 1).Select(i => i.Value).ToList());
                 case "unstubMessages":
-                    return Unstubbed(store, call.Text(0), Referenced(call.Parameters[1]).Elements().Select(Referenced));
+                    return Unstubbed(store, call.Text(0), Items(call, 1));
                 default:
                     throw new NotSupportedException("operation message/" + call.Operation + " is not answered");
             }
@@ -50,14 +53,16 @@ namespace Datacenter
                         .Select(n => new XElement(n, (string) policy.Attribute(n))))).ToList()))).ToList());
         }
 
-        /// <summary>One answer per stubbing policy that holds any of these users (policy 0 holds those in none).</summary>
-        private static XElement StubbingUsers(XElement customer, IEnumerable<string> systemIds)
+        /// <summary>The storage policies that hold any of these users, each with only those users.</summary>
+        private static XElement StubbingUsers(XElement customer, ICollection<string> systemIds)
         {
-            var users = customer == null ? new List<XElement>() : customer.Elements("StubbingUser").Where(u => systemIds.Contains((string) u.Attribute("systemID"))).ToList();
-            return MessageArray("result", "StubbingPolicyUserInfoResponse", users.GroupBy(u => (string) u.Attribute("policyID")).Select(policy => new XElement("item",
-                new XElement("policyID", policy.Key),
-                EncodedList("userIDs", "xsd:int", policy.Select(u => (string) u.Attribute("userID"))),
-                EncodedList("systemIDs", "xsd:string", policy.Select(u => (string) u.Attribute("systemID"))))).ToList());
+            var policies = customer == null ? new List<XElement>() : customer.Elements("StubbingPolicy").ToList();
+            return MessageArray("result", "StubbingPolicyUserInfoResponse", policies.Select(policy => new { policy, users = policy.Elements("User")
+                .Where(u => systemIds.Contains((string) u.Attribute("systemID"))).ToList() }).Where(p => p.users.Count > 0).Select(p => new XElement("item",
+                new[] { "policyID", "policyName", "ageThreshold", "inlineSizeThreshold", "attachmentSizeThreshold" }.Where(n => p.policy.Attribute(n) != null)
+                    .Select(n => new XElement(n, (string) p.policy.Attribute(n))),
+                PrimitiveArray("userIDs", "int", p.users.Select(u => (string) u.Attribute("userID"))),
+                PrimitiveArray("systemIDs", "string", p.users.Select(u => (string) u.Attribute("systemID"))))).ToList());
         }
 
         /// <summary>Keeps the messages the vault box reports restored (unstubbed.xml).</summary>
@@ -69,6 +74,13 @@ namespace Datacenter
                     r.Elements().Select(e => new XAttribute(e.Name.LocalName, e.Value)))));
                 return (XElement) null;
             });
+        }
+
+        private static XElement PrimitiveArray(string name, string type, IEnumerable<string> values)
+        {
+            var items = values.Select(v => new XElement("item", v)).ToList();
+            return new XElement(name, new XAttribute(XNamespace.Xmlns + "xsd", "http://www.w3.org/2001/XMLSchema"),
+                new XAttribute(XNamespace.Get("http://schemas.xmlsoap.org/soap/encoding/") + "arrayType", "xsd:" + type + "[" + items.Count + "]"), items);
         }
 
         private static XElement MessageArray(string name, string itemType, ICollection<XElement> items)

@@ -56,7 +56,7 @@ namespace Backend.Tests.Unstub
             ResetDatacenterClients();
             m_ad = new ActiveDirectoryStandIn("dc=contoso,dc=local", E2KDirectoryProviderTests.Directory);
             m_datacenter = new DatacenterStandIn("<Datacenter><Customer id='1' name='Contoso'>" +
-                "<StubbingUser userID='7' systemID='cn=ann,cn=recipients,ou=first administrative group,o=contoso' policyID='" + policyId + "' />" +
+                "<StubbingPolicy policyID='" + policyId + "'><User userID='7' systemID='cn=ann,cn=recipients,ou=first administrative group,o=contoso' /></StubbingPolicy>" +
                 "</Customer></Datacenter>");
             File.WriteAllText(Path.Combine(m_datacenter.DataFolder, "vaultboxes.xml"), "<vaultboxes><VaultBox customer='1' key='VB-1' /></vaultboxes>");
             string root = Environment.Is64BitProcess ? @"Software\Wow6432Node\TELLERA\TELLERA" : @"Software\TELLERA\TELLERA";
