@@ -83,6 +83,9 @@ namespace Datacenter
             else if (Rest.InstantMessage(store, context))
             {
             }
+            else if (Rest.Attachment(store, context))
+            {
+            }
             else if (store.Download(DownloadPath(context.Request)) != null && store.MayDownload(context.Request.Url.AbsolutePath, context.Request.Headers["Authorization"]))
             {
                 Reply(context, 200, "application/octet-stream", File.ReadAllBytes(store.Download(DownloadPath(context.Request))));

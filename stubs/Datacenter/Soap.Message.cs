@@ -14,6 +14,7 @@
 // or one of its hashes, and kept for the recipients (user ids) the vault boxes name. The classifications
 // (tags) the vault boxes send are kept in classifications.xml (<Classification vaultBox="..." partitionID="1"
 // storageID="n" userID="7" tag="3" ... />).
+// The messages a vault box reports unstubbed are kept in unstubbed.xml.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -41,6 +42,8 @@ namespace Datacenter
                     return null;
                 case "matchMessages2":
                     return MatchMessages(store, call.Text(1), Referenced(call.Parameters[0]).Elements().Select(Referenced), int.Parse(call.Text(3)));
+                case "unstubMessages":
+                    return Unstubbed(store, call.Text(0), Items(call, 1));
                 default:
                     throw new NotSupportedException("operation message/" + call.Operation + " is not answered");
             }
@@ -75,6 +78,17 @@ namespace Datacenter
                     .Select(n => new XElement(n, (string) p.policy.Attribute(n))),
                 PrimitiveArray("userIDs", "int", p.users.Select(u => (string) u.Attribute("userID"))),
                 PrimitiveArray("systemIDs", "string", p.users.Select(u => (string) u.Attribute("systemID"))))).ToList());
+        }
+
+        /// <summary>Keeps the messages the vault box reports restored (unstubbed.xml).</summary>
+        private static XElement Unstubbed(Store store, string key, IEnumerable<XElement> requests)
+        {
+            return store.Update("unstubbed", unstubbed =>
+            {
+                unstubbed.Add(requests.Select(r => new XElement("Message", new XAttribute("vaultbox", key),
+                    r.Elements().Select(e => new XAttribute(e.Name.LocalName, e.Value)))));
+                return (XElement) null;
+            });
         }
 
         private static XElement PrimitiveArray(string name, string type, IEnumerable<string> values)
