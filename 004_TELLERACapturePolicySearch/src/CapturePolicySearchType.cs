@@ -6,5 +6,8 @@ namespace TELLERA.CapturePolicySearch
     public enum CapturePolicySearchType
     {
         Exchange,
+        // The names 005 Cmdline and 006 CapturePolicySearchService create it by.
+        MailboxPolicySearch = Exchange,
+        Administrator = Exchange,
     }
 }

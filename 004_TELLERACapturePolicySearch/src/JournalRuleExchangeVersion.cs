@@ -7,5 +7,7 @@ namespace TELLERA.CapturePolicySearch
         /// </summary>
         Exchange2007,
         Exchange2010or2013,
+        // The name EnvelopeJournalingData uses for the 2007 rule kind.
+        Exchange2007or2010 = Exchange2007,
     }
 }

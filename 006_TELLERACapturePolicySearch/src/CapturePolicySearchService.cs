@@ -12,6 +12,7 @@ using TELLERA.Components.Logging;
 using TELLERA.Components;
 using TELLERA.SyncManager.Core;
 using TELLERA.Components.Config;
+using TELLERA.Components.Synchronization;
 
 namespace TELLERA.CapturePolicySearch
 {
@@ -45,7 +46,7 @@ namespace TELLERA.CapturePolicySearch
         /// <summary>
         /// Service configuration settings
         /// </summary>
-        private CapturePolicySearch.Properties.Settings m_settings = CapturePolicySearch.Properties.Settings.Default;
+        private Properties.Settings m_settings = Properties.Settings.Default;
 
         /// <summary>
         /// The timer used to check the Directory sync schedule
@@ -65,7 +66,7 @@ namespace TELLERA.CapturePolicySearch
         /// <summary>
         /// Return service configuration settings
         /// </summary>
-        private CapturePolicySearch.Properties.Settings Settings { get { return m_settings; } }
+        private Properties.Settings Settings { get { return m_settings; } }
 
         /// <summary>
         /// Gets or sets the Directory sync schedule.
@@ -354,14 +355,14 @@ namespace TELLERA.CapturePolicySearch
                 TimeSpan searchInterval;
                 switch (directorySchedule.Period)
                 {
-                    case TaskPeriod.Once:
+                    case Period.DAYS:
                         searchInterval = new TimeSpan(864000000000); //once a day(ticks)
                         daily = true;
                         break;
-                    case TaskPeriod.Daily:
+                    case Period.MONTHS:
                     // Both periods give a seven day search interval and leave daily false. The
                     // configured offset is then used as is, including zero.
-                    case TaskPeriod.Weekly:
+                    case Period.WEEKS:
                         searchInterval = new TimeSpan(6048000000000); //7 days(ticks)
                         break;
                     default:
