@@ -27,6 +27,7 @@ namespace TELLERA.CapturePolicySearch
             JournalingData = new EnvelopeJournalingData();
             using (RunspacePool pool = ExchangeRunspacePoolCreator.CreateRunspacePoolUsingKerberos(System.Environment.MachineName))
             {
+                pool.Open();
                 ExchangeVersions versions = ExchangeVersions.None;
                 foreach (dynamic server in executor.ExecuteCmdlet(pool, "Get-ExchangeServer"))
                 {

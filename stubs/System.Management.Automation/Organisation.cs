@@ -3,7 +3,8 @@
 // that the environment variable POWERSHELL_ORGANISATION names: an array of objects for each of
 // Users, Groups, Mailboxes, MailContacts, DistributionGroups, Pools, Sites, Computers, Services,
 // ArchivingConfigurations, ArchivingPolicies and ArchivedConversations ({Id, Database (the
-// archiving database's service identity), Start, Users, Content}), and the names of the installed
+// archiving database's service identity), Start, Users, Content}), ExchangeServers ({Name,
+// AdminDisplayVersion}), JournalRules ({Name, Recipient, Scope, Enabled, ExchangeVersion}), and the names of the installed
 // Modules. Each cmdlet reads the file and writes its changes back.
 using System.Collections;
 using System.Collections.Generic;
@@ -39,6 +40,7 @@ namespace System.Management.Automation
                 "Pools Get-CsPool", "Sites Get-CsSite", "Computers Get-CsComputer", "Services Get-CsService",
                 "ArchivingConfigurations Get-CsArchivingConfiguration", "ArchivingPolicies Get-CsArchivingPolicy",
                 "ArchivedConversations Export-CsArchivingData Export-CsPersistentChatData", "Modules Import-Module",
+                "ExchangeServers Get-ExchangeServer", "JournalRules Get-JournalRule",
             })
             {
                 var words = line.Split(' ');

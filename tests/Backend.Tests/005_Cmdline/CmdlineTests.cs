@@ -1,0 +1,75 @@
+using System;
+using System.IO;
+using System.Linq;
+using TELLERA.Components.Config;
+using TELLERA.Components.Synchronization;
+using TELLERA.Utils.Registry;
+using Xunit;
+
+namespace Backend.Tests.Cmdline
+{
+    /// <summary>005 Cmdline's capture-policy search over a stand-in organisation, behind the
+    /// customer-capability check answered by the Datacenter stand-in.</summary>
+    public class CmdlineTests : IClassFixture<CmdlineTests.Datacenter>
+    {
+        /// <summary>One stand-in for the class: the Datacenter client keeps the first URL it is given.
+        /// Customer K1 has the capability, K2 has not.</summary>
+        public sealed class Datacenter : IDisposable
+        {
+            private readonly DatacenterStandIn m_standIn = new DatacenterStandIn("<Datacenter>" +
+                "<Customer id='1' name='A'><Key value='K1' /><Capability name='OnPremisesJournalingEnabled' value='True' /></Customer>" +
+                "<Customer id='2' name='B'><Key value='K2' /><Capability name='OnPremisesJournalingEnabled' value='False' /></Customer></Datacenter>");
+
+            public void Dispose() { m_standIn.Dispose(); }
+        }
+
+        private const string Organisation = @"{
+  'ExchangeServers': [ { 'Name': 'ex1', 'AdminDisplayVersion': 'Version 15.1 (Build 2507.6)' } ],
+  'JournalRules': [
+    { 'Name': 'Sales', 'Recipient': 'Sales@Example.com', 'Scope': 'Global', 'Enabled': true, 'ExchangeVersion': '0.1 (14.0.100.0)' },
+    { 'Name': 'Old', 'Recipient': 'old@example.com', 'Scope': 'Global', 'Enabled': false, 'ExchangeVersion': '0.1 (14.0.100.0)' } ] }";
+
+        private static string Search(string key, string organisation)
+        {
+            string output = ProgramRunner.NewFolder();
+            string org = ProgramRunner.NewFolder();
+            File.WriteAllText(Path.Combine(org, "organisation.json"), organisation);
+            Environment.SetEnvironmentVariable("POWERSHELL_ORGANISATION", org);
+            ConfigManager.Instance.SetValue("SYNC_REGISTRATION_COMPONENT", "Registration Key", key);
+            CapturePolicySearchParameters.SaveCapturePolicySeacherConfigurationData(
+                new CapturePolicySearchParameters { OutputDirectory = output, OnPremisesJournalingEnabled = false });
+            ProgramRunner.RunMain("Cmdline");
+            return output;
+        }
+
+        [Fact]
+        public void WritesTheJournaledUsersForTheDirectorySyncToRead()
+        {
+            string output = Search("K1", Organisation);
+
+            Assert.True(CapturePolicySearchParameters.LoadCapturePolicySeacherConfigurationData().OnPremisesJournalingEnabled);
+            string file = Directory.GetFiles(output, "CapturePolicyEmailAddresses_*.txt").Single();
+            Assert.Equal(new[] { "Environment=Exchange2013Only", "EnvelopeJournalingForAllUsers=false", "sales@example.com" }, File.ReadAllLines(file));
+            var report = new CapturePolicyReport();
+            Assert.True(report.ReadCapturePolicyData());
+            Assert.True(report.IsUserEmailInCapturePolicy("SALES@example.com"));
+            Assert.False(report.IsUserEmailInCapturePolicy("old@example.com"));
+        }
+
+        [Fact]
+        public void ARuleWithoutRecipientJournalsAllUsers()
+        {
+            string output = Search("K1", Organisation.Replace("Sales@Example.com", ""));
+
+            Assert.Contains("EnvelopeJournalingForAllUsers=true", File.ReadAllLines(Directory.GetFiles(output, "CapturePolicyEmailAddresses_*.txt").Single()));
+        }
+
+        [Fact]
+        public void WithoutTheCapabilityNothingIsSearched()
+        {
+            string output = Search("K2", Organisation);
+
+            Assert.Empty(Directory.GetFiles(output));
+        }
+    }
+}
