@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using TELLERA.Datacenter;
 using TELLERA.Components.Config;
 using TELLERA.Components.Synchronization;
 using TELLERA.Utils.Registry;
@@ -29,9 +31,11 @@ namespace Backend.Tests.Cmdline
     { 'Name': 'Sales', 'Recipient': 'Sales@Example.com', 'Scope': 'Global', 'Enabled': true, 'ExchangeVersion': '0.1 (14.0.100.0)' },
     { 'Name': 'Old', 'Recipient': 'old@example.com', 'Scope': 'Global', 'Enabled': false, 'ExchangeVersion': '0.1 (14.0.100.0)' } ] }";
 
-        private static string Search(string key, string organisation)
+        private static string Search(string key, string organisation, string output = null)
         {
-            string output = ProgramRunner.NewFolder();
+            // A program reads the Datacenter's URL afresh; the client keeps it once per process.
+            typeof(ServicesManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            output = output ?? ProgramRunner.NewFolder();
             string org = ProgramRunner.NewFolder();
             File.WriteAllText(Path.Combine(org, "organisation.json"), organisation);
             Environment.SetEnvironmentVariable("POWERSHELL_ORGANISATION", org);
@@ -70,6 +74,30 @@ namespace Backend.Tests.Cmdline
             string output = Search("K2", Organisation);
 
             Assert.Empty(Directory.GetFiles(output));
+        }
+    
+        [Fact]
+        public void AMixedEnvironmentNeedsAllUsersRulesOfBothVersionsAndKeepsTheNewestFiles()
+        {
+            string mixed = Organisation.Replace("'ExchangeServers': [", "'ExchangeServers': [ { 'Name': 'ex0', 'AdminDisplayVersion': 'Version 8.3 (Build 83.6)' },")
+                .Replace("Sales@Example.com", "");
+            string output = ProgramRunner.NewFolder();
+            for (int i = 0; i < 3; i++)
+            {
+                string old = Path.Combine(output, "CapturePolicyEmailAddresses_old" + i + ".txt");
+                File.WriteAllText(old, "");
+                File.SetLastWriteTimeUtc(old, DateTime.UtcNow.AddDays(i - 10));
+            }
+
+            Search("K1", mixed, output);
+            Assert.Contains("EnvelopeJournalingForAllUsers=false", File.ReadAllLines(Directory.GetFiles(output, "CapturePolicyEmailAddresses_2*.txt").Single()));
+            Assert.Equal(new[] { "CapturePolicyEmailAddresses_old1.txt", "CapturePolicyEmailAddresses_old2.txt" },
+                Directory.GetFiles(output, "*old*").Select(Path.GetFileName).OrderBy(n => n));
+
+            Search("K1", mixed.Replace("'Name': 'Old', 'Recipient': 'old@example.com', 'Scope': 'Global', 'Enabled': false, 'ExchangeVersion': '0.1 (14.0.100.0)'",
+                "'Name': 'Old', 'Recipient': '', 'Scope': 'Global', 'Enabled': true, 'ExchangeVersion': '0.1 (8.0.535.0)'"), output);
+            string newest = Directory.GetFiles(output, "CapturePolicyEmailAddresses_2*.txt").OrderBy(f => f).Last();
+            Assert.Equal(new[] { "Environment=MixedExchangeEnvironmentWithExchange2007AndAboveOnly", "EnvelopeJournalingForAllUsers=true" }, File.ReadAllLines(newest));
         }
     }
 }
