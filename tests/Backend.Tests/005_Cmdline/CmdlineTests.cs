@@ -38,7 +38,7 @@ namespace Backend.Tests.Cmdline
             typeof(ServicesConfiguration).GetField("webservicesUrl", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ServicesConfiguration.Default, null);
         }
 
-        private static string Search(string key, string organisation, string output = null)
+        private static string Search(string key, string organisation, string output = null, Action run = null)
         {
             Reset();
             output = output ?? ProgramRunner.NewFolder();
@@ -48,7 +48,7 @@ namespace Backend.Tests.Cmdline
             ConfigManager.Instance.SetValue("SYNC_REGISTRATION_COMPONENT", "Registration Key", key);
             CapturePolicySearchParameters.SaveCapturePolicySeacherConfigurationData(
                 new CapturePolicySearchParameters { OutputDirectory = output, OnPremisesJournalingEnabled = false });
-            ProgramRunner.RunMain("Cmdline");
+            (run ?? (() => ProgramRunner.RunMain("Cmdline")))();
             return output;
         }
 
@@ -104,6 +104,24 @@ namespace Backend.Tests.Cmdline
                 "'Name': 'Old', 'Recipient': '', 'Scope': 'Global', 'Enabled': true, 'ExchangeVersion': '0.1 (8.0.535.0)'"), output);
             string newest = Directory.GetFiles(output, "CapturePolicyEmailAddresses_2*.txt").OrderBy(f => f).Last();
             Assert.Equal(new[] { "Environment=MixedExchangeEnvironmentWithExchange2007AndAboveOnly", "EnvelopeJournalingForAllUsers=true" }, File.ReadAllLines(newest));
+        }
+    
+        [Fact]
+        public void TheServiceSearchesOnStart()
+        {
+            var service = new TELLERA.CapturePolicySearch.CapturePolicySearchService();
+            string output = Search("K1", Organisation, null, () =>
+            {
+                typeof(System.ServiceProcess.ServiceBase).GetMethod("OnStart", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(service, new object[] { new string[0] });
+                string folder = CapturePolicySearchParameters.LoadCapturePolicySeacherConfigurationData().OutputDirectory;
+                for (int i = 0; i < 100 && Directory.GetFiles(folder, "*.txt").Length == 0; i++)
+                {
+                    System.Threading.Thread.Sleep(100);
+                }
+                typeof(System.ServiceProcess.ServiceBase).GetMethod("OnStop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(service, null);
+            });
+
+            Assert.Equal("sales@example.com", File.ReadAllLines(Directory.GetFiles(output, "CapturePolicyEmailAddresses_*.txt").Single()).Last());
         }
     }
 }
