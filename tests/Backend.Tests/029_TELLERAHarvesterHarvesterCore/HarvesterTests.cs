@@ -18,6 +18,8 @@ namespace Backend.Tests.HarvesterCore
         {
             using (HarvesterInstall install = new HarvesterInstall())
             {
+                // A machine whose mail scan provider is not configured (other tests configure it).
+                new TELLERA.Components.Synchronization.ProviderManager().DeleteProviderConfig("E2K.MailScan");
                 Assert.Contains("Task completed with status Failed", install.Run("HarvesterCommand", "task1.taskdesc.xml"));
 
                 string status = File.ReadAllText(Path.Combine(install.Folder, "task1.taskstatus.xml"));
