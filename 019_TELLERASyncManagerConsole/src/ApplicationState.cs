@@ -7,12 +7,8 @@ using TELLERA.Components;
 using System.Windows.Forms;
 using TELLERA.SyncManager.Core.Client;
 using TELLERA.SyncManager.Core;
-using TELLERA.Datacenter.Customer;
 using System.Net.Sockets;
-using TELLERA.ConduitService;
-using WpfCore.Utilities;
 
-using EMSUI.Report;
 using TELLERA.Components.Config;
 
 namespace TELLERA.SyncManager.Console

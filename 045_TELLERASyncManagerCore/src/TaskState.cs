@@ -13,6 +13,12 @@ namespace TELLERA.SyncManager.Core {
 		Failed,
 		Error,
 		NotFound,
-		NetworkError
+		NetworkError,
+		// The names the console reads for the same states.
+		NeverRun = NotRun,
+		Disabled = NotScheduled,
+		SucceededWithWarnings = Completed,
+		FINISHED = Completed,
+		New = NotRun
 	}
 }

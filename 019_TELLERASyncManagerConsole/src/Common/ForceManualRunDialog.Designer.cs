@@ -3,7 +3,6 @@ namespace TELLERA.SyncManager.Console.Common
     using System;
     using System.Drawing;
     using System.Windows.Forms;
-    using TELLERA.Components.Logging.WinFormsExt;
     using TELLERA.Components.Logging;
     using SyncManager.Core;
     using SyncManager.Console.Main;

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using TELLERA.SyncManager.Core;
-using TELLERA.Datacenter.Common;
 using TELLERA.Components.Synchronization;
 
 namespace TELLERA.SyncManager.Console.Common

@@ -112,7 +112,7 @@ namespace TELLERA.SyncManager.Console.Main
 	                // are skipped.
 	                ProviderDesc contactProvider = componentContext.synchronizationComponent.ProviderManager.GetProviderDesc(m_contactsTask.ProviderID);
 
-	                if((contactProvider.Capabilities & ProviderCapabilities.SupportsOutlookAuth) == 0)
+	                if((contactProvider.Capabilities & SyncCapabilities.OutlookAuthentication) == 0)
 	                {
 	                    hasOutlookAuthSupportbyContactProvider = false;
 	                }
