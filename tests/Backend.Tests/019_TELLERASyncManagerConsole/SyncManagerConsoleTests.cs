@@ -1,0 +1,92 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using TELLERA.Components.Config;
+using TELLERA.Components.Synchronization;
+using TELLERA.SyncManager.Console;
+using TELLERA.SyncManager.Console.Common;
+using TELLERA.SyncManager.Console.Main;
+using TELLERA.SyncManager.Core;
+using Xunit;
+
+namespace Backend.Tests.SyncManagerConsole
+{
+    /// <summary>
+    /// The console's main form against the Syncmgrsvc service under mono-service: its BlackBerry row shows the task's
+    /// status read over Remoting, and its "Sync now" runs the task on the service and shows the run's end state.
+    /// </summary>
+    public class SyncManagerConsoleTests
+    {
+        private static T Field<T>(object o, string name)
+        {
+            return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+        }
+
+        [Fact]
+        public void ShowsTheTaskStatusRowAndRunsASyncNowOnTheService()
+        {
+            XDisplay.Ensure();
+            // The Datacenter's accounts name no current or supported version: the service refuses every run.
+            using (var datacenter = new DatacenterStandIn("<Datacenter><Customer id='1' name='Example'><Key value='SYNC-KEY' /><Capability name='RimSupport' value='true' /></Customer></Datacenter>"))
+            {
+                ConfigManager config = ConfigManager.Instance;
+                config.SetValue("SYNC_REGISTRATION_COMPONENT", "Registration Key", "SYNC-KEY");
+                config.SetValue("PROVIDERS_COMPONENT", "ProviderDirectory", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Providers"));
+                string taskId = ApplicationState.getInstance().RimTaskId;
+                config.SaveObject("SYNC_TASKS_COMPONENT", taskId, new TaskDesc { Name = "RIM", ProviderID = "BES.Rim",
+                    ImplTypeName = typeof(RimSyncTask).FullName, ParamsTypeName = typeof(RimTaskParameters).FullName, Schedule = new ScheduleData() }, typeof(TaskDesc));
+                config.SaveObject("SYNC_TASKS_COMPONENT", taskId + @"\Parameters", new RimTaskParameters(), typeof(RimTaskParameters));
+                Thread.Sleep(3500);
+                string lockFile = Path.Combine(ProgramRunner.NewFolder(), "syncmgrsvc.lock");
+                Process service = Process.Start(new ProcessStartInfo("mono-service",
+                    "--no-daemon -l:\"" + lockFile + "\" \"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SyncManagerService.exe") + "\"") { UseShellExecute = false });
+                try
+                {
+                    string server = Path.Combine(Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH"), "LocalMachine", "software", "tellera", "tellera", "sync manager", "server", "values.xml");
+                    for (int i = 0; i < 150 && !File.Exists(server); i++)
+                    {
+                        Thread.Sleep(200);
+                    }
+                    // The welcome screen (WPF, not run here) connects the client and loads the customer's capabilities before the main form opens.
+                    Assert.True(ApplicationState.getInstance().SyncManagerClient.Initialize());
+                    Assert.True(ApplicationState.getInstance().componentContext.registrationComponent.LoadCustomerCapabilitiesByRegistrationKey());
+                    using (var form = new MainForm())
+                    {
+                        form.Show();
+                        var row = Field<SyncActionControl>(form, "syncActionControl_Rim");
+                        Assert.Equal("Not Run", Field<Label>(row, "lbl_statusText").Text);
+
+                        // Sync now opens the run dialog, which follows the task until it ends; it is closed once it shows the end state.
+                        string shown = null;
+                        var timer = new System.Windows.Forms.Timer { Interval = 200 };
+                        timer.Tick += delegate
+                        {
+                            var dialog = Application.OpenForms.OfType<ManualRunDialog>().FirstOrDefault();
+                            string state = dialog == null ? null : Field<Label>(dialog, "label_State").Text;
+                            if (state == "This version of SyncManager is no longer supported by TELLERA" || state == "Failed")
+                            {
+                                shown = state;
+                                dialog.Close();
+                            }
+                        };
+                        timer.Start();
+                        Field<Button>(row, "btn_syncNow").PerformClick();
+                        timer.Stop();
+                        Assert.NotNull(shown);
+                        Assert.Equal("This version of SyncManager is no longer supported by TELLERA", Field<Label>(row, "lbl_statusText").Text);
+                    }
+                    ApplicationState.getInstance().SyncManagerClient.Dispose();
+                }
+                finally
+                {
+                    Process.Start("kill", service.Id.ToString()).WaitForExit();
+                    service.WaitForExit(10000);
+                }
+            }
+        }
+    }
+}
