@@ -157,7 +157,8 @@ namespace TELLERA.SyncManager.Core
     [Serializable]
     internal class TaskDescList : ITaskCollection, IEnumerable
     {
-        private IDictionary m_storage = new HybridDictionary();
+        // Keyed by the task IDs, the names of registry keys: found whatever their case (Mono keeps them in lower case).
+        private IDictionary m_storage = new HybridDictionary(true);
 
         public TaskDescList(IDictionary taskDict)
         {

@@ -58,7 +58,7 @@ namespace Backend.Tests.SyncManagerConsole
                     {
                         form.Show();
                         var row = Field<SyncActionControl>(form, "syncActionControl_Rim");
-                        Assert.Equal("Not Run", Field<Label>(row, "lbl_statusText").Text);
+                        Assert.Equal(TaskStatusMap.GetName(TaskState.NotRun), Field<Label>(row, "lbl_statusText").Text);
 
                         // Sync now opens the run dialog, which follows the task until it ends; it is closed once it shows the end state.
                         string shown = null;
