@@ -11,6 +11,8 @@ using TELLERA.SyncManager.Console;
 using TELLERA.SyncManager.Console.Common;
 using TELLERA.SyncManager.Console.Main;
 using TELLERA.SyncManager.Core;
+using Microsoft.Win32;
+using TELLERA.Datacenter;
 using Xunit;
 
 namespace Backend.Tests.SyncManagerConsole
@@ -21,6 +23,23 @@ namespace Backend.Tests.SyncManagerConsole
     /// </summary>
     public class SyncManagerConsoleTests
     {
+        private const string ServerKey = @"Software\TELLERA\TELLERA\Sync Manager\Server";
+
+        private static void ForgetServer()
+        {
+            try
+            {
+                Registry.LocalMachine.DeleteSubKeyTree(ServerKey, false);
+            }
+            catch (DirectoryNotFoundException)
+            {
+                // Mono: the service removed the key's folder on stop, while this process still holds the key it read; the folder is made
+                // again so that the key can be dropped.
+                Directory.CreateDirectory(Path.Combine(Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH"), "LocalMachine", "software", "tellera", "tellera", "sync manager", "server"));
+                Registry.LocalMachine.DeleteSubKeyTree(ServerKey, false);
+            }
+        }
+
         private static T Field<T>(object o, string name)
         {
             return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
@@ -30,9 +49,28 @@ namespace Backend.Tests.SyncManagerConsole
         public void ShowsTheTaskStatusRowAndRunsASyncNowOnTheService()
         {
             XDisplay.Ensure();
+            // A process registers the service's Remoting types once (as the console does): the run gets an application domain of its own.
+            AppDomain domain = AppDomain.CreateDomain("console", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                domain.DoCallBack(RunConsole);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        private static void RunConsole()
+        {
             // The Datacenter's accounts name no current or supported version: the service refuses every run.
             using (var datacenter = new DatacenterStandIn("<Datacenter><Customer id='1' name='Example'><Key value='SYNC-KEY' /><Capability name='RimSupport' value='true' /></Customer></Datacenter>"))
             {
+                // The shared Datacenter clients keep the address they were first made with, and Mono keeps a registry key it has read:
+                // the clients are made again, and the service's address of an earlier run is dropped.
+                typeof(ServicesManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+                typeof(ServicesConfiguration).GetField("webservicesUrl", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ServicesConfiguration.Default, null);
+                ForgetServer();
                 ConfigManager config = ConfigManager.Instance;
                 config.SetValue("SYNC_REGISTRATION_COMPONENT", "Registration Key", "SYNC-KEY");
                 config.SetValue("PROVIDERS_COMPONENT", "ProviderDirectory", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Providers"));
@@ -85,6 +123,7 @@ namespace Backend.Tests.SyncManagerConsole
                 {
                     Process.Start("kill", service.Id.ToString()).WaitForExit();
                     service.WaitForExit(10000);
+                    ForgetServer();
                 }
             }
         }
