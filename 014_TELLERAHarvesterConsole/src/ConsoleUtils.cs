@@ -251,7 +251,7 @@ namespace TELLERA.Harvester.Console
 			{
 				throw new ArgumentException(AppResources.ExceptionStubbingTaskProviderNotFound, "providerID");
 			}
-			else if (pd.SyncType != SyncType.MailScan || (pd.Capabilities & ProviderCapabilities.Actionable) == 0)
+			else if (pd.SyncType != SyncType.MailScan || (pd.Capabilities & SyncCapabilities.StubbingScan) == 0)
 			{
 				throw new ArgumentException(AppResources.ExceptionStubbingTaskProviderInvalid, "providerID");
 			}
@@ -281,7 +281,7 @@ namespace TELLERA.Harvester.Console
 			{
 				throw new ArgumentException(AppResources.ExceptionManualRetentionTaskProviderNotFound, "providerID");
 			}
-			else if (pd.SyncType != SyncType.MailScan || (pd.Capabilities & ProviderCapabilities.Actionable) == 0)
+			else if (pd.SyncType != SyncType.MailScan || (pd.Capabilities & SyncCapabilities.StubbingScan) == 0)
 			{
 				throw new ArgumentException(AppResources.ExceptionManualRetentionTaskProviderInvalid, "providerID");
 			}
@@ -311,7 +311,7 @@ namespace TELLERA.Harvester.Console
 			{
 				throw new ArgumentException(AppResources.ExceptionStubbingTaskProviderNotFound, "providerID");
 			}
-			else if (pd.SyncType != SyncType.MailScan || (pd.Capabilities & ProviderCapabilities.Actionable) == 0)
+			else if (pd.SyncType != SyncType.MailScan || (pd.Capabilities & SyncCapabilities.StubbingScan) == 0)
 			{
 				throw new ArgumentException(AppResources.ExceptionStubbingTaskProviderInvalid, "providerID");
 			}
@@ -373,7 +373,7 @@ namespace TELLERA.Harvester.Console
 			bool running = status.IsRunning;
 			// Transitions are computed from the local clock, so the time shown is in local time
 			// and is formatted with the current culture.
-			DateTime transtime = job.Schedule.GetNextTransitionTime(DateTime.Now, Schedule.TransitionType.Any);
+			DateTime transtime = job.Schedule.GetNextTransitionTime(DateTime.Now, Schedule.TransitionType.TO_ANY);
 			// MinValue means the schedule has no next transition, so the task is either always on
 			// or never on, and the current running state tells which.
 			if (transtime == DateTime.MinValue)
@@ -408,10 +408,10 @@ namespace TELLERA.Harvester.Console
 				case TaskStatus.CompletionStatus.Failed:
 					preamble = "Failed at";
 					break;
-				case TaskStatus.CompletionStatus.Succeeded:
+				case TaskStatus.CompletionStatus.Success:
 					preamble = "Completed at";
 					break;
-				case TaskStatus.CompletionStatus.Running:
+				case TaskStatus.CompletionStatus.Pending:
 					// A Running completion state can still mean the task is paused or has never
 					// started, so the flags decide the wording.
 					if (status.IsRunning)

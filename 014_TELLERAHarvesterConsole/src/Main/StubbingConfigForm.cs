@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using TELLERAComponents;
 
 namespace TELLERA.Harvester.Console.Main
 {
@@ -158,7 +157,7 @@ namespace TELLERA.Harvester.Console.Main
       this.m_spinCycleUnitsLabel = new System.Windows.Forms.Label();
       this.m_scanDelayNumeric = new System.Windows.Forms.NumericUpDown();
       this.m_spinCycleNumeric = new System.Windows.Forms.NumericUpDown();
-      this.m_grdSchedule = new TELLERAComponents.ScheduleGrid();
+      this.m_grdSchedule = new ScheduleGrid();
       this.m_scanDeletedItems = new System.Windows.Forms.CheckBox();
       ( (System.ComponentModel.ISupportInitialize)( this.m_scanDelayNumeric ) ).BeginInit();
       ( (System.ComponentModel.ISupportInitialize)( this.m_spinCycleNumeric ) ).BeginInit();

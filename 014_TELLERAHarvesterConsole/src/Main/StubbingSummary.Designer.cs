@@ -7,7 +7,6 @@ using TELLERA.Harvester.HarvesterCore;
 using TELLERA.Harvester.Console.Properties;
 using log4net;
 
-using TELLERA.Harvester.CoreTypes.Storage;
 
 namespace TELLERA.Harvester.Console.Main
 {
