@@ -269,7 +269,16 @@ namespace TELLERA.Harvester.Console
         private static ServiceController GetHarvesterService()
         {
             ServiceController harvesterService = null;
-            var services = ServiceController.GetServices();
+            ServiceController[] services;
+            try
+            {
+                services = ServiceController.GetServices();
+            }
+            catch (NotImplementedException)
+            {
+                // Mono cannot list the installed services: the service is then taken as absent.
+                services = null;
+            }
             if (services != null && services.Length > 0)
             {
                 // Matches the service name without regard to case. Returns null when no such
