@@ -61,9 +61,13 @@ namespace Backend.Tests.HarvesterCore
         {
             using (Process process = Start(program, arguments))
             {
-                string output = process.StandardOutput.ReadToEnd();
-                process.WaitForExit();
-                return output;
+                // A run that does not end within five minutes is stopped, so that the test fails rather than hangs.
+                var output = process.StandardOutput.ReadToEndAsync();
+                if (!process.WaitForExit(300000))
+                {
+                    process.Kill();
+                }
+                return output.Result;
             }
         }
 

@@ -20,7 +20,7 @@ namespace Backend.Tests.HarvesterCore
             {
                 // A machine whose mail scan provider is not configured (other tests configure it).
                 new TELLERA.Components.Synchronization.ProviderManager().DeleteProviderConfig("E2K.MailScan");
-                Assert.Contains("Task completed with status Failed", install.Run("HarvesterCommand", "task1.taskdesc.xml"));
+                Assert.Contains("Task completed with status Failed", install.Run("HarvesterCommand", "task1.taskdesc.xml -r"));
 
                 string status = File.ReadAllText(Path.Combine(install.Folder, "task1.taskstatus.xml"));
                 Assert.Contains("<Completion>Failed</Completion>", status);
