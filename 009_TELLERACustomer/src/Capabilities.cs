@@ -1048,7 +1048,9 @@ namespace TELLERA.Customer
         /// <returns>none</returns>
         public static void UnRegisterSync(Uri webservicesUrl)
         {
-            throw new NotImplementedException("This function didn't previously work, it needs to load the registration key from the registry.");
+            LocalRegistration registration = new LocalRegistration();
+            registration.Load();
+            UnRegisterSync(webservicesUrl, registration.Key);
         }
 
 
@@ -1056,7 +1058,7 @@ namespace TELLERA.Customer
         {
             using (ServicesManager serviceManager = new ServicesManager(new ServicesConfiguration(webservicesUrl)))
             {
-                if (!serviceManager.Registration.unregisterValdera(registrationKey))
+                if (!serviceManager.Registration.unregisterClient(registrationKey))
                 {
                     throw new Exception("An error occurred in unregistering SyncManager");
                 }

@@ -26,6 +26,8 @@ namespace Datacenter
                     return Unregister(store, "valderas", "Valdera", call.Text(0));
                 case "registerAuthController":
                     return RegisterValdera(store, call.Text(0), call.Text(1), call.Text(2), call.Text(3), "", "auths", "Auth");
+                case "unregisterClient":
+                    return UnregisterClient(store, call.Text(0));
                 case "unregisterAuthController":
                     return Unregister(store, "auths", "Auth", call.Text(0));
                 case "unregisterVaultBox":
@@ -81,6 +83,17 @@ namespace Datacenter
             return Result(store.Update(collection, registered =>
             {
                 XElement found = registered.Elements(element).FirstOrDefault(v => (string) v.Attribute("key") == key);
+                found?.Remove();
+                return found != null;
+            }).ToString().ToLowerInvariant());
+        }
+
+        /// <summary>Unregisters a sync client: its key (a customer's Key in accounts.xml) is removed, so it no longer signs in.</summary>
+        private static XElement UnregisterClient(Store store, string key)
+        {
+            return Result(store.Update("accounts", accounts =>
+            {
+                XElement found = accounts.Elements("Customer").Elements("Key").FirstOrDefault(k => (string) k.Attribute("value") == key);
                 found?.Remove();
                 return found != null;
             }).ToString().ToLowerInvariant());

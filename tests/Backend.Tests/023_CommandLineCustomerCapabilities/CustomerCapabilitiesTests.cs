@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -7,6 +8,7 @@ using Microsoft.Win32;
 using TELLERA.Components;
 using TELLERA.Components.Config;
 using TELLERA.Components.Replication;
+using TELLERA.Datacenter;
 using TELLERA.Utils;
 using Xunit;
 
@@ -49,9 +51,28 @@ namespace Backend.Tests.CommandLineCustomerCapabilities
         }
 
         [Fact]
-        public void VersionPrintsTheBinariesVersion()
+        public void VersionPrintsTheFileVersionOfTheCoreLibrary()
         {
-            Assert.Contains("Current version: " + VersionStamp.thisVersion, ProgramRunner.RunMain(Program, "VERSION"));
+            string tellera = Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "TELLERA.dll");
+            Assert.Contains("Current version: " + FileVersionInfo.GetVersionInfo(tellera).FileVersion + "\n",
+                ProgramRunner.RunMain(Program, "VERSION").Replace("\r", ""));
+        }
+
+        [Fact]
+        public void UnsyncUnregistersTheSyncManagersKeyOnceAndItNoLongerSignsIn()
+        {
+            using (DatacenterStandIn datacenter = new DatacenterStandIn(Accounts.Replace("<User ", "<Key value='SYNC-KEY-1' /><User ")))
+            using (ServicesManager services = new ServicesManager(new ServicesConfiguration(new System.Uri(datacenter.Url + "/tellera"))))
+            {
+                string url = datacenter.Url + "/tellera";
+                ConfigManager.Instance.SetValue("SYNC_REGISTRATION_COMPONENT", "Registration Key", "SYNC-KEY-1");
+                Assert.Equal(1, services.Registration.getCustomerCapabilitiesByKey("SYNC-KEY-1").Status);
+
+                ProgramRunner.RunMain(Program, "UNSYNC", url);
+
+                Assert.Equal("An error occurred in unregistering SyncManager", Fails("UNSYNC", url));
+                Assert.Equal(2, services.Registration.getCustomerCapabilitiesByKey("SYNC-KEY-1").Status); // refused
+            }
         }
 
         [Fact]

@@ -350,6 +350,14 @@ namespace TELLERA.Datacenter.Legacy.RegistrationService {
 
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://dalronex.com/wsdl/RegistrationService", ResponseNamespace="http://dalronex.com/wsdl/RegistrationService")]
         [return: System.Xml.Serialization.SoapElementAttribute("result")]
+        public bool unregisterClient(string String_1) {
+            object[] results = this.Invoke("unregisterClient", new object[] {
+                        String_1});
+            return ((bool)(results[0]));
+        }
+
+        [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://dalronex.com/wsdl/RegistrationService", ResponseNamespace="http://dalronex.com/wsdl/RegistrationService")]
+        [return: System.Xml.Serialization.SoapElementAttribute("result")]
         public bool unregisterValdera(string String_1) {
             object[] results = this.Invoke("unregisterValdera", new object[] {
                         String_1});

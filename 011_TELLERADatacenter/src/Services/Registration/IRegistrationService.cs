@@ -78,6 +78,8 @@ namespace TELLERA.Datacenter.Services.Registration
 
 		bool unregisterAuthController(string registrationKey);
 
+		bool unregisterClient(string registrationKey);
+
 		bool unregisterValdera(string registrationKey);
 
 		/// <summary>

@@ -72,6 +72,8 @@ namespace TELLERA.Datacenter.Services.Registration
 
         public bool unregisterAuthController(string registrationKey) { return WebServiceObject.unregisterAuthController(registrationKey); }
 
+        public bool unregisterClient(string registrationKey) { return WebServiceObject.unregisterClient(registrationKey); }
+
         public bool unregisterValdera(string registrationKey) { return WebServiceObject.unregisterValdera(registrationKey); }
 
         public bool unregisterVaultBox(string registrationKey) { return WebServiceObject.unregisterVaultBox(registrationKey); }
