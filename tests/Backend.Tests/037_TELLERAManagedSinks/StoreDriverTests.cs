@@ -79,7 +79,7 @@ namespace Backend.Tests.ManagedSinks
             }
             catch (ArgumentException)
             {
-                // Releasing the message, a COM object under the SMTP service, is refused by Mono.
+                // Marshal.ReleaseComObject(pMsg) refuses the EventInterop stand-in's MailMsg, a plain managed object.
             }
             return msg;
         }
