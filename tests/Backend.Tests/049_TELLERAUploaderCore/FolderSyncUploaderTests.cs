@@ -1,69 +1,90 @@
 using System.IO;
+using System.IO.Compression;
+using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
-using Backend.Tests.Datacenter;
+using System.Xml.Linq;
 using TELLERA.Datacenter.Services.FolderSync;
 using TELLERA.Uploader.Core;
 using Xunit;
 
 namespace Backend.Tests.UploaderCore
 {
+    /// <summary>The folder sync uploader against the Datacenter stand-in's folder-sync REST service (zone VB-1, user 7).</summary>
     public class FolderSyncUploaderTests
     {
-        private static FolderSyncUploader Uploader(StubHttpServer server, string folder, bool parallel)
-        {
-            var service = new FolderSyncWebService(server.BaseUrl.TrimEnd('/'), "vb-registration", 7);
-            return new FolderSyncUploader(service, folder) { EnableParallelUpload = parallel, NumUploadRetry = 1 };
-        }
+        private const string Accounts = "<Datacenter><Customer id=\"1\" name=\"Example\">" +
+            "<FolderSyncZone registration=\"VB-1\"><User id=\"7\" email=\"ann@contoso.local\" retentionDays=\"0\" /></FolderSyncZone></Customer></Datacenter>";
 
-        private static void WaitFor(System.Func<bool> done)
+        /// <summary>A payload zip of user 7 as the folder sync writes it (customer.token_user_sequence.zip); the next one is newer.</summary>
+        private static string Payload(string folder, int sequenceId)
         {
-            for (int i = 0; i < 100 && !done(); i++) Thread.Sleep(100);
-        }
-
-        [Fact]
-        public void UploadsEachPayloadZipDeletesItAndKeepsTheUsersUploadToken()
-        {
-            string folder = ProgramRunner.NewFolder();
-            string payload = Path.Combine(folder, "7.abc_42_3.zip");
-            File.WriteAllText(payload, "PAYLOAD-42-3");
-            using (var server = new StubHttpServer(200, "application/json",
-                "{\"UploadSyncFileResponse\":{\"ResponseTokens\":[{\"UserId\":42,\"FileName\":\"7.abc_42_3.zip\",\"Token\":\"tok-1\"}]}}"))
+            Thread.Sleep(20);
+            string file = Path.Combine(folder, "1.abc_7_" + sequenceId + ".zip");
+            using (ZipArchive zip = ZipFile.Open(file, ZipArchiveMode.Create))
+            using (var writer = new StreamWriter(zip.CreateEntry("7_fhs_0.json").Open()))
             {
-                FolderSyncUploader uploader = Uploader(server, folder, true);
-                uploader.Start();
-                string tokenFile = Path.Combine(folder, "UploadToken", "42.txt");
-                WaitFor(() => File.Exists(tokenFile));
-                uploader.Stop();
+                writer.Write("{\"FolderHierarchySync\":{\"SyncState\":\"fhs-" + sequenceId + "\",\"FolderChangeList\":[]}}");
+            }
+            return file;
+        }
 
-                Assert.Equal("/foldersync/services/upload-service/upload", server.Path);
-                Assert.Contains("PAYLOAD-42-3", server.Request);
-                Assert.False(File.Exists(payload));
-                using (var stream = File.OpenRead(tokenFile))
-                {
-                    var token = (TELLERAUploadTokenInfo)new BinaryFormatter().Deserialize(stream);
-                    Assert.Equal("tok-1", token.Token);
-                    Assert.Equal(42, token.UserId);
-                }
+        /// <summary>Runs the uploader over the folder, one upload at a time, until the payload is gone.</summary>
+        private static void UploadUntilGone(DatacenterStandIn datacenter, string folder, string payload)
+        {
+            var service = new FolderSyncWebService(datacenter.Url + "/tellera", "VB-1", 1);
+            var uploader = new FolderSyncUploader(service, folder) { EnableParallelUpload = false, NumUploadRetry = 1 };
+            uploader.Start();
+            for (int i = 0; i < 100 && File.Exists(payload); i++) Thread.Sleep(100);
+            uploader.Stop();
+        }
+
+        /// <summary>The sequence ids and tokens of user 7's files the Datacenter accepted.</summary>
+        private static XElement[] Accepted(DatacenterStandIn datacenter)
+        {
+            return XElement.Load(Path.Combine(datacenter.DataFolder, "folderSyncFiles.xml")).Elements("File").ToArray();
+        }
+
+        private static string KeptToken(string folder)
+        {
+            using (var stream = File.OpenRead(Path.Combine(folder, "UploadToken", "7.txt")))
+            {
+                return ((TELLERAUploadTokenInfo)new BinaryFormatter().Deserialize(stream)).Token;
             }
         }
 
         [Fact]
-        public void ARefusedUploadKeepsThePayloadForTheNextScan()
+        public void UploadsThePayloadZipsInOrderDeletesThemAndKeepsTheUsersLastToken()
         {
-            string folder = ProgramRunner.NewFolder();
-            string payload = Path.Combine(folder, "7.abc_42_4.zip");
-            File.WriteAllText(payload, "PAYLOAD-42-4");
-            using (var server = new StubHttpServer(500, "text/plain", "storage unavailable"))
+            using (var datacenter = new DatacenterStandIn(Accounts))
             {
-                FolderSyncUploader uploader = Uploader(server, folder, false);
-                uploader.Start();
-                WaitFor(() => server.Path != null);
-                Thread.Sleep(500);
-                uploader.Stop();
+                string folder = ProgramRunner.NewFolder();
+                string first = Payload(folder, 1), second = Payload(folder, 2);
 
-                Assert.True(File.Exists(payload));
-                Assert.Empty(Directory.GetFiles(Path.Combine(folder, "UploadToken")));
+                UploadUntilGone(datacenter, folder, second);
+
+                Assert.False(File.Exists(first));
+                XElement[] accepted = Accepted(datacenter);
+                Assert.Equal(new[] { "1", "2" }, accepted.Select(f => (string)f.Attribute("sequenceId")));
+                Assert.Equal("fhs-2", (string)accepted[1].Attribute("fhsState"));
+                Assert.Equal((string)accepted[1].Attribute("token"), KeptToken(folder));
+            }
+        }
+
+        [Fact]
+        public void AReplayedSequenceIsRefusedAndDroppedAsUploadedWhenTheDatacenterFinishedIt()
+        {
+            using (var datacenter = new DatacenterStandIn(Accounts))
+            {
+                string folder = ProgramRunner.NewFolder();
+                UploadUntilGone(datacenter, folder, Payload(folder, 3));
+                string token = KeptToken(folder);
+
+                UploadUntilGone(datacenter, folder, Payload(folder, 3));
+
+                Assert.Single(Accepted(datacenter));
+                Assert.Equal(token, KeptToken(folder));
+                Assert.Empty(Directory.GetFiles(folder));
             }
         }
     }
