@@ -1,5 +1,7 @@
 using System;
+using System.Collections;
 using System.IO;
+using System.Reflection;
 using Microsoft.Win32;
 using Xunit;
 
@@ -9,23 +11,20 @@ namespace Backend.Tests.MAPICDORpcHttpConfig
     /// MAPICDORpcHttpConfig (038) through its Main: the address (Active Directory or -p), Autodiscover over https at
     /// the address's domain (here localhost:port), then the registry (-w) and the protocols file (-o).
     /// </summary>
-    public class MAPICDORpcHttpConfigTests : IDisposable
+    public class MAPICDORpcHttpConfigTests
     {
         private const string Subsystem = @"Software\Microsoft\Windows NT\CurrentVersion\Windows Messaging Subsystem";
         private const string ProxyMap = "RPCHTTPProxyMap_TELLERADalroNex";
         private const string Exch = "<Protocol><Type>EXCH</Type><Server>mbx1.lab.example</Server><AuthPackage>Kerberos</AuthPackage></Protocol>";
         private const string Exhttp = "<Protocol><Type>EXHTTP</Type><Server>mail.lab.example</Server><SSL>On</SSL><AuthPackage>ntlm</AuthPackage></Protocol>";
 
-        // The proxy map lives in the user's registry: each test starts and ends without one, as the prompt
-        // about domains dropped from it would wait for a key.
-        public MAPICDORpcHttpConfigTests() { Dispose(); }
-
-        public void Dispose()
+        // The proxy map lives in the user's registry: each test starts without one, as the prompt about domains
+        // dropped from it would wait for a key. Mono keeps HKCU under ~/.mono/registry: each test gets a folder of its own.
+        public MAPICDORpcHttpConfigTests()
         {
-            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(Subsystem, true))
-            {
-                if (key != null) key.DeleteValue(ProxyMap, false);
-            }
+            Type handler = typeof(RegistryKey).Assembly.GetType("Microsoft.Win32.KeyHandler");
+            handler.GetField("user_store", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, ProgramRunner.NewFolder());
+            ((Hashtable)handler.GetField("key_to_handler", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Remove(Registry.CurrentUser);
         }
 
         private static string ProxyMapValue()
