@@ -4,7 +4,12 @@ using System.Net.NetworkInformation;
 
 namespace ActiveDs
 {
-    public class ADSystemInfoClass
+    public interface ADSystemInfo
+    {
+        object GetTrees();
+    }
+
+    public class ADSystemInfoClass : ADSystemInfo
     {
         /// <summary>The DNS names of the domain trees of the forest: here the machine's own domain, if it has one.</summary>
         public object GetTrees()

@@ -7,6 +7,7 @@ namespace TELLERA.SyncManager.Console.Wizard
     {
         NotExecuted,
         Success,
-        Failure
+        Failure,
+        Unknown
     }
 }

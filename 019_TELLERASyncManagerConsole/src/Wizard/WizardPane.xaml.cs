@@ -30,7 +30,18 @@ namespace TELLERA.SyncManager.Console.Wizard
             get { return _model; }
             // Notifies every time, even when the same instance is reassigned, so bindings always
             // re-read.
-            set { _model = value; OnPropertyChanged("Model"); }
+            set { _model = value; DataContext = value; OnPropertyChanged("Model"); }
+        }
+
+        /// <summary>The captions of the main window's Back and Next buttons: the model's.</summary>
+        public string BackButtonText
+        {
+            get { return _model.BackText; }
+        }
+
+        public string NextButtonText
+        {
+            get { return _model.NextText; }
         }
 
         public void PersistData(BaseViewModel model)

@@ -1,6 +1,5 @@
 using TELLERA.Components.Registration;
 using TELLERA.Components.Utils;
-using TELLERA.SyncManager.Console.Wizard.Config;
 using System;
 using System.Threading.Tasks;
 

@@ -1,6 +1,5 @@
 using TELLERA.EWS;
 using TELLERA.EWS.Synchronization;
-using TELLERA.SyncManager.Console.Wizard.Wpf.Email;
 using System;
 
 namespace TELLERA.SyncManager.Console.Wizard.Helpers

@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using TELLERA.SyncManager.Console.Wizard.ViewModels;
 using TELLERA.SyncManager.Core;
 

@@ -8,7 +8,6 @@ using TELLERA.SyncManager.Core;
 using IProviderManager = TELLERA.Components.Synchronization.IProviderManager;
 using System.Threading.Tasks;
 using System;
-using TELLERA.SyncManager.Console.Wizard.ErrorProcessing;
 
 namespace TELLERA.SyncManager.Console.Wizard.Helpers
 {

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.ServiceProcess;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using System.Windows;
 using System.Windows.Forms;
 using System.Xml;
@@ -10,6 +11,7 @@ using System.Xml.Linq;
 using TELLERA.Components.Config;
 using TELLERA.Components.Registration;
 using TELLERA.Components.Utils;
+using TELLERA.SyncManager.Console.Main;
 using TELLERA.SyncManager.Console.Wizard.ViewModels;
 using TELLERA.SyncManager.Core;
 
@@ -135,7 +137,7 @@ namespace TELLERA.SyncManager.Console.Wizard.Helpers
                 return itsr;
             }
 
-            if (!TELLERA.SyncManager.Console.Wizard.ApplicationState.getInstance().SyncManagerClient.Initialize())
+            if (!TELLERA.SyncManager.Console.ApplicationState.getInstance().SyncManagerClient.Initialize())
             {
                 itsr.Message = "Unable to connect to SyncManager service";
                 return itsr;
@@ -158,7 +160,7 @@ namespace TELLERA.SyncManager.Console.Wizard.Helpers
                 {
                     isPrim = true;
                 }
-                LocalRegistration dest = TELLERA.SyncManager.Console.Wizard.ApplicationState.getInstance().componentContext.registrationComponent.LocalRegistration;
+                LocalRegistration dest = TELLERA.SyncManager.Console.ApplicationState.getInstance().componentContext.registrationComponent.LocalRegistration;
                 // The registration is loaded first, so the fields that are not overwritten keep
                 // their stored values.
                 dest.Load();
@@ -169,7 +171,7 @@ namespace TELLERA.SyncManager.Console.Wizard.Helpers
                 ConfigManager.Instance.SetValue<int>("SYNC_MANAGER_COMPONENT", "IsPrimary", isPrim ? 1 : 0);
             }
             this.MainWindow.ConfigData.InitializeSyncTaskDefinitions();
-            SyncManagerConfigurationData scd = TELLERA.SyncManager.Console.Wizard.ApplicationState.LoadSyncManagerConfigurationData();
+            SyncManagerConfigurationData scd = TELLERA.SyncManager.Console.ApplicationState.LoadSyncManagerConfigurationData();
             this.MainWindow.AppState.ShouldRunPostInstallWizard = (scd.IsConfigured == 0);
             itsr.Result = true;
             return itsr;
@@ -254,7 +256,7 @@ namespace TELLERA.SyncManager.Console.Wizard.Helpers
         bool ValidateRegistration()
         {
             MarkProgress("Checking remote registration information...", 75);
-            RegistrationComponent rc = TELLERA.SyncManager.Console.Wizard.ApplicationState.getInstance().componentContext.registrationComponent;
+            RegistrationComponent rc = TELLERA.SyncManager.Console.ApplicationState.getInstance().componentContext.registrationComponent;
             if (!rc.Login())
             {
                 return false;
