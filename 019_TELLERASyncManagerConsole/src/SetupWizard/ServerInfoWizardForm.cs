@@ -12,8 +12,18 @@ namespace TELLERA.SyncManager.Console.SetupWizard
 		public ServerInfoWizardForm() : base("Server")
 		{
 			AddText("Server: " + Environment.MachineName, 0);
-			ServiceController service = SyncManagerServiceUtils.GetService();
-			AddText("SyncManager service: " + (service == null ? "not installed" : service.Status.ToString()), 40);
+			string state;
+			try
+			{
+				ServiceController service = SyncManagerServiceUtils.GetService();
+				state = service == null ? "not installed" : service.Status.ToString();
+			}
+			catch (Exception ex)
+			{
+				// Mono does not list the services.
+				state = ex.Message;
+			}
+			AddText("SyncManager service: " + state, 40);
 		}
 	}
 }
