@@ -52,14 +52,6 @@ namespace Datacenter
                         return true;
                     });
                     return Result("Schedule of " + call.Text(0) + " logged");
-                case "canSyncDirectoryData":
-                case "canSyncContactData":
-                    Customer(store, call.Text(0));
-                    return Result("true");
-                case "getSyncronizationAttributes":
-                    Customer(store, call.Text(0));
-                    return Result(new XAttribute(XNamespace.Xmlns + "dir", DirectoryTypes), new XAttribute(XNamespace.Xmlns + "soapenc", SoapEncoding),
-                        new XAttribute(XsiType, "soapenc:Array"), new XAttribute(SoapEncoding + "arrayType", "dir:AttributeData[0]"));
                 case "sendAvailableAttributes":
                     Customer(store, call.Text(0));
                     return null;
@@ -86,7 +78,7 @@ namespace Datacenter
                     });
                     return ChunkResult(0, 0, deletions, 0);
                 default:
-                    throw new NotSupportedException("operation directory/" + call.Operation + " is not answered");
+                    return SyncData(store, call) ?? throw new NotSupportedException("operation directory/" + call.Operation + " is not answered");
             }
         }
 

@@ -18,9 +18,9 @@ namespace Datacenter
             {
                 return ServerInfo(CustomerOfKey(store, call.Text(0)), call.Text(1));
             }
-            if (service == "registration" && call.Operation == "loginUsingRegistration")
+            if (service == "registration" && new[] { "loginUsingRegistration", "registerOutlookUsers", "logDistributedSyncData" }.Contains(call.Operation))
             {
-                return LoginUsingRegistration(store, call);
+                return SyncRegistration(store, call);
             }
             switch (service)
             {

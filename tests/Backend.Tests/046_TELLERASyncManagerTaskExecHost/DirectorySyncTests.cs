@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -7,7 +6,8 @@ using System.Reflection;
 using System.Xml.Linq;
 using TELLERA.Components.Config;
 using TELLERA.Components.Synchronization;
-using TELLERA.Components.Synchronization.Directory;
+using TELLERA.Components.Synchronization.Directory.Exchange;
+using Backend.Tests.Exchange;
 using TELLERA.Datacenter;
 using TELLERA.SyncManager.Core;
 using Xunit;
@@ -15,30 +15,41 @@ using Xunit;
 namespace Backend.Tests.SyncManager
 {
     /// <summary>
-    /// The directory sync task run by SyncTaskExecHost over a directory provider that the ProviderManager
-    /// loads from a Providers/*.xml: the users are spooled as XML, zipped and uploaded to the Datacenter,
+    /// The directory sync task run by SyncTaskExecHost over the Exchange directory provider (E2K.Directory, Active Directory
+    /// in slapd): the topology is sent, the users and the group are spooled as XML, zipped and uploaded to the Datacenter,
     /// which reports the sync done; the Datacenter's request for the logs is answered after the run.
     /// </summary>
     public class DirectorySyncTests
     {
+        /// <summary>The directory of the provider's test with both users enabled: Ann, Bob, the contact Carl, the group Sales and a routing group.</summary>
+        internal static readonly string Directory = Backend.Tests.Exchange.E2KDirectoryProviderTests.Directory.Replace("userAccountControl: 514", "userAccountControl: 512");
+
+        /// <summary>Registers this machine with the Datacenter and configures E2K.Directory for slapd, as the console's setup does.</summary>
+        internal static void Configure(int ldapPort)
+        {
+            typeof(ServicesManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            typeof(ServicesConfiguration).GetField("webservicesUrl", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ServicesConfiguration.Default, null);
+            ConfigManager config = ConfigManager.Instance;
+            config.SetValue("SYNC_REGISTRATION_COMPONENT", "Registration Key", "SYNC-KEY");
+            config.SetValue("SYNC_REGISTRATION_COMPONENT", "Org Name", "Contoso");
+            config.SetValue("PROVIDERS_COMPONENT", "ProviderDirectory", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Providers"));
+            var providerManager = new ProviderManager();
+            var directory = (E2KDirectoryProviderConfig) providerManager.CreateProviderConfig("E2K.Directory");
+            directory.Server = "127.0.0.1";
+            directory.Port = ldapPort;
+            directory.TreeString = "contoso.local";
+            Assert.True(providerManager.SaveProviderConfig("E2K.Directory", directory));
+        }
+
         [Fact]
-        public void UploadsTheDirectoryAndCompletesWhenTheDatacenterHasProcessedIt()
+        public void UploadsTheTopologyUsersAndGroupOfActiveDirectoryAndCompletesWhenTheDatacenterHasProcessedThem()
         {
             using (var datacenter = new DatacenterStandIn("<Datacenter><Customer id='1' name='Example' sendLogs='true'><Key value='SYNC-KEY' /></Customer></Datacenter>"))
+            using (var ad = new ActiveDirectoryStandIn("dc=contoso,dc=local", Directory))
             {
-                typeof(ServicesManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-                typeof(ServicesConfiguration).GetField("webservicesUrl", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ServicesConfiguration.Default, null);
+                Configure(ad.Port);
                 ConfigManager config = ConfigManager.Instance;
-                config.SetValue("SYNC_REGISTRATION_COMPONENT", "Registration Key", "SYNC-KEY");
-                config.SetValue("SYNC_REGISTRATION_COMPONENT", "Org Name", "Example");
-                string providers = ProgramRunner.NewFolder();
-                File.WriteAllText(Path.Combine(providers, "Test.xml"),
-                    "<providers><definitions><provider><desc sync='directory' system='Test' class='Directory' name='Test Directory' provider='Test.Directory'/>" +
-                    "<impl type='" + typeof(UserListProvider).AssemblyQualifiedName + "' config='TELLERA.Components.Synchronization.ProviderConfig, TELLERA'/></provider></definitions></providers>");
-                config.SetValue("PROVIDERS_COMPONENT", "ProviderDirectory", providers);
-                var providerManager = new ProviderManager();
-                providerManager.SaveProviderConfig("Test.Directory", providerManager.CreateProviderConfig("Test.Directory"));
-                config.SaveObject("SYNC_TASKS_COMPONENT", "directory", new TaskDesc { Name = "Directory", ProviderID = "Test.Directory",
+                config.SaveObject("SYNC_TASKS_COMPONENT", "directory", new TaskDesc { Name = "Directory", ProviderID = "E2K.Directory",
                     ImplTypeName = typeof(DirectorySyncTask).FullName, ParamsTypeName = typeof(DirectoryTaskParameters).FullName, Schedule = new ScheduleData() }, typeof(TaskDesc));
                 config.SaveObject("SYNC_TASKS_COMPONENT", @"directory\Parameters", new DirectoryTaskParameters { FileLocation = ProgramRunner.NewFolder() }, typeof(DirectoryTaskParameters));
 
@@ -54,58 +65,24 @@ namespace Backend.Tests.SyncManager
                 var status = config.LoadObject<TaskStatus>("SYNC_TASKS_COMPONENT", @"directory\Status", typeof(TaskStatus));
                 Assert.Equal(TaskState.Completed, status.State);
                 Assert.StartsWith("Processed users directory.zip", status.Text);
-                string logZip = Directory.GetFiles(Path.Combine(datacenter.DataFolder, "uploads", "SYNC-KEY"), "logfiles.zip", SearchOption.AllDirectories).Single();
+                string logZip = System.IO.Directory.GetFiles(Path.Combine(datacenter.DataFolder, "uploads", "SYNC-KEY"), "logfiles.zip", SearchOption.AllDirectories).Single();
                 using (ZipArchive archive = ZipFile.OpenRead(logZip))
                 {
                     Assert.Contains("Loaded task directory", new StreamReader(archive.Entries.Single().Open()).ReadToEnd());
                 }
-                string zip = Directory.GetFiles(Path.Combine(datacenter.DataFolder, "uploads", "SYNC-KEY"), "directory.zip", SearchOption.AllDirectories).Single();
-                using (ZipArchive archive = ZipFile.OpenRead(zip))
+                XElement topology = XDocument.Load(Path.Combine(datacenter.DataFolder, "topology.xml")).Root.Element("Topology");
+                Assert.Equal("First Routing Group", topology.Element("routingGroups").Elements().Single().Element("displayName").Value);
+                // The contact Carl comes as a custom account among the lists.
+                Assert.Equal(new[] { "Ann Lee", "Bob Ray", "Carl Berg", "Sales" }, new[] { "directory.zip", "dlist.zip" }.SelectMany(file =>
                 {
-                    string spool = new StreamReader(archive.Entries.Single().Open()).ReadToEnd();
-                    Assert.Contains("ann@example.com", spool);
-                    Assert.DoesNotContain("carl@example.com", spool);
-                }
+                    string zip = System.IO.Directory.GetFiles(Path.Combine(datacenter.DataFolder, "uploads", "SYNC-KEY"), file, SearchOption.AllDirectories).Single();
+                    using (ZipArchive archive = ZipFile.OpenRead(zip))
+                    {
+                        return archive.Entries.SelectMany(e => XDocument.Load(e.Open()).Descendants().Where(n => n.Name == "UserAccount" || n.Name == "DistributionListData")
+                            .Select(n => (string) n.Attribute("displayName"))).ToList();
+                    }
+                }).Distinct().OrderBy(n => n));
             }
         }
-    }
-
-    /// <summary>A directory of two users, one of them outside the local organisation; no topology and no lists.</summary>
-    public class UserListProvider : IDirectorySyncProvider
-    {
-        public ProviderDesc Desc { get; private set; }
-        public void Initialize(IProviderManager pm, ProviderDesc desc, ProviderConfig config) { Desc = desc; }
-        public string ValidateConfiguration(ProviderConfig config) { return null; }
-        public void Dispose() { }
-        public TopologyData GetTopology() { return new TopologyData(); }
-        public TELLERA.Datacenter.Legacy.DirectoryService.AttributeData[] GetUserAttributes() { return new TELLERA.Datacenter.Legacy.DirectoryService.AttributeData[0]; }
-
-        public IUserEnumerable GetUserAccountEnumerable(string[] attributes)
-        {
-            return new Users(User("Ann", "ann@example.com", true), User("Carl", "carl@example.com", false));
-        }
-
-        private static UserAccount User(string name, string address, bool local)
-        {
-            var user = new UserAccount { DisplayName = name, DistinguishedName = "CN=" + name + ",DC=example", SystemID = name, UserName = name, InLocalOrganization = local };
-            user.EmailAddresses.Add(address);
-            return user;
-        }
-
-        private class Users : ArrayList, IUserEnumerable
-        {
-            public Users(params UserAccount[] users) : base(users) { }
-            public void Dispose() { }
-        }
-
-        public IUserEnumerable GetUserAccountsByServer(Server server, string[] attributes) { throw new NotSupportedException(); }
-        public IDListEnumerable GetDistributionLists(TopologyData topologyData) { throw new NotSupportedException(); }
-        public ICustomAccountEnumerable GetCustomAccounts(bool office365Enabled) { throw new NotSupportedException(); }
-        public string GetEmailAddress(string primaryKey) { throw new NotSupportedException(); }
-        public string GetOrgName() { return "Example"; }
-        public UserAccount GetUserAccountBySMTPEmailAddress(string smtpEmailAddress) { throw new NotSupportedException(); }
-        public TELLERA.Components.Synchronization.Directory.Store GetStore(string mailboxDBName) { throw new NotSupportedException(); }
-        public void AddCloudTopology(ref TopologyData td, bool IsOffice365Enabled) { }
-        public IUserEnumerable GetOffice365CloudUserAccountEnumerable(string[] attributes, string customLDAPQuery) { throw new NotSupportedException(); }
     }
 }

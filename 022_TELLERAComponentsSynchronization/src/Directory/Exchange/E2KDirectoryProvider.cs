@@ -579,10 +579,9 @@ namespace TELLERA.Components.Synchronization.Directory.Exchange
             var list = new List<AttributeData>();
             // The schema is read from the forest of the current machine context, not from the
             // configured server and port.
-            var ctx = new System.DirectoryServices.ActiveDirectory.DirectoryContext(System.DirectoryServices.ActiveDirectory.DirectoryContextType.Forest);
-
             try
             {
+                var ctx = new System.DirectoryServices.ActiveDirectory.DirectoryContext(System.DirectoryServices.ActiveDirectory.DirectoryContextType.Forest);
                 var c = System.DirectoryServices.ActiveDirectory.ActiveDirectorySchemaClass.FindByName(ctx, "user");
                 var properties = c.GetAllProperties();
                 foreach (System.DirectoryServices.ActiveDirectory.ActiveDirectorySchemaProperty p in properties)
