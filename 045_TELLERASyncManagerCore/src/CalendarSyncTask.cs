@@ -24,6 +24,9 @@ namespace TELLERA.SyncManager.Core
 
 		private CalendarTaskParameters m_params;
 
+		/// <summary>The database record of each user whose entries wait in the send queue, saved when they are sent.</summary>
+		private readonly Hashtable m_unsentRecords = Hashtable.Synchronized(new Hashtable());
+
 		public CalendarSyncTask(TaskDesc desc, TaskExecutorContext context, ITaskStatus status)
 			: base(desc, context, status)
 		{
@@ -299,10 +302,15 @@ namespace TELLERA.SyncManager.Core
 				userData.LastSyncTime = lastSyncTime;
 			}
 
-			this.SaveMailboxData(user.SystemID, totalCalendarEntries, userData);
-
-			if (data != null)
+			if (data == null)
 			{
+				this.SaveMailboxData(user.SystemID, totalCalendarEntries, userData);
+			}
+			else
+			{
+				// The user's record is saved once the entries are sent (FlushDataInQueue), so that a failed send is sent again.
+				IMailboxDatabaseData record = userData;
+				m_unsentRecords[user.SystemID] = (Action)(() => this.SaveMailboxData(user.SystemID, totalCalendarEntries, record));
 				// The queue weight is the entry count plus one, so a user with no entries still
 				// counts toward the send threshold.
 				this.AddToQueue(data.TranslateObjects(this.Desc.Name, this.m_syncComponent, this.m_statusData, this.m_serial), data.GetCount() + 1, user);
@@ -436,6 +444,12 @@ namespace TELLERA.SyncManager.Core
 				// weight added in AddDataFromProviderToQueue.
 				m_logger.Info($"Thread {Thread.CurrentThread.Name} Sending {sendQueue.Count} users' {sizeOfDataInQueue - sendQueue.Count} {this.m_objectName} to TELLERA.");
 				SaveResultSet results = new SaveResultSet(this.SendMailboxData(sendQueue), emailToUserMap);
+				foreach (UserAccount user in emailToUserMap.Values)
+				{
+					Action saveRecord = (Action)m_unsentRecords[user.SystemID];
+					m_unsentRecords.Remove(user.SystemID);
+					saveRecord?.Invoke();
+				}
 
 				TimeSpan duration = DateTime.Now - start;
 				m_logger.Info($"Thread {Thread.CurrentThread.Name} send took: {duration} ");
