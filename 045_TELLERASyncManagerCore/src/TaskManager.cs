@@ -30,7 +30,8 @@ namespace TELLERA.SyncManager.Core {
 		/// Task ID to Task. It is a non-generic dictionary, so a missing key reads back as null
 		/// rather than throwing, and every lookup below depends on that.
 		/// </summary>
-		HybridDictionary                  m_tasks           = new HybridDictionary(2);
+		// Keyed by the task IDs, the names of registry keys: found whatever their case (Mono keeps them in lower case).
+		HybridDictionary                  m_tasks           = new HybridDictionary(2, true);
 
 
 
