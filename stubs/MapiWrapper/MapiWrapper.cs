@@ -41,6 +41,7 @@ namespace MapiWrapper
             switch (tag & 0xFFFF)
             {
                 case 0x0102: return MailStore.Hex(Convert.FromBase64String((string)token));
+                case 0x1102: return token.Select(t => MailStore.Hex(Convert.FromBase64String((string)t))).ToArray();
                 case 0x0040: return token.ToObject<DateTime>();
                 case 0x0003: return token.ToObject<int>();
                 case 0x000B: return token.ToObject<bool>();

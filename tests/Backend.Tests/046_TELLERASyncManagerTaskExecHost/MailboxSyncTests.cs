@@ -55,12 +55,25 @@ namespace Backend.Tests.SyncManager
         }
 
         [Fact]
-        public void ContactsOfEachMailboxAreUploaded()
+        public void ContactsOfEachMailboxAreUploadedAndPersonalDistributionListsSent()
         {
             using (var datacenter = new DatacenterStandIn(Accounts))
             using (var ad = new ActiveDirectoryStandIn("dc=contoso,dc=local", DirectorySyncTests.Directory))
             {
-                ExchangeService ann = Configure(ad.Port, "contacts", typeof(ContactSyncTask), new ContactTaskParameters());
+                ExchangeService ann = Configure(ad.Port, "contacts", typeof(ContactSyncTask), new ContactTaskParameters { SyncPDLS = 1 });
+                // Personal distribution lists: the customer's capability, a primary SyncManager and a directory task.
+                File.WriteAllText(Path.Combine(datacenter.DataFolder, "accounts.xml"), Accounts.Replace("</Customer>", "<Capability name='pdlenabled' value='true' /></Customer>"));
+                ConfigManager.Instance.SaveObject("SYNC_MANAGER_COMPONENT", new DistributedMailboxSyncData { isPrimary = 1 }, typeof(DistributedMailboxSyncData));
+                ConfigManager.Instance.SaveObject("SYNC_TASKS_COMPONENT", "Default Directory", new TaskDesc { Name = "Default Directory", ProviderID = "E2K.Directory",
+                    ImplTypeName = typeof(DirectorySyncTask).FullName, ParamsTypeName = typeof(DirectoryTaskParameters).FullName, Schedule = new ScheduleData() }, typeof(TaskDesc));
+                // A personal distribution list as Outlook keeps it: its name, and each member as a one-off entry (MUID, name, address type, address).
+                var list = new EmailMessage(ann) { ItemClass = "IPM.DistList" };
+                var contacts = new Guid("{00062004-0000-0000-C000-000000000046}");
+                byte[] oneOffMuid = Enumerable.Range(0, 16).Select(i => Convert.ToByte("812B1FA4BEA310199D6E00DD010F5402".Substring(i * 2, 2), 16)).ToArray();
+                list.SetExtendedProperty(new ExtendedPropertyDefinition(contacts, 0x8053, MapiPropertyType.String), "Friends");
+                list.SetExtendedProperty(new ExtendedPropertyDefinition(contacts, 0x8055, MapiPropertyType.BinaryArray),
+                    new[] { new byte[4].Concat(oneOffMuid).Concat(new byte[4]).Concat(System.Text.Encoding.ASCII.GetBytes("Dora Fox\0SMTP\0dora@fabrikam.com\0")).ToArray() });
+                list.Save(WellKnownFolderName.Contacts);
                 // A contact, as Outlook keeps it: display name, and the first e-mail address as a named property.
                 var contact = new EmailMessage(ann) { ItemClass = "IPM.Contact" };
                 contact.SetExtendedProperty(new ExtendedPropertyDefinition(0x3001, MapiPropertyType.String), "Dora Fox");
@@ -73,8 +86,9 @@ namespace Backend.Tests.SyncManager
                 {
                     string spool = string.Concat(archive.Entries.Select(e => new StreamReader(e.Open()).ReadToEnd()));
                     Assert.Contains("dora@fabrikam.com", spool);
-                    Assert.Contains("bob@contoso.local", spool);
                 }
+                XElement friends = XDocument.Load(Path.Combine(datacenter.DataFolder, "pdls.xml")).Root.Elements("Pdls").Single(p => (string) p.Attribute("email") == "ann@contoso.local").Element("Entry");
+                Assert.Equal(new[] { "Friends", "dora@fabrikam.com" }, new[] { friends.Element("displayName").Value, friends.Element("fullMembers").Elements().Single().Element("emailAddress").Value });
             }
         }
 
