@@ -13,19 +13,23 @@ namespace Backend.Tests.SyncManager
     /// <summary>
     /// The Syncmgrsvc service under mono-service: it serves its task manager over .NET Remoting (found through
     /// the registry by SyncManagerClient, as the console finds it, with its task-status and provider managers), and checks the version with the
-    /// Datacenter before it runs a task on demand.
+    /// Datacenter before it runs a task on demand: a refused version fails the run, a current one runs the directory sync (E2K.Directory).
     /// </summary>
     public class SyncManagerServiceTests
     {
         [Fact]
-        public void ServesTheTasksOverRemotingAndRefusesARunOfAnUnsupportedVersion()
+        public void ServesTheTasksOverRemotingAndRunsATaskOnDemandOnlyForASupportedVersion()
         {
             // The Datacenter's accounts name no current or supported version: every version is out of date.
-            using (var datacenter = new DatacenterStandIn("<Datacenter><Customer id='1' name='Example'><Key value='SYNC-KEY' /></Customer></Datacenter>"))
+            const string customer = "<Customer id='1' name='Example'><Key value='SYNC-KEY' /></Customer>";
+            using (var datacenter = new DatacenterStandIn("<Datacenter>" + customer + "</Datacenter>"))
+            using (var ad = new Backend.Tests.Exchange.ActiveDirectoryStandIn("dc=contoso,dc=local", DirectorySyncTests.Directory))
             {
+                DirectorySyncTests.Configure(ad.Port);
                 ConfigManager config = ConfigManager.Instance;
-                config.SetValue("SYNC_REGISTRATION_COMPONENT", "Registration Key", "SYNC-KEY");
-                config.SetValue("PROVIDERS_COMPONENT", "ProviderDirectory", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Providers"));
+                config.SaveObject("SYNC_TASKS_COMPONENT", "directory", new TaskDesc { Name = "Directory", ProviderID = "E2K.Directory",
+                    ImplTypeName = typeof(DirectorySyncTask).FullName, ParamsTypeName = typeof(DirectoryTaskParameters).FullName, Schedule = new ScheduleData() }, typeof(TaskDesc));
+                config.SaveObject("SYNC_TASKS_COMPONENT", @"directory\Parameters", new DirectoryTaskParameters { FileLocation = ProgramRunner.NewFolder() }, typeof(DirectoryTaskParameters));
                 config.SaveObject("SYNC_TASKS_COMPONENT", "rim", new TaskDesc { Name = "RIM", ProviderID = "BES.Rim",
                     ImplTypeName = typeof(RimSyncTask).FullName, ParamsTypeName = typeof(RimTaskParameters).FullName, Schedule = new ScheduleData() }, typeof(TaskDesc));
                 config.SaveObject("SYNC_TASKS_COMPONENT", @"rim\Parameters", new RimTaskParameters(), typeof(RimTaskParameters));
@@ -58,6 +62,19 @@ namespace Backend.Tests.SyncManager
                     Assert.Equal("This version of SyncManager is no longer supported by TELLERA", status.Text);
                     Assert.Equal(TaskState.Failed, client.TaskStatusManager.GetTaskStatusState("rim"));
                     Assert.Equal("BlackBerry Enterprise Server", client.ProviderManager.GetProviderDesc("BES.Rim").Name);
+
+                    // This version is the current one: the directory sync runs and the Datacenter keeps what it sent.
+                    File.WriteAllText(Path.Combine(datacenter.DataFolder, "accounts.xml"),
+                        "<Datacenter><Version current='" + TELLERA.Components.VersionStamp.thisVersion + "' />" + customer + "</Datacenter>");
+                    client.TaskManager.ExecuteTask("directory", RunType.MANUAL);
+                    status = client.TaskManager.GetTaskStatus("directory");
+                    for (int i = 0; i < 300 && status.IsRunning(); i++)
+                    {
+                        Thread.Sleep(200);
+                        status = client.TaskManager.GetTaskStatus("directory");
+                    }
+                    Assert.Equal(TaskState.Completed, status.State);
+                    Assert.True(File.Exists(Path.Combine(datacenter.DataFolder, "topology.xml")));
                     client.Dispose();
                 }
                 finally
