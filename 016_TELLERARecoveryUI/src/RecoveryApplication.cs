@@ -3,12 +3,12 @@ using System.Diagnostics;
 using System.IO;
 using System.Windows.Forms;
 
-using log4net.Config;
+using TELLERA.Components.Logging;
 
 namespace TELLERA.Recovery.UI
 {
 	/// <summary>
-	/// The recovery wizard's start: its log4net config, then the wizard over the recovery context.
+	/// The recovery wizard's start: its log4net config (RecoveryManager's), then the wizard over the recovery context.
 	/// </summary>
 	public class RecoveryApplication
 	{
@@ -22,7 +22,8 @@ namespace TELLERA.Recovery.UI
 		[STAThread]
 		public static void Main(string[] args)
 		{
-			XmlConfigurator.Configure(new FileInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RecoveryUI.log4net.config")));
+			// The LoggingManager's RecoveryManager entry names this config; without it, the one beside the program.
+			InitializeLog4Net.InitializeFromRegistry("RecoveryManager", "RecoveryManager.log4net.config");
 			Application.EnableVisualStyles();
 			Instance = new RecoveryApplication();
 			Application.Run(new RecoveryWizard());

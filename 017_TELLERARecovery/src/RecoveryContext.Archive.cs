@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using TELLERA.Recovery.Archive;
 
 namespace TELLERA.Recovery
@@ -29,6 +30,9 @@ namespace TELLERA.Recovery
                     ArchiveDirectory.Close();
                 }
                 ArchiveDirectory = directory;
+                // The session's report page lies beside the archive, as <name>.log.html.
+                Session.RecoveryLog.LogFileName = Path.ChangeExtension(archiveFileName, ".log.html");
+                Session.RecoveryLog.RecoveryArchiveName = archiveFileName;
                 if (contentUrl != null)
                 {
                     ArchiveImage = directory.Format == ArchiveFormat.RECOVERY_ARCHIVE_25
