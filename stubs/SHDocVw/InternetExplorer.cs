@@ -15,10 +15,11 @@ namespace SHDocVw
     {
         public bool Visible { get; set; }
 
-        /// <summary>Opens the URL in the default browser; throws when none can be started.</summary>
+        /// <summary>Opens the URL in the default browser; throws when none can be started. A local file's path, which
+        /// Internet Explorer takes with an anchor too, is opened as a file URL.</summary>
         public void Navigate(string URL, ref object Flags, ref object TargetFrameName, ref object PostData, ref object Headers)
         {
-            Process.Start("xdg-open", "\"" + URL + "\"").Dispose();
+            Process.Start("xdg-open", "\"" + (URL.StartsWith("/") ? "file://" + URL : URL) + "\"").Dispose();
         }
     }
 }

@@ -5,7 +5,15 @@ using System.Reflection;
 using System.IO.Compression;
 using System.Security.Cryptography;
 using System.Text;
+using System.Threading;
+using Backend.Tests.Exchange;
 using TELLERA.Components.Config;
+using TELLERA.Components.Database;
+using TELLERA.Components.Recovery;
+using TELLERA.Components.Synchronization;
+using TELLERA.Components.Synchronization.Directory;
+using TELLERA.Components.Synchronization.Directory.Exchange;
+using TELLERA.Components.Synchronization.Mailbox.Exchange;
 using TELLERA.Recovery;
 using TELLERA.Recovery.Archive;
 using Xunit;
@@ -69,6 +77,99 @@ namespace Backend.Tests.Recovery
                     archive.RemoveExtractedMessage(file);
                     Assert.False(File.Exists(file));
                 }
+            }
+        }
+
+        /// <summary>
+        /// The recovery job as the wizard runs it: the archive downloaded from the Datacenter into the local archive path and
+        /// opened, matched against the directory (Active Directory over slapd), all users chosen, and the import through the
+        /// mailbox provider (MAPI over the mailbox store) puts the user's messages into Inbox and Sent Items; the session's
+        /// log beside the archive holds the user's result.
+        /// </summary>
+        [Fact]
+        public void ADownloadedArchivesUserIsImportedIntoTheMailboxStore()
+        {
+            using (RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(1024))
+            using (ActiveDirectoryStandIn ad = new ActiveDirectoryStandIn("dc=contoso,dc=local", E2KDirectoryProviderTests.Directory))
+            using (DatacenterStandIn datacenter = new DatacenterStandIn(string.Format(Accounts, System.Security.SecurityElement.Escape(KeyXml(rsa)))))
+            {
+                string content = Path.Combine(datacenter.DataFolder, "recovery", "7", "march.content");
+                Directory.CreateDirectory(content);
+                File.WriteAllText(Path.Combine(datacenter.DataFolder, "recovery", "7", "march.tellera"), "TELLERA Active Recovery Archive 6.0\nMailbox Type\n" +
+                    "3\tMailboxes/3/item\tcn=ann,cn=recipients,ou=first administrative group,o=contoso\tEX\tann@contoso.local\tAnn Lee\t2\t100\t\n");
+                using (ZipArchive zip = ZipFile.Open(Path.Combine(content, "3.zip"), ZipArchiveMode.Create))
+                {
+                    AddEncrypted(zip, rsa, "inbox/1.host:2,RS", "From: Bob <bob@contoso.local>\r\nSubject: Hello\r\n\r\nHi Ann\r\n");
+                    AddEncrypted(zip, rsa, "sent-items/2.host:2,S", "From: Ann <ann@contoso.local>\r\nSubject: Re: Hello\r\n\r\nHi Bob\r\n");
+                }
+
+                // The machine's Exchange providers, its MAPI profile and ann's mailbox.
+                string store = ProgramRunner.NewFolder();
+                Environment.SetEnvironmentVariable("EXCHANGE_STORE", store);
+                ConfigManager.Instance.SetValue("PROVIDERS_COMPONENT", "ProviderDirectory", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Providers"));
+                ProviderManager manager = new ProviderManager();
+                E2KDirectoryProviderConfig directory = (E2KDirectoryProviderConfig)manager.CreateProviderConfig("E2K.Directory");
+                directory.Server = "127.0.0.1";
+                directory.Port = ad.Port;
+                directory.TreeString = "contoso.local";
+                Assert.True(manager.SaveProviderConfig("E2K.Directory", directory));
+                MapiProviderConfig mapi = (MapiProviderConfig)manager.CreateProviderConfig("E2K.Mailbox");
+                mapi.Profile = "TELLERA-ROT";
+                Assert.True(manager.SaveProviderConfig("E2K.Mailbox", mapi));
+                ExchangeEnvironmentData.SaveExchangeEnvironmentData(new ExchangeEnvironmentData { PreExchange2013Found = true });
+                Assert.True(RotProfile.CreateRotProfile(new MAPIProfileROTConfigurationData { ProfileName = "TELLERA-ROT", ExchangeServerName = "ex1", MailboxName = "svc" },
+                    log4net.LogManager.GetLogger(typeof(ArchiveImageTests)), new MapiWrapper.CMapiConnectionClass()));
+                ExchangeStandIn.MailStore.OpenMailbox("ann@contoso.local");
+
+                // Sign-in, the archive page's download (the registered customer's archives) and opening, the directory page's providers.
+                ConfigManager.Instance.SetValue<int>("TELLERA_COMPONENT", "CustomerID", 7);
+                typeof(RecoveryContext).GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+                RecoveryContext context = RecoveryContext.Instance;
+                context.Options.Username = "root@example";
+                context.Options.Password = "secret";
+                context.Options.LocalArchivePath = ProgramRunner.NewFolder();
+                Assert.True(context.Components.registrationComponent.LoadCustomerCapabilitiesByLogin("root@example", "secret"));
+                RecoveryArchive march = context.Components.recoveryComponent.ListIndexFiles().Cast<RecoveryArchive>().Single();
+                string archive = Path.Combine(context.Options.LocalArchivePath, "March.tellera");
+                using (System.Net.WebClient client = new System.Net.WebClient())
+                {
+                    client.Headers[System.Net.HttpRequestHeader.Authorization] = context.GetHttpRequestAuthenticationHeader();
+                    client.DownloadFile(march.URL, archive);
+                }
+                string error;
+                Assert.True(context.OpenArchiveFile(archive, march.ContentURL, context.Options.LocalArchivePath, out error), error);
+                context.DirectoryProviderId = "E2K.Directory";
+                context.MailboxProviderId = "E2K.Mailbox";
+
+                // The analysis page's full analysis, then "All users".
+                using (IDirectorySyncProvider provider = context.GetDirectoryProvider())
+                {
+                    context.ArchiveDirectory.BeginAnalysis(provider.GetTopology(), false);
+                    foreach (UserAccount user in provider.GetUserAccountEnumerable(new string[0]))
+                    {
+                        context.ArchiveDirectory.UpdateMailbox(new DirectoryUser(user), false);
+                    }
+                }
+                Assert.Equal(1, context.ArchiveDirectory.MatchedCount);
+                context.Session.RecoverySetSelection.Add(new AllUsersSet());
+
+                // The import page.
+                string result = null;
+                using (ManualResetEvent done = new ManualResetEvent(false))
+                using (MailboxImporter importer = new MailboxImporter())
+                {
+                    importer.ProgressCallback += (message, percent) => { if (percent == MailboxImporter.ImportPostProgressId) { result = message; done.Set(); } };
+                    Assert.True(importer.StartImport());
+                    Assert.True(done.WaitOne(TimeSpan.FromMinutes(2)));
+                }
+
+                Assert.Equal("Imported mail for 1 users.", result);
+                string mailbox = Path.Combine(store, "ann@contoso.local", "Top of Information Store");
+                Assert.Contains("Hi Ann", File.ReadAllText(Directory.GetFiles(Path.Combine(mailbox, "Inbox"), "*.item.json").Single()));
+                Assert.Contains("Hi Bob", File.ReadAllText(Directory.GetFiles(Path.Combine(mailbox, "Sent Items"), "*.item.json").Single()));
+                string log = File.ReadAllText(Path.Combine(context.Options.LocalArchivePath, "March.log.html"));
+                Assert.Contains("<span class=\"statusOk\">2 messages imported</span>", log);
+                Assert.EndsWith("</body></html>", log.TrimEnd());
             }
         }
 

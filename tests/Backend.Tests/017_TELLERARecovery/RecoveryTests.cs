@@ -94,6 +94,8 @@ namespace Backend.Tests.Recovery
         {
             string folder = ProgramRunner.NewFolder();
             RecoveryContext.Instance.Options.LocalArchivePath = folder;
+            // The groups database takes the path when it is first used: an earlier test of this run may have used it.
+            typeof(GroupsDB).TypeInitializer.Invoke(null, null);
             DistributionList group = new DistributionList { DistinguishedName = "CN=Sales,DC=example", DisplayName = "Sales" };
             group.AddMember(new DistributionListMember("CN=Ann,DC=example"));
 
