@@ -7,8 +7,8 @@ namespace TELLERA.Recovery.UI
 {
 	/// <summary>
 	/// Runs the import of the chosen recovery sets through MailboxImporter: its progress, the
-	/// mailboxes done, a prompt for the target of a mailbox with none, Stop, then the link to this
-	/// session in the recovery log and Continue to the finish page.
+	/// mailboxes done, a prompt for the target of a mailbox with none, Stop, then Continue to the
+	/// finish page.
 	/// </summary>
 	public class ImportProgressPage : WizardPanelForm
 	{
@@ -17,7 +17,6 @@ namespace TELLERA.Recovery.UI
 		private ListBox m_importedList = new ListBox();
 		private LinkLabel m_stopButton = new LinkLabel();
 		private LinkLabel m_continueButton = new LinkLabel();
-		private LinkLabel m_viewLogButton = new LinkLabel();
 		private MailboxImporter m_importer;
 
 		public ImportProgressPage()
@@ -32,7 +31,6 @@ namespace TELLERA.Recovery.UI
 			panel1.Controls.AddRange( new Control[] { m_progressBar, m_statusLabel, m_importedList } );
 			AddLink( m_stopButton, "Stop", 552 ).LinkClicked += delegate { m_stopButton.Enabled = false; m_importer.StopImport(); };
 			AddLink( m_continueButton, "Continue", 600 ).LinkClicked += delegate { NextPanel(); };
-			AddLink( m_viewLogButton, "View Recovery Log", 32 ).LinkClicked += delegate { new Util.WebBrowser().Navigate( Context.Session.RecoveryLog.LastSessionUrl ); };
 		}
 
 		private LinkLabel AddLink( LinkLabel link, string text, int x )
@@ -50,7 +48,6 @@ namespace TELLERA.Recovery.UI
 			m_importedList.Items.Clear();
 			m_progressBar.Value = 0;
 			m_continueButton.Enabled = false;
-			m_viewLogButton.Enabled = false;
 			m_stopButton.Enabled = true;
 			m_importer = new MailboxImporter();
 			m_importer.ProgressCallback += Importer_Progress;
@@ -86,7 +83,6 @@ namespace TELLERA.Recovery.UI
 				m_progressBar.Value = 100;
 				m_stopButton.Enabled = false;
 				m_continueButton.Enabled = true;
-				m_viewLogButton.Enabled = true;
 			}
 			else if ( percent >= 0 && percent <= 100 )
 			{

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Windows.Forms;
 
@@ -29,13 +28,13 @@ namespace TELLERA.Recovery.UI
 			Application.Run(new RecoveryWizard());
 		}
 
-		/// <summary>Opens the recovery log of the current session.</summary>
+		/// <summary>Opens the recovery log at the current session.</summary>
 		public void ViewLog()
 		{
 			string log = Context.Session.RecoveryLog.LogFileName;
 			if (!string.IsNullOrEmpty(log) && File.Exists(log))
 			{
-				Process.Start(log);
+				new Util.WebBrowser().Navigate(Context.Session.RecoveryLog.LastSessionUrl);
 			}
 		}
 	}
