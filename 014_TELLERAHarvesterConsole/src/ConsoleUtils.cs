@@ -320,7 +320,7 @@ namespace TELLERA.Harvester.Console
 			string taskParamsType = ComponentSerializer.GetTypeProviderTypeName(typeof(ArchivingTaskParameters));
 			string id = CreateUniqueID();
 			TaskDesc td = new TaskDesc(id, "Archiving", ARCHIVING_TASK_NAME, schedule, taskType, taskParamsType);
-			StubbingTaskParameters atp = new StubbingTaskParameters();
+			ArchivingTaskParameters atp = new ArchivingTaskParameters();
 
 			atp.MailScanProviderID = providerID;
 			td.Parameters = atp;

@@ -73,6 +73,10 @@ namespace TELLERA.Harvester.HarvesterCore.MessageMatch {
             // no-op
         }
 
+        public void ReStubMessages(StubbingMessageRequest[] requests) {
+            // no-op
+        }
+
         public ImportUserResponse[] RetrieveImportUsers(string vaultboxKey, string[] systemIds) {
             ImportUserResponse importUserResponse = new ImportUserResponse();
             importUserResponse.userID = 1;
@@ -91,6 +95,14 @@ namespace TELLERA.Harvester.HarvesterCore.MessageMatch {
         public long GetMaxMessageSizeBytes() {
             // 5120000 bytes is 5000 KiB (5000 * 1024), a little under 5 MiB.
             return 5120000;
+        }
+
+        public ManualClassificationUserResponse[] GetManualClassificationPolicies() {
+            return new ManualClassificationUserResponse[0];
+        }
+
+        public void TagMessages(MessageClassificationRequest[] request) {
+            // no-op
         }
     }
 }
