@@ -14,7 +14,7 @@
 // or one of its hashes, and kept for the recipients (user ids) the vault boxes name. The classifications
 // (tags) the vault boxes send are kept in classifications.xml (<Classification vaultBox="..." partitionID="1"
 // storageID="n" userID="7" tag="3" ... />).
-// The messages a vault box reports unstubbed are kept in unstubbed.xml.
+// The messages a vault box reports unstubbed are kept in unstubbed.xml. The stubbing task's operations are in Soap.Stubbing.cs.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -41,9 +41,16 @@ namespace Datacenter
                     });
                     return null;
                 case "matchMessages2":
-                    return MatchMessages(store, call.Text(1), Referenced(call.Parameters[0]).Elements().Select(Referenced), int.Parse(call.Text(3)));
+                    return MatchMessages(store, call.Text(1), Referenced(call.Parameters[0]).Elements().Select(Referenced), int.Parse(call.Text(2)), int.Parse(call.Text(3)));
                 case "unstubMessages":
+                    Expire(store, call.Text(0), Items(call, 1), true);
                     return Unstubbed(store, call.Text(0), Items(call, 1));
+                case "retrieveUsersForStubbingPolicy":
+                    return StubbingPolicies(CustomerOfVaultBox(store, call.Text(0)));
+                case "getPotentialStubOrphans":
+                    return StubOrphans(store, call.Text(0), Items(call, 1).Select(i => i.Value));
+                case "stubMessages":
+                    return Expire(store, call.Text(0), Items(call, 1), false);
                 default:
                     throw new NotSupportedException("operation message/" + call.Operation + " is not answered");
             }
@@ -103,9 +110,9 @@ namespace Datacenter
 
         /// <summary>
         /// Each message not found, found (with where it is stored), or found but not for all the recipients the call names;
-        /// a message or recipient not found is kept unless the call says not to store it.
+        /// a message or recipient not found is kept unless the call says not to store it. A message found for stubbing is held for the stubs of its users.
         /// </summary>
-        private static XElement MatchMessages(Store store, string key, IEnumerable<XElement> constraints, int storeMatches)
+        private static XElement MatchMessages(Store store, string key, IEnumerable<XElement> constraints, int source, int storeMatches)
         {
             bool keep = storeMatches != StoreNever && storeMatches != StoreUpdateOnly;
             return store.Update("messages", messages => MessageArray("result", "MessageMatchResponse", constraints.Select(c =>
@@ -119,6 +126,10 @@ namespace Datacenter
                 {
                     messages.Add(known = new XElement("Message", new XAttribute("vaultBox", key), new XAttribute("keys", string.Join(" ", keys)),
                         new XAttribute("recipients", ""), new XAttribute("partition", 1), new XAttribute("storage", messages.Elements().Count() + 1)));
+                }
+                if (status == Found && source == SourceStubbing)
+                {
+                    MarkUsers(known, "stubbed", recipients.Concat(new[] { (string) c.Element("senderId") }).Where(u => u != null && u != "0"));
                 }
                 if (known != null && keep)
                 {

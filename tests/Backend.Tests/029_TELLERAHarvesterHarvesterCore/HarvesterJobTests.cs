@@ -108,6 +108,43 @@ namespace Backend.Tests.HarvesterCore
             }
         }
 
+        /// <summary>A message with a 2 KB report attached, delivered to ann's inbox this many days ago.</summary>
+        private static string SaveReport(string subject, int daysAgo)
+        {
+            var ews = new EwsMailboxConnection().CreateExchangeServiceToImpersonateUser("ann@contoso.local", null);
+            var message = new EmailMessage(ews) { Subject = subject };
+            message.MimeContent = new MimeContent("UTF-8", Encoding.UTF8.GetBytes("From: bob@contoso.local\r\nTo: ann@contoso.local\r\nSubject: " + subject + "\r\n\r\nSee attached.\r\n"));
+            message.Attachments.AddFileAttachment("report.pdf", Encoding.ASCII.GetBytes(new string('r', 2048)));
+            message.Save(WellKnownFolderName.Inbox);
+            StoreItem stored = MailStore.OpenMailbox("ann@contoso.local").FindItem(message.Id.UniqueId);
+            stored.Set(Tags.DeliveryTime, DateTime.UtcNow.AddDays(-daysAgo));
+            stored.Save();
+            return stored.File;
+        }
+
+        [Fact]
+        public void StubbingStubsTheOldMessagesTheDatacenterHoldsAndSendsItTheOthers()
+        {
+            const string customer = "<Customer id='1' name='Example'><StubbingPolicy policyID='2' policyName='Older than 30 days' ageThreshold='30' inlineSizeThreshold='1024' attachmentSizeThreshold='1024'>" +
+                "<User userID='7' systemID='" + AnnId + "' /></StubbingPolicy></Customer>";
+            using (var install = new HarvesterInstall("StubbingTask", "Stubbing", customer))
+            using (Exchange(install))
+            {
+                string old = SaveReport("Old report", 60), recent = SaveReport("New report", 10);
+                SaveTask(install, "StubbingTask", TaskCategory.Stubbing, new StubbingTaskParameters { MailScanProviderID = "E2K.MailScan" });
+
+                // The Datacenter does not hold the old message yet: it goes to the vault box (Processed, Stubbed, Attachments Stubbed, Imported, Errors).
+                string output = install.Run("HarvesterTaskHost", "@task1.taskdesc.xml");
+                Assert.Contains("Task finished: Pending", output);
+                Assert.Contains("\"" + AnnId + "\",Completed,1,0,0,1,0", output);
+                // Now held: its attachment is replaced by a stub, the newer message keeps its own.
+                Assert.Contains("\"" + AnnId + "\",Completed,1,1,1,0,0", install.Run("HarvesterTaskHost", "@task1.taskdesc.xml"));
+                Assert.Contains("ArchivedMessages-report.pdf.html", File.ReadAllText(old));
+                Assert.DoesNotContain("ArchivedMessages-", File.ReadAllText(recent));
+                Assert.Contains("stubbed=\"7\"", File.ReadAllText(Path.Combine(install.DataFolder, "messages.xml")));
+            }
+        }
+
         [Fact]
         public void ManualRetentionTagsTheMessagesOfThePolicyFolders()
         {
