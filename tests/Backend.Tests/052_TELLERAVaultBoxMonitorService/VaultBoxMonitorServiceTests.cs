@@ -10,6 +10,7 @@ using Backend.Tests.HarvesterCore;
 using TELLERA.Components.Config;
 using TELLERA.Components.Logging;
 using TELLERA.Components.Replication;
+using TELLERA.Components.Serialization;
 using TELLERA.Harvester.HarvesterCore;
 using TELLERA.Harvester.HarvesterCore.Client;
 using TELLERA.VaultBoxMonitor.Service;
@@ -20,6 +21,7 @@ namespace Backend.Tests.VaultBoxMonitor
     public class VaultBoxMonitorServiceTests
     {
         private static VaultBoxMonitorService s_service;
+        private static string s_stubbingTask;
 
         [Fact]
         public void ServiceReportsEachMonitorsStatusToTheDatacenterUntilStopped()
@@ -67,6 +69,7 @@ namespace Backend.Tests.VaultBoxMonitor
                 }
                 finally
                 {
+                    domain.DoCallBack(DeleteStubbingTask);
                     AppDomain.Unload(domain);
                     server.StandardInput.WriteLine();
                     server.WaitForExit(30000);
@@ -75,19 +78,31 @@ namespace Backend.Tests.VaultBoxMonitor
         }
 
         /// <summary>
-        /// An active stubbing task that has not finished; no user classification task. (Done apart
-        /// from the tests' domain, whose registry would keep this Harvester's address.)
+        /// An active stubbing task (as the console creates it) that has not finished; no user
+        /// classification task. (Done apart from the tests' domain, whose registry would keep this
+        /// Harvester's address.)
         /// </summary>
         private static void ActivateStubbingTask()
         {
             using (HarvesterClient client = new HarvesterClient())
             {
                 Assert.True(client.Initialize());
-                string id = Guid.NewGuid().ToString("N");
-                Assert.True(client.TaskManager.SaveTask(new TaskDesc(id, TaskCategory.Stubbing, "Stubbing", new Schedule(),
-                    "TELLERA.Harvester.HarvesterCore.ImportTask, TELLERA.Harvester.HarvesterCore",
-                    "TELLERA.Harvester.HarvesterCore.ImportTaskParameters, TELLERA.Harvester.HarvesterCore") { Parameters = new ImportTaskParameters() }));
-                Assert.True(client.TaskManager.Activate(id));
+                s_stubbingTask = Guid.NewGuid().ToString("N");
+                Assert.True(client.TaskManager.SaveTask(new TaskDesc(s_stubbingTask, TaskCategory.Stubbing, "Stubbing", new Schedule(),
+                    ComponentSerializer.GetTypeProviderTypeName(typeof(StubbingTask)), ComponentSerializer.GetTypeProviderTypeName(typeof(StubbingTaskParameters))) { Parameters = new StubbingTaskParameters() }));
+                Assert.True(client.TaskManager.Activate(s_stubbingTask));
+            }
+        }
+
+        /// <summary>The task file is the machine's (CommonApplicationData): none is left behind.</summary>
+        private static void DeleteStubbingTask()
+        {
+            using (HarvesterClient client = new HarvesterClient())
+            {
+                if (s_stubbingTask != null && client.Initialize())
+                {
+                    client.TaskManager.DeleteTask(s_stubbingTask);
+                }
             }
         }
 
