@@ -55,7 +55,8 @@ namespace Backend.Tests.HarvesterConsole
             ITaskManager manager = TaskManager();
             ForEachTask(manager, desc =>
             {
-                if (!m_savedTasks.Contains(desc.ID)) manager.DeleteTask(desc.ID);
+                // A scheduled task is suspended first: the manager deletes no scheduled task.
+                if (!m_savedTasks.Contains(desc.ID) && manager.Suspend(desc.ID)) manager.DeleteTask(desc.ID);
             });
             Server.StandardInput.WriteLine();
             Server.WaitForExit(30000);
@@ -92,7 +93,8 @@ namespace Backend.Tests.HarvesterConsole
             Assert.True(m_startUp.Started);
             // Each comes from the saved tasks, else the console made and activated its default one.
             Assert.NotNull(ActiveTask(TaskCategory.Stubbing));
-            Assert.NotNull(ActiveTask(TaskCategory.Archiving));
+            Assert.IsType<StubbingTaskParameters>(ActiveTask(TaskCategory.Stubbing).Parameters);
+            Assert.IsType<ArchivingTaskParameters>(ActiveTask(TaskCategory.Archiving).Parameters);
         }
 
         [Fact]
