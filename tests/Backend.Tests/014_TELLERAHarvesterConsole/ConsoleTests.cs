@@ -61,6 +61,9 @@ namespace Backend.Tests.HarvesterConsole
             Server.StandardInput.WriteLine();
             Server.WaitForExit(30000);
             Install.Dispose();
+            // The console's exit releases its Harvester client and the channel it holds, which the other tests' clients register anew.
+            typeof(ApplicationInit).Assembly.GetType("TELLERA.Harvester.Console.ApplicationState")
+                .GetMethod("HandleApplicationExit", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { null, EventArgs.Empty });
         }
     }
 

@@ -35,24 +35,38 @@ namespace Backend.Tests.HarvesterCore
             using (Process server = install.Start("HarvesterCommand", ""))
             {
                 Assert.Equal("Loaded saved tasks into Harvester. Press Enter to quit.", server.StandardOutput.ReadLine());
-                using (HarvesterClient client = new HarvesterClient())
+                // In a domain of its own, as this process's registry may keep an earlier server's address.
+                AppDomain domain = AppDomain.CreateDomain("console client", null, AppDomain.CurrentDomain.SetupInformation);
+                try
                 {
-                    Assert.True(client.Initialize());
-                    string id = Guid.NewGuid().ToString("N");
-                    TaskDesc desc = new TaskDesc(id, TaskCategory.Import, "Import", new Schedule(), "TELLERA.Harvester.HarvesterCore.ImportTask, TELLERA.Harvester.HarvesterCore",
-                        "TELLERA.Harvester.HarvesterCore.ImportTaskParameters, TELLERA.Harvester.HarvesterCore") { Parameters = new ImportTaskParameters() };
-                    Assert.True(client.TaskManager.SaveTask(desc));
-                    string file = Path.Combine(ApplicationData.GetInstance().SettingsPath, id + ".taskdesc.xml");
-                    Assert.True(File.Exists(file));
-
-                    Assert.True(client.TaskManager.Activate(id));
-                    Assert.Equal(id, client.TaskManager.GetActiveTask(TaskCategory.Import));
-                    Assert.True(client.TaskManager.Deactivate(id));
-                    Assert.True(client.TaskManager.DeleteTask(id));
-                    Assert.False(File.Exists(file));
+                    domain.DoCallBack(SaveActivateAndDeleteATask);
+                }
+                finally
+                {
+                    AppDomain.Unload(domain);
                 }
                 server.StandardInput.WriteLine();
                 Assert.True(server.WaitForExit(30000));
+            }
+        }
+
+        private static void SaveActivateAndDeleteATask()
+        {
+            using (HarvesterClient client = new HarvesterClient())
+            {
+                Assert.True(client.Initialize());
+                string id = Guid.NewGuid().ToString("N");
+                TaskDesc desc = new TaskDesc(id, TaskCategory.Import, "Import", new Schedule(), "TELLERA.Harvester.HarvesterCore.ImportTask, TELLERA.Harvester.HarvesterCore",
+                    "TELLERA.Harvester.HarvesterCore.ImportTaskParameters, TELLERA.Harvester.HarvesterCore") { Parameters = new ImportTaskParameters() };
+                Assert.True(client.TaskManager.SaveTask(desc));
+                string file = Path.Combine(ApplicationData.GetInstance().SettingsPath, id + ".taskdesc.xml");
+                Assert.True(File.Exists(file));
+
+                Assert.True(client.TaskManager.Activate(id));
+                Assert.Equal(id, client.TaskManager.GetActiveTask(TaskCategory.Import));
+                Assert.True(client.TaskManager.Deactivate(id));
+                Assert.True(client.TaskManager.DeleteTask(id));
+                Assert.False(File.Exists(file));
             }
         }
 
