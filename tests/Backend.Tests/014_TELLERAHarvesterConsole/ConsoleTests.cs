@@ -55,11 +55,15 @@ namespace Backend.Tests.HarvesterConsole
             ITaskManager manager = TaskManager();
             ForEachTask(manager, desc =>
             {
-                if (!m_savedTasks.Contains(desc.ID)) manager.DeleteTask(desc.ID);
+                // A scheduled task is suspended first: the manager deletes no scheduled task.
+                if (!m_savedTasks.Contains(desc.ID) && manager.Suspend(desc.ID)) manager.DeleteTask(desc.ID);
             });
             Server.StandardInput.WriteLine();
             Server.WaitForExit(30000);
             Install.Dispose();
+            // The console's exit releases its Harvester client and the channel it holds, which the other tests' clients register anew.
+            typeof(ApplicationInit).Assembly.GetType("TELLERA.Harvester.Console.ApplicationState")
+                .GetMethod("HandleApplicationExit", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { null, EventArgs.Empty });
         }
     }
 
@@ -92,7 +96,8 @@ namespace Backend.Tests.HarvesterConsole
             Assert.True(m_startUp.Started);
             // Each comes from the saved tasks, else the console made and activated its default one.
             Assert.NotNull(ActiveTask(TaskCategory.Stubbing));
-            Assert.NotNull(ActiveTask(TaskCategory.Archiving));
+            Assert.IsType<StubbingTaskParameters>(ActiveTask(TaskCategory.Stubbing).Parameters);
+            Assert.IsType<ArchivingTaskParameters>(ActiveTask(TaskCategory.Archiving).Parameters);
         }
 
         [Fact]
