@@ -12,14 +12,14 @@ using TELLERA.SyncManager.Console.Common;
 using TELLERA.SyncManager.Console.Main;
 using TELLERA.SyncManager.Core;
 using Microsoft.Win32;
-using TELLERA.Datacenter;
 using Xunit;
 
 namespace Backend.Tests.SyncManagerConsole
 {
     /// <summary>
     /// The console's main form against the Syncmgrsvc service under mono-service: its BlackBerry row shows the task's
-    /// status read over Remoting, and its "Sync now" runs the task on the service and shows the run's end state.
+    /// status read over Remoting, and its "Sync now" runs the task on the service and shows the run's end state: refused for a version
+    /// out of date, then, for the current version, the directory row's run Completed.
     /// </summary>
     public class SyncManagerConsoleTests
     {
@@ -45,6 +45,26 @@ namespace Backend.Tests.SyncManagerConsole
             return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
         }
 
+        /// <summary>Sync now opens the run dialog, which follows the task until it ends; it is closed once it shows the end state, which is returned.</summary>
+        private static string SyncNow(SyncActionControl row)
+        {
+            string shown = null;
+            var timer = new System.Windows.Forms.Timer { Interval = 200 };
+            timer.Tick += delegate
+            {
+                var dialog = Application.OpenForms.OfType<ManualRunDialog>().FirstOrDefault();
+                if (dialog != null && Field<bool>(dialog, "m_canClose"))
+                {
+                    shown = Field<Label>(dialog, "label_State").Text;
+                    dialog.Close();
+                }
+            };
+            timer.Start();
+            Field<Button>(row, "btn_syncNow").PerformClick();
+            timer.Stop();
+            return shown;
+        }
+
         [Fact]
         public void ShowsTheTaskStatusRowAndRunsASyncNowOnTheService()
         {
@@ -64,16 +84,19 @@ namespace Backend.Tests.SyncManagerConsole
         private static void RunConsole()
         {
             // The Datacenter's accounts name no current or supported version: the service refuses every run.
-            using (var datacenter = new DatacenterStandIn("<Datacenter><Customer id='1' name='Example'><Key value='SYNC-KEY' /><Capability name='RimSupport' value='true' /></Customer></Datacenter>"))
+            const string customer = "<Customer id='1' name='Example'><Key value='SYNC-KEY' /><Capability name='RimSupport' value='true' /></Customer>";
+            using (var datacenter = new DatacenterStandIn("<Datacenter>" + customer + "</Datacenter>"))
+            using (var ad = new Backend.Tests.Exchange.ActiveDirectoryStandIn("dc=contoso,dc=local", Backend.Tests.SyncManager.DirectorySyncTests.Directory))
             {
-                // The shared Datacenter clients keep the address they were first made with, and Mono keeps a registry key it has read:
-                // the clients are made again, and the service's address of an earlier run is dropped.
-                typeof(ServicesManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-                typeof(ServicesConfiguration).GetField("webservicesUrl", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ServicesConfiguration.Default, null);
+                // The shared Datacenter clients are made again (in Configure), and the service's address of an earlier run is dropped:
+                // Mono keeps a registry key it has read.
+                Backend.Tests.SyncManager.DirectorySyncTests.Configure(ad.Port);
                 ForgetServer();
                 ConfigManager config = ConfigManager.Instance;
-                config.SetValue("SYNC_REGISTRATION_COMPONENT", "Registration Key", "SYNC-KEY");
-                config.SetValue("PROVIDERS_COMPONENT", "ProviderDirectory", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Providers"));
+                string directoryId = ApplicationState.getInstance().DirectoryTaskId;
+                config.SaveObject("SYNC_TASKS_COMPONENT", directoryId, new TaskDesc { Name = "Directory", ProviderID = "E2K.Directory",
+                    ImplTypeName = typeof(DirectorySyncTask).FullName, ParamsTypeName = typeof(DirectoryTaskParameters).FullName, Schedule = new ScheduleData() }, typeof(TaskDesc));
+                config.SaveObject("SYNC_TASKS_COMPONENT", directoryId + @"\Parameters", new DirectoryTaskParameters { FileLocation = ProgramRunner.NewFolder() }, typeof(DirectoryTaskParameters));
                 string taskId = ApplicationState.getInstance().RimTaskId;
                 config.SaveObject("SYNC_TASKS_COMPONENT", taskId, new TaskDesc { Name = "RIM", ProviderID = "BES.Rim",
                     ImplTypeName = typeof(RimSyncTask).FullName, ParamsTypeName = typeof(RimTaskParameters).FullName, Schedule = new ScheduleData() }, typeof(TaskDesc));
@@ -98,24 +121,15 @@ namespace Backend.Tests.SyncManagerConsole
                         var row = Field<SyncActionControl>(form, "syncActionControl_Rim");
                         Assert.Equal(TaskStatusMap.GetName(TaskState.NotRun), Field<Label>(row, "lbl_statusText").Text);
 
-                        // Sync now opens the run dialog, which follows the task until it ends; it is closed once it shows the end state.
-                        string shown = null;
-                        var timer = new System.Windows.Forms.Timer { Interval = 200 };
-                        timer.Tick += delegate
-                        {
-                            var dialog = Application.OpenForms.OfType<ManualRunDialog>().FirstOrDefault();
-                            string state = dialog == null ? null : Field<Label>(dialog, "label_State").Text;
-                            if (state == "This version of SyncManager is no longer supported by TELLERA" || state == "Failed")
-                            {
-                                shown = state;
-                                dialog.Close();
-                            }
-                        };
-                        timer.Start();
-                        Field<Button>(row, "btn_syncNow").PerformClick();
-                        timer.Stop();
-                        Assert.NotNull(shown);
+                        Assert.Equal("Failed", SyncNow(row));
                         Assert.Equal("This version of SyncManager is no longer supported by TELLERA", Field<Label>(row, "lbl_statusText").Text);
+
+                        // This version is the current one: the directory row's Sync now runs the directory sync (E2K.Directory) to its end.
+                        File.WriteAllText(Path.Combine(datacenter.DataFolder, "accounts.xml"),
+                            "<Datacenter><Version current='" + TELLERA.Components.VersionStamp.thisVersion + "' />" + customer + "</Datacenter>");
+                        var directoryRow = Field<SyncActionControl>(form, "syncActionControl_Directory");
+                        Assert.Equal("Completed", SyncNow(directoryRow));
+                        Assert.StartsWith("Processed users directory.zip", Field<Label>(directoryRow, "lbl_statusText").Text);
                     }
                     ApplicationState.getInstance().SyncManagerClient.Dispose();
                 }
