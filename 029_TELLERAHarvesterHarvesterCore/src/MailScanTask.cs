@@ -389,7 +389,7 @@ namespace TELLERA.Harvester.HarvesterCore
         int tempRetryCount = RetryCount; // reset before logging msg
         ProcessBatch();
         m_logger.WarnFormat("{1} errors attempting to scan mailbox {0}, continuing scan", _user, tempRetryCount);
-        e.Response = MailScanIterationStep.EndFolder;  // Exception or not, continue processing messages.
+        e.Response = MailScanIterationStep.Continue;  // Exception or not, continue processing messages.
         var stats = CurrentStats;
         stats.Add(MailScanStatus.Failure);
       } 

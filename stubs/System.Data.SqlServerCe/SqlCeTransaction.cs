@@ -1,31 +1,42 @@
 // Stand-in for SQL Server Compact's SqlCeTransaction: a SQLite transaction, which every command of its
 // connection joins.
+using System.Data.Common;
 using Mono.Data.Sqlite;
 
 namespace System.Data.SqlServerCe
 {
-    public sealed class SqlCeTransaction : IDisposable
+    public sealed class SqlCeTransaction : DbTransaction
     {
+        private readonly SqlCeConnection m_connection;
         private readonly SqliteTransaction m_transaction;
 
-        internal SqlCeTransaction(SqliteTransaction transaction)
+        internal SqlCeTransaction(SqlCeConnection connection, SqliteTransaction transaction)
         {
+            m_connection = connection;
             m_transaction = transaction;
         }
 
-        public void Commit()
+        protected override DbConnection DbConnection { get { return m_connection; } }
+
+        public override IsolationLevel IsolationLevel { get { return m_transaction.IsolationLevel; } }
+
+        public override void Commit()
         {
             SqlCeException.Run(() => { m_transaction.Commit(); return 0; });
         }
 
-        public void Rollback()
+        public override void Rollback()
         {
             SqlCeException.Run(() => { m_transaction.Rollback(); return 0; });
         }
 
-        public void Dispose()
+        protected override void Dispose(bool disposing)
         {
-            m_transaction.Dispose();
+            if (disposing)
+            {
+                m_transaction.Dispose();
+            }
+            base.Dispose(disposing);
         }
     }
 }

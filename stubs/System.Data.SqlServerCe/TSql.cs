@@ -10,6 +10,8 @@ namespace System.Data.SqlServerCe
 
         private static readonly Regex s_createTable = new Regex(@"^\s*CREATE\s+TABLE\b", RegexOptions.IgnoreCase);
 
+        private static readonly Regex s_top = new Regex(@"\bSELECT\s+TOP\s*\(\s*(\d+)\s*\)", RegexOptions.IgnoreCase);
+
         private static readonly Regex s_textColumn = new Regex(@"\b(n?varchar|n?char|ntext)\b(?>(\s*\(\s*\d+\s*\))?)(?!\s+COLLATE\b)", RegexOptions.IgnoreCase);
 
         public static string Translate(string sql)
@@ -23,6 +25,17 @@ namespace System.Data.SqlServerCe
             if (s_createTable.IsMatch(sql))
             {
                 sql = s_textColumn.Replace(sql, "$0 COLLATE NOCASE");
+            }
+            // SELECT TOP (n) ... is SELECT ... LIMIT n, the LIMIT closing the (sub)query TOP stands in.
+            for (Match top = s_top.Match(sql); top.Success; top = s_top.Match(sql))
+            {
+                int end = top.Index + top.Length, depth = 0;
+                for (; end < sql.Length && (depth > 0 || sql[end] != ')'); end++)
+                {
+                    depth += sql[end] == '(' ? 1 : sql[end] == ')' ? -1 : 0;
+                }
+                sql = sql.Substring(0, top.Index) + "SELECT" + sql.Substring(top.Index + top.Length, end - top.Index - top.Length) +
+                    " LIMIT " + top.Groups[1].Value + sql.Substring(end);
             }
             return sql;
         }

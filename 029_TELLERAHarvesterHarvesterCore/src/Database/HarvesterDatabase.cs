@@ -1,15 +1,14 @@
 using System;
-using System.IO;
+using System.Data.Common;
 using NHibernate;
 using NHibernate.Cfg;
-using NHibernate.Tool.hbm2ddl;
 using TELLERA.Components.Database;
 
 namespace TELLERA.Harvester.HarvesterCore.Database
 {
     /// <summary>
-    /// A local Harvester database: the file its DatabaseSetting names, kept by NHibernate over
-    /// SQLite with the tables of the mapping resource, which are created when they are missing.
+    /// A local Harvester database: the SQL Server Compact file its DatabaseSetting names, kept by
+    /// NHibernate with the tables of the mapping resource, which are created with the file.
     /// </summary>
     public abstract class HarvesterDatabase : IDisposable
     {
@@ -18,14 +17,28 @@ namespace TELLERA.Harvester.HarvesterCore.Database
         protected HarvesterDatabase(DatabaseSetting setting, string mappingResource)
         {
             Setting = setting;
-            Directory.CreateDirectory(Path.GetDirectoryName(setting.DatabaseFullPath));
+            string connectionString = SqlHelpers.GetConnectionString(setting);
+            bool created = SqlHelpers.EnsureDatabaseExistance(connectionString, setting) == SqlHelpers.DatabaseExistanceInsurance.DatabaseCreated;
             Configuration cfg = new Configuration();
-            cfg.SetProperty(NHibernate.Cfg.Environment.Dialect, typeof(NHibernate.Dialect.SQLiteDialect).AssemblyQualifiedName);
-            cfg.SetProperty(NHibernate.Cfg.Environment.ConnectionDriver, typeof(SqliteDriver).AssemblyQualifiedName);
-            cfg.SetProperty(NHibernate.Cfg.Environment.ConnectionString, "Data Source=" + setting.DatabaseFullPath);
+            cfg.SetProperty(NHibernate.Cfg.Environment.Dialect, typeof(NHibernate.Dialect.MsSqlCe40Dialect).AssemblyQualifiedName);
+            cfg.SetProperty(NHibernate.Cfg.Environment.ConnectionDriver, typeof(NHibernate.Driver.SqlServerCeDriver).AssemblyQualifiedName);
+            cfg.SetProperty(NHibernate.Cfg.Environment.ConnectionString, connectionString);
+            // SQL CE's connection has no schema collections (GetSchema) to read keywords from.
+            cfg.SetProperty(NHibernate.Cfg.Environment.Hbm2ddlKeyWords, "none");
             cfg.AddResource("TELLERA.Harvester.HarvesterCore.Database." + mappingResource, GetType().Assembly);
-            new SchemaUpdate(cfg).Execute(false, true);
             m_sessionFactory = cfg.BuildSessionFactory();
+            if (created)
+            {
+                using (ISession session = m_sessionFactory.OpenSession())
+                {
+                    foreach (string sql in cfg.GenerateSchemaCreationScript(NHibernate.Dialect.Dialect.GetDialect(cfg.Properties)))
+                    {
+                        DbCommand command = session.Connection.CreateCommand();
+                        command.CommandText = sql;
+                        command.ExecuteNonQuery();
+                    }
+                }
+            }
         }
 
         public DatabaseSetting Setting { get; private set; }
