@@ -27,11 +27,12 @@ namespace Backend.Tests.HarvesterCore
     public class HarvesterJobTests
     {
         private const string AnnId = "cn=ann,cn=recipients,ou=first administrative group,o=contoso";
+        private const string BobId = "cn=bob,cn=recipients,ou=first administrative group,o=contoso";
 
-        /// <summary>The providers configured as the Harvester console configures them, ann's mailbox holding one message.</summary>
+        /// <summary>The providers configured as the Harvester console configures them (bob's account enabled too), ann's mailbox holding one message.</summary>
         private static ActiveDirectoryStandIn Exchange(HarvesterInstall install)
         {
-            var ad = new ActiveDirectoryStandIn("dc=contoso,dc=local", E2KDirectoryProviderTests.Directory);
+            var ad = new ActiveDirectoryStandIn("dc=contoso,dc=local", E2KDirectoryProviderTests.Directory.Replace("userAccountControl: 514", "userAccountControl: 512"));
             Environment.SetEnvironmentVariable("EXCHANGE_STORE", ProgramRunner.NewFolder());
             ConfigManager.Instance.SetValue("PROVIDERS_COMPONENT", "ProviderDirectory", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Providers"));
             ConfigManager.Instance.SetValue(ConfigManager.STORE_DRIVER_COMPONENT, "CompressionDirectory", Directory.CreateDirectory(Path.Combine(install.Folder, "Transfer")).FullName);
@@ -49,12 +50,17 @@ namespace Backend.Tests.HarvesterCore
             ExchangeEnvironmentData.SaveExchangeEnvironmentData(new ExchangeEnvironmentData { PreExchange2013Found = true });
             var profile = new MAPIProfileROTConfigurationData { ProfileName = mailbox.Profile, ExchangeServerName = "ex1", MailboxName = "svc" };
             Assert.True(RotProfile.CreateRotProfile(profile, LogManager.GetLogger(typeof(HarvesterJobTests)), new CMapiConnectionClass()));
-            MailStore.OpenMailbox("ann@contoso.local");
-            var ews = new EwsMailboxConnection().CreateExchangeServiceToImpersonateUser("ann@contoso.local", null);
-            var message = new EmailMessage(ews) { Subject = "Contract" };
-            message.MimeContent = new MimeContent("UTF-8", Encoding.UTF8.GetBytes("From: bob@contoso.local\r\nTo: ann@contoso.local\r\nSubject: Contract\r\n\r\nSigned.\r\n"));
-            message.Save(WellKnownFolderName.Inbox);
+            SaveMessage("ann@contoso.local", "Contract");
             return ad;
+        }
+
+        private static void SaveMessage(string mailbox, string subject)
+        {
+            MailStore.OpenMailbox(mailbox);
+            var ews = new EwsMailboxConnection().CreateExchangeServiceToImpersonateUser(mailbox, null);
+            var message = new EmailMessage(ews) { Subject = subject };
+            message.MimeContent = new MimeContent("UTF-8", Encoding.UTF8.GetBytes("From: carl@example.com\r\nTo: " + mailbox + "\r\nSubject: " + subject + "\r\n\r\nSigned.\r\n"));
+            message.Save(WellKnownFolderName.Inbox);
         }
 
         private static void SaveTask(HarvesterInstall install, string executor, string category, HarvesterTaskParameters parameters)
@@ -109,23 +115,30 @@ namespace Backend.Tests.HarvesterCore
         }
 
         [Fact]
-        public void ManualRetentionTagsTheMessagesOfThePolicyFolders()
+        public void ManualRetentionTagsTheMessagesOfThePolicyFoldersOfEachUser()
         {
-            const string customer = "<Customer id='1' name='Example'><ManualClassification userID='7' systemID='" + AnnId + "'>" +
-                "<Policy tag='3' version='1' folder='Inbox' retainDays='365' createFolder='false' /></ManualClassification></Customer>";
+            const string customer = "<Customer id='1' name='Example'>" +
+                "<ManualClassification userID='9' systemID='" + BobId + "'><Policy tag='4' version='1' folder='Inbox' retainDays='365' createFolder='false' /></ManualClassification>" +
+                "<ManualClassification userID='7' systemID='" + AnnId + "'><Policy tag='3' version='1' folder='Inbox' retainDays='365' createFolder='false' /></ManualClassification></Customer>";
             using (var install = new HarvesterInstall("ManualRetentionTask", "ManualRetention", customer))
             using (Exchange(install))
             {
+                SaveMessage("bob@contoso.local", "Order");
                 SaveTask(install, "ManualRetentionTask", "ManualRetention", new ManualRetentionTaskParameters { MailScanProviderID = "E2K.MailScan" });
 
                 // First copied to the vault box, then matched with the Datacenter, then tagged (Messages Tagged, Messages Imported, Errors).
                 string output = install.Run("HarvesterTaskHost", "@task1.taskdesc.xml");
                 Assert.Contains("Task finished: Pending", output);
                 Assert.Contains("\"" + AnnId + "\",Completed,0,1,0", output);
+                Assert.Contains("\"" + BobId + "\",Completed,0,1,0", output);
+                Assert.True(output.IndexOf(AnnId) < output.IndexOf(BobId), "users in the order of their ids");
                 Assert.Contains("\"" + AnnId + "\",Completed,0,0,0", install.Run("HarvesterTaskHost", "@task1.taskdesc.xml"));
                 output = install.Run("HarvesterTaskHost", "@task1.taskdesc.xml");
                 Assert.Contains("\"" + AnnId + "\",Completed,1,0,0", output);
-                Assert.Contains("userID=\"7\" partitionID=\"1\" storageID=\"1\" smtpID=\"\" subject=\"Contract\" tag=\"3\"", File.ReadAllText(Path.Combine(install.DataFolder, "classifications.xml")));
+                Assert.Contains("\"" + BobId + "\",Completed,1,0,0", output);
+                string classifications = File.ReadAllText(Path.Combine(install.DataFolder, "classifications.xml"));
+                Assert.Contains("userID=\"7\" partitionID=\"1\" storageID=\"1\" smtpID=\"\" subject=\"Contract\" tag=\"3\"", classifications);
+                Assert.Contains("subject=\"Order\" tag=\"4\"", classifications);
             }
         }
     }

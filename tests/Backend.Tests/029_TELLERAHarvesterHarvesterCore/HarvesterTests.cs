@@ -121,6 +121,56 @@ namespace Backend.Tests.HarvesterCore
         }
 
         [Fact]
+        public void MessageCacheTrimKeepsTheNewestRowsUpToItsLimit()
+        {
+            using (new HarvesterInstall())
+            {
+                AppDomain domain = AppDomain.CreateDomain("message cache trim", null, AppDomain.CurrentDomain.SetupInformation);
+                try
+                {
+                    domain.DoCallBack(TrimACacheOfThreeToTwo);
+                    Assert.Equal("NotFound,Found,Found", domain.GetData("statuses"));
+                    Assert.Equal(2, domain.GetData("rows"));
+                }
+                finally
+                {
+                    AppDomain.Unload(domain);
+                }
+            }
+        }
+
+        private static void TrimACacheOfThreeToTwo()
+        {
+            string[] ids = { Guid.NewGuid().ToString("N"), Guid.NewGuid().ToString("N"), Guid.NewGuid().ToString("N") };
+            MessageCacheDatabase database = MessageCacheDatabaseInstancer.Instance.Database;
+            using (MessageCacheRecordset cache = new MessageCacheRecordset(database))
+            {
+                foreach (string id in ids)
+                {
+                    cache.SaveItems(new[] { new MessageCacheData { MessageID = id, ImportStatus = MessageImportStatus.Found } });
+                    System.Threading.Thread.Sleep(20);
+                }
+            }
+            // The limit of HARVESTER_DATABASE_COMPONENT, which each task's run trims the cache to first, where an install allows it.
+            TELLERA.Components.Config.ConfigManager.Instance.SetValue("HARVESTER_CONFIG_DEBUG_COMPONENT", "DisableCacheClearance", false);
+            TELLERA.Components.Config.ConfigManager.Instance.SetValue("HARVESTER_DATABASE_COMPONENT", "MsgCountLimit", 2);
+            try
+            {
+                MessageFinder.TrimLocalDB();
+            }
+            finally
+            {
+                TELLERA.Components.Config.ConfigManager.Instance.SetValue("HARVESTER_DATABASE_COMPONENT", "MsgCountLimit", -1);
+            }
+            using (MessageFinder finder = new MessageFinder(TELLERA.Components.ComponentContext.newInstance(), "VB-1"))
+            using (NHibernate.ISession session = database.OpenSession())
+            {
+                AppDomain.CurrentDomain.SetData("statuses", string.Join(",", finder.FindStatusByUniqueIDs(ids)));
+                AppDomain.CurrentDomain.SetData("rows", Convert.ToInt32(session.CreateSQLQuery("SELECT COUNT(*) FROM MessageCache").UniqueResult()));
+            }
+        }
+
+        [Fact]
         public void StatisticsAreKeptPerTaskAndUser()
         {
             string task = Guid.NewGuid().ToString("N");
