@@ -44,6 +44,12 @@ namespace Backend.Tests
                 key.SetValue("DiscoveryServiceUrl", Url + "/discovery");
             }
             // A program started in this process reads the addresses anew, as a new process would.
+            ResetDatacenterClients();
+        }
+
+        /// <summary>The shared Datacenter clients keep the addresses they were first made with: they are made again from the registry.</summary>
+        public static void ResetDatacenterClients()
+        {
             typeof(ServicesManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             typeof(ServicesConfiguration).GetField("webservicesUrl", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ServicesConfiguration.Default, null);
             typeof(ServicesConfiguration).GetField("discoveryServiceUrl", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ServicesConfiguration.Default, null);

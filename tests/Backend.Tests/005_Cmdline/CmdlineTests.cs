@@ -22,7 +22,7 @@ namespace Backend.Tests.Cmdline
                 "<Customer id='1' name='A'><Key value='K1' /><Capability name='OnPremisesJournalingEnabled' value='True' /></Customer>" +
                 "<Customer id='2' name='B'><Key value='K2' /><Capability name='OnPremisesJournalingEnabled' value='False' /></Customer></Datacenter>");
 
-            public void Dispose() { m_standIn.Dispose(); Reset(); }
+            public void Dispose() { m_standIn.Dispose(); DatacenterStandIn.ResetDatacenterClients(); }
         }
 
         private const string Organisation = @"{
@@ -31,16 +31,10 @@ namespace Backend.Tests.Cmdline
     { 'Name': 'Sales', 'Recipient': 'Sales@Example.com', 'Scope': 'Global', 'Enabled': true, 'ExchangeVersion': '0.1 (14.0.100.0)' },
     { 'Name': 'Old', 'Recipient': 'old@example.com', 'Scope': 'Global', 'Enabled': false, 'ExchangeVersion': '0.1 (14.0.100.0)' } ] }";
 
-        /// <summary>A program reads the Datacenter's URL afresh; the client keeps it once per process.</summary>
-        private static void Reset()
-        {
-            typeof(ServicesManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            typeof(ServicesConfiguration).GetField("webservicesUrl", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ServicesConfiguration.Default, null);
-        }
-
         private static string Search(string key, string organisation, string output = null, Action run = null)
         {
-            Reset();
+            // A program reads the Datacenter's URL afresh; the client keeps it once per process.
+            DatacenterStandIn.ResetDatacenterClients();
             output = output ?? ProgramRunner.NewFolder();
             string org = ProgramRunner.NewFolder();
             File.WriteAllText(Path.Combine(org, "organisation.json"), organisation);

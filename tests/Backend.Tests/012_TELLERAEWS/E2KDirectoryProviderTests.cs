@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using TELLERA.Datacenter;
 using TELLERA.Components.Config;
 using TELLERA.Components.Registration;
 using TELLERA.Components.Synchronization;
@@ -101,8 +99,7 @@ namespace Backend.Tests.Exchange
                 }
             }
             // The provider's searches made the shared Datacenter clients from the registry: they are made again for later tests.
-            typeof(ServicesManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            typeof(ServicesConfiguration).GetField("webservicesUrl", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ServicesConfiguration.Default, null);
+            DatacenterStandIn.ResetDatacenterClients();
         }
     }
 }

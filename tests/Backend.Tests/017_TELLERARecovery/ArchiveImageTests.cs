@@ -40,8 +40,6 @@ namespace Backend.Tests.Recovery
             using (RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(1024))
             using (DatacenterStandIn datacenter = new DatacenterStandIn(string.Format(Accounts, System.Security.SecurityElement.Escape(KeyXml(rsa)))))
             {
-                typeof(TELLERA.Datacenter.ServicesManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-                typeof(TELLERA.Datacenter.ServicesConfiguration).GetField("webservicesUrl", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(TELLERA.Datacenter.ServicesConfiguration.Default, null);
                 typeof(RecoveryContext).GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
                 string content = Path.Combine(datacenter.DataFolder, "recovery", "7", "march.content");
                 Directory.CreateDirectory(content);

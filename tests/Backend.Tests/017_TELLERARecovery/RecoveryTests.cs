@@ -38,7 +38,6 @@ namespace Backend.Tests.Recovery
             XDisplay.Ensure();
             using (new DatacenterStandIn(Accounts))
             {
-                ForgetDatacenterClients();
                 using (LoginControl login = new LoginControl { EmailAddress = "root@example", RequireAdminAccess = true })
                 {
                     TelleraAuthenticationEventArgs result = null;
@@ -53,7 +52,7 @@ namespace Backend.Tests.Recovery
                     Assert.NotNull(login.CustomerCapabilities);
                     Assert.Equal("secret", login.TelleraAuthResponseToken);
                 }
-                ForgetDatacenterClients();
+                DatacenterStandIn.ResetDatacenterClients();
             }
         }
 
@@ -63,7 +62,6 @@ namespace Backend.Tests.Recovery
         {
             using (DatacenterStandIn datacenter = new DatacenterStandIn(Accounts))
             {
-                ForgetDatacenterClients();
                 Directory.CreateDirectory(Path.Combine(datacenter.DataFolder, "recovery", "7"));
                 File.WriteAllText(Path.Combine(datacenter.DataFolder, "recovery", "7", "march.tellera"), "archive bytes");
                 RecoveryContext context = RecoveryContext.Instance;
@@ -84,7 +82,7 @@ namespace Backend.Tests.Recovery
                 context.Options.Password = "secret";
                 client.Headers[HttpRequestHeader.Authorization] = context.GetHttpRequestAuthenticationHeader();
                 Assert.Equal("archive bytes", client.DownloadString(march.URL));
-                ForgetDatacenterClients();
+                DatacenterStandIn.ResetDatacenterClients();
             }
         }
 
@@ -106,13 +104,6 @@ namespace Backend.Tests.Recovery
             Assert.Equal("CN=Ann,DC=example", read.Members.Single().DistinguishedName);
             Assert.Null(GroupsDB.Instance.GetDatabaseObject("CN=Other,DC=example"));
             Assert.NotEmpty(Directory.GetFiles(Path.Combine(folder, "state", "group"), "*", SearchOption.AllDirectories));
-        }
-
-        /// <summary>The shared Datacenter clients keep the address they were first made with: they are made again from the registry.</summary>
-        private static void ForgetDatacenterClients()
-        {
-            typeof(ServicesManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            typeof(ServicesConfiguration).GetField("webservicesUrl", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ServicesConfiguration.Default, null);
         }
     }
 }

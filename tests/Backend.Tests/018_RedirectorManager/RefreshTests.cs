@@ -24,7 +24,6 @@ namespace Backend.Tests.RedirectorManagerPart
             {
                 File.WriteAllText(Path.Combine(datacenter.DataFolder, "valderas.xml"),
                     "<valderas><Valdera customer='1' name='valdera1' address='127.0.0.1' port='9000' key='VALDERA-KEY' /></valderas>");
-                ForgetDatacenterClients();
                 ConfigManager config = ConfigManager.Instance;
                 config.SetValue("SYNC_REGISTRATION_COMPONENT", "Registration Key", "SYNC-KEY");
                 config.SetValue("SYNC_REGISTRATION_COMPONENT", "Org Name", "Example");
@@ -52,15 +51,8 @@ namespace Backend.Tests.RedirectorManagerPart
                         "EX2|E2K3 SP 2|Not Properly Installed||The Redirector Sink is not properly installed or server is down",
                     }, servers.Items.Cast<ListViewItem>().Select(i => string.Join("|", i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text)).TrimEnd('|')));
                 }
-                ForgetDatacenterClients();
+                DatacenterStandIn.ResetDatacenterClients();
             }
-        }
-
-        /// <summary>The shared Datacenter clients keep the address they were first made with: they are made again from the registry.</summary>
-        private static void ForgetDatacenterClients()
-        {
-            typeof(ServicesManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            typeof(ServicesConfiguration).GetField("webservicesUrl", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ServicesConfiguration.Default, null);
         }
     }
 

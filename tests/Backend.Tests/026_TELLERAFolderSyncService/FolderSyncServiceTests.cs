@@ -7,7 +7,6 @@ using System.ServiceProcess;
 using System.Threading;
 using ExchangeStandIn;
 using TELLERA.Components.Config;
-using TELLERA.Datacenter;
 using Xunit;
 
 namespace Backend.Tests
@@ -38,19 +37,13 @@ namespace Backend.Tests
             ConfigManager.Instance.SetValue("TELLERA_EWS_COMPONENT", "EWSTimeOut", 100000);
             ConfigManager.Instance.SetValue("TELLERA_COMPONENT", "CustomerID", 1);
             ConfigManager.Instance.SetValue("VB_COMPONENT", "VBRegistration", "VB-1");
-            ForgetWebservicesUrl();
             return work;
         }
 
-        /// <summary>The shared services configuration keeps the first Datacenter address it reads: read this test's, and leave none.</summary>
-        private static void ForgetWebservicesUrl()
-        {
-            typeof(ServicesConfiguration).GetField("webservicesUrl", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(ServicesConfiguration.Default, null);
-        }
-
+        /// <summary>The shared Datacenter clients keep the first address they read: leave none of this test's.</summary>
         public void Dispose()
         {
-            ForgetWebservicesUrl();
+            DatacenterStandIn.ResetDatacenterClients();
         }
 
         private static void Call(ServiceBase service, string method, params object[] args)

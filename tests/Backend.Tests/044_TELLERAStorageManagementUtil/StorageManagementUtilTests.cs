@@ -15,7 +15,6 @@ using TELLERA.Components.Synchronization;
 using TELLERA.Components.Synchronization.Directory;
 using TELLERA.Components.Synchronization.Directory.Exchange;
 using TELLERA.Components.Synchronization.Mailbox.Exchange;
-using TELLERA.Datacenter;
 using TELLERA.EWS;
 using TELLERA.StorageManagementUtil;
 using TELLERA.StorageManagementUtil.UI;
@@ -39,7 +38,6 @@ namespace Backend.Tests.StorageManagementUtil
         [Fact]
         public void ChosenReportsRunOverTheChosenMailboxAndTheResultsAreSaved()
         {
-            ResetDatacenterClients();
             XDisplay.Ensure();
             const string Ann = "cn=ann,cn=recipients,ou=first administrative group,o=contoso";
             using (var ad = new ActiveDirectoryStandIn("dc=contoso,dc=local", E2KDirectoryProviderTests.Directory))
@@ -109,14 +107,7 @@ namespace Backend.Tests.StorageManagementUtil
                     Assert.False(wizard.Visible);
                 }
             }
-            ResetDatacenterClients();
-        }
-
-        /// <summary>The shared Datacenter clients are made again from the registry.</summary>
-        private static void ResetDatacenterClients()
-        {
-            typeof(ServicesManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            typeof(ServicesConfiguration).GetField("webservicesUrl", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ServicesConfiguration.Default, null);
+            DatacenterStandIn.ResetDatacenterClients();
         }
     }
 }

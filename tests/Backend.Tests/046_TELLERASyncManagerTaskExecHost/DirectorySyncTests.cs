@@ -2,13 +2,11 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Reflection;
 using System.Xml.Linq;
 using TELLERA.Components.Config;
 using TELLERA.Components.Synchronization;
 using TELLERA.Components.Synchronization.Directory.Exchange;
 using Backend.Tests.Exchange;
-using TELLERA.Datacenter;
 using TELLERA.SyncManager.Core;
 using Xunit;
 
@@ -27,8 +25,6 @@ namespace Backend.Tests.SyncManager
         /// <summary>Registers this machine with the Datacenter and configures E2K.Directory for slapd, as the console's setup does.</summary>
         internal static void Configure(int ldapPort)
         {
-            typeof(ServicesManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            typeof(ServicesConfiguration).GetField("webservicesUrl", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ServicesConfiguration.Default, null);
             ConfigManager config = ConfigManager.Instance;
             config.SetValue("SYNC_REGISTRATION_COMPONENT", "Registration Key", "SYNC-KEY");
             config.SetValue("SYNC_REGISTRATION_COMPONENT", "Org Name", "Contoso");

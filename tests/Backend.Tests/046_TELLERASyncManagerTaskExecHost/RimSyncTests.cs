@@ -5,12 +5,10 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Xml.Linq;
 using TELLERA.Components.Config;
 using TELLERA.Components.Synchronization;
 using TELLERA.Components.Synchronization.BB;
-using TELLERA.Datacenter;
 using TELLERA.SyncManager.Core;
 using Xunit;
 
@@ -67,7 +65,6 @@ namespace Backend.Tests.SyncManager
             {
                 File.WriteAllText(Path.Combine(datacenter.DataFolder, "rim.xml"),
                     "<rim><Rim customer='1' email='gone@example.com' pin='11111111' serial='7' /></rim>");
-                ForgetDatacenterClients();
                 ConfigManager config = ConfigManager.Instance;
                 config.SetValue("SYNC_REGISTRATION_COMPONENT", "Registration Key", "SYNC-KEY");
                 config.SetValue("SYNC_REGISTRATION_COMPONENT", "Org Name", "Example");
@@ -93,12 +90,6 @@ namespace Backend.Tests.SyncManager
                 var sync = XElement.Load(Path.Combine(datacenter.DataFolder, "syncs.xml")).Elements("Sync").Single();
                 Assert.Equal(new[] { "3", "ended" }, new[] { "dataType", "state" }.Select(a => (string) sync.Attribute(a)));
             }
-        }
-
-        private static void ForgetDatacenterClients()
-        {
-            typeof(ServicesManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            typeof(ServicesConfiguration).GetField("webservicesUrl", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ServicesConfiguration.Default, null);
         }
 
         private static int FreePort()

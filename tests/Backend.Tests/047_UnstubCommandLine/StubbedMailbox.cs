@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using ExchangeStandIn;
 using log4net;
@@ -16,7 +15,6 @@ using TELLERA.Components.Synchronization.Directory.Exchange;
 using TELLERA.Components.Synchronization.Mailbox;
 using TELLERA.Components.Synchronization.Mailbox.Exchange;
 using TELLERA.Components.Utils;
-using TELLERA.Datacenter;
 using TELLERA.EWS;
 using Backend.Tests.Exchange;
 using Xunit;
@@ -53,7 +51,6 @@ namespace Backend.Tests.Unstub
 
         private void Install(int policyId)
         {
-            ResetDatacenterClients();
             m_ad = new ActiveDirectoryStandIn("dc=contoso,dc=local", E2KDirectoryProviderTests.Directory);
             m_datacenter = new DatacenterStandIn("<Datacenter><Customer id='1' name='Contoso'>" +
                 "<StubbingPolicy policyID='" + policyId + "'><User userID='7' systemID='cn=ann,cn=recipients,ou=first administrative group,o=contoso' /></StubbingPolicy>" +
@@ -126,19 +123,12 @@ namespace Backend.Tests.Unstub
             }
         }
 
-        /// <summary>The shared Datacenter clients were made from an earlier registry: they are made again from this one.</summary>
-        private static void ResetDatacenterClients()
-        {
-            typeof(ServicesManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            typeof(ServicesConfiguration).GetField("webservicesUrl", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ServicesConfiguration.Default, null);
-        }
-
         public void Dispose()
         {
             m_mailbox?.Dispose();
             m_datacenter?.Dispose();
             m_ad?.Dispose();
-            ResetDatacenterClients();
+            DatacenterStandIn.ResetDatacenterClients();
         }
     }
 }
