@@ -12,8 +12,6 @@ using TELLERA.Components.Database;
 using TELLERA.Components.Recovery;
 using TELLERA.Components.Synchronization;
 using TELLERA.Components.Synchronization.Directory;
-using TELLERA.Components.Synchronization.Directory.Exchange;
-using TELLERA.Components.Synchronization.Mailbox.Exchange;
 using TELLERA.Recovery;
 using TELLERA.Recovery.Archive;
 using Xunit;
@@ -104,19 +102,7 @@ namespace Backend.Tests.Recovery
                 // The machine's Exchange providers, its MAPI profile and ann's mailbox.
                 string store = ProgramRunner.NewFolder();
                 Environment.SetEnvironmentVariable("EXCHANGE_STORE", store);
-                ConfigManager.Instance.SetValue("PROVIDERS_COMPONENT", "ProviderDirectory", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Providers"));
-                ProviderManager manager = new ProviderManager();
-                E2KDirectoryProviderConfig directory = (E2KDirectoryProviderConfig)manager.CreateProviderConfig("E2K.Directory");
-                directory.Server = "127.0.0.1";
-                directory.Port = ad.Port;
-                directory.TreeString = "contoso.local";
-                Assert.True(manager.SaveProviderConfig("E2K.Directory", directory));
-                MapiProviderConfig mapi = (MapiProviderConfig)manager.CreateProviderConfig("E2K.Mailbox");
-                mapi.Profile = "TELLERA-ROT";
-                Assert.True(manager.SaveProviderConfig("E2K.Mailbox", mapi));
-                ExchangeEnvironmentData.SaveExchangeEnvironmentData(new ExchangeEnvironmentData { PreExchange2013Found = true });
-                Assert.True(RotProfile.CreateRotProfile(new MAPIProfileROTConfigurationData { ProfileName = "TELLERA-ROT", ExchangeServerName = "ex1", MailboxName = "svc" },
-                    log4net.LogManager.GetLogger(typeof(ArchiveImageTests)), new MapiWrapper.CMapiConnectionClass()));
+                ExchangeProviders.Configure(ad.Port, false);
                 ExchangeStandIn.MailStore.OpenMailbox("ann@contoso.local");
 
                 // Sign-in, the archive page's download (the registered customer's archives) and opening, the directory page's providers.

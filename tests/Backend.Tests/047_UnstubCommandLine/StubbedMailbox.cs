@@ -4,16 +4,11 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using ExchangeStandIn;
-using log4net;
-using MapiWrapper;
 using Microsoft.Exchange.WebServices.Data;
 using Microsoft.Win32;
-using TELLERA.Components.Config;
 using TELLERA.Components.Synchronization;
 using TELLERA.Components.Synchronization.Directory;
-using TELLERA.Components.Synchronization.Directory.Exchange;
 using TELLERA.Components.Synchronization.Mailbox;
-using TELLERA.Components.Synchronization.Mailbox.Exchange;
 using TELLERA.Components.Utils;
 using TELLERA.EWS;
 using Backend.Tests.Exchange;
@@ -66,20 +61,7 @@ namespace Backend.Tests.Unstub
             // The providers as the Harvester's configuration leaves them.
             StoreFolder = ProgramRunner.NewFolder();
             Environment.SetEnvironmentVariable("EXCHANGE_STORE", StoreFolder);
-            ConfigManager.Instance.SetValue("PROVIDERS_COMPONENT", "ProviderDirectory", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Providers"));
-            var manager = new ProviderManager();
-            var directory = (E2KDirectoryProviderConfig)manager.CreateProviderConfig("E2K.Directory");
-            directory.Server = "127.0.0.1";
-            directory.Port = m_ad.Port;
-            directory.TreeString = "contoso.local";
-            Assert.True(manager.SaveProviderConfig("E2K.Directory", directory));
-            var mapi = (MapiProviderConfig)manager.CreateProviderConfig("E2K.Mailbox");
-            mapi.Profile = "TELLERA-ROT";
-            Assert.True(manager.SaveProviderConfig("E2K.Mailbox", mapi));
-            Assert.True(manager.SaveProviderConfig("E2K.MailScan", manager.CreateProviderConfig("E2K.MailScan")));
-            ExchangeEnvironmentData.SaveExchangeEnvironmentData(new ExchangeEnvironmentData { PreExchange2013Found = true });
-            var profile = new MAPIProfileROTConfigurationData { ProfileName = mapi.Profile, ExchangeServerName = "ex1", MailboxName = "svc" };
-            Assert.True(RotProfile.CreateRotProfile(profile, LogManager.GetLogger(typeof(StubbedMailbox)), new CMapiConnectionClass()));
+            ProviderManager manager = ExchangeProviders.Configure(m_ad.Port, true);
 
             // A message with a report attached, delivered and stubbed.
             MailStore.OpenMailbox(Ann);
