@@ -66,6 +66,9 @@ namespace Backend.Tests.SyncManager
                 ConfigManager.Instance.SaveObject("SYNC_MANAGER_COMPONENT", new DistributedMailboxSyncData { isPrimary = 1 }, typeof(DistributedMailboxSyncData));
                 ConfigManager.Instance.SaveObject("SYNC_TASKS_COMPONENT", "Default Directory", new TaskDesc { Name = "Default Directory", ProviderID = "E2K.Directory",
                     ImplTypeName = typeof(DirectorySyncTask).FullName, ParamsTypeName = typeof(DirectoryTaskParameters).FullName, Schedule = new ScheduleData() }, typeof(TaskDesc));
+                ConfigManager.Instance.SaveObject("SYNC_TASKS_COMPONENT", @"Default Directory\Parameters", new DirectoryTaskParameters { FileLocation = ProgramRunner.NewFolder() }, typeof(DirectoryTaskParameters));
+                // The lists are expanded over the directory task's databases: it runs first.
+                Assert.Equal(TaskState.Completed, Run("Default Directory").State);
                 // A personal distribution list as Outlook keeps it: its name, and each member as a one-off entry (MUID, name, address type, address).
                 var list = new EmailMessage(ann) { ItemClass = "IPM.DistList" };
                 var contacts = new Guid("{00062004-0000-0000-C000-000000000046}");
