@@ -3,13 +3,10 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using ExchangeStandIn;
-using log4net;
-using MapiWrapper;
 using Microsoft.Exchange.WebServices.Data;
 using TELLERA.Components.Config;
 using TELLERA.Components.Synchronization;
 using TELLERA.Components.Synchronization.Directory;
-using TELLERA.Components.Synchronization.Mailbox.Exchange;
 using TELLERA.EWS;
 using TELLERA.SyncManager.Core;
 using Backend.Tests.Exchange;
@@ -30,13 +27,7 @@ namespace Backend.Tests.SyncManager
         {
             DirectorySyncTests.Configure(ldapPort);
             Environment.SetEnvironmentVariable("EXCHANGE_STORE", ProgramRunner.NewFolder());
-            var manager = new ProviderManager();
-            var config = (MapiProviderConfig) manager.CreateProviderConfig("E2K.Mailbox");
-            config.Profile = "TELLERA-ROT";
-            Assert.True(manager.SaveProviderConfig("E2K.Mailbox", config));
-            ExchangeEnvironmentData.SaveExchangeEnvironmentData(new ExchangeEnvironmentData { PreExchange2013Found = true });
-            var profile = new MAPIProfileROTConfigurationData { ProfileName = config.Profile, ExchangeServerName = "ex1", MailboxName = "svc" };
-            Assert.True(RotProfile.CreateRotProfile(profile, LogManager.GetLogger(typeof(MailboxSyncTests)), new CMapiConnectionClass()));
+            ExchangeProviders.Configure(ldapPort, false);
             MailStore.OpenMailbox("bob@contoso.local");
             MailStore.OpenMailbox("ann@contoso.local");
 
