@@ -101,17 +101,9 @@ namespace Backend.Tests.SyncManagerConsole
                 config.SaveObject("SYNC_TASKS_COMPONENT", taskId, new TaskDesc { Name = "RIM", ProviderID = "BES.Rim",
                     ImplTypeName = typeof(RimSyncTask).FullName, ParamsTypeName = typeof(RimTaskParameters).FullName, Schedule = new ScheduleData() }, typeof(TaskDesc));
                 config.SaveObject("SYNC_TASKS_COMPONENT", taskId + @"\Parameters", new RimTaskParameters(), typeof(RimTaskParameters));
-                Thread.Sleep(3500);
-                string lockFile = Path.Combine(ProgramRunner.NewFolder(), "syncmgrsvc.lock");
-                Process service = Process.Start(new ProcessStartInfo("mono-service",
-                    "--no-daemon -l:\"" + lockFile + "\" \"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SyncManagerService.exe") + "\"") { UseShellExecute = false });
+                Process service = Backend.Tests.SyncManager.SyncManagerServiceTests.StartService();
                 try
                 {
-                    string server = Path.Combine(Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH"), "LocalMachine", "software", "tellera", "tellera", "sync manager", "server", "values.xml");
-                    for (int i = 0; i < 150 && !File.Exists(server); i++)
-                    {
-                        Thread.Sleep(200);
-                    }
                     // The welcome screen (WPF, not run here) connects the client and loads the customer's capabilities before the main form opens.
                     Assert.True(ApplicationState.getInstance().SyncManagerClient.Initialize());
                     Assert.True(ApplicationState.getInstance().componentContext.registrationComponent.LoadCustomerCapabilitiesByRegistrationKey());

@@ -17,6 +17,24 @@ namespace Backend.Tests.SyncManager
     /// </summary>
     public class SyncManagerServiceTests
     {
+        /// <summary>Starts Syncmgrsvc under mono-service once the saved settings are on disk, and waits for the address of its channel.</summary>
+        internal static Process StartService()
+        {
+            // Mono writes changed registry keys to disk about 3 s after the change; the service reads them from there.
+            Thread.Sleep(3500);
+            string lockFile = Path.Combine(ProgramRunner.NewFolder(), "syncmgrsvc.lock");
+            Process service = Process.Start(new ProcessStartInfo("mono-service",
+                "--no-daemon -l:\"" + lockFile + "\" \"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SyncManagerService.exe") + "\"") { UseShellExecute = false });
+            // The service keeps its channel's address as SYNC_SERVER_COMPONENT; this process reads that key
+            // once it is on disk (Mono keeps a key it has read and does not see later changes).
+            string server = Path.Combine(Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH"), "LocalMachine", "software", "tellera", "tellera", "sync manager", "server", "values.xml");
+            for (int i = 0; i < 150 && !File.Exists(server); i++)
+            {
+                Thread.Sleep(200);
+            }
+            return service;
+        }
+
         [Fact]
         public void ServesTheTasksOverRemotingAndRunsATaskOnDemandOnlyForASupportedVersion()
         {
@@ -33,20 +51,9 @@ namespace Backend.Tests.SyncManager
                 config.SaveObject("SYNC_TASKS_COMPONENT", "rim", new TaskDesc { Name = "RIM", ProviderID = "BES.Rim",
                     ImplTypeName = typeof(RimSyncTask).FullName, ParamsTypeName = typeof(RimTaskParameters).FullName, Schedule = new ScheduleData() }, typeof(TaskDesc));
                 config.SaveObject("SYNC_TASKS_COMPONENT", @"rim\Parameters", new RimTaskParameters(), typeof(RimTaskParameters));
-                // Mono writes changed registry keys to disk about 3 s after the change; the service reads them from there.
-                Thread.Sleep(3500);
-                string lockFile = Path.Combine(ProgramRunner.NewFolder(), "syncmgrsvc.lock");
-                Process service = Process.Start(new ProcessStartInfo("mono-service",
-                    "--no-daemon -l:\"" + lockFile + "\" \"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SyncManagerService.exe") + "\"") { UseShellExecute = false });
+                Process service = StartService();
                 try
                 {
-                    // The service keeps its channel's address as SYNC_SERVER_COMPONENT; this process reads that key
-                    // once it is on disk (Mono keeps a key it has read and does not see later changes).
-                    string server = Path.Combine(Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH"), "LocalMachine", "software", "tellera", "tellera", "sync manager", "server", "values.xml");
-                    for (int i = 0; i < 150 && !File.Exists(server); i++)
-                    {
-                        Thread.Sleep(200);
-                    }
                     var client = new SyncManagerClient();
                     Assert.True(client.Initialize());
                     Assert.Equal("RIM", client.TaskManager.Tasks["rim"].Name);
