@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Microsoft.Win32;
+using TELLERA.Harvester.HarvesterCore;
 
 namespace Backend.Tests.HarvesterCore
 {
@@ -87,6 +88,12 @@ namespace Backend.Tests.HarvesterCore
         public void Dispose()
         {
             m_datacenter.Dispose();
+            // The Harvester's settings folder is the machine's (CommonApplicationData): left empty, it goes with its parent.
+            DirectoryInfo settings = new DirectoryInfo(ApplicationData.GetInstance().SettingsPath.Replace('\\', Path.DirectorySeparatorChar));
+            for (DirectoryInfo folder = settings; folder.Exists && !folder.EnumerateFileSystemInfos().Any(); folder = folder.Parent)
+            {
+                folder.Delete();
+            }
         }
     }
 }
