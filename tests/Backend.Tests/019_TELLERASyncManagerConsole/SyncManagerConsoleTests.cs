@@ -45,10 +45,14 @@ namespace Backend.Tests.SyncManagerConsole
             return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
         }
 
-        /// <summary>Sync now opens the run dialog, which follows the task until it ends; it is closed once it shows the end state, which is returned.</summary>
+        /// <summary>
+        /// Sync now opens the run dialog, which follows the task until it ends; it is closed once it shows the end state, which is returned.
+        /// A dialog that can no longer read the task's status, or that still runs after three minutes, is closed too: its status text is returned.
+        /// </summary>
         private static string SyncNow(SyncActionControl row)
         {
             string shown = null;
+            DateTime deadline = DateTime.Now.AddMinutes(3);
             var timer = new System.Windows.Forms.Timer { Interval = 200 };
             timer.Tick += delegate
             {
@@ -56,6 +60,11 @@ namespace Backend.Tests.SyncManagerConsole
                 if (dialog != null && Field<bool>(dialog, "m_canClose"))
                 {
                     shown = Field<Label>(dialog, "label_State").Text;
+                    dialog.Close();
+                }
+                else if (dialog != null && (!Field<Button>(dialog, "button_Stop").Enabled || DateTime.Now > deadline))
+                {
+                    shown = Field<Label>(dialog, "label_StatusText").Text;
                     dialog.Close();
                 }
             };
