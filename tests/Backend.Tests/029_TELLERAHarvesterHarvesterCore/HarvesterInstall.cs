@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Microsoft.Win32;
+using TELLERA.Components.Config;
 using TELLERA.Harvester.HarvesterCore;
 
 namespace Backend.Tests.HarvesterCore
@@ -35,6 +36,8 @@ namespace Backend.Tests.HarvesterCore
             Write(root, null, null);
             Write(root + @"\Sync Manager\Registration", "Registration Key", "REG-1");
             Write(root + @"\VaultBox", "VBRegistration", "VB-1");
+            // The install's own providers, whichever folder an earlier test of this process chose.
+            ConfigManager.Instance.SetValue("PROVIDERS_COMPONENT", "ProviderDirectory", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Providers"));
             Folder = ProgramRunner.NewFolder();
             TaskFile = Path.Combine(Folder, "task1.taskdesc.xml");
             File.WriteAllText(TaskFile,
