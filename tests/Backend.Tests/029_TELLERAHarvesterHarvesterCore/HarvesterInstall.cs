@@ -93,9 +93,16 @@ namespace Backend.Tests.HarvesterCore
             m_datacenter.Dispose();
             // The Harvester's settings folder is the machine's (CommonApplicationData): left empty, it goes with its parent.
             DirectoryInfo settings = new DirectoryInfo(ApplicationData.GetInstance().SettingsPath.Replace('\\', Path.DirectorySeparatorChar));
-            for (DirectoryInfo folder = settings; folder.Exists && !folder.EnumerateFileSystemInfos().Any(); folder = folder.Parent)
+            try
             {
-                folder.Delete();
+                for (DirectoryInfo folder = settings; folder.Exists && !folder.EnumerateFileSystemInfos().Any(); folder = folder.Parent)
+                {
+                    folder.Delete();
+                }
+            }
+            catch (DirectoryNotFoundException)
+            {
+                // Gone already: nothing is left to remove.
             }
         }
     }
