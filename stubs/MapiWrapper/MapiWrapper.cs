@@ -345,10 +345,10 @@ namespace MapiWrapper
         public string Subject { get { return (string)_item.Get(Tags.Subject); } set { _item.Set(Tags.Subject, value); } }
         public void Save() { _item.Save(); }
         public void Close() { }
-        /// <summary>The wrapper's own message call (dispatch id 26): the item's MIME into the stream.</summary>
+        /// <summary>The wrapper's own message call (dispatch id 26): the whole message's MIME, its attachments included, into the stream.</summary>
         public void WriteMimeMessage(object session, System.Runtime.InteropServices.ComTypes.IStream stream)
         {
-            byte[] mime = System.Text.Encoding.UTF8.GetBytes(_item.Mime ?? "");
+            byte[] mime = _item.WholeMime();
             stream.Write(mime, mime.Length, IntPtr.Zero);
         }
     }

@@ -9,6 +9,7 @@ using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
+using MimeKit;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -214,6 +215,40 @@ namespace ExchangeStandIn
             Set(Tags.MessageSize, (Mime ?? "").Length);
             NamedProps.Load(Folder).Register(Keys.Where(k => k.StartsWith("{")));
             System.IO.File.WriteAllText(_file, new JObject { ["Mime"] = Mime, ["Properties"] = Props }.ToString());
+        }
+
+        /// <summary>
+        /// The whole message as Exchange writes its MIME: the kept MIME, and for an item with
+        /// attachments a multipart/mixed of its body and one base64 part per attachment (content
+        /// type, file name, inline with its content id), written by the served MimeKit.
+        /// </summary>
+        public byte[] WholeMime()
+        {
+            byte[] kept = Encoding.UTF8.GetBytes(Mime ?? "");
+            var attachments = Get("Attachments") as JArray;
+            if (attachments == null || attachments.Count == 0) return kept;
+            var message = kept.Length == 0 ? new MimeMessage() : MimeMessage.Load(new MemoryStream(kept));
+            var mixed = new Multipart("mixed");
+            if (message.Body != null) mixed.Add(message.Body);
+            foreach (JObject a in attachments)
+            {
+                string name = (string)a["Name"];
+                byte[] content = a["Content"] == null || a["Content"].Type == JTokenType.Null ? new byte[0] : a["Content"].ToObject<byte[]>();
+                var part = new MimePart((string)a["ContentType"] ?? MimeTypes.GetMimeType(name ?? ""))
+                {
+                    Content = new MimeContent(new MemoryStream(content)), ContentTransferEncoding = ContentEncoding.Base64, ContentId = (string)a["ContentId"],
+                    ContentDisposition = new ContentDisposition((bool?)a["IsInline"] == true ? ContentDisposition.Inline : ContentDisposition.Attachment),
+                };
+                if (!string.IsNullOrEmpty(name)) part.FileName = name;
+                mixed.Add(part);
+            }
+            message.MimeVersion = new Version(1, 0);
+            message.Body = mixed;
+            using (var written = new MemoryStream())
+            {
+                message.WriteTo(written);
+                return written.ToArray();
+            }
         }
 
         /// <summary>Reads the store's own properties (entry ids), then the kept ones.</summary>

@@ -226,7 +226,13 @@ namespace Microsoft.Exchange.WebServices.Data
 
         public MimeContent MimeContent
         {
-            get { object mime; return TryGetProperty(ItemSchema.MimeContent, out mime) ? new MimeContent("UTF-8", Encoding.UTF8.GetBytes((string)mime)) : null; }
+            get
+            {
+                object mime;
+                if (!TryGetProperty(ItemSchema.MimeContent, out mime)) return null;
+                // As loaded, the whole stored message with its attachments; as set, what was set.
+                return new MimeContent("UTF-8", Changed.ContainsKey(ItemSchema.MimeContent.Key) || Stored == null ? Encoding.UTF8.GetBytes((string)mime) : Stored.WholeMime());
+            }
             set { Set(ItemSchema.MimeContent, value == null ? null : Encoding.UTF8.GetString(value.Content)); }
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Text;
 using Backend.Tests.Exchange;
@@ -126,6 +127,15 @@ namespace Backend.Tests.HarvesterCore
                 string output = install.Run("HarvesterTaskHost", "@task1.taskdesc.xml");
                 Assert.Contains("Task finished: Pending", output);
                 Assert.Contains("\"" + AnnId + "\",Completed,1,0,0,1,0", output);
+                // The vault box's copy is the whole message: the attachment that a later pass stubs goes with it.
+                using (Stream copy = new GZipStream(File.OpenRead(Directory.GetFiles(Path.Combine(install.Folder, "Transfer"), "*.gz.done").Single()), CompressionMode.Decompress))
+                {
+                    var attachment = (MimeKit.MimePart)MimeKit.MimeMessage.Load(copy).Attachments.Single();
+                    var content = new MemoryStream();
+                    attachment.Content.DecodeTo(content);
+                    Assert.Equal("report.pdf", attachment.FileName);
+                    Assert.Equal(new string('r', 2048), Encoding.ASCII.GetString(content.ToArray()));
+                }
                 // Now held: its attachment is replaced by a stub, the newer message keeps its own.
                 Assert.Contains("\"" + AnnId + "\",Completed,1,1,1,0,0", install.Run("HarvesterTaskHost", "@task1.taskdesc.xml"));
                 Assert.Contains("ArchivedMessages-report.pdf.html", File.ReadAllText(old));
