@@ -21,9 +21,9 @@ namespace TELLERA.Components.Synchronization.MailScan.Exchange
 			//initialize date time controls
 			m_datStartTime.Value = config.StartTimeUtc.ToLocalTime();
 
-			// NumericUpDown throws on values outside 0..99999, so a stored retention beyond that
-			// range fails here.
-			m_numRetention.Value = (decimal)config.RetentionInterval.TotalDays;
+			// A retention beyond the box's 0..99999 days (the default TimeSpan.MaxValue: unlimited)
+			// shows as its maximum, and is saved as it was unless changed.
+			m_numRetention.Value = Math.Min((decimal)config.RetentionInterval.TotalDays, m_numRetention.Maximum);
 			bool isEditable = this.IsEditable;
 			m_datStartTime.Enabled = isEditable;
 			m_grdUsers.Enabled = isEditable;
@@ -79,8 +79,9 @@ namespace TELLERA.Components.Synchronization.MailScan.Exchange
 			// apply start time 
 			config.StartTimeUtc = this.m_datStartTime.Value.Date.ToUniversalTime();
 
-			//apply retention
-			config.RetentionInterval = TimeSpan.FromDays((double)this.m_numRetention.Value);
+			//apply retention, keeping a longer (unlimited) one that the box's maximum stands for
+			if (m_numRetention.Value < m_numRetention.Maximum || config.RetentionInterval.TotalDays < (double)m_numRetention.Maximum)
+				config.RetentionInterval = TimeSpan.FromDays((double)this.m_numRetention.Value);
 
 			// commit changes to users data
 			if (m_grdUsers.IsCurrentRowDirty)
