@@ -19,7 +19,7 @@ namespace ExchangeStandIn
     {
         public const int MessageClass = 0x001A, Subject = 0x0037, DeliveryTime = 0x0E06, MessageSize = 0x0E08,
             ParentEntryId = 0x0E09, StoreEntryId = 0x0FFB, ClientSubmitTime = 0x0039, FolderPathName = 0x66B5, HasAttach = 0x0E1B, EntryId = 0x0FFF, DisplayName = 0x3001,
-            CreationTime = 0x3007, LastModificationTime = 0x3008, ContainerClass = 0x3613, Body = 0x1000, RecordKey = 0x0FF9;
+            CreationTime = 0x3007, LastModificationTime = 0x3008, ContainerClass = 0x3613, Body = 0x1000, RecordKey = 0x0FF9, SearchKey = 0x300B;
         public static string Key(int id) { return "0x" + id.ToString("X4"); }
     }
 
@@ -211,6 +211,8 @@ namespace ExchangeStandIn
             Set(Tags.LastModificationTime, DateTime.UtcNow);
             if (Get(Tags.DeliveryTime) == null) Set(Tags.DeliveryTime, DateTime.UtcNow);
             if (Get(Tags.MessageClass) == null) Set(Tags.MessageClass, "IPM.Note");
+            // Like Exchange, the store gives each new message its search key.
+            if (Get(Tags.SearchKey) == null) Set(Tags.SearchKey, Guid.NewGuid().ToByteArray());
             Set(Tags.MessageSize, (Mime ?? "").Length);
             NamedProps.Load(Folder).Register(Keys.Where(k => k.StartsWith("{")));
             System.IO.File.WriteAllText(_file, new JObject { ["Mime"] = Mime, ["Properties"] = Props }.ToString());

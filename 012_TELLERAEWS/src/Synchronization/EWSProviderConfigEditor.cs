@@ -310,7 +310,7 @@ namespace TELLERA.EWS.Synchronization
         /// Copies every option into static global settings; later connections in the process see
         /// these values.
         /// </summary>
-        public void UpdateEwsGlobalSettings(EWSProviderConfig config)
+        public static void UpdateEwsGlobalSettings(EWSProviderConfig config)
         {
             EwsGlobalSettings.AllowAutodiscoverRedirect = config.AllowAutodiscoverRedirect;
             EwsGlobalSettings.EnableScpLookup = config.EnableScpLookup;

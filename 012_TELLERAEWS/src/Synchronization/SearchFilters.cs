@@ -8,8 +8,12 @@ namespace TELLERA.EWS.Synchronization
     public static class SearchFilters
     {
         private const string PDL_MESSAGE_CLASS = "IPM.DistList";
+        private const string CONTACT_MESSAGE_CLASS = "IPM.Contact";
 
         /// <summary>Personal distribution lists (Outlook contact groups).</summary>
         public static readonly SearchFilter PersonalDistributionLists = new SearchFilter.IsEqualTo(ItemSchema.ItemClass, PDL_MESSAGE_CLASS);
+
+        /// <summary>Contacts.</summary>
+        public static readonly SearchFilter Contacts = new SearchFilter.IsEqualTo(ItemSchema.ItemClass, CONTACT_MESSAGE_CLASS);
     }
 }

@@ -14,11 +14,11 @@ namespace ProcessUsersCommandLine.Commands
     [SuppressMessage("Microsoft.Performance", "CA1812:AvoidUninstantiatedInternalClasses")]
     public class StubMigrateCommandProcessor : MailboxScanBaseCommandProcessor<StubMigrateTask>
     {
-        private const string DIRECTORY_PROVIDER_ID = "E2K.Directory";
-        private const string MAILSCAN_PROVIDER_ID = "E2K.MailScan";
+        private const string DIRECTORY_PROVIDER_ID = "E2K.MAPIDirectory";
+        private const string MAILSCAN_PROVIDER_ID = "E2K.MAPIMailScan";
 
         /// <summary>
-        /// The scan runs through the Exchange providers (E2K.MailScan is the MAPI mail scan provider).
+        /// Overrides the base provider ids so the scan runs through the E2K MAPI providers.
         /// </summary>
         protected override string GetMailScanProviderId()
         {

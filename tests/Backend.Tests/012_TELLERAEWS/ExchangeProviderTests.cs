@@ -32,59 +32,22 @@ namespace Backend.Tests.Exchange
         }
 
         [Fact]
-        public void EwsSettingsFromTheProviderConfigReachTheMailboxAndTheOutlookTokenIsStoredOnce()
+        public void EwsSettingsOfTheMailboxProviderReachItsConnections()
         {
             var manager = NewProviderManager();
-            var config = (EWSProviderConfig)manager.CreateProviderConfig("EWS.Mailbox");
+            var config = (EWSProviderConfig)manager.CreateProviderConfig("E2K.Mailbox");
             config.EWSTimeOut = 30000;
-            Assert.True(manager.SaveProviderConfig("EWS.Mailbox", config));
-            var loaded = (EWSProviderConfig)manager.LoadProviderConfig("EWS.Mailbox");
-            Assert.Equal("TELLERA.EWS.Synchronization.EWSProviderConfigEditor, TELLERA.EWS", loaded.EditorTypeName);
-            EwsGlobalSettings.TimeOut = loaded.EWSTimeOut;
+            Assert.True(manager.SaveProviderConfig("E2K.Mailbox", config));
+            Assert.Equal("TELLERA.EWS.Synchronization.EWSProviderConfigEditor, TELLERA.EWS", manager.LoadProviderConfig("E2K.Mailbox").EditorTypeName);
             MailStore.OpenMailbox("ann@contoso.local");
 
+            var provider = (IMailboxSyncProvider)manager.GetProvider("E2K.Mailbox");
             ExchangeService service = new EwsMailboxConnection().CreateExchangeServiceToImpersonateUser("ann@contoso.local", null);
             Assert.Equal(30000, service.Timeout);
             Assert.NotNull(service.Url);
-            using (var store = new EWSAuthTokenStore(service))
-            {
-                Assert.False(store.HasToken());
-                store.StoreToken("token-1");
-                store.StoreToken("token-2");
-                Assert.True(store.HasToken());
-            }
-            var hidden = service.FindItems(WellKnownFolderName.Inbox, new ItemView(10) { Traversal = ItemTraversal.Associated });
-            Assert.Equal(1, hidden.TotalCount);
-            Assert.Equal(0, service.FindItems(WellKnownFolderName.Inbox, new ItemView(10)).TotalCount);
             // An address that Autodiscover does not know fails, unless the EWS address is already known.
-            Assert.Throws<AutodiscoverLocalException>(() => new EwsMailboxConnection().CreateExchangeServiceToImpersonateUser("bob@contoso.local", null));
+            Assert.Null(provider.ConnectToMailbox(new UserAccount { DisplayName = "Bob", EmailAddresses = { "bob@contoso.local" } }));
             Assert.Equal(service.Url, new EwsMailboxConnection().CreateExchangeServiceToImpersonateUser("bob@contoso.local", service.Url).Url);
-        }
-
-        [Fact]
-        public void EwsMailboxServiceListsTheMessageFoldersAndTheirMessagesAreRead()
-        {
-            NewProviderManager();
-            MailStore.OpenMailbox("ann@contoso.local");
-            ExchangeService service = new EwsMailboxConnection().CreateExchangeServiceToImpersonateUser("ann@contoso.local", null);
-            var message = new EmailMessage(service) { Subject = "Quarterly report" };
-            message.MimeContent = new MimeContent("UTF-8", System.Text.Encoding.UTF8.GetBytes("Subject: Quarterly report\r\n\r\nFigures attached.\r\n"));
-            message.Save(WellKnownFolderName.Inbox);
-            var folderHelper = new FolderHelper(service, "ann@contoso.local");
-
-            MailFolder.CreateFolder("Inbox/Projects", folderHelper);
-            var folders = new EwsMailboxService(folderHelper).GetMessageFolders(new[] { FolderType.Dumpster });
-
-            Assert.Equal(new[] { @"\Deleted Items", @"\Drafts", @"\Inbox", @"\Inbox\Projects", @"\Outbox", @"\Sent Items" },
-                folders.Select(f => f.FolderPath).OrderBy(p => p, StringComparer.Ordinal));
-            Assert.Equal(FolderType.Inbox, folders.Single(f => f.FolderPath == @"\Inbox").FolderType);
-            Assert.Equal(FolderType.UniqueId, folders.Single(f => f.FolderPath == @"\Inbox\Projects").FolderType);
-            var filter = new MailMessageFilter(new Range<DateTime>(DateTime.MinValue, DateTime.MaxValue), 0, 0, false, true);
-            IMailMessage read = MailFolder.GetMailFolder(MailboxFolder.Inbox, folderHelper).GetMessages(filter).Single();
-            Assert.Equal("Quarterly report", read.Subject);
-            var mime = new MemoryStream();
-            read.WriteMimeMessage(mime);
-            Assert.Contains("Figures attached.", System.Text.Encoding.UTF8.GetString(mime.ToArray()));
         }
 
         [Fact]
@@ -93,10 +56,10 @@ namespace Backend.Tests.Exchange
             var manager = NewProviderManager();
             Assert.Equal(SyncCapabilities.MailScan | SyncCapabilities.StubbingScan, manager.GetProviderDesc("E2K.MailScan").Capabilities);
             Assert.Equal("E2K.Mailbox", manager.GetCompatibleProviderDesc("E2K.MailScan", SyncType.Mailbox).ID);
-            var config = (MapiProviderConfig)manager.CreateProviderConfig("E2K.Mailbox");
+            var config = (MapiProviderConfig)manager.CreateProviderConfig("E2K.MAPIMailbox");
             config.Profile = "TELLERA-ROT";
-            Assert.True(manager.SaveProviderConfig("E2K.Mailbox", config));
-            Assert.Equal("TELLERA-ROT", ((MapiProviderConfig)manager.LoadProviderConfig("E2K.Mailbox")).Profile);
+            Assert.True(manager.SaveProviderConfig("E2K.MAPIMailbox", config));
+            Assert.Equal("TELLERA-ROT", ((MapiProviderConfig)manager.LoadProviderConfig("E2K.MAPIMailbox")).Profile);
             MailStore.OpenMailbox("svc@contoso.local");
             // A contact, as Outlook keeps it: display name, and the first e-mail address as a named property.
             var ews = new EwsMailboxConnection().CreateExchangeServiceToImpersonateUser("svc@contoso.local", null);

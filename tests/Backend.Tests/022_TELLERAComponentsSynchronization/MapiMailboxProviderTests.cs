@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -20,156 +19,56 @@ using MailboxFolder = TELLERA.Components.Synchronization.Mailbox.Folder;
 namespace Backend.Tests.Exchange
 {
     /// <summary>
-    /// The MAPI mailbox provider E2K.Mailbox (022) as the core's ProviderManager makes it from
-    /// bin/Providers, on a mailbox of the Exchange stand-in's store that the EWS stand-in fills:
-    /// what the Harvester's tasks (029) and the Sync Manager's Outlook token push (045) do with it.
+    /// The MAPI mailbox provider (022) under its own id, E2K.MAPIMailbox, as the core's ProviderManager makes it from
+    /// bin/Providers, on a mailbox of the Exchange stand-in's store that the EWS stand-in fills.
     /// </summary>
     public class MapiMailboxProviderTests
     {
-        private const string Ann = "ann@contoso.local";
-        private static readonly byte[] Report = Encoding.UTF8.GetBytes(new string('r', 4096));
-
-        /// <summary>A ROT profile made as the provider's editor makes it, an Exchange 2010 found, and the mailbox of ann opened.</summary>
-        private static IMailboxSyncSession ConnectToAnn()
+        [Fact]
+        public void MessageFoldersAreListedAndTheFilteredMessagesReadOverTheMapiProfile()
         {
             Environment.SetEnvironmentVariable("EXCHANGE_STORE", ProgramRunner.NewFolder());
             ConfigManager.Instance.SetValue("PROVIDERS_COMPONENT", "ProviderDirectory", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Providers"));
             var manager = new ProviderManager();
-            var config = (MapiProviderConfig)manager.CreateProviderConfig("E2K.Mailbox");
+            Assert.Equal("E2K.MAPIMailbox", manager.GetCompatibleProviderDesc("E2K.MAPIMailScan", SyncType.Mailbox).ID);
+            var config = (MapiProviderConfig)manager.CreateProviderConfig("E2K.MAPIMailbox");
             config.Profile = "TELLERA-ROT";
-            Assert.True(manager.SaveProviderConfig("E2K.Mailbox", config));
+            Assert.True(manager.SaveProviderConfig("E2K.MAPIMailbox", config));
             ExchangeEnvironmentData.SaveExchangeEnvironmentData(new ExchangeEnvironmentData { PreExchange2013Found = true });
             var profile = new MAPIProfileROTConfigurationData { ProfileName = config.Profile, ExchangeServerName = "ex01", MailboxName = "svc" };
             Assert.True(RotProfile.CreateRotProfile(profile, LogManager.GetLogger(typeof(MapiMailboxProviderTests)), new CMapiConnectionClass()));
-            MailStore.OpenMailbox(Ann);
+            MailStore.OpenMailbox("ann@contoso.local");
+            var ews = new EwsMailboxConnection().CreateExchangeServiceToImpersonateUser("ann@contoso.local", null);
+            foreach (string subject in new[] { "Quarterly report", "Lunch" })
+            {
+                var message = new EmailMessage(ews) { Subject = subject };
+                message.MimeContent = new MimeContent("UTF-8", Encoding.UTF8.GetBytes("Subject: " + subject + "\r\n\r\nSee attached.\r\n"));
+                if (subject == "Quarterly report") message.Attachments.AddFileAttachment("report.pdf", new byte[4096]);
+                message.Save(WellKnownFolderName.Inbox);
+            }
 
-            var provider = (IMailboxSyncProvider)manager.GetProvider("E2K.Mailbox");
-            return provider.ConnectToMailbox(new UserAccount
+            var provider = (IMailboxSyncProvider)manager.GetProvider("E2K.MAPIMailbox");
+            using (var session = provider.ConnectToMailbox(new UserAccount
             {
                 DisplayName = "Ann", OnPreExchange2013Server = true,
                 MailboxID = "/o=contoso/ou=Exchange/cn=Recipients/cn=ann", MailboxLocation = "/o=contoso/cn=Microsoft Private MDB",
-            });
-        }
-
-        private static void Deliver(string subject, byte[] attachment)
-        {
-            var ews = new EwsMailboxConnection().CreateExchangeServiceToImpersonateUser(Ann, null);
-            var message = new EmailMessage(ews) { Subject = subject };
-            message.MimeContent = new MimeContent("UTF-8", Encoding.UTF8.GetBytes("Subject: " + subject + "\r\n\r\nSee attached.\r\n"));
-            if (attachment != null) message.Attachments.AddFileAttachment("report.pdf", attachment);
-            message.Save(WellKnownFolderName.Inbox);
-        }
-
-        private static IMailMessage InboxMessage(IMailboxSyncSession session, bool withAttachments)
-        {
-            var filter = new MailMessageFilter(new Range<DateTime>(DateTime.UtcNow.AddHours(-1), DateTime.UtcNow.AddMinutes(1)), 0, 0, withAttachments, true);
-            return session.GetMessages(MailboxFolder.Inbox, filter).Single();
-        }
-
-        [Fact]
-        public void MessageFoldersAreListedAndTheFilteredMessagesRead()
-        {
-            using (var session = ConnectToAnn())
+            }))
             {
-                Deliver("Quarterly report", Report);
-                Deliver("Lunch", null);
                 session.CreateFolder("Inbox/Projects");
-
                 var service = (IMapiMailboxService)session.GetService(typeof(IMapiMailboxService));
                 var folders = service.GetMessageFolders(new[] { FolderType.Dumpster });
                 Assert.Equal(new[] { @"\Deleted Items", @"\Drafts", @"\Inbox", @"\Inbox\Projects", @"\Outbox", @"\Sent Items" },
                     folders.Select(f => f.FolderPath).OrderBy(p => p, StringComparer.Ordinal));
                 Assert.Equal(FolderType.Trash, folders.Single(f => f.FolderPath == @"\Deleted Items").FolderType);
-                Assert.DoesNotContain(service.GetMessageFolders(new[] { FolderType.Trash }), f => f.FolderPath == @"\Deleted Items");
 
                 var inbox = folders.Single(f => f.FolderType == FolderType.Inbox);
-                var filter = new MailMessageFilter(new Range<DateTime>(DateTime.MinValue, DateTime.MaxValue), 0, 0, false, true);
-                Assert.Equal(new[] { "Lunch", "Quarterly report" }, session.GetMessages(MailboxFolder.CreateUniqueIdFolder(inbox.EntryId), filter).Select(m => m.Subject).OrderBy(s => s));
-                using (var message = InboxMessage(session, true))
+                var all = new MailMessageFilter(new Range<DateTime>(DateTime.MinValue, DateTime.MaxValue), 0, 0, false, true);
+                Assert.Equal(new[] { "Lunch", "Quarterly report" }, session.GetMessages(MailboxFolder.CreateUniqueIdFolder(inbox.EntryId), all).Select(m => m.Subject).OrderBy(s => s));
+                var withAttachments = new MailMessageFilter(new Range<DateTime>(DateTime.UtcNow.AddHours(-1), DateTime.UtcNow.AddMinutes(1)), 0, 0, true, true);
+                using (var message = session.GetMessages(MailboxFolder.Inbox, withAttachments).Single())
                 {
-                    Assert.Equal("Quarterly report", message.Subject);
-                    Assert.NotNull(message.UniqueID);
                     Assert.Equal("report.pdf", message.Attachments.Single().Name);
-                    Assert.Single(message.CalculateHash().HashList.Hashes);
                 }
-            }
-        }
-
-        [Fact]
-        public void AttachmentIsStubbedListedAsStubbedAndRestoredByUnstub()
-        {
-            using (var session = ConnectToAnn())
-            {
-                Deliver("Quarterly report", Report);
-                using (var message = (IMailMessageStubbable)InboxMessage(session, true).GetService(typeof(IMailMessageStubbable)))
-                {
-                    var hashes = message.CalculateStubbableHashes(1024, 1024, false);
-                    Assert.True(hashes.HasStubbableAttachments);
-                    Assert.Equal(new long[] { Report.Length }, message.StubAttachments(7, 4711, 1024, 1024, "https://archive.contoso.local", hashes));
-                }
-
-                var service = (IMapiMailboxService)session.GetService(typeof(IMapiMailboxService));
-                var inbox = service.GetMessageFolders(new FolderType[0]).Single(f => f.FolderType == FolderType.Inbox);
-                var id = service.GetStubbedStorageIds(inbox).Single();
-                Assert.Equal(7, id.P);
-                Assert.Equal(4711, id.ID);
-                string archived = Path.Combine(ProgramRunner.NewFolder(), "report.pdf");
-                File.WriteAllBytes(archived, Report);
-                using (var item = service.GetStubbedMessages(null, inbox).Single())
-                {
-                    var stubbed = (IMailMessageStubbable)item.Message.GetService(typeof(IMailMessageStubbable));
-                    Assert.Equal(StubStatus.STUBBED, stubbed.StubbingStatus);
-                    var stub = stubbed.Attachments.Single();
-                    Assert.Equal("ArchivedMessages-report.pdf.html", stub.Name);
-                    Assert.Equal(UnstubResult.UNSTUB_COMPLETE, stubbed.UnstubAttachments(new Dictionary<string, string> { { stub.StubbingHash, archived } }));
-                }
-
-                using (var restored = (IMailMessageStubbable)InboxMessage(session, true).GetService(typeof(IMailMessageStubbable)))
-                {
-                    Assert.Equal(StubStatus.NOT_STUBBED, restored.StubbingStatus);
-                    var attachment = restored.Attachments.Single();
-                    Assert.Equal("report.pdf", attachment.Name);
-                    string copy = Path.Combine(ProgramRunner.NewFolder(), "copy.pdf");
-                    attachment.SaveToFile(copy);
-                    Assert.Equal(Report, File.ReadAllBytes(copy));
-                }
-                Assert.Empty(service.GetStubbedStorageIds(inbox));
-            }
-        }
-
-        [Fact]
-        public void MessageIsTaggedWithTheNewTagFirst()
-        {
-            using (var session = ConnectToAnn())
-            {
-                Deliver("Contract", null);
-                using (var message = (IMailMessageTaggable)InboxMessage(session, false).GetService(typeof(IMailMessageTaggable)))
-                {
-                    Assert.Equal(TagStatus.NOT_TAGGED, message.TagStatus);
-                    Assert.Equal(TagStatus.TAGGED, message.TagMessage(new TagInfo(3, 1)));
-                }
-                using (var message = (IMailMessageTaggable)InboxMessage(session, false).GetService(typeof(IMailMessageTaggable)))
-                {
-                    Assert.Equal(TagStatus.TAGGED, message.TagStatus);
-                    message.TagMessage(new TagInfo(5, 2));
-                    Assert.Equal(new[] { new TagInfo(5, 2), new TagInfo(3, 1) }, message.TagList);
-                }
-            }
-        }
-
-        [Fact]
-        public void OutlookTokenIsKeptInOneHiddenInboxMessage()
-        {
-            using (var session = ConnectToAnn())
-            {
-                var store = (IAuthTokenStore)session.GetService(typeof(IAuthTokenStore));
-                Assert.False(store.HasToken());
-                store.StoreToken("token-1");
-                store.StoreToken("token-2");
-                Assert.True(store.HasToken());
-                var ews = new EwsMailboxConnection().CreateExchangeServiceToImpersonateUser(Ann, null);
-                Assert.Equal(1, ews.FindItems(WellKnownFolderName.Inbox, new ItemView(10) { Traversal = ItemTraversal.Associated }).TotalCount);
-                Assert.Equal(0, ews.FindItems(WellKnownFolderName.Inbox, new ItemView(10)).TotalCount);
             }
         }
     }

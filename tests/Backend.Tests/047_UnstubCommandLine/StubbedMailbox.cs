@@ -17,8 +17,8 @@ using Xunit;
 namespace Backend.Tests.Unstub
 {
     /// <summary>
-    /// A VaultBox whose Exchange providers are set up (Active Directory over slapd, MAPI over the
-    /// mailbox store) and ann's mailbox (of E2KDirectoryProviderTests' directory) holding a message whose attachment was stubbed into the
+    /// A VaultBox whose Exchange providers are set up (Active Directory over slapd, EWS over the
+    /// mailbox store, and the MAPI family that stubmigrate scans with) and ann's mailbox (of E2KDirectoryProviderTests' directory) holding a message whose attachment was stubbed into the
     /// vault (message 4711 of partition 7, its content in the Datacenter stand-in's vault/4711_7).
     /// </summary>
     public sealed class StubbedMailbox : IDisposable
@@ -61,7 +61,7 @@ namespace Backend.Tests.Unstub
             // The providers as the Harvester's configuration leaves them.
             StoreFolder = ProgramRunner.NewFolder();
             Environment.SetEnvironmentVariable("EXCHANGE_STORE", StoreFolder);
-            ProviderManager manager = ExchangeProviders.Configure(m_ad.Port, true);
+            ProviderManager manager = ExchangeProviders.Configure(m_ad.Port, true, true);
 
             // A message with a report attached, delivered and stubbed.
             MailStore.OpenMailbox(Ann);
@@ -88,8 +88,7 @@ namespace Backend.Tests.Unstub
         {
             var session = m_mailbox.ConnectToMailbox(new UserAccount
             {
-                DisplayName = "Ann Lee", OnPreExchange2013Server = true, MailboxID = AnnDn,
-                MailboxLocation = "/o=Contoso/ou=First Administrative Group/cn=Configuration/cn=Servers/cn=EX1/cn=Microsoft Private MDB",
+                DisplayName = "Ann Lee", EmailAddresses = { Ann },
             });
             var filter = new MailMessageFilter(new Range<DateTime>(DateTime.UtcNow.AddHours(-1), DateTime.UtcNow.AddMinutes(1)), 0, 0, true, true);
             return (IMailMessageStubbable)session.GetMessages(TELLERA.Components.Synchronization.Mailbox.Folder.Inbox, filter).Single().GetService(typeof(IMailMessageStubbable));
