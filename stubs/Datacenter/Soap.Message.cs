@@ -105,11 +105,12 @@ namespace Datacenter
                 new XAttribute(XNamespace.Get("http://schemas.xmlsoap.org/soap/encoding/") + "arrayType", "xsd:" + type + "[" + items.Count + "]"), items);
         }
 
-        // MessageImportStatus Found, NotFound, NotPresentForSpecifiedUsers; MessageStoreMatches StoreNever, StoreUpdateOnly.
-        private const int Found = 0, NotFound = 2, NotPresent = 5, StoreNever = 1, StoreUpdateOnly = 3;
+        // MessageImportStatus Found, NotFound, PresentForSpecifiedUsers, NotPresentForSpecifiedUsers; MessageStoreMatches StoreNever, StoreUpdateOnly.
+        private const int Found = 0, NotFound = 2, Present = 4, NotPresent = 5, StoreNever = 1, StoreUpdateOnly = 3;
 
         /// <summary>
         /// Each message not found, found (with where it is stored), or found but not for all the recipients the call names;
+        /// a found message asked for users the Datacenter knows by address only (recipient id -1, the archive users) is present for them;
         /// a message or recipient not found is kept unless the call says not to store it. A message found for stubbing is held for the stubs of its users.
         /// </summary>
         private static XElement MatchMessages(Store store, string key, IEnumerable<XElement> constraints, int source, int storeMatches)
@@ -121,7 +122,8 @@ namespace Datacenter
                     .Concat(new[] { "smtp:" + (string) c.Element("smtpKey"), "server:" + (string) c.Element("mailServerKey") }).Where(k => !k.EndsWith(":")).ToArray();
                 string[] recipients = Referenced(c.Element("recipientIds")).Elements().Select(r => Referenced(r).Value).ToArray();
                 XElement known = messages.Elements("Message").FirstOrDefault(m => (string) m.Attribute("vaultBox") == key && ((string) m.Attribute("keys")).Split(' ').Intersect(keys).Any());
-                int status = known == null ? NotFound : recipients.Except(((string) known.Attribute("recipients")).Split(' ')).Any() ? NotPresent : Found;
+                int status = known == null ? NotFound : recipients.Except(((string) known.Attribute("recipients")).Split(' ')).Any() ? NotPresent
+                    : recipients.Length > 0 && recipients.All(r => r == "-1") ? Present : Found;
                 if (known == null && keep)
                 {
                     messages.Add(known = new XElement("Message", new XAttribute("vaultBox", key), new XAttribute("keys", string.Join(" ", keys)),

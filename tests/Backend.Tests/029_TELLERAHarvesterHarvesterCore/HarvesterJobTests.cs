@@ -18,7 +18,7 @@ namespace Backend.Tests.HarvesterCore
 {
     /// <summary>
     /// The Harvester's tasks run end to end by their hosts over the Exchange providers (E2K.MailScan,
-    /// E2K.Mailbox, E2K.Directory): Active Directory in slapd, ann's mailbox in the Exchange stand-in's store.
+    /// E2K.Mailbox over EWS, E2K.Directory): Active Directory in slapd, ann's mailbox in the Exchange stand-in's store.
     /// </summary>
     public class HarvesterJobTests
     {
@@ -79,7 +79,7 @@ namespace Backend.Tests.HarvesterCore
         }
 
         [Fact]
-        public void ArchivingScansTheArchiveUsersOfTheDatacenterAndKeepsTheirStatistics()
+        public void ArchivingSendsTheArchiveUsersMessagesAndMarksThoseTheDatacenterHolds()
         {
             const string customer = "<Customer id='1' name='Example'><ReplicationConfig version='1'><User>ann@contoso.local</User></ReplicationConfig></Customer>";
             using (var install = new HarvesterInstall("ArchivingTask", "Archiving", customer))
@@ -88,12 +88,16 @@ namespace Backend.Tests.HarvesterCore
                 ConfigManager.Instance.SetValues("VALDERA_COMPONENT", new System.Collections.Generic.Dictionary<string, string> { { "name", "valdera1" }, { "port", "9100" }, { "registrationKey", "VAL-1" } });
                 SaveTask(install, "ArchivingTask", "Archiving", new ArchivingTaskParameters { MailScanProviderID = "E2K.MailScan" });
 
+                // Archiving goes on (Pending). The first pass sends the message the Datacenter lacks; the next one marks it archived, as the Datacenter holds it now.
                 string output = install.Run("HarvesterTaskHost", "@task1.taskdesc.xml");
-                // Archiving goes on (Pending). A MAPI message cannot be marked archived (only EWS messages are archivable): it is visited only.
                 Assert.Contains("Task finished: Pending", output);
-                Assert.Contains("does not support archivable interface", output);
                 Assert.Contains("Processed 1 of 1 mailboxes: 1 succeeded, 0 failed", output);
-                Assert.Contains("\"" + AnnId + "\",Completed,1,0,0,0", output);
+                Assert.Contains("\"" + AnnId + "\",Completed,1,1,0,0", output);
+                Assert.Single(Directory.GetFiles(Path.Combine(install.Folder, "Transfer"), "*.gz.done"));
+
+                output = install.Run("HarvesterTaskHost", "@task1.taskdesc.xml");
+                Assert.Contains("Mark mail 'Contract' as archived", output);
+                Assert.Contains("\"" + AnnId + "\",Completed,1,0,1,0", output);
             }
         }
 

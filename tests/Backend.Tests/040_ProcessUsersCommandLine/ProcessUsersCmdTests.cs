@@ -50,7 +50,7 @@ namespace Backend.Tests.ProcessUsers
         [Fact]
         public void StubMigrateOfTheAddressesOfAnInputFileWritesTheStubbingIntoTheStubbedAttachment()
         {
-            using (var vaultBox = new StubbedMailbox(3))
+            using (var vaultBox = new StubbedMailbox(3, true))
             {
                 string list = Path.Combine(ProgramRunner.NewFolder(), "users.txt");
                 File.WriteAllLines(list, new[] { "Users to migrate", StubbedMailbox.Ann });

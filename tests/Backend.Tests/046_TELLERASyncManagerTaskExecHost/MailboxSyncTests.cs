@@ -15,7 +15,7 @@ using Xunit;
 namespace Backend.Tests.SyncManager
 {
     /// <summary>
-    /// The mailbox tasks run by SyncTaskExecHost over E2K.Directory (slapd) and E2K.Mailbox (MAPI over the mailbox store):
+    /// The mailbox tasks run by SyncTaskExecHost over E2K.Directory (slapd) and E2K.Mailbox (EWS over the mailbox store):
     /// the contacts, calendar and Outlook auth tasks of Ann's and Bob's mailboxes, and what the Datacenter keeps of them.
     /// </summary>
     public class MailboxSyncTests
@@ -60,8 +60,9 @@ namespace Backend.Tests.SyncManager
                 ConfigManager.Instance.SaveObject("SYNC_TASKS_COMPONENT", @"Default Directory\Parameters", new DirectoryTaskParameters { FileLocation = ProgramRunner.NewFolder() }, typeof(DirectoryTaskParameters));
                 // The lists are expanded over the directory task's databases: it runs first.
                 Assert.Equal(TaskState.Completed, Run("Default Directory").State);
-                // A personal distribution list as Outlook keeps it: its name, and each member as a one-off entry (MUID, name, address type, address).
+                // A personal distribution list as Outlook keeps it: its name (display name and list name), and each member as a one-off entry (MUID, name, address type, address).
                 var list = new EmailMessage(ann) { ItemClass = "IPM.DistList" };
+                list.SetExtendedProperty(new ExtendedPropertyDefinition(0x3001, MapiPropertyType.String), "Friends");
                 var contacts = new Guid("{00062004-0000-0000-C000-000000000046}");
                 byte[] oneOffMuid = Enumerable.Range(0, 16).Select(i => Convert.ToByte("812B1FA4BEA310199D6E00DD010F5402".Substring(i * 2, 2), 16)).ToArray();
                 list.SetExtendedProperty(new ExtendedPropertyDefinition(contacts, 0x8053, MapiPropertyType.String), "Friends");

@@ -18,8 +18,9 @@ namespace Backend.Tests.Unstub
 {
     /// <summary>
     /// A VaultBox whose Exchange providers are set up (Active Directory over slapd, EWS over the
-    /// mailbox store, and the MAPI family that stubmigrate scans with) and ann's mailbox (of E2KDirectoryProviderTests' directory) holding a message whose attachment was stubbed into the
-    /// vault (message 4711 of partition 7, its content in the Datacenter stand-in's vault/4711_7).
+    /// mailbox store, and if asked the MAPI family that stubmigrate scans with) and ann's mailbox (of E2KDirectoryProviderTests' directory) holding a message whose attachment was stubbed into the
+    /// vault (message 4711 of partition 7, its content in the Datacenter stand-in's vault/4711_7): by the EWS provider, or by
+    /// the MAPI provider as the older releases stubbed.
     /// </summary>
     public sealed class StubbedMailbox : IDisposable
     {
@@ -31,11 +32,11 @@ namespace Backend.Tests.Unstub
         private DatacenterStandIn m_datacenter;
         private IMailboxSyncProvider m_mailbox;
 
-        public StubbedMailbox(int policyId)
+        public StubbedMailbox(int policyId, bool mapi = false)
         {
             try
             {
-                Install(policyId);
+                Install(policyId, mapi);
             }
             catch
             {
@@ -44,7 +45,7 @@ namespace Backend.Tests.Unstub
             }
         }
 
-        private void Install(int policyId)
+        private void Install(int policyId, bool mapi)
         {
             m_ad = new ActiveDirectoryStandIn("dc=contoso,dc=local", E2KDirectoryProviderTests.Directory);
             m_datacenter = new DatacenterStandIn("<Datacenter><Customer id='1' name='Contoso'>" +
@@ -61,7 +62,7 @@ namespace Backend.Tests.Unstub
             // The providers as the Harvester's configuration leaves them.
             StoreFolder = ProgramRunner.NewFolder();
             Environment.SetEnvironmentVariable("EXCHANGE_STORE", StoreFolder);
-            ProviderManager manager = ExchangeProviders.Configure(m_ad.Port, true, true);
+            ProviderManager manager = ExchangeProviders.Configure(m_ad.Port, true, mapi);
 
             // A message with a report attached, delivered and stubbed.
             MailStore.OpenMailbox(Ann);
@@ -70,7 +71,7 @@ namespace Backend.Tests.Unstub
             message.MimeContent = new MimeContent("UTF-8", Encoding.UTF8.GetBytes("Subject: Quarterly report\r\n\r\nSee attached.\r\n"));
             message.Attachments.AddFileAttachment("report.pdf", Report);
             message.Save(WellKnownFolderName.Inbox);
-            m_mailbox = (IMailboxSyncProvider)manager.GetProvider("E2K.Mailbox");
+            m_mailbox = (IMailboxSyncProvider)manager.GetProvider(mapi ? "E2K.MAPIMailbox" : "E2K.Mailbox");
             using (var stubbable = (IMailMessageStubbable)InboxMessage().GetService(typeof(IMailMessageStubbable)))
             {
                 Assert.Equal(new long[] { Report.Length }, stubbable.StubAttachments(7, 4711, 1024, 1024, m_datacenter.Url, stubbable.CalculateStubbableHashes(1024, 1024, false)));
@@ -88,9 +89,10 @@ namespace Backend.Tests.Unstub
         {
             var session = m_mailbox.ConnectToMailbox(new UserAccount
             {
-                DisplayName = "Ann Lee", EmailAddresses = { Ann },
+                DisplayName = "Ann Lee", EmailAddresses = { Ann }, OnPreExchange2013Server = true, MailboxID = AnnDn,
+                MailboxLocation = "/o=Contoso/ou=First Administrative Group/cn=Configuration/cn=Servers/cn=EX1/cn=Microsoft Private MDB",
             });
-            var filter = new MailMessageFilter(new Range<DateTime>(DateTime.UtcNow.AddHours(-1), DateTime.UtcNow.AddMinutes(1)), 0, 0, true, true);
+            var filter = new MailMessageFilter(new Range<DateTime>(DateTime.UtcNow.AddHours(-1), DateTime.UtcNow.AddMinutes(1)), 0, 0, true, false);
             return (IMailMessageStubbable)session.GetMessages(TELLERA.Components.Synchronization.Mailbox.Folder.Inbox, filter).Single().GetService(typeof(IMailMessageStubbable));
         }
 

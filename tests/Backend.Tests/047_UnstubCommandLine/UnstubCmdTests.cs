@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using TELLERA.Components.Synchronization.Mailbox;
+using TELLERA.EWS.Synchronization;
 using Xunit;
 
 namespace Backend.Tests.Unstub
@@ -19,9 +20,10 @@ namespace Backend.Tests.Unstub
                 using (var message = vaultBox.InboxMessage())
                 {
                     Assert.Equal(StubStatus.NOT_STUBBED, message.StubbingStatus);
-                    var copy = Path.Combine(ProgramRunner.NewFolder(), "copy.pdf");
-                    message.Attachments.Single().SaveToFile(copy);
-                    Assert.Equal(StubbedMailbox.Report, File.ReadAllBytes(copy));
+                    using (var content = (MemoryStream)((EwsAttachmentEntry)message.Attachments.Single()).EwsAttachment.GetStream())
+                    {
+                        Assert.Equal(StubbedMailbox.Report, content.ToArray());
+                    }
                 }
                 Assert.Contains("storageID=\"4711\"", vaultBox.Unstubbed);
             }
