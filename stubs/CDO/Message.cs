@@ -1,6 +1,7 @@
 // Stand-in for CDO (cdosys): the message object and its body parts over a MIME stream, parsed by
-// MimeKit. Only the members the recovery's CDOMailMessage and CDOAttachment call are here. Where
-// CDO's DataSource.OpenObject takes an ADODB stream, this one takes a .NET stream.
+// MimeKit. Only the members the recovery's CDOMailMessage, CDOMailMessagePart and CDOAttachment call
+// are here. Where CDO's DataSource.OpenObject takes an ADODB stream, this one takes a .NET stream,
+// and GetDecodedContentStream gives one.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -17,6 +18,10 @@ namespace CDO
         string ContentMediaType { get; }
         string FileName { get; }
         string Charset { get; }
+        Fields Fields { get; }
+        /// <summary>The parts of a multipart part; none for any other.</summary>
+        IBodyParts BodyParts { get; }
+        Stream GetDecodedContentStream();
         void SaveToFile(string FileName);
     }
 
@@ -39,11 +44,11 @@ namespace CDO
         public object Value { get; private set; }
     }
 
-    /// <summary>A message's header fields, named "urn:schemas:mailheader:&lt;header&gt;".</summary>
+    /// <summary>A message's or body part's header fields, named "urn:schemas:mailheader:&lt;header&gt;".</summary>
     public class Fields
     {
-        private readonly Message m_message;
-        internal Fields(Message message) { m_message = message; }
+        private readonly HeaderList m_headers;
+        internal Fields(HeaderList headers) { m_headers = headers; }
 
         public Field this[string Name]
         {
@@ -51,7 +56,7 @@ namespace CDO
             {
                 const string prefix = "urn:schemas:mailheader:";
                 string header = Name.StartsWith(prefix, StringComparison.OrdinalIgnoreCase) ? Name.Substring(prefix.Length) : Name;
-                return new Field(m_message.Mime.Headers[header]);
+                return new Field(m_headers[header]);
             }
         }
     }
@@ -70,6 +75,8 @@ namespace CDO
         string TextBody { get; }
         string HTMLBody { get; }
         IBodyPart TextBodyPart { get; }
+        /// <summary>The root of the message's MIME part tree.</summary>
+        IBodyPart BodyPart { get; }
         DateTime SentOn { get; }
         DateTime ReceivedTime { get; }
         IBodyParts Attachments { get; }
@@ -86,7 +93,8 @@ namespace CDO
             Mime = MimeMessage.Load((Stream) Source);
         }
 
-        public Fields Fields { get { return new Fields(this); } }
+        public Fields Fields { get { return new Fields(Mime.Headers); } }
+        public IBodyPart BodyPart { get { return new BodyPart(Mime.Body); } }
         public string Subject { get { return Mime.Subject ?? ""; } }
         public string From { get { return Mime.From.ToString(); } }
         public string Sender { get { return Mime.Sender != null ? Mime.Sender.ToString() : From; } }
@@ -153,18 +161,41 @@ namespace CDO
         }
 
         public string Charset { get { return m_entity.ContentType.Charset; } }
+        public Fields Fields { get { return new Fields(m_entity.Headers); } }
+
+        public IBodyParts BodyParts
+        {
+            get
+            {
+                Multipart multipart = m_entity as Multipart;
+                return new BodyParts(multipart == null ? new List<IBodyPart>() : multipart.Select(e => (IBodyPart) new BodyPart(e)).ToList());
+            }
+        }
+
+        public Stream GetDecodedContentStream()
+        {
+            var content = new MemoryStream();
+            Decode(content);
+            content.Position = 0;
+            return content;
+        }
 
         /// <summary>Saves the decoded content (an attached message as its MIME).</summary>
         public void SaveToFile(string FileName)
         {
             using (FileStream file = File.Create(FileName))
             {
-                MessagePart message = m_entity as MessagePart;
-                if (message != null)
-                    message.Message.WriteTo(file);
-                else
-                    ((MimePart) m_entity).Content.DecodeTo(file);
+                Decode(file);
             }
+        }
+
+        private void Decode(Stream stream)
+        {
+            MessagePart message = m_entity as MessagePart;
+            if (message != null)
+                message.Message.WriteTo(stream);
+            else
+                ((MimePart) m_entity).Content.DecodeTo(stream);
         }
     }
 }

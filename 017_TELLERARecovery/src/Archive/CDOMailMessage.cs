@@ -118,8 +118,8 @@ namespace TELLERA.Recovery.Archive
 			get { return ( Header( "content-type" ) ?? "" ).IndexOf( "pkcs7", StringComparison.OrdinalIgnoreCase ) >= 0; }
 		}
 
-		/// <summary>The archive keeps no MIME part tree of its own.</summary>
-		public IMailMessagePart RootPart { get { return null; } }
+		/// <summary>The message's MIME part tree, as CDO reads it.</summary>
+		public IMailMessagePart RootPart { get { return new CDOMailMessagePart( m_message.BodyPart ); } }
 
 		public IEnumerable<IAttachment> Attachments
 		{

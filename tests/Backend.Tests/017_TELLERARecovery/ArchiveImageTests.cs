@@ -99,7 +99,7 @@ namespace Backend.Tests.Recovery
                     AddEncrypted(zip, rsa, "sent-items/2.host:2,S", "From: Ann <ann@contoso.local>\r\nSubject: Re: Hello\r\n\r\nHi Bob\r\n");
                 }
 
-                // The machine's Exchange providers, its MAPI profile and ann's mailbox.
+                // The machine's Exchange providers (the mailbox provider over EWS) and ann's mailbox.
                 string store = ProgramRunner.NewFolder();
                 Environment.SetEnvironmentVariable("EXCHANGE_STORE", store);
                 ExchangeProviders.Configure(ad.Port, false);

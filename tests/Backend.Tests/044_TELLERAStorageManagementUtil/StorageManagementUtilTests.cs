@@ -17,7 +17,7 @@ using Xunit;
 
 namespace Backend.Tests.StorageManagementUtil
 {
-    /// <summary>The storage management wizard as its start makes it, over the Exchange directory (slapd) and mailbox (MAPI) providers.</summary>
+    /// <summary>The storage management wizard as its start makes it, over the Exchange directory (slapd) and mailbox (EWS) providers.</summary>
     public class StorageManagementUtilTests
     {
         private static T Find<T>(Control form, string name) where T : Control
