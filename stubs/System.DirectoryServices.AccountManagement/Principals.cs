@@ -67,12 +67,23 @@ namespace System.DirectoryServices.AccountManagement
     {
         private static readonly string[] Attributes = { "sAMAccountName", "cn", "userPrincipalName", "distinguishedName", "objectSid", "objectGUID" };
 
+        public string EmailAddress { get; set; }
+
+        /// <summary>
+        /// The user the process runs as, by its name, in the directory of the user's DNS domain:
+        /// the environment's USERDNSDOMAIN, as Windows sets it at logon.
+        /// </summary>
+        public static UserPrincipal Current
+        {
+            get { return FindByIdentity(new PrincipalContext(ContextType.Domain, Environment.GetEnvironmentVariable("USERDNSDOMAIN")), IdentityType.SamAccountName, Environment.UserName); }
+        }
+
         /// <summary>The user whose attribute of this identity type holds the value, or null.</summary>
         public static UserPrincipal FindByIdentity(PrincipalContext context, IdentityType identityType, string identityValue)
         {
             string filter = string.Format("(&(objectClass=user)({0}={1}))", Attributes[(int) identityType], identityValue);
             using (DirectoryEntry root = new DirectoryEntry("LDAP://" + context.Name))
-            using (DirectorySearcher searcher = new DirectorySearcher(root, filter, new[] { "sAMAccountName", "distinguishedName", "userAccountControl" }))
+            using (DirectorySearcher searcher = new DirectorySearcher(root, filter, new[] { "sAMAccountName", "distinguishedName", "userAccountControl", "mail" }))
             {
                 SearchResult found = searcher.FindOne();
                 ResultPropertyValueCollection control = found == null ? null : found.Properties["userAccountControl"];
@@ -81,6 +92,7 @@ namespace System.DirectoryServices.AccountManagement
                     Enabled = control.Count == 0 ? (bool?) null : (Convert.ToInt32(control[0]) & 2) == 0,
                     SamAccountName = (string) found.Properties["sAMAccountName"][0],
                     DistinguishedName = (string) found.Properties["distinguishedName"][0],
+                    EmailAddress = found.Properties.Contains("mail") ? (string) found.Properties["mail"][0] : null,
                 };
             }
         }

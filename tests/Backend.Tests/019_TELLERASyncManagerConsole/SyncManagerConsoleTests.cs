@@ -25,7 +25,7 @@ namespace Backend.Tests.SyncManagerConsole
     {
         private const string ServerKey = @"Software\TELLERA\TELLERA\Sync Manager\Server";
 
-        private static void ForgetServer()
+        internal static void ForgetServer()
         {
             try
             {
