@@ -71,11 +71,17 @@ namespace System.DirectoryServices.AccountManagement
 
         /// <summary>
         /// The user the process runs as, by its name, in the directory of the user's DNS domain:
-        /// the environment's USERDNSDOMAIN, as Windows sets it at logon.
+        /// the environment's USERDNSDOMAIN, as Windows sets it at logon. Without it the user is a
+        /// local account of the machine, with no address.
         /// </summary>
         public static UserPrincipal Current
         {
-            get { return FindByIdentity(new PrincipalContext(ContextType.Domain, Environment.GetEnvironmentVariable("USERDNSDOMAIN")), IdentityType.SamAccountName, Environment.UserName); }
+            get
+            {
+                string domain = Environment.GetEnvironmentVariable("USERDNSDOMAIN");
+                return domain == null ? new UserPrincipal { SamAccountName = Environment.UserName }
+                    : FindByIdentity(new PrincipalContext(ContextType.Domain, domain), IdentityType.SamAccountName, Environment.UserName);
+            }
         }
 
         /// <summary>The user whose attribute of this identity type holds the value, or null.</summary>
