@@ -1,4 +1,9 @@
 // Part of the Datacenter stand-in: the registration service's operations.
+//
+// A customer's registered SyncManagers are its keys in accounts.xml that name their instance and
+// machine: <Key value="1.GUID" name="Contoso" machine="SERVER1" primary="true" />, primary or
+// secondary (primary="false"). getSyncManagerInstances lists the customer's primary ones;
+// registerSyncManager adds a key, and a new primary makes the primary of that instance name secondary.
 using System;
 using System.Linq;
 using System.Xml.Linq;
@@ -44,6 +49,10 @@ namespace Datacenter
                     return Result(customer == null ? "" : (string) customer.Element("PrivateKey") ?? "");
                 case "saveClientVersion":
                     return SaveClientVersion(store, call);
+                case "getSyncManagerInstances":
+                    return SyncManagerInstances(CustomerOfId(store, call.Text(0)));
+                case "registerSyncManager":
+                    return RegisterSyncManager(store, call.Text(0), call.Text(1), bool.Parse(call.Text(2)), call.Text(3));
                 default:
                     throw new NotSupportedException("operation registration/" + call.Operation + " is not answered");
             }
@@ -97,6 +106,38 @@ namespace Datacenter
                 found?.Remove();
                 return found != null;
             }).ToString().ToLowerInvariant());
+        }
+
+        /// <summary>The customer's primary SyncManagers as RegistrationData items (key, machine and instance name).</summary>
+        private static XElement SyncManagerInstances(XElement customer)
+        {
+            var primaries = customer == null ? new XElement[0] : customer.Elements("Key").Where(k => (string) k.Attribute("primary") == "true").ToArray();
+            return Array("result", "t:RegistrationData", primaries.Select(k => new XElement("item", new XElement("registrationKey", (string) k.Attribute("value")),
+                new XElement("machineName", (string) k.Attribute("machine")), new XElement("orgName", (string) k.Attribute("name")))).ToList());
+        }
+
+        /// <summary>Registers a SyncManager of the customer under a new key (customer id.GUID); an unknown customer is refused.</summary>
+        private static XElement RegisterSyncManager(Store store, string customerId, string instanceName, bool isPrimary, string machineName)
+        {
+            return store.Update("accounts", accounts =>
+            {
+                XElement customer = accounts.Elements("Customer").FirstOrDefault(c => (string) c.Attribute("id") == customerId);
+                if (customer == null)
+                {
+                    return Result(new XElement("status", ServerRefusedLogin), new XElement("registrationKey"));
+                }
+                if (isPrimary)
+                {
+                    foreach (XElement primary in customer.Elements("Key").Where(k => (string) k.Attribute("primary") == "true" && (string) k.Attribute("name") == instanceName))
+                    {
+                        primary.SetAttributeValue("primary", "false");
+                    }
+                }
+                string key = customerId + "." + Guid.NewGuid().ToString("D").ToUpperInvariant();
+                customer.Add(new XElement("Key", new XAttribute("value", key), new XAttribute("name", instanceName),
+                    new XAttribute("machine", machineName), new XAttribute("primary", isPrimary ? "true" : "false")));
+                return Result(new XElement("status", Success), new XElement("registrationKey", key));
+            });
         }
 
         /// <summary>A LoginResp: the customer's Capability elements (one per value) as name and values.</summary>

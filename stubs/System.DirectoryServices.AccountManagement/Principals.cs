@@ -25,7 +25,7 @@ namespace System.DirectoryServices.AccountManagement
         Guid = 5,
     }
 
-    /// <summary>The store principals are looked up in: for a domain, its directory at LDAP://name.</summary>
+    /// <summary>The store principals are looked up in: for a domain, its directory at LDAP://name (without a name, Mono's default LDAP server).</summary>
     public class PrincipalContext : IDisposable
     {
         public PrincipalContext(ContextType contextType, string name)
@@ -67,20 +67,34 @@ namespace System.DirectoryServices.AccountManagement
     {
         private static readonly string[] Attributes = { "sAMAccountName", "cn", "userPrincipalName", "distinguishedName", "objectSid", "objectGUID" };
 
+        /// <summary>The user's e-mail address (mail), null when it has none.</summary>
+        public string EmailAddress { get; set; }
+
+        /// <summary>
+        /// The user this process runs as, by its user name, in the directory of the domain context without a name: Mono's default
+        /// LDAP server (the program's config section mainsoft.directoryservices/settings, servername and port; else localhost:389).
+        /// </summary>
+        public static UserPrincipal Current
+        {
+            get { return FindByIdentity(new PrincipalContext(ContextType.Domain, null), IdentityType.SamAccountName, Environment.UserName); }
+        }
+
         /// <summary>The user whose attribute of this identity type holds the value, or null.</summary>
         public static UserPrincipal FindByIdentity(PrincipalContext context, IdentityType identityType, string identityValue)
         {
             string filter = string.Format("(&(objectClass=user)({0}={1}))", Attributes[(int) identityType], identityValue);
-            using (DirectoryEntry root = new DirectoryEntry("LDAP://" + context.Name))
-            using (DirectorySearcher searcher = new DirectorySearcher(root, filter, new[] { "sAMAccountName", "distinguishedName", "userAccountControl" }))
+            using (DirectoryEntry root = context.Name == null ? new DirectoryEntry() : new DirectoryEntry("LDAP://" + context.Name))
+            using (DirectorySearcher searcher = new DirectorySearcher(root, filter, new[] { "sAMAccountName", "distinguishedName", "userAccountControl", "mail" }))
             {
                 SearchResult found = searcher.FindOne();
                 ResultPropertyValueCollection control = found == null ? null : found.Properties["userAccountControl"];
+                ResultPropertyValueCollection mail = found == null ? null : found.Properties["mail"];
                 return found == null ? null : new UserPrincipal
                 {
                     Enabled = control.Count == 0 ? (bool?) null : (Convert.ToInt32(control[0]) & 2) == 0,
                     SamAccountName = (string) found.Properties["sAMAccountName"][0],
                     DistinguishedName = (string) found.Properties["distinguishedName"][0],
+                    EmailAddress = mail.Count == 0 ? null : (string) mail[0],
                 };
             }
         }

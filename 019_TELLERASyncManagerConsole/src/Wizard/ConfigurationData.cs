@@ -63,7 +63,7 @@ namespace TELLERA.SyncManager.Console.Wizard
         public class DirectoryProviderData
         {
             public string DomainController;
-            public string Domains;
+            public string Domains = string.Empty;
             public int Port = PortsAndProtocolsViewModel.LdapPort;
             public int MaxResults = 1000;
             public bool SyncDisabledMailboxes;

@@ -1,0 +1,167 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using ExchangeStandIn;
+using Microsoft.Win32;
+using TELLERA.Components.Config;
+using TELLERA.Components.Registration;
+using TELLERA.EWS.Synchronization;
+using TELLERA.SyncManager.Console;
+using TELLERA.SyncManager.Console.Wizard;
+using TELLERA.SyncManager.Console.Wizard.Helpers;
+using TELLERA.SyncManager.Console.Wizard.ViewModels;
+using TELLERA.SyncManager.Core;
+using Xunit;
+
+namespace Backend.Tests.SyncManagerConsole
+{
+    /// <summary>
+    /// The first-run wizard (WPF, which Mono does not run) followed through its own helpers in the order its panes call them, against the
+    /// Syncmgrsvc service, slapd, the mailbox store and the Datacenter stand-in: the version check, the registration check of a machine
+    /// whose key the Datacenter no longer holds, the sign-in (a wrong, then the right password), the re-registration of the organisation
+    /// registered on another server, the domain settings, the directory and mailbox providers with the three default tasks saved and the
+    /// EWS validation of the user the wizard runs as, then the tasks' first run.
+    /// </summary>
+    public class FirstRunWizardTests
+    {
+        private static object Call(object target, string method)
+        {
+            return target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, new object[0]);
+        }
+
+        [Fact]
+        public void TheWizardsHelpersRegisterThisServerSaveTheProvidersAndDefaultTasksAndRunThem()
+        {
+            XDisplay.Ensure();
+            // A process registers the service's Remoting types once (as the console does): the run gets an application domain of its own.
+            AppDomain domain = AppDomain.CreateDomain("wizard", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                domain.DoCallBack(RunWizard);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        /// <summary>Xunit's assertion exceptions do not cross application domains: a failure comes back as its text.</summary>
+        private static void RunWizard()
+        {
+            try
+            {
+                FollowTheWizard();
+            }
+            catch (Exception e)
+            {
+                throw new Exception(e.ToString());
+            }
+        }
+
+        private static void FollowTheWizard()
+        {
+            // The organisation's SyncManager is registered as primary on EX2; this machine's key is no longer held.
+            string accounts = "<Datacenter><Version current='" + TELLERA.Components.VersionStamp.thisVersion + "' /><Customer id='1' name='Example'>" +
+                "<User name='admin@example' password='secret' /><Key value='1.EX2' name='Contoso' machine='EX2' primary='true' /></Customer></Datacenter>";
+            // The wizard runs as Ann: the directory's sAMAccountName of this process's user.
+            string directory = Backend.Tests.SyncManager.DirectorySyncTests.Directory.Replace("sAMAccountName: ann", "sAMAccountName: " + Environment.UserName);
+            using (var datacenter = new DatacenterStandIn(accounts))
+            using (var ad = new Backend.Tests.Exchange.ActiveDirectoryStandIn("dc=contoso,dc=local", directory))
+            {
+                // A registered machine without providers or tasks, as the install leaves it.
+                foreach (string root in new[] { "Software", @"Software\Wow6432Node" })
+                {
+                    Registry.LocalMachine.DeleteSubKeyTree(root + @"\TELLERA\TELLERA\Providers", false);
+                    Registry.LocalMachine.DeleteSubKeyTree(root + @"\TELLERA\TELLERA\Sync Manager", false);
+                }
+                ConfigManager config = ConfigManager.Instance;
+                config.SetValue("TELLERA_COMPONENT", "CustomerID", 1);
+                config.SetValue("SYNC_REGISTRATION_COMPONENT", "Registration Key", "1.THIS");
+                config.SetValue("SYNC_REGISTRATION_COMPONENT", "Org Name", "Contoso");
+                config.SetValue("PROVIDERS_COMPONENT", "ProviderDirectory", System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Providers"));
+                // The domain's directory for this process (a console's config names it to Mono: mainsoft.directoryservices/settings).
+                AppDomain.CurrentDomain.SetData("System.DirectoryServices.DefaultLdapHost", "127.0.0.1");
+                AppDomain.CurrentDomain.SetData("System.DirectoryServices.DefaultLdapPort", ad.Port.ToString());
+                Environment.SetEnvironmentVariable("EXCHANGE_STORE", ProgramRunner.NewFolder());
+                MailStore.OpenMailbox("ann@contoso.local");
+                MailStore.OpenMailbox("bob@contoso.local");
+                Process service = Backend.Tests.SyncManager.SyncManagerServiceTests.StartService();
+                try
+                {
+                    ApplicationState appState = ApplicationState.getInstance();
+                    RegistrationComponent registration = appState.componentContext.registrationComponent;
+                    var window = new NullMainWindow { AppState = appState };
+                    ConfigurationData configData = window.ConfigData;
+
+                    // Welcome pane: the version check, the client's start past the service's (Mono lists no services), the registration check.
+                    var checks = new WelcomePageChecks(window, new WelcomeViewModel());
+                    Assert.True(((CheckForUpdatesTaskResult) Call(checks, "CheckForUpdates")).ThisIsTheLatestVersion);
+                    Assert.True(appState.SyncManagerClient.Initialize());
+                    configData.InitializeSyncTaskDefinitions();
+                    Assert.False((bool) Call(checks, "ValidateRegistration"));
+
+                    // Credentials and sign-in panes: the organisation's SyncManager is on another server.
+                    var login = new DatacenterLogin(registration, configData);
+                    Assert.Equal(RegistrationValidationResult.BadCredentials, login.ProbeLogin("admin@example", "wrong").Result.ValidationResult);
+                    ProbeLoginTaskResponse signedIn = login.ProbeLogin("admin@example", "secret").Result;
+                    Assert.Equal(RegistrationValidationResult.AnotherMachineIsRegistered, signedIn.ValidationResult);
+                    Assert.Equal("EX2", signedIn.OtherServerWhereSyncManagerIsRegistered);
+
+                    // Re-registration pane: this server becomes the primary; its new key passes the registration check and it stays primary.
+                    Assert.True(registration.RegisterSyncManager(true, registration.LocalRegistration.OrgName));
+                    Assert.True((bool) Call(checks, "ValidateRegistration"));
+                    Assert.Equal(1, ApplicationState.LoadDistributedSync().isPrimary);
+                    Assert.Equal(RegistrationValidationResult.OK, login.ProbeLogin("admin@example", "secret").Result.ValidationResult);
+
+                    // Ports and protocols pane: opened before any domain is entered, then OK with the LDAP port and domain; the
+                    // accounts pane's Synchronize takes the domain controller.
+                    Assert.Equal("", PortsAndProtocolsViewModel.SplitDomainsToMultiline(configData.DirectoryProvider.Domains));
+                    configData.DirectoryProvider.Port = ad.Port;
+                    configData.DirectoryProvider.Domains = PortsAndProtocolsViewModel.ParseDomains("contoso.local\n");
+                    configData.DirectoryProvider.DomainController = "127.0.0.1";
+                    // The tasks' spool folders of this run (by default in CommonApplicationData).
+                    foreach (SyncTask task in new[] { configData.DirectorySync, configData.ContactsSync, configData.CalendarSync })
+                    {
+                        task.Task.Parameters.FileLocation = ProgramRunner.NewFolder();
+                    }
+
+                    // Sync progress pane: the providers and the default tasks are saved and EWS is validated, then the tasks run. A message
+                    // box that the setup shows (a provider's editor, a refused configuration) is closed and its caption kept.
+                    var shown = new List<string>();
+                    var timer = new System.Windows.Forms.Timer { Interval = 200 };
+                    timer.Tick += delegate
+                    {
+                        foreach (Form box in System.Windows.Forms.Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                        {
+                            shown.Add(box.Text);
+                            box.Close();
+                        }
+                    };
+                    timer.Start();
+                    SyncTasksSetupResult setup = new SyncTasksSetup(configData).Setup();
+                    timer.Stop();
+                    Assert.Empty(shown);
+                    Assert.True(setup.Result);
+                    ITaskCollection tasks = appState.SyncManagerClient.TaskManager.Tasks;
+                    Assert.Equal(new[] { "E2K.Directory", "E2K.Mailbox", "E2K.Mailbox" },
+                        new[] { appState.DirectoryTaskId, appState.ContactsTaskId, appState.CalendarTaskId }.Select(id => tasks[id].ProviderID));
+                    Assert.IsType<EWSProviderConfig>(appState.SyncManagerClient.ProviderManager.LoadProviderConfig("E2K.Mailbox"));
+                    var progress = new SyncProgressViewModel();
+                    var jobs = new SyncJobs(progress, window);
+                    typeof(SyncJobs).GetMethod("ExecuteSyncTasks", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(jobs, new object[] { progress });
+                    Assert.Equal(new[] { SyncTaskResult.Success, SyncTaskResult.Success, SyncTaskResult.Success },
+                        new[] { configData.DirectorySync, configData.ContactsSync, configData.CalendarSync }.Select(t => t.Result));
+                    appState.SyncManagerClient.Dispose();
+                }
+                finally
+                {
+                    Process.Start("kill", service.Id.ToString()).WaitForExit();
+                    service.WaitForExit(10000);
+                }
+            }
+        }
+    }
+}
