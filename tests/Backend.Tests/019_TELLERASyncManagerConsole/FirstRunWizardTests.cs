@@ -82,9 +82,8 @@ namespace Backend.Tests.SyncManagerConsole
                 config.SetValue("SYNC_REGISTRATION_COMPONENT", "Registration Key", "1.THIS");
                 config.SetValue("SYNC_REGISTRATION_COMPONENT", "Org Name", "Contoso");
                 config.SetValue("PROVIDERS_COMPONENT", "ProviderDirectory", System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Providers"));
-                // The domain's directory for this process (a console's config names it to Mono: mainsoft.directoryservices/settings).
-                AppDomain.CurrentDomain.SetData("System.DirectoryServices.DefaultLdapHost", "127.0.0.1");
-                AppDomain.CurrentDomain.SetData("System.DirectoryServices.DefaultLdapPort", ad.Port.ToString());
+                // The DNS domain of the user the wizard runs as (Windows sets it at logon): here slapd's address.
+                Environment.SetEnvironmentVariable("USERDNSDOMAIN", "127.0.0.1:" + ad.Port + "/dc=contoso,dc=local");
                 Environment.SetEnvironmentVariable("EXCHANGE_STORE", ProgramRunner.NewFolder());
                 MailStore.OpenMailbox("ann@contoso.local");
                 MailStore.OpenMailbox("bob@contoso.local");
@@ -152,8 +151,7 @@ namespace Backend.Tests.SyncManagerConsole
                     var progress = new SyncProgressViewModel();
                     var jobs = new SyncJobs(progress, window);
                     typeof(SyncJobs).GetMethod("ExecuteSyncTasks", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(jobs, new object[] { progress });
-                    Assert.Equal(new[] { SyncTaskResult.Success, SyncTaskResult.Success, SyncTaskResult.Success },
-                        new[] { configData.DirectorySync, configData.ContactsSync, configData.CalendarSync }.Select(t => t.Result));
+                    Assert.All(new[] { configData.DirectorySync, configData.ContactsSync, configData.CalendarSync }, t => Assert.Equal(SyncTaskResult.Success, t.Result));
                     appState.SyncManagerClient.Dispose();
                 }
                 finally
