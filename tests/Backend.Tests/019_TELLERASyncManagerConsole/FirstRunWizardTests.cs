@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using ExchangeStandIn;
-using Microsoft.Win32;
 using TELLERA.Components.Config;
 using TELLERA.Components.Registration;
 using TELLERA.EWS.Synchronization;
@@ -35,17 +34,7 @@ namespace Backend.Tests.SyncManagerConsole
         [Fact]
         public void TheWizardsHelpersRegisterThisServerSaveTheProvidersAndDefaultTasksAndRunThem()
         {
-            XDisplay.Ensure();
-            // A process registers the service's Remoting types once (as the console does): the run gets an application domain of its own.
-            AppDomain domain = AppDomain.CreateDomain("wizard", null, AppDomain.CurrentDomain.SetupInformation);
-            try
-            {
-                domain.DoCallBack(RunWizard);
-            }
-            finally
-            {
-                AppDomain.Unload(domain);
-            }
+            SyncManagerConsoleTests.InDomainOfItsOwn(RunWizard);
         }
 
         /// <summary>Xunit's assertion exceptions do not cross application domains: a failure comes back as its text.</summary>
@@ -71,13 +60,9 @@ namespace Backend.Tests.SyncManagerConsole
             using (var datacenter = new DatacenterStandIn(accounts))
             using (var ad = new Backend.Tests.Exchange.ActiveDirectoryStandIn("dc=contoso,dc=local", directory))
             {
-                // A registered machine without providers or tasks, as the install leaves it.
-                foreach (string root in new[] { "Software", @"Software\Wow6432Node" })
-                {
-                    Registry.LocalMachine.DeleteSubKeyTree(root + @"\TELLERA\TELLERA\Providers", false);
-                    Registry.LocalMachine.DeleteSubKeyTree(root + @"\TELLERA\TELLERA\Sync Manager", false);
-                }
+                // A registered primary SyncManager, as the install leaves it.
                 ConfigManager config = ConfigManager.Instance;
+                config.SaveObject("SYNC_MANAGER_COMPONENT", new DistributedMailboxSyncData(), typeof(DistributedMailboxSyncData));
                 config.SetValue("TELLERA_COMPONENT", "CustomerID", 1);
                 config.SetValue("SYNC_REGISTRATION_COMPONENT", "Registration Key", "1.THIS");
                 config.SetValue("SYNC_REGISTRATION_COMPONENT", "Org Name", "Contoso");
@@ -87,6 +72,7 @@ namespace Backend.Tests.SyncManagerConsole
                 Environment.SetEnvironmentVariable("EXCHANGE_STORE", ProgramRunner.NewFolder());
                 MailStore.OpenMailbox("ann@contoso.local");
                 MailStore.OpenMailbox("bob@contoso.local");
+                SyncManagerConsoleTests.ForgetServer();
                 Process service = Backend.Tests.SyncManager.SyncManagerServiceTests.StartService();
                 try
                 {
@@ -158,6 +144,7 @@ namespace Backend.Tests.SyncManagerConsole
                 {
                     Process.Start("kill", service.Id.ToString()).WaitForExit();
                     service.WaitForExit(10000);
+                    SyncManagerConsoleTests.ForgetServer();
                 }
             }
         }

@@ -74,20 +74,25 @@ namespace Backend.Tests.SyncManagerConsole
             return shown;
         }
 
-        [Fact]
-        public void ShowsTheTaskStatusRowAndRunsASyncNowOnTheService()
+        /// <summary>A process registers the service's Remoting types once (as the console does): each run gets an application domain of its own.</summary>
+        internal static void InDomainOfItsOwn(CrossAppDomainDelegate run)
         {
             XDisplay.Ensure();
-            // A process registers the service's Remoting types once (as the console does): the run gets an application domain of its own.
             AppDomain domain = AppDomain.CreateDomain("console", null, AppDomain.CurrentDomain.SetupInformation);
             try
             {
-                domain.DoCallBack(RunConsole);
+                domain.DoCallBack(run);
             }
             finally
             {
                 AppDomain.Unload(domain);
             }
+        }
+
+        [Fact]
+        public void ShowsTheTaskStatusRowAndRunsASyncNowOnTheService()
+        {
+            InDomainOfItsOwn(RunConsole);
         }
 
         private static void RunConsole()
