@@ -1,12 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using System.Xml.Linq;
 using ExchangeStandIn;
+using Microsoft.Exchange.WebServices.Data;
 using TELLERA.Components.Config;
 using TELLERA.Components.Registration;
+using TELLERA.EWS;
 using TELLERA.EWS.Synchronization;
 using TELLERA.SyncManager.Console;
 using TELLERA.SyncManager.Console.Wizard;
@@ -22,13 +26,29 @@ namespace Backend.Tests.SyncManagerConsole
     /// Syncmgrsvc service, slapd, the mailbox store and the Datacenter stand-in: the version check, the registration check of a machine
     /// whose key the Datacenter no longer holds, the sign-in (a wrong, then the right password), the re-registration of the organisation
     /// registered on another server, the domain settings, the directory and mailbox providers with the three default tasks saved and the
-    /// EWS validation of the user the wizard runs as, then the tasks' first run.
+    /// EWS validation of the user the wizard runs as, then the tasks' first run, which sends both mailboxes' contacts and calendar entries.
     /// </summary>
     public class FirstRunWizardTests
     {
         private static object Call(object target, string method)
         {
             return target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, new object[0]);
+        }
+
+        /// <summary>A contact and tomorrow's appointment in the mailbox, as Outlook keeps them.</summary>
+        private static void FillMailbox(string address, string contact, string meeting)
+        {
+            MailStore.OpenMailbox(address);
+            var ews = new EwsMailboxConnection().CreateExchangeServiceToImpersonateUser(address, null);
+            var item = new EmailMessage(ews) { ItemClass = "IPM.Contact" };
+            item.SetExtendedProperty(new ExtendedPropertyDefinition(0x3001, MapiPropertyType.String), contact);
+            item.SetExtendedProperty(new ExtendedPropertyDefinition(DefaultExtendedPropertySet.Address, 0x8083, MapiPropertyType.String), contact.Split(' ')[0].ToLower() + "@fabrikam.com");
+            item.Save(WellKnownFolderName.Contacts);
+            var appointment = new EmailMessage(ews) { ItemClass = "IPM.Appointment", Subject = meeting };
+            appointment.SetExtendedProperty(new ExtendedPropertyDefinition(DefaultExtendedPropertySet.Appointment, 0x820D, MapiPropertyType.SystemTime), DateTime.UtcNow.AddDays(1));
+            appointment.SetExtendedProperty(new ExtendedPropertyDefinition(DefaultExtendedPropertySet.Appointment, 0x820E, MapiPropertyType.SystemTime), DateTime.UtcNow.AddDays(1).AddHours(1));
+            appointment.SetExtendedProperty(new ExtendedPropertyDefinition(DefaultExtendedPropertySet.Appointment, 0x8223, MapiPropertyType.Boolean), false);
+            appointment.Save(WellKnownFolderName.Calendar);
         }
 
         [Fact]
@@ -70,8 +90,8 @@ namespace Backend.Tests.SyncManagerConsole
                 // The DNS domain of the user the wizard runs as (Windows sets it at logon): here slapd's address.
                 Environment.SetEnvironmentVariable("USERDNSDOMAIN", "127.0.0.1:" + ad.Port + "/dc=contoso,dc=local");
                 Environment.SetEnvironmentVariable("EXCHANGE_STORE", ProgramRunner.NewFolder());
-                MailStore.OpenMailbox("ann@contoso.local");
-                MailStore.OpenMailbox("bob@contoso.local");
+                FillMailbox("ann@contoso.local", "Dora Fox", "Review");
+                FillMailbox("bob@contoso.local", "Eve Hart", "Budget");
                 SyncManagerConsoleTests.ForgetServer();
                 Process service = Backend.Tests.SyncManager.SyncManagerServiceTests.StartService();
                 try
@@ -138,6 +158,17 @@ namespace Backend.Tests.SyncManagerConsole
                     var jobs = new SyncJobs(progress, window);
                     typeof(SyncJobs).GetMethod("ExecuteSyncTasks", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(jobs, new object[] { progress });
                     Assert.All(new[] { configData.DirectorySync, configData.ContactsSync, configData.CalendarSync }, t => Assert.Equal(SyncTaskResult.Success, t.Result));
+                    // The Datacenter holds both users' contacts and calendar entries.
+                    string zip = Directory.GetFiles(Path.Combine(datacenter.DataFolder, "uploads"), "contacts.zip", SearchOption.AllDirectories).Single();
+                    using (var archive = System.IO.Compression.ZipFile.OpenRead(zip))
+                    {
+                        string spool = string.Concat(archive.Entries.Select(e => new StreamReader(e.Open()).ReadToEnd()));
+                        Assert.Contains("dora@fabrikam.com", spool);
+                        Assert.Contains("eve@fabrikam.com", spool);
+                    }
+                    XElement calendar = XDocument.Load(Path.Combine(datacenter.DataFolder, "calendar.xml")).Root;
+                    Assert.Equal(new[] { "ann@contoso.local:Review", "bob@contoso.local:Budget" }, calendar.Elements("Calendar")
+                        .Select(c => (string) c.Attribute("email") + ":" + c.Element("Entry").Element("eventTitle").Value).OrderBy(t => t));
                     appState.SyncManagerClient.Dispose();
                 }
                 finally
