@@ -51,12 +51,15 @@ namespace Backend.Tests.HarvesterImport
             Environment.SetEnvironmentVariable("EXCHANGE_STORE", ProgramRunner.NewFolder());
             ExchangeProviders.Configure(3890, true);
             string file = Path.Combine(ProgramRunner.NewFolder(), "nightly.taskdesc.xml");
-            // Mono's file dialogs keep their settings in the home folder: ~/.mono/mwf_config (written at exit) goes beside the file, ~/.recently-used is put back.
+            // Mono's file dialogs keep their settings in the home folder: ~/.mono/mwf_config (written at exit) goes beside the file, ~/.recently-used is put back
+            // and a ~/.mono that the settings' start made is removed.
+            string home = Environment.GetFolderPath(Environment.SpecialFolder.Personal), mono = Path.Combine(home, ".mono");
+            bool hadMono = Directory.Exists(mono);
             Type config = typeof(Form).Assembly.GetType("System.Windows.Forms.MWFConfig");
             RuntimeHelpers.RunClassConstructor(config.TypeHandle);
             config.GetNestedType("MWFConfigInstance", BindingFlags.NonPublic).GetField("full_file_name", BindingFlags.NonPublic | BindingFlags.Static)
                 .SetValue(null, Path.Combine(Path.GetDirectoryName(file), "mwf_config"));
-            string recent = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ".recently-used");
+            string recent = Path.Combine(home, ".recently-used");
             string kept = File.Exists(recent) ? File.ReadAllText(recent) : null;
             try
             {
@@ -71,6 +74,7 @@ namespace Backend.Tests.HarvesterImport
             finally
             {
                 if (kept == null) File.Delete(recent); else File.WriteAllText(recent, kept);
+                if (!hadMono && Directory.Exists(mono) && Directory.GetFileSystemEntries(mono).Length == 0) Directory.Delete(mono);
             }
 
             TaskDesc saved = Read(file);
