@@ -16,7 +16,7 @@ namespace Backend.Tests.Exchange
     {
         /// <summary>E2K.Directory over Active Directory (slapd) on the given port, E2K.Mailbox over EWS, and E2K.MailScan if asked;
         /// with <paramref name="mapi"/> the MAPI family too: E2K.MAPIDirectory, E2K.MAPIMailbox over the MAPI profile TELLERA-ROT of ex1
-        /// (pre-Exchange 2013) and E2K.MAPIMailScan. The manager that saved them.</summary>
+        /// (pre-Exchange 2013) and E2K.MAPIMailScan, else none of them. The manager that saved them.</summary>
         internal static ProviderManager Configure(int ldapPort, bool mailScan, bool mapi = false)
         {
             ConfigManager.Instance.SetValue("PROVIDERS_COMPONENT", "ProviderDirectory", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Providers"));
@@ -34,7 +34,15 @@ namespace Backend.Tests.Exchange
             {
                 Assert.True(manager.SaveProviderConfig("E2K.MailScan", manager.CreateProviderConfig("E2K.MailScan")));
             }
-            if (mapi)
+            if (!mapi)
+            {
+                // The MAPI family an earlier test of this run configured is not left in the way (the import editor's New takes the first mail scan provider).
+                foreach (string id in new[] { "E2K.MAPIDirectory", "E2K.MAPIMailbox", "E2K.MAPIMailScan" })
+                {
+                    manager.DeleteProviderConfig(id);
+                }
+            }
+            else
             {
                 var mailbox = (MapiProviderConfig)manager.CreateProviderConfig("E2K.MAPIMailbox");
                 mailbox.Profile = "TELLERA-ROT";
