@@ -21,20 +21,20 @@ namespace TELLERA.EWS
         /// The contact fields the contacts sync sends: the contact's own MAPI properties, then the
         /// named ones of the Address property set (e-mail addresses and the work address).
         /// </summary>
-        public static readonly ExtendedPropertyDefinition TITLE = new ExtendedPropertyDefinition(0x3A17, MapiPropertyType.String);
-        public static readonly ExtendedPropertyDefinition COMPANY_NAME = new ExtendedPropertyDefinition(0x3A16, MapiPropertyType.String);
-        public static readonly ExtendedPropertyDefinition BUSINESS_ADDRESS_STREET = new ExtendedPropertyDefinition(0x3A29, MapiPropertyType.String);
-        public static readonly ExtendedPropertyDefinition BUSINESS_ADDRESS_CITY = new ExtendedPropertyDefinition(0x3A27, MapiPropertyType.String);
-        public static readonly ExtendedPropertyDefinition BUSINESS_ADDRESS_STATE_OR_PROVINCE = new ExtendedPropertyDefinition(0x3A28, MapiPropertyType.String);
-        public static readonly ExtendedPropertyDefinition BUSINESS_ADDRESS_POSTAL_CODE = new ExtendedPropertyDefinition(0x3A2A, MapiPropertyType.String);
-        public static readonly ExtendedPropertyDefinition HOME_ADDRESS_STREET = new ExtendedPropertyDefinition(0x3A5D, MapiPropertyType.String);
-        public static readonly ExtendedPropertyDefinition HOME_ADDRESS_CITY = new ExtendedPropertyDefinition(0x3A59, MapiPropertyType.String);
-        public static readonly ExtendedPropertyDefinition HOME_ADDRESS_POSTAL_CODE = new ExtendedPropertyDefinition(0x3A5B, MapiPropertyType.String);
-        public static readonly ExtendedPropertyDefinition HOME_ADDRESS_STATE_OR_PROVINCE = new ExtendedPropertyDefinition(0x3A5C, MapiPropertyType.String);
-        public static readonly ExtendedPropertyDefinition HOME_TELEPHONE_NUMBER = new ExtendedPropertyDefinition(0x3A09, MapiPropertyType.String);
-        public static readonly ExtendedPropertyDefinition BUSINESS_TELEPHONE_NUMBER = new ExtendedPropertyDefinition(0x3A08, MapiPropertyType.String);
-        public static readonly ExtendedPropertyDefinition MOBILE_TELEPHONE_NUMBER = new ExtendedPropertyDefinition(0x3A1C, MapiPropertyType.String);
-        public static readonly ExtendedPropertyDefinition BUSINESS_FAX_NUMBER = new ExtendedPropertyDefinition(0x3A24, MapiPropertyType.String);
+        public static readonly ExtendedPropertyDefinition TITLE = new ExtendedPropertyDefinition(MapiPropertyTags.PR_TITLE, MapiPropertyType.String);
+        public static readonly ExtendedPropertyDefinition COMPANY_NAME = new ExtendedPropertyDefinition(MapiPropertyTags.PR_COMPANY_NAME, MapiPropertyType.String);
+        public static readonly ExtendedPropertyDefinition BUSINESS_ADDRESS_STREET = new ExtendedPropertyDefinition(MapiPropertyTags.PR_BUSINESS_ADDRESS_STREET, MapiPropertyType.String);
+        public static readonly ExtendedPropertyDefinition BUSINESS_ADDRESS_CITY = new ExtendedPropertyDefinition(MapiPropertyTags.PR_BUSINESS_ADDRESS_CITY, MapiPropertyType.String);
+        public static readonly ExtendedPropertyDefinition BUSINESS_ADDRESS_STATE_OR_PROVINCE = new ExtendedPropertyDefinition(MapiPropertyTags.PR_BUSINESS_ADDRESS_STATE_OR_PROVINCE, MapiPropertyType.String);
+        public static readonly ExtendedPropertyDefinition BUSINESS_ADDRESS_POSTAL_CODE = new ExtendedPropertyDefinition(MapiPropertyTags.PR_BUSINESS_ADDRESS_POSTAL_CODE, MapiPropertyType.String);
+        public static readonly ExtendedPropertyDefinition HOME_ADDRESS_STREET = new ExtendedPropertyDefinition(MapiPropertyTags.PR_HOME_ADDRESS_STREET, MapiPropertyType.String);
+        public static readonly ExtendedPropertyDefinition HOME_ADDRESS_CITY = new ExtendedPropertyDefinition(MapiPropertyTags.PR_HOME_ADDRESS_CITY, MapiPropertyType.String);
+        public static readonly ExtendedPropertyDefinition HOME_ADDRESS_POSTAL_CODE = new ExtendedPropertyDefinition(MapiPropertyTags.PR_HOME_ADDRESS_POSTAL_CODE, MapiPropertyType.String);
+        public static readonly ExtendedPropertyDefinition HOME_ADDRESS_STATE_OR_PROVINCE = new ExtendedPropertyDefinition(MapiPropertyTags.PR_HOME_ADDRESS_STATE_OR_PROVINCE, MapiPropertyType.String);
+        public static readonly ExtendedPropertyDefinition HOME_TELEPHONE_NUMBER = new ExtendedPropertyDefinition(MapiPropertyTags.PR_HOME_TELEPHONE_NUMBER, MapiPropertyType.String);
+        public static readonly ExtendedPropertyDefinition BUSINESS_TELEPHONE_NUMBER = new ExtendedPropertyDefinition(MapiPropertyTags.PR_BUSINESS_TELEPHONE_NUMBER, MapiPropertyType.String);
+        public static readonly ExtendedPropertyDefinition MOBILE_TELEPHONE_NUMBER = new ExtendedPropertyDefinition(MapiPropertyTags.PR_MOBILE_TELEPHONE_NUMBER, MapiPropertyType.String);
+        public static readonly ExtendedPropertyDefinition BUSINESS_FAX_NUMBER = new ExtendedPropertyDefinition(MapiPropertyTags.PR_BUSINESS_FAX_NUMBER, MapiPropertyType.String);
         public static readonly ExtendedPropertyDefinition EMAIL1_ADDRESS = new ExtendedPropertyDefinition(DefaultExtendedPropertySet.Address, 0x8083, MapiPropertyType.String);
         public static readonly ExtendedPropertyDefinition EMAIL2_ADDRESS = new ExtendedPropertyDefinition(DefaultExtendedPropertySet.Address, 0x8093, MapiPropertyType.String);
         public static readonly ExtendedPropertyDefinition EMAIL3_ADDRESS = new ExtendedPropertyDefinition(DefaultExtendedPropertySet.Address, 0x80A3, MapiPropertyType.String);
