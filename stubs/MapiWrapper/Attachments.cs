@@ -109,6 +109,7 @@ namespace MapiWrapper
         private static readonly Dictionary<int, string> Fields = new Dictionary<int, string>
         {
             { 0x3001, "Name" }, { 0x3704, "Name" }, { 0x3707, "Name" }, { 0x370E, "ContentType" }, { 0x3712, "ContentId" },
+            { 0x7FFE, "IsInline" }, // PR_ATTACHMENT_HIDDEN
         };
 
         private readonly MapiMessage _message;

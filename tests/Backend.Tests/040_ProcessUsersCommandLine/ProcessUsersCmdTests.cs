@@ -48,9 +48,9 @@ namespace Backend.Tests.ProcessUsers
         }
 
         [Fact]
-        public void StubMigrateOfTheAddressesOfAnInputFileWritesTheStubbingIntoTheStubbedAttachment()
+        public void StubMigrateOfTheAddressesOfAnInputFileWritesTheStubbingIntoTheStubbedAttachmentThatUnstubRestores()
         {
-            using (var vaultBox = new StubbedMailbox(3, true))
+            using (var vaultBox = new StubbedMailbox(0, true))
             {
                 string list = Path.Combine(ProgramRunner.NewFolder(), "users.txt");
                 File.WriteAllLines(list, new[] { "Users to migrate", StubbedMailbox.Ann });
@@ -66,6 +66,19 @@ namespace Backend.Tests.ProcessUsers
                     Assert.Equal(StubStatus.STUBBED, message.StubbingStatus);
                 }
                 Assert.True(migrated());
+
+                // The EWS provider restores the stub that the MAPI provider made and the migration rewrote.
+                output = Run("unstub", StubbedMailbox.AnnDn);
+
+                Assert.DoesNotContain("ERROR", output);
+                string restored = Path.Combine(ProgramRunner.NewFolder(), "report.pdf");
+                using (var message = vaultBox.InboxMessage())
+                {
+                    Assert.Equal(StubStatus.NOT_STUBBED, message.StubbingStatus);
+                    message.Attachments.Single().SaveToFile(restored);
+                }
+                Assert.Equal(StubbedMailbox.Report, File.ReadAllBytes(restored));
+                Assert.Contains("storageID=\"4711\"", vaultBox.Unstubbed);
             }
         }
 
