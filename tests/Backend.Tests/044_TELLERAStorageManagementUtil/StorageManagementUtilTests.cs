@@ -34,6 +34,9 @@ namespace Backend.Tests.StorageManagementUtil
         public void ChosenReportsRunOverTheChosenMailboxAndTheResultsAreSaved()
         {
             XDisplay.Ensure();
+            // The save dialog's settings (Mono's MWFConfig) make ~/.mono at their start: removed below when it was not there before.
+            string mono = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ".mono");
+            bool hadMono = Directory.Exists(mono);
             const string Ann = "cn=ann,cn=recipients,ou=first administrative group,o=contoso";
             using (var ad = new ActiveDirectoryStandIn("dc=contoso,dc=local", E2KDirectoryProviderTests.Directory))
             using (var datacenter = new DatacenterStandIn("<Datacenter><Customer id='1' name='Contoso'>" +
@@ -85,6 +88,7 @@ namespace Backend.Tests.StorageManagementUtil
                     var dialog = (SaveFileDialog)typeof(ResultsPage).GetField("_saveFileDialog", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(results);
                     dialog.FileName = saved;
                     typeof(ResultsPage).GetMethod("SaveFileDialogFileOk", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(results, new object[] { dialog, new System.ComponentModel.CancelEventArgs() });
+                    if (!hadMono && Directory.Exists(mono) && Directory.GetFileSystemEntries(mono).Length == 0) Directory.Delete(mono);
                     Assert.Equal(text, File.ReadAllText(saved));
                     Click(wizard, "Finish");
                     Assert.False(wizard.Visible);
