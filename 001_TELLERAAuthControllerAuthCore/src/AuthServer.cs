@@ -262,6 +262,7 @@ namespace TELLERA.AuthController.AuthCore
 					{
 						// A second poll while unavailable also reports that status and is only
 						// checked to confirm no requests come back.
+						m_lastStatusUpdate=DateTime.MinValue;
 						AuthenticationRequest[] shouldBeNull=getRequests();
 						if(shouldBeNull!=null && shouldBeNull.Length!=0)
 							m_logger.Error("The server should not send requests back when the sevices in unavailable, or on status updates");

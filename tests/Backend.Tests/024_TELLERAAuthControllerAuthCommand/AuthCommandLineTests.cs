@@ -27,7 +27,7 @@ namespace Backend.Tests.AuthCommandLine
             "</pendingAuth>";
 
         [Fact]
-        public void RepliesSignedInDeniedOrUndecidedAndReportsItselfOk()
+        public void RepliesSignedInDeniedOrUndecidedAndReportsItselfUnavailable()
         {
             string accounts = Path.Combine(ProgramRunner.NewFolder(), "windows.txt");
             File.WriteAllText(accounts, "CORP\\ann pw1\nCORP\\bob pw2\n");
@@ -35,7 +35,7 @@ namespace Backend.Tests.AuthCommandLine
             XElement pending = RunHost(accounts, out string output);
 
             Assert.Equal(new[] { "0", "1", "-1", null }, pending.Elements("Request").Select(r => (string) r.Attribute("status")));
-            Assert.Equal("1", (string) pending.Element("Manager").Attribute("status"));
+            Assert.Equal("2", (string) pending.Element("Manager").Attribute("status"));
             Assert.Equal("Example Org", (string) pending.Element("Manager").Attribute("orgName"));
             Assert.Contains("Shutting down AuthController...", output);
         }
@@ -68,8 +68,8 @@ namespace Backend.Tests.AuthCommandLine
                 start.EnvironmentVariables["LOGON_ACCOUNTS"] = windowsAccounts;
                 using (Process host = Process.Start(start))
                 {
-                    // Answered when the three requests of AUTH-KEY and the manager's report carry a status.
-                    for (int i = 0; i < 100 && File.ReadAllText(pendingFile).Split(new[] { "status=" }, StringSplitOptions.None).Length < 5; i++)
+                    // Answered when the three requests of AUTH-KEY carry a status and the undecided one has the manager report itself unavailable.
+                    for (int i = 0; i < 100 && !File.ReadAllText(pendingFile).Contains("status=\"2\""); i++)
                     {
                         Thread.Sleep(200);
                     }
