@@ -228,7 +228,7 @@ namespace TELLERA.Components.Synchronization.BB
                 byte[] sendbuf = new byte[1] { 0x02 };
 
                 //default port
-                m_socket.SendTo(sendbuf, new IPEndPoint(IPAddress.Parse(Dns.GetHostEntry(host).AddressList[0].ToString()), SQL_SERVER_BROWSER_PORT));
+                m_socket.SendTo(sendbuf, new IPEndPoint(Array.Find(Dns.GetHostEntry(host).AddressList, delegate(IPAddress a) { return a.AddressFamily == AddressFamily.InterNetwork; }), SQL_SERVER_BROWSER_PORT));
                 DataProgress.PerformStep();
                 if (Cancelled())
                 {
