@@ -307,6 +307,7 @@ namespace TELLERA.Components.Synchronization.BB
 				return new BES36.BESDatabase36(conn, serverName);
 			}
 
+			SafeClose(conn);
 			return null;		// Database type is unknown.
 		}
 
