@@ -163,9 +163,21 @@ namespace TELLERA.Components.Synchronization.BB
                     // field directly here is fine.
                     BesConfig config = m_besServers[i];
 
-                    // Subkeys are named BesHost0, BesHost1 and so on. Existing subkeys with higher
-                    // indexes are not removed, so shrinking the list leaves stale entries behind.
+                    // Subkeys are named BesHost0, BesHost1 and so on. Subkeys that no longer match a
+                    // server in the list are removed below.
                     serializer.Serialize(config, key, "BesHost" + i, true);
+                }
+
+                foreach (string name in key.GetSubKeyNames())
+                {
+                    bool kept = false;
+                    for (int j = 0; j < m_besServers.Count; ++j)
+                    {
+                        if (string.Equals(name, "BesHost" + j, StringComparison.OrdinalIgnoreCase))
+                            kept = true;
+                    }
+                    if (!kept)
+                        key.DeleteSubKeyTree(name);
                 }
             }
             catch (Exception e)
@@ -193,10 +205,10 @@ namespace TELLERA.Components.Synchronization.BB
             RegistryKey key = null;
             try
             {
-                key = Registry.LocalMachine.OpenSubKey(REGISTRY_LOCATION + "\\" + this.ProviderID, true);
+                key = Registry.LocalMachine.OpenSubKey(REGISTRY_LOCATION + "\\" + this.ProviderID, false);
                 if (key == null)
                 {
-                    // Opening for write and creating when missing means a first load makes the
+                    // Creating when missing means a first load makes the
                     // provider key exist.
                     key = Registry.LocalMachine.CreateSubKey(REGISTRY_LOCATION + "\\" + this.ProviderID);
                 }
@@ -234,9 +246,8 @@ namespace TELLERA.Components.Synchronization.BB
             try
             {
 
-                // This works on the shared Providers key, not on this provider's own key, so the
-                // subtree of every provider beneath it is deleted.
-                key = Registry.LocalMachine.OpenSubKey(REGISTRY_LOCATION, true);
+                // This works on this provider's own key, so only its server subkeys are deleted.
+                key = Registry.LocalMachine.OpenSubKey(REGISTRY_LOCATION + "\\" + this.ProviderID, true);
                 if (key != null)
                 {
                     //

@@ -95,6 +95,10 @@ namespace Backend.Tests.BlackBerry
             Assert.True(manager.SaveProviderConfig("BES.Rim", config));
             config.RemoveConfiguredBesServers();
             config.BesServers.Add(new BesConfig("127.0.0.1:" + m_sqlPort, null, "BESMgmt"));
+            // A server removed from the list and persisted is not loaded again.
+            config.BesServers.Add(new BesConfig("127.0.0.1:" + FreePort(), null, "BESMgmt"));
+            Assert.True(config.Persist());
+            config.BesServers.RemoveAt(1);
             Assert.True(config.Persist());
             return (IMobileDeviceSyncProvider) manager.GetProvider("BES.Rim");
         }
