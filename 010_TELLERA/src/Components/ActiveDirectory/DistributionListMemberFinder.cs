@@ -35,9 +35,12 @@ namespace TELLERA.Components.ActiveDirectory
                 // Setting a page size turns on paged results, so matches beyond the server's
                 // per-query size limit are still returned.
                 searcher.PageSize = GeneralADHelper.DEFAULT_PAGE_SIZE;
-                foreach (SearchResult r in searcher.FindAll())
+                using (SearchResultCollection results = searcher.FindAll())
                 {
-                    yield return r;
+                    foreach (SearchResult r in results)
+                    {
+                        yield return r;
+                    }
                 }
             }
         }
@@ -120,9 +123,12 @@ namespace TELLERA.Components.ActiveDirectory
                 searcher.PropertiesToLoad.Clear();
                 searcher.PropertiesToLoad.AddRange(properties);
                 searcher.PageSize = GeneralADHelper.DEFAULT_PAGE_SIZE;
-                foreach (SearchResult r in searcher.FindAll())
+                using (SearchResultCollection results = searcher.FindAll())
                 {
-                    yield return r;
+                    foreach (SearchResult r in results)
+                    {
+                        yield return r;
+                    }
                 }
             }
         }
