@@ -229,9 +229,12 @@ namespace TELLERA.Components.ActiveDirectory
 				// stopping at its size limit.
 				searcher.PageSize = UserFinder.DEFAULT_PAGE_SIZE;
 
-				foreach (SearchResult result in searcher.FindAll())
+				using (SearchResultCollection results = searcher.FindAll())
 				{
-					yield return result;
+					foreach (SearchResult result in results)
+					{
+						yield return result;
+					}
 				}
 			}
 		}
