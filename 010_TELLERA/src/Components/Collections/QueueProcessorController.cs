@@ -273,10 +273,10 @@ namespace TELLERA.Components.Collections
             }
             else
             {
-              // Hitting a thread that is not alive ends the waiting loop and counts it as well.
-              bThreadsRunning = false;
+              // A thread that is not alive is counted and removed so it is not counted again.
               ++nThreads;
-              break;
+              ProcessorThreads.RemoveAt (i);
+              --i;
             }
 
             if (DateTime.Now - start >= spanWait)
@@ -292,7 +292,7 @@ namespace TELLERA.Components.Collections
             break;
           }
 
-        } while (bThreadsRunning != false); // end do
+        } while (bThreadsRunning != false && ProcessorThreads.Count > 0); // end do
       }
       catch(Exception ex)
       {
