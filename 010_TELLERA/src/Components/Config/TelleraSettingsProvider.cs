@@ -103,6 +103,7 @@ namespace TELLERA.Components.Config
             {
                 SetValue(propVal, appconfig, userconfig);
             }
+            userconfig.Save(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\" + configFileName);
         }
         private void SetValue(SettingsPropertyValue propertyValue, XmlDocument applicationConfig, XmlDocument userConfig)
         {
