@@ -29,7 +29,7 @@ namespace TELLERA.Components.Converters
 			// Characters are weighted right to left: the last by 1, the one before it by 10.
 			for(int i=0; i<bcd.Length; i++)
 			{
-				retVal+=System.Math.Pow(10, i)*(Convert.ToInt16(bcd[bcd.Length-i-1])); 
+				retVal+=System.Math.Pow(10, i)*(bcd[bcd.Length-i-1]-'0'); 
 			}
 			// The conversion throws OverflowException when the sum falls outside the Int16 range.
 			return Convert.ToInt16(retVal);
