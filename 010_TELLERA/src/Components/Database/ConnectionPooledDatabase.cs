@@ -92,7 +92,7 @@ namespace TELLERA.Components.Database
                         }
                         else
                         {
-                            connection = this.ConnectionPoolManager.GetConnection();
+                            connection = base.Connection;
                         } 
                     }
                 }
