@@ -119,8 +119,8 @@ namespace TELLERA.Components.Database
         }
 
         /// <summary>
-        /// Returns how many files were copied before any failure; errors are logged, not thrown, so
-        /// a partial copy gives a nonzero count.
+        /// Returns how many files were copied, or zero on any failure; errors are logged, not thrown, so
+        /// a partial copy gives a zero count.
         /// </summary>
         private static int CopyFiles(String DstDirectory, String SrcDirectory)
         {
@@ -158,6 +158,7 @@ namespace TELLERA.Components.Database
             catch (Exception ex)
             {
                 s_logger.Error("DatabaseMisc.CopyFiles encoutered an exception.", ex);
+                filesCopied = 0;
             }
             return filesCopied;
         }
