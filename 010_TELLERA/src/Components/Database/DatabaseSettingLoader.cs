@@ -115,10 +115,9 @@ namespace TELLERA.Components.Database
             
             try
             {
-                // This stays null when no table names were given. LoadSettings reads its Length
-                // without a null check, so a loader built with no tables always ends up returning
-                // DatabaseSetting.Empty.
-                TableCreatorScriptXpath[] xpathtablecreator = null;
+                // This stays empty when no table names were given, so LoadSettings then builds
+                // empty script arrays.
+                TableCreatorScriptXpath[] xpathtablecreator = new TableCreatorScriptXpath[0];
 
                 if (null != this.TableNames && this.TableNames.Length > 0)
                 {
@@ -134,7 +133,7 @@ namespace TELLERA.Components.Database
                     }
                 }
 
-                TableInitScriptXpath[] xpaththableinit = null;
+                TableInitScriptXpath[] xpaththableinit = new TableInitScriptXpath[0];
 
                 if (null != this.TableNames && this.TableNames.Length > 0)
                 {
