@@ -4,6 +4,7 @@ using System.Data.SqlClient;
 using System.Data.SqlServerCe;
 using System.IO;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace TELLERA.Components.Database {
   public sealed class SqlHelpers {
@@ -11,11 +12,10 @@ namespace TELLERA.Components.Database {
     private static readonly ILog m_logger = LogManager.GetLogger(typeof(SqlHelpers));
 
     /// <summary>
-    /// The split is case-sensitive and not bound to line starts, so "GO" inside an identifier or a
-    /// literal also splits the script.
+    /// The split is case-sensitive and only splits on "GO" standing alone on its own line.
     /// </summary>
     public static string[] GetCommands(string command) {
-      var sqlCommands = command.Split(new string[] { "GO" }, StringSplitOptions.RemoveEmptyEntries);
+      var sqlCommands = Array.FindAll(Regex.Split(command, @"^[ \t]*GO[ \t]*\r?$", RegexOptions.Multiline), s => s.Length > 0);
       return sqlCommands;
     }
 
