@@ -111,6 +111,7 @@ namespace TELLERA.Components.Database {
                             this.Command.Parameters.AddRange(parameters);
 
                         this.Command.ExecuteNonQuery();
+                        this.Command.Parameters.Clear();
                         tran.Commit();
                         // True once any statement has committed, even if a later one fails.
                         success = true;
