@@ -546,6 +546,8 @@ namespace TELLERA.Components.Registration
             try
             {
                 var allInstances = Service.getSyncManagerInstances(LocalRegistration.CustomerID);
+                if (allInstances == null)
+                    return null;
                 for (int i = 0; i < allInstances.Length; i++)
                 {
                     if (allInstances[i].orgName == orgName)
