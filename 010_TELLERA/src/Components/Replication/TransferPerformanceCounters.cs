@@ -55,10 +55,11 @@ namespace TELLERA.Components.Replication
                 }
                 return pc;
             }
-            catch (Exception)
+            catch (Exception e)
             {
-                // Any failure gives a null counter. The read properties treat null as 0, but the
-                // write methods do not check for null and throw NullReferenceException.
+                // Any failure is logged and gives a null counter. The read properties treat null
+                // as 0, and the write methods skip a null counter.
+                s_logger.Error("Could not open performance counter " + name + ".", e);
                 return null;
             }
         }
@@ -121,20 +122,20 @@ namespace TELLERA.Components.Replication
             // Writes are refused on a read-only instance. The same check repeats in each write
             // method.
             if (m_isReadOnly) { throw new InvalidOperationException("Can't modify readonly counter"); }
-            m_queueLengthCounter.Increment();
+            if (m_queueLengthCounter != null) { m_queueLengthCounter.Increment(); }
         }
 
         public void DecrementQueueLength()
         {
             if (m_isReadOnly) { throw new InvalidOperationException("Can't modify readonly counter"); }
-            m_queueLengthCounter.Decrement();
+            if (m_queueLengthCounter != null) { m_queueLengthCounter.Decrement(); }
         }
 
         public void IncrementMessagesProcessed()
         {
             if (m_isReadOnly) { throw new InvalidOperationException("Can't modify readonly counter"); }
-            m_totalMessagesProcessedCounter.Increment();
-            m_messagesPerSecondCounter.Increment();
+            if (m_totalMessagesProcessedCounter != null) { m_totalMessagesProcessedCounter.Increment(); }
+            if (m_messagesPerSecondCounter != null) { m_messagesPerSecondCounter.Increment(); }
         }
 
         public void AddBytesTransferred(long size)
@@ -142,7 +143,7 @@ namespace TELLERA.Components.Replication
             if (m_isReadOnly) { throw new InvalidOperationException("Can't modify readonly counter"); }
             // RateOfCountsPerSecond32 holds only a 32-bit count, so the long size is accumulated
             // into a counter that can wrap around.
-            m_sizePerSecondCounter.IncrementBy(size);
+            if (m_sizePerSecondCounter != null) { m_sizePerSecondCounter.IncrementBy(size); }
         }
 
 
