@@ -623,6 +623,11 @@ namespace TELLERA.Components.Serialization.Sync
 
 		private void writeDLData( XmlTextWriter writer, WSDistributionListData data )
 		{
+			if ( data == null )
+			{
+				return;
+			}
+
 			writer.WriteStartElement( TAG_DISTRIBUTIONLISTDATA );
 			
 			if ( data.distinguishedName != null )
