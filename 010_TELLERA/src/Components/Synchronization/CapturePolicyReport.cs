@@ -171,6 +171,7 @@ namespace TELLERA.Components.Synchronization
                             else
                             {
                                 // This is valid, continue to parse the file
+                                m_isCapturePolicyEnabledForAllUsers = false;
                                 m_logger.Info("CapturePolicy is NOT enabled for all users, user's primary email addresses will be parsed and stored in memory.");
                             }
 
