@@ -416,8 +416,8 @@ namespace TELLERA.Components.Synchronization
                     UserAccount user = (UserAccount)userAccounts[i];
 
                     // Only the first email address is checked against the capture policy. A user
-                    // with an empty EmailAddresses list throws here.
-                    user.AddAttribute("TELLERAEnvelopeJournal", (cpReport.IsUserEmailInCapturePolicy(user.EmailAddresses[0]) ? "true" : "false"));
+                    // with no email address is not covered.
+                    user.AddAttribute("TELLERAEnvelopeJournal", (user.EmailAddresses.Count > 0 && cpReport.IsUserEmailInCapturePolicy(user.EmailAddresses[0]) ? "true" : "false"));
                 }
             }
         }

@@ -143,7 +143,16 @@ namespace TELLERA.Components.Synchronization.Directory
 
          if (this.DisplayName == null || this.DisplayName.Length < 2)
          {
-             aAccount.displayName = stringSvc.CleanString("UserAccount.displayName", aAccount.emailAddresses[0].Substring(0, aAccount.emailAddresses[0].IndexOf('@')));
+             if (aAccount.emailAddresses.Length > 0)
+             {
+                 string firstAddress = aAccount.emailAddresses[0];
+                 int atIndex = firstAddress.IndexOf('@');
+                 aAccount.displayName = stringSvc.CleanString("UserAccount.displayName", atIndex >= 0 ? firstAddress.Substring(0, atIndex) : firstAddress);
+             }
+             else
+             {
+                 aAccount.displayName = stringSvc.CleanString("UserAccount.displayName", this.DisplayName ?? string.Empty);
+             }
          }
          else
          {
