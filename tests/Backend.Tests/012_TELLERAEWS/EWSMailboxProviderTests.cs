@@ -146,6 +146,10 @@ namespace Backend.Tests.Exchange
                     Assert.Equal(TagStatus.TAGGED, message.TagStatus);
                     message.TagMessage(new TagInfo(5, 2));
                     Assert.Equal(new[] { new TagInfo(5, 2), new TagInfo(3, 1) }, message.TagList);
+                    // A tag with no version yet (-1) keeps its tag, and the tags before it stay.
+                    message.TagMessage(new TagInfo(7, -1));
+                    message.TagMessage(new TagInfo(8, 0));
+                    Assert.Equal(new[] { new TagInfo(8, 0), new TagInfo(7, -1), new TagInfo(5, 2), new TagInfo(3, 1) }, message.TagList);
                 }
             }
         }

@@ -45,7 +45,7 @@ namespace TELLERA.Components.Synchronization.Mailbox
         /// </param>
         public TagInfo(string stringTag)
         {
-            // Both fields stay -1 unless the text splits into exactly two parts, so "441" or
+            // Both fields stay -1 unless the text is T-V or T--V (negative version), so "441" or
             // "441-1-2" yields tag -1, version -1.
             tag = -1;
             version = -1;
@@ -57,6 +57,11 @@ namespace TELLERA.Components.Synchronization.Mailbox
             {
                 tag = int.Parse(result[0]);
                 version = int.Parse(result[1]);
+            }
+            else if (result.Length == 3 && result[1].Length == 0)
+            {
+                tag = int.Parse(result[0]);
+                version = int.Parse("-" + result[2]);
             }
         }
 
