@@ -31,10 +31,10 @@ namespace TELLERA.Components.Utils
                 // catch logs and rethrows it.
                 XmlNode root = doc.DocumentElement;
                 XmlNode valueNode = root.SelectSingleNode(xpath);
-                if (valueNode != null)
+                if (valueNode != null && valueNode.LastChild != null)
                 {
                     // Only the last child's text is read, so for <v>a<b>c</b></v> the result is
-                    // "c". A matched node with no children has a null LastChild and throws.
+                    // "c". A matched node with no children leaves the value empty.
                     xpathValue = valueNode.LastChild.InnerText;
                 }
             }
