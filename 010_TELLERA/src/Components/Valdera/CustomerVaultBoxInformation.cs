@@ -87,12 +87,12 @@ namespace TELLERA.Components.Valdera
 
                 m_keyFormatter = new RSAOAEPKeyExchangeFormatter(m_RSA);
 
-                // A parse failure is only logged. The instance is still returned, no key is
-                // imported, and UseEncryption stays true because the XML string is non-null.
+                // A parse failure is logged and the constructor throws, so no instance reports
+                // encryption without an imported key.
                 if (!ReadPublicKeyFromXML(m_publicKeyXML))
                 {
                     m_logger.Error("Could not parse XML for customer " + custID);
-                    return;
+                    throw new CryptographicException("Could not parse public key XML for customer.");
                 }
 
                 // IDs of 0 or below, such as InvalidCustomer (-1), are kept out of the log text.
