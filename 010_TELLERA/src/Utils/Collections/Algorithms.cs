@@ -476,9 +476,9 @@ namespace TELLERA.Utils.Collections
             }
 
             for (int i=0;i<count;i++) {
-                // Compares by position using the element's Equals, so order matters and a null
-                // element in first throws.
-                if (!(first[i].Equals(second[i]))) {
+                // Compares by position using the default equality comparer, so order matters and
+                // null elements are compared without throwing.
+                if (!(EqualityComparer<T>.Default.Equals(first[i], second[i]))) {
                     return false;
                 }
             }
