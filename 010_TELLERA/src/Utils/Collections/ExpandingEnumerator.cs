@@ -124,6 +124,15 @@ namespace TELLERA.Utils.Collections
             if (isDisposing)
             {
                 // Free other state (managed objects).
+                if (_currentEnum is IDisposable)
+                {
+                    ((IDisposable) _currentEnum).Dispose();
+                }
+                if (_currentEnum != null && _baseEnumerator.Current is IDisposable)
+                {
+                    ((IDisposable) _baseEnumerator.Current).Dispose();
+                }
+                _currentEnum = null;
                 if (_baseEnumerator is IDisposable)
                 {
                     ((IDisposable) _baseEnumerator).Dispose();
