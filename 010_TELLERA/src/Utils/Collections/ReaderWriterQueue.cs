@@ -109,9 +109,9 @@ namespace TELLERA.Utils.Collections
 				}
 
 				m_queue.Enqueue( data );
-				// Pulse wakes one waiter, which can be a producer or a consumer since both wait on
+				// PulseAll wakes every waiter, since producers and consumers both wait on
 				// the same monitor.
-				System.Threading.Monitor.Pulse(m_queue);
+				System.Threading.Monitor.PulseAll(m_queue);
 			}
 		}
 
@@ -144,7 +144,7 @@ namespace TELLERA.Utils.Collections
 				object	queueItem = m_queue.Dequeue();
 
 				// Frees a slot for a producer blocked on a full queue.
-				System.Threading.Monitor.Pulse(m_queue);
+				System.Threading.Monitor.PulseAll(m_queue);
 
 				return queueItem;
 			}
