@@ -104,7 +104,10 @@ namespace TELLERA.Utils.Collections
     /// </summary>
     public void Clear()
     {
-      this.m_queue.Clear ();
+      lock (m_queue)
+      {
+        this.m_queue.Clear ();
+      }
     }
 		/// <summary>
     /// determine if the data exitst in the queue or the claimed items
