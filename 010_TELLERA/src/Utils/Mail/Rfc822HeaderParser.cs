@@ -76,7 +76,8 @@ namespace TELLERA.Utils.Mail
             string line;
             while ((line = content.ReadLine()) != null && line.Length > 0)
             {
-                if (!Char.IsWhiteSpace(line[0]) && line.Contains(headerName))
+                if (!Char.IsWhiteSpace(line[0]) && line.IndexOf(':') > 0 &&
+                    String.Compare(line.Substring(0, line.IndexOf(':')).Trim(), headerName.Trim().TrimEnd(':'), StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     int index = line.IndexOf(':');
                     if(index >= line.Length || index <= 0)
@@ -135,7 +136,7 @@ namespace TELLERA.Utils.Mail
 
             // Keys are lower-cased before the lookup, so interestedHeaders must hold lower-case
             // names unless its own lookup ignores case. A null set keeps every header.
-            string key = line.Substring(0, colon).TrimEnd().ToLower();
+            string key = line.Substring(0, colon).TrimEnd().ToLowerInvariant();
             if (interestedHeaders == null ||
                 interestedHeaders.Contains(key))
                 headers[key] = line.Substring(colon + 1).TrimStart();
