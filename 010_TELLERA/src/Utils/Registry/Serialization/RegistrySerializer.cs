@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Reflection;
+using System.Globalization;
 
 using Microsoft.Win32;
 
@@ -526,7 +527,9 @@ namespace TELLERA.Utils.Registry.Serialization
 
             if (type == typeof(int) || type == typeof(string))
                 return o;
-            if (type == typeof(long) || type == typeof(float) || type == typeof(double) || type.BaseType == typeof(System.Enum))
+            if (type == typeof(float) || type == typeof(double))
+                return Convert.ToString(o, CultureInfo.InvariantCulture);
+            if (type == typeof(long) || type.BaseType == typeof(System.Enum))
                 return o.ToString();
             if (type == typeof(bool))
                 return ((bool)o == true) ? 1 : 0;
@@ -549,9 +552,9 @@ namespace TELLERA.Utils.Registry.Serialization
                 if (type == typeof(long))
                     return Int64.Parse((string)val);
                 if (type == typeof(float))
-                    return (float)Double.Parse((string)val);
+                    return (float)ParseDouble((string)val);
                 if (type == typeof(double))
-                    return Double.Parse((string)val);
+                    return ParseDouble((string)val);
                 if (type == typeof(bool))
                     return ((int)val == 0) ? false : true;
                 if (type.BaseType == typeof(System.Enum))
@@ -562,6 +565,15 @@ namespace TELLERA.Utils.Registry.Serialization
                 return GetDefaultValue(type);
             }
             throw new RegistrySerializationException("Got to end of parse()!");
+        }
+
+        ///<summary>Parses a stored floating point value, accepting values written in the current culture.</summary>
+        private static double ParseDouble(string s)
+        {
+            double d;
+            if (Double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out d))
+                return d;
+            return Double.Parse(s, CultureInfo.CurrentCulture);
         }
 
         ///<summary>Returns the default value for a given type</summary>
