@@ -65,9 +65,9 @@ namespace TELLERA.Utils
             //convert it into a positive int32
             int randomInteger = BitConverter.ToInt32(test, 0);
             //get the size of our desired range
-            int len = maxValue - minValue;
+            long len = (long)maxValue - minValue + 1;
             //return a random number in our desired range
-            return minValue + (randomInteger % len);
+            return (int)(minValue + (randomInteger % len));
         }
     }
 }
