@@ -190,10 +190,9 @@ namespace TELLERA.Datacenter.Services.Authentication
                 // For "sso type=\"saml\"" the first quote is found and the next four characters
                 // are compared with "saml"; other SSO kinds give Unknown.
                 var postionOfSearchedStr = wwwAuthenticate.IndexOf("\"", StringComparison.CurrentCulture);
-                if (postionOfSearchedStr > 0)
+                if (postionOfSearchedStr > 0 && wwwAuthenticate.Length - postionOfSearchedStr - 1 >= 4)
                 {
-                    // Throws ArgumentOutOfRangeException when fewer than four characters follow
-                    // the quote.
+                    // Only reached when at least four characters follow the quote.
                     var ssoType = wwwAuthenticate.Substring(postionOfSearchedStr + 1, 4);
                     if (ssoType.Trim().ToLower().Equals("saml"))
                     {
