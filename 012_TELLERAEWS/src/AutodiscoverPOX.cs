@@ -276,8 +276,11 @@ public class AutodiscoverPOX
 				SerializeRequest(emailAddress, requestStream);
 			}
 
-			WebResponse webResponse = webRequest.GetResponse();
-			response = DeserializeResponse(webResponse.GetResponseStream());
+			using (WebResponse webResponse = webRequest.GetResponse())
+			using (Stream responseStream = webResponse.GetResponseStream())
+			{
+				response = DeserializeResponse(responseStream);
+			}
 		}
 		catch(WebException ex)
 		{
