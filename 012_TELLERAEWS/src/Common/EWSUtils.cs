@@ -87,6 +87,10 @@ namespace TELLERA.EWS.Common
             ServiceResponseCollection<ConvertIdResponse> convertedIds = service.ConvertIds(list, IdFormat.EwsId);
             foreach (ConvertIdResponse response in convertedIds)
             {
+                if (response.Result != ServiceResult.Success || response.ConvertedId == null)
+                {
+                    continue;
+                }
                 AlternateId convertedAlternateId = (AlternateId)response.ConvertedId;
                 Ids.Add(convertedAlternateId.UniqueId);
             }
@@ -100,18 +104,27 @@ namespace TELLERA.EWS.Common
 
             foreach (string f in folders)
             {
-                // A page size of Int32.MaxValue fetches every subfolder in a single call. The
+                // Pages are requested until the server reports no more subfolders. The
                 // listed root folders themselves are not included.
                 FolderView fv = new FolderView(Int32.MaxValue);
                 fv.Traversal = traversalMode;
                 fv.PropertySet = new PropertySet(BasePropertySet.IdOnly);
-                FindFoldersResults results = service.FindFolders(new FolderId(f), fv);
-                foreach (Folder folder in results)
+                FindFoldersResults results;
+                do
                 {
-                    // Ids are not deduplicated. With deep traversal, a folder under two listed
-                    // roots is added twice.
-                    Ids.Add(folder.Id.UniqueId);
+                    results = service.FindFolders(new FolderId(f), fv);
+                    foreach (Folder folder in results)
+                    {
+                        // Ids are not deduplicated. With deep traversal, a folder under two listed
+                        // roots is added twice.
+                        Ids.Add(folder.Id.UniqueId);
+                    }
+                    if (results.NextPageOffset.HasValue)
+                    {
+                        fv.Offset = results.NextPageOffset.Value;
+                    }
                 }
+                while (results.MoreAvailable && results.NextPageOffset.HasValue);
             }
 
             return Ids;
