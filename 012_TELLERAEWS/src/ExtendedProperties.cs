@@ -230,7 +230,7 @@ foreach(var x in fieldInfos)
     {
 
         /// <summary>
-        /// Definitions in this class are identified by the Meeting property set plus a numeric id,
+        /// Definitions in this class are identified by a named property set plus a numeric id,
         /// not by a fixed property tag. The server resolves them per mailbox. The third argument
         /// fixes the type the value is read as, and a mismatch with the stored type leaves the
         /// property unread.
@@ -251,12 +251,12 @@ foreach(var x in fieldInfos)
         /// The id passed here is 0x8205, while the trailing note lists 0x0005. The constructor
         /// receives only the 0x8205 value.
         /// </summary>
-        public static readonly ExtendedPropertyDefinition BUSY_STATUS = new ExtendedPropertyDefinition(DefaultExtendedPropertySet.Meeting, 0x8205, MapiPropertyType.Integer); // PidLidBusyStatus = BusyStatusPidLid 0x0005 Integer
+        public static readonly ExtendedPropertyDefinition BUSY_STATUS = new ExtendedPropertyDefinition(DefaultExtendedPropertySet.Appointment, 0x8205, MapiPropertyType.Integer); // PidLidBusyStatus = BusyStatusPidLid 0x0005 Integer
         /// <summary>
         /// The id passed here is 0x8224, while the trailing note lists 0x0024. The constructor
         /// receives only the 0x8224 value.
         /// </summary>
-        public static readonly ExtendedPropertyDefinition INTENDED_BUSY_STATUS = new ExtendedPropertyDefinition(DefaultExtendedPropertySet.Meeting, 0x8224, MapiPropertyType.Integer); // PidLidIntendedBusyStatus = IntendedBusyStatusPidLid 0x0024 Meeting
+        public static readonly ExtendedPropertyDefinition INTENDED_BUSY_STATUS = new ExtendedPropertyDefinition(DefaultExtendedPropertySet.Appointment, 0x8224, MapiPropertyType.Integer); // PidLidIntendedBusyStatus = IntendedBusyStatusPidLid 0x0024 Appointment
 
     }
 
