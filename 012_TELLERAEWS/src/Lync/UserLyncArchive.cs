@@ -281,9 +281,9 @@ namespace TELLERA.EWS.Lync
                     }
 
                     // log it
-                    if (msg.Item != null)
                     {
-                        var errorTextPrefix = logPrefix + ", item id: " + msg.Item.Id;
+                        var errorTextPrefix = logPrefix + ", item id: " +
+                            (failedMessageItemId != null ? failedMessageItemId.UniqueId : String.Empty);
                         var errorText = DumpMIMEHelper.GetErrorResponseText(msg, errorTextPrefix);
                         if (failedMessageItemId != null)
                         {
