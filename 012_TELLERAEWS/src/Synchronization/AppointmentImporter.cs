@@ -389,10 +389,9 @@ namespace TELLERA.EWS.Synchronization
             ImportMapiProperties(calendar);
             ImportOutlookCalendar2Properties();
 
-            // The exception ID is derived from StartTimeUtc rather than RecurrenceId. If a reply's
-            // start differs from the original occurrence date, it will point at a different
-            // occurrence.
-            m_message.SetExtendedProperty(OutlookGlobalIdExtendedProps.GLOBAL_OBJ_ID,          ConvertHelper.ConvertByteArray(GetExceptionGlobalObjID(m_appointment.GlobalObjId, m_appointment.StartTimeUtc)));
+            // The exception ID is derived from the RecurrenceId, so it points at the original
+            // occurrence even when the reply's start differs.
+            m_message.SetExtendedProperty(OutlookGlobalIdExtendedProps.GLOBAL_OBJ_ID,          ConvertHelper.ConvertByteArray(GetExceptionGlobalObjID(m_appointment.GlobalObjId, calendar)));
             m_message.SetExtendedProperty(OutlookGlobalIdExtendedProps.CLEAN_GLOBAL_OBJ_ID,    ConvertHelper.ConvertByteArray(m_appointment.GlobalObjId));
             m_message.SetExtendedProperty(OutlookGlobalIdExtendedProps.LID_OWNER_CRITICAL_CHANGE, m_appointment.CreationDate);
 
@@ -475,8 +474,7 @@ namespace TELLERA.EWS.Synchronization
         }
 
         /// <summary>
-        /// Same as the overload above, but the caller supplies the original occurrence time. It is
-        /// used for replies, which pass the reply's StartTimeUtc.
+        /// Same as the overload above, but the caller supplies the original occurrence time.
         /// </summary>
         private String GetExceptionGlobalObjID(String uid, DateTime originalDateTime)
         {

@@ -370,8 +370,8 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
         }
 
         /// <summary>
-        /// Reply to one occurrence. Here the date in the global id is the appointment start itself,
-        /// not the RECURRENCE-ID.
+        /// Reply to one occurrence. The date in the global id comes from the RECURRENCE-ID, so it
+        /// points at the original occurrence even when the reply's start differs.
         /// </summary>
         void ImportOccurrenceReply(iCalendar calendar)
         {
@@ -379,7 +379,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
             ImportOutlookCalendar2Properties();
             NamedPropMap globalIdNameMap = NamedPropMap.Create(m_folder, OutlookPropSets.GlobalId, typeof(OutlookGlobalIdNamesProps));
             m_message.SetProperty(globalIdNameMap.GetMappedTag(OutlookGlobalIdNamesProps.GLOBAL_OBJ_ID), 
-                GetExceptionGlobalObjID(m_appointment.GlobalObjId, m_appointment.StartTimeUtc));
+                GetExceptionGlobalObjID(m_appointment.GlobalObjId, calendar));
             m_message.SetProperty(globalIdNameMap.GetMappedTag(OutlookGlobalIdNamesProps.CLEAN_GLOBAL_OBJ_ID), m_appointment.GlobalObjId);
             m_message.SetProperty(globalIdNameMap.GetMappedTag(OutlookGlobalIdNamesProps.LID_OWNER_CRITICAL_CHANGE), m_appointment.CreationDate);
 
