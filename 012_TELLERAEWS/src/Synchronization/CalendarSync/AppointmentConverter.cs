@@ -614,8 +614,8 @@ namespace TELLERA.EWS.Synchronization.CalendarSync
         TimeSpan ParseTimeZone ( string tzStr )
         {
             // Expects hours at chars 5–6 and minutes at 8–9. For example, "(GMT+05:30)" gives
-            // +5:30. Strings of any other shape that still start with "(GMT" throw.
-            if ( tzStr.StartsWith("(GMT") )
+            // +5:30. Strings without a sign right after "(GMT" give a zero bias.
+            if ( tzStr.StartsWith("(GMT+") || tzStr.StartsWith("(GMT-") )
             {
                 int hr = int.Parse ( tzStr.Substring ( 5, 2 ) );
                 int mm = int.Parse ( tzStr.Substring ( 8, 2 ) );
