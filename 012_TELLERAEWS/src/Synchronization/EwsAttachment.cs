@@ -89,6 +89,8 @@ namespace TELLERA.EWS.Synchronization
             var msgAttachment = _attachment as ItemAttachment<EmailMessage>;
             if (msgAttachment == null) return null;
 
+            // Item is filled only after Load fetches it from the server.
+            msgAttachment.Load();
             return new EwsMailMessage(msgAttachment.Item, _message.Service);
         }
 
