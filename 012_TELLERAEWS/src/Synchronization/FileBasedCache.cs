@@ -236,7 +236,11 @@ namespace TELLERA.EWS.Synchronization
         {
             // ASCII encoding maps every non-ASCII character to '?', so keys differing only in such
             // characters share one file; the read-side address check rejects that mismatch.
-            byte[] hash = _md5.ComputeHash(Encoding.ASCII.GetBytes(data));
+            byte[] hash;
+            lock (_md5)
+            {
+                hash = _md5.ComputeHash(Encoding.ASCII.GetBytes(data));
+            }
             string result = BitConverter.ToString(hash);
             return result.Replace("-","");
         }
