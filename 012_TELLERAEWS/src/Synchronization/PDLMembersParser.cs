@@ -175,6 +175,9 @@ namespace TELLERA.EWS.Synchronization
 
 				while (offset < data.Length)
 				{
+					if ((offset - firstIndex) % termZeroCount == 0)
+						zeroCount = 0;
+
 					if (data[offset] == 0)
 					{
 						zeroCount++;
@@ -187,12 +190,15 @@ namespace TELLERA.EWS.Synchronization
 					offset++;
 				}
 
+				if (zeroCount == termZeroCount)
+					offset -= termZeroCount - 1;
+
 				int charNumber = offset - firstIndex;
+
+				offset += termZeroCount;
 
 				if (charNumber == 0)
 					return "";
-
-				offset += termZeroCount;
 				return enc.GetString(data, firstIndex, charNumber);
 			}
 		}
