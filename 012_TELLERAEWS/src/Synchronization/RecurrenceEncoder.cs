@@ -589,6 +589,9 @@ namespace TELLERA.EWS.Synchronization {
                             // into the next week already comes from the daily increments.
                             intervalDays += (_intervalWeeks - 1) * 7;
                         }
+
+                        if (recurranceDay == occurranceDayOfWeek)
+                            break;
                     }
 
                     // The DaysOfWeek bits are assumed to follow DayOfWeek order, with Sunday as

@@ -47,7 +47,7 @@ namespace Backend.Tests.Exchange
             "END:VCALENDAR\r\n";
 
         /// <summary>Restores the meeting request into Ann's calendar through the EWS message importer.</summary>
-        private static FolderHelper ImportMeeting()
+        private static FolderHelper ImportMeeting(string meeting = Meeting)
         {
             Environment.SetEnvironmentVariable("EXCHANGE_STORE", ProgramRunner.NewFolder());
             // Windows' own time zone of the meeting, where the importer looks it up.
@@ -64,7 +64,7 @@ namespace Backend.Tests.Exchange
             var folderHelper = new FolderHelper(service, "ann@contoso.local");
             var calendar = MailFolder.GetMailFolder(MailboxFolder.CreateUserDefinedFolder("Calendar", FolderType.UserDefined), folderHelper);
             using (var importer = new EWSMessageImporter(calendar, new UserAccount { MailboxID = "ann", DisplayName = "Ann" }, folderHelper))
-                importer.ImportMessage(new RestoredMeeting(), true);
+                importer.ImportMessage(new RestoredMeeting { Text = meeting }, true);
 
             return folderHelper;
         }
@@ -90,6 +90,16 @@ namespace Backend.Tests.Exchange
             // The deleted Monday and the moved one leave the series; the moved one was not stored as its own item.
             Assert.Equal(new[] { new DateTime(2027, 1, 11), new DateTime(2027, 1, 18) },
                 entry.RecurrencePattern.Exceptions.Cast<RecurrenceException>().Select(e => e.ExceptionTime.Date));
+        }
+
+        [Fact]
+        public void WeeklySeriesWithoutWeekdaysThatStartsOnASundayIsImported()
+        {
+            // The series' end by count is found a week at a time, not searched for forever.
+            string sundays = Meeting.Replace("BYDAY=MO;", "").Replace("20270104T", "20270103T");
+            var import = System.Threading.Tasks.Task.Run(() => ImportMeeting(sundays));
+            Assert.True(import.Wait(TimeSpan.FromMinutes(1)), "the import still runs");
+            Assert.Single(import.Result.GetCalendarFolder().FindItems(new ItemView(10)));
         }
 
         [Fact]
@@ -127,6 +137,7 @@ namespace Backend.Tests.Exchange
         /// <summary>The meeting request as the recovery hands it over: its only part is the iCalendar.</summary>
         private class RestoredMeeting : IMailMessage, IMailMessagePart
         {
+            public string Text;
             public IList To { get { return new ArrayList { new Address("Ann", "ann@contoso.local") }; } }
             public IList CC { get { return new ArrayList(); } }
             public IList BCC { get { return new ArrayList(); } }
@@ -157,7 +168,7 @@ namespace Backend.Tests.Exchange
             public string FileName { get { return null; } }
             public string ContentId { get { return null; } }
             public void WriteMimeMessage(Stream stream) { }
-            public Stream GetContentStream() { return new MemoryStream(Encoding.UTF8.GetBytes(Meeting)); }
+            public Stream GetContentStream() { return new MemoryStream(Encoding.UTF8.GetBytes(Text)); }
             public MessageHashCriteria CalculateHash() { return null; }
             public void AddKeysToHash(MessageHashCriteria hash) { }
             public object GetService(Type serviceType) { return null; }
