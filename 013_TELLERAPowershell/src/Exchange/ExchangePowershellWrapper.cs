@@ -254,7 +254,7 @@ namespace TELLERA.Powershell.Exchange
        
 
         /// <summary>
-        /// No Confirm parameter is sent here, unlike the remove methods above.
+        /// Confirm false suppresses the prompt, as in the remove methods above.
         /// </summary>
         public void RemoveDistributionGroupMember(RunspacePool runspacePool, string distributionGroupName, string memberName)
         {
@@ -263,6 +263,7 @@ namespace TELLERA.Powershell.Exchange
                                  {
                                      {"Identity", distributionGroupName},
                                      {"Member", memberName},
+                                     {"Confirm", false},
                                  };
             ExecuteCmdlet(runspacePool, "Remove-DistributionGroupMember", parameters);
         }
