@@ -92,7 +92,7 @@ namespace TELLERA.Powershell.Lync
             if (!String.IsNullOrEmpty(userUri))
             {
                 paramDictionary.Add("UserUri", userUri);
-                userOutputDirectory = Path.Combine(outputDirectory, userUri);
+                userOutputDirectory = Path.Combine(outputDirectory, userUri.Replace(':', '_'));
             }
 
 
@@ -143,7 +143,7 @@ namespace TELLERA.Powershell.Lync
                 paramDictionary.Add("UserUri", userUri);
                 // Per-user subfolder under the output root, built the same way as in the identity
                 // export.
-                userOutputDirectory = Path.Combine(outputDirectory, userUri);
+                userOutputDirectory = Path.Combine(outputDirectory, userUri.Replace(':', '_'));
             }
 
 
