@@ -187,13 +187,13 @@ namespace TELLERA.Harvester.Console
                     if (form.ShowDialog(m_splashScreen) == DialogResult.OK)
                     {
                         // Pressing OK on the notice always aborts startup. Any other close
-                        // continues startup only when the upgrade is required; an optional-upgrade
+                        // continues startup only when the upgrade is optional; a required-upgrade
                         // notice dismissed that way aborts.
                         MessageBox.Show("This version of software is out of date.  Please contact support for help.", "Out of Date",
                             MessageBoxButtons.OK, MessageBoxIcon.Hand);
                         initialized = false;
                     }
-                    else if (!upgradeRequired)
+                    else if (upgradeRequired)
                     {
                         initialized = false;
                     }

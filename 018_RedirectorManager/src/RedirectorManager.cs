@@ -392,8 +392,8 @@ namespace RedirectorManager
 			RegistrationComponent rc = RedirectorManager.Context.registrationComponent;
 
 			VersionDetail versionDetail = rc.checkThisVersionInfo();
-			// Only an OutOfDate status whose dialog is not closed with OK goes on to load. OK on the
-			// dialog, or any other non-current status, disposes the form and stops.
+			// Only a Supported status whose dialog is not closed with OK goes on to load. OK on the
+			// dialog, or an OutOfDate status, disposes the form and stops.
 			if (versionDetail.status != VersionStatus.Current)
 			{
 				bool isViolation = (versionDetail.status == VersionStatus.OutOfDate);
@@ -411,7 +411,7 @@ namespace RedirectorManager
 					return;
 				}
 
-				if (!isViolation)
+				if (isViolation)
 				{
 					Dispose(true);
 					return;

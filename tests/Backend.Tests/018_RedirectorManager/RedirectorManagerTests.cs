@@ -29,6 +29,32 @@ namespace Backend.Tests.RedirectorManagerPart
         }
 
         [Fact]
+        public void AnOutOfDateVersionWhoseNoticeIsClosedStopsTheManager()
+        {
+            // In a domain of its own: the manager's shared context keeps the Datacenter it is first made with.
+            Backend.Tests.SyncManagerConsole.SyncManagerConsoleTests.InDomainOfItsOwn(StartOutOfDate);
+        }
+
+        private static void StartOutOfDate()
+        {
+            // The Datacenter's accounts name no current or supported version: this one is out of date.
+            using (new DatacenterStandIn("<Datacenter />"))
+            using (Timer closer = new Timer { Interval = 200 })
+            using (Form manager = new RedirectorManager.RedirectorManager())
+            {
+                closer.Tick += delegate
+                {
+                    foreach (Form other in Application.OpenForms.Cast<Form>().Where(f => f != manager).ToList())
+                        other.Close();
+                };
+                closer.Start();
+                manager.Show();
+                // A plain exception: Xunit's do not cross application domains.
+                if (!manager.IsDisposed) throw new System.Exception("The manager goes on past the out-of-date notice.");
+            }
+        }
+
+        [Fact]
         public void SinkLoggingIsSwitchedOnAndOff()
         {
             string installDir = ProgramRunner.NewFolder();
