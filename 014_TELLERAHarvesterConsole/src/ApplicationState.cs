@@ -155,10 +155,10 @@ namespace TELLERA.Harvester.Console
         {
             get
             {
-                // Reads m_componentContext directly, not through the ComponentContext property, so
-                // it throws NullReferenceException if the property has not been read first. IM
+                // Reads through the ComponentContext property, so the context is created on first
+                // use. IM
                 // archiving also needs the Lync settings to have loaded at startup.
-                return (m_componentContext.registrationComponent.CustomerCapabilities.IMArchiveEnabled && _lap != null);
+                return (ComponentContext.registrationComponent.CustomerCapabilities.IMArchiveEnabled && _lap != null);
             }
         }
 
@@ -166,9 +166,8 @@ namespace TELLERA.Harvester.Console
         {
             get
             {
-                // Like IMArchiveEnabled, this assumes ComponentContext has already been created
-                // through its property.
-                return m_componentContext.registrationComponent.CustomerCapabilities.StubbingEnabled;
+                // Like IMArchiveEnabled, this reads through the ComponentContext property.
+                return ComponentContext.registrationComponent.CustomerCapabilities.StubbingEnabled;
             } // get
         } // StubbingEnabled
 
@@ -177,7 +176,7 @@ namespace TELLERA.Harvester.Console
             get
             {
                 // Manual retention is reported from the customer's tagging capability.
-                return m_componentContext.registrationComponent.CustomerCapabilities.TaggingEnabled;
+                return ComponentContext.registrationComponent.CustomerCapabilities.TaggingEnabled;
             }
         } // ManualRetentionEnabled
 
