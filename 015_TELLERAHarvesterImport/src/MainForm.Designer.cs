@@ -157,7 +157,7 @@ namespace TELLERA.Harvester.Import
             // m_menuFileExit
             // 
             this.m_menuFileExit.Name = "m_menuFileExit";
-            this.m_menuFileExit.ShortcutKeys = ((System.Windows.Forms.Keys)((System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.X)));
+            this.m_menuFileExit.ShortcutKeys = ((System.Windows.Forms.Keys)((System.Windows.Forms.Keys.Alt | System.Windows.Forms.Keys.F4)));
             this.m_menuFileExit.Size = new System.Drawing.Size(256, 22);
             this.m_menuFileExit.Text = "E&xit";
             this.m_menuFileExit.Click += new System.EventHandler(this.HandleExitClick);
