@@ -100,7 +100,7 @@ namespace TELLERA.Harvester.Import
             // the name and schedule updated.
             ImportTaskParameters iparams = m_task.Parameters as ImportTaskParameters;
 
-            if (iparams != null)
+            if (iparams != null && m_sessionConfigEditor != null)
             {
                 iparams.MailScanSessionConfig = m_sessionConfigEditor.GetUpdatedConfig();
             }
