@@ -423,12 +423,12 @@ namespace TELLERA.Recovery.UI
             if (m_currentDirectoryEditor != null)
             {
                 m_currentDirectoryEditor.Show();
+                groupBox_Directory.Enabled = true;
                 groupBox_Directory.Invalidate(true);
             }
             else
             {
-                // Once a group is disabled it is never re-enabled here, even when a later platform
-                // has an editor.
+                // The group stays disabled while the selected platform has no directory editor.
                 groupBox_Directory.Enabled = false;
             }
 
@@ -452,6 +452,8 @@ namespace TELLERA.Recovery.UI
             }
             else
             {
+                groupBox_Mailbox.Enabled = true;
+                m_profileConfigForm.MailboxGroupBox.Enabled = true;
                 ShowWarningMessage();
             }
             this.ResumeLayout(true);
