@@ -33,10 +33,12 @@ namespace TELLERA.Recovery.UI {
             m_expectedSize = archive.Size;
             // The target file is opened before the request starts, so cancel and failure paths
             // always have a stream to close and a file to delete.
-            m_outputStream = File.OpenWrite(m_fileName);
+            m_outputStream = new FileStream(m_fileName, FileMode.Create, FileAccess.Write);
             m_request = (HttpWebRequest) WebRequest.Create(archive.URL);
             String userAuthenticationString = RecoveryContext.Instance.GetHttpRequestAuthenticationHeader();
             m_request.Headers.Add(HttpRequestHeader.Authorization, userAuthenticationString);
+            // The callback updates the dialog through Invoke, which needs the window handle.
+            CreateHandle();
             m_request.BeginGetResponse(callback, m_request);
         }
         #region Dispose
@@ -151,7 +153,7 @@ namespace TELLERA.Recovery.UI {
                 // Cancel was clicked before the response arrived and the request was aborted. The
                 // partial file is removed without reading anything.
                 if(m_status == DownloadStatus.CANCELLED) {
-                    Close();
+                    Invoke((MethodInvoker) delegate { Close(); });
                     cleanupTarget();
                     return;
                 }
@@ -166,17 +168,19 @@ namespace TELLERA.Recovery.UI {
                 // ContentLength is -1 when the server sends no length. The bar is then disabled
                 // and bytesPerProgressUpdate stays 0, so only the byte count is shown.
                 if(response.ContentLength <= 0) {
-                    progress.Enabled = false;
+                    Invoke((MethodInvoker) delegate { progress.Enabled = false; });
                     messageFormat = "Received {0}";
             	} else {
                     messageFormat = "Received {0} of " + SizeFormatter.getInstance().format(response.ContentLength);
-                    progress.Enabled = true;
-                    // The bar gets one step per 4 pixels of width. At 328 pixels that is 82 steps,
-                    // and 1,000,000 bytes then gives (1,000,000 + 81) / 82 = 12,196 bytes per
-                    // step, rounded up so the value never exceeds Maximum.
-                    progress.Maximum = progress.Width / 4;
-                    bytesPerProgressUpdate = (response.ContentLength + progress.Maximum - 1) /
-                        progress.Maximum;
+                    Invoke((MethodInvoker) delegate {
+                        progress.Enabled = true;
+                        // The bar gets one step per 4 pixels of width. At 328 pixels that is 82 steps,
+                        // and 1,000,000 bytes then gives (1,000,000 + 81) / 82 = 12,196 bytes per
+                        // step, rounded up so the value never exceeds Maximum.
+                        progress.Maximum = progress.Width / 4;
+                        bytesPerProgressUpdate = (response.ContentLength + progress.Maximum - 1) /
+                            progress.Maximum;
+                    });
                 }
                 Stream rstream = response.GetResponseStream();
                 int read;
@@ -188,31 +192,35 @@ namespace TELLERA.Recovery.UI {
                 while(m_status == DownloadStatus.IN_PROGRESS &&
                     ((read = rstream.Read(buffer, 0, bufferSize)) > 0)) {
                     totalRead += read;
-                    if(bytesPerProgressUpdate > 0) {
-                        progress.Value = (int)(totalRead / bytesPerProgressUpdate);
-                    }
                     m_outputStream.Write(buffer, 0, read);
-                    downloadStatus.Text = String.Format(messageFormat,
-                        SizeFormatter.getInstance().format(totalRead));
+                    Invoke((MethodInvoker) delegate {
+                        if(bytesPerProgressUpdate > 0) {
+                            progress.Value = (int)(totalRead / bytesPerProgressUpdate);
+                        }
+                        downloadStatus.Text = String.Format(messageFormat,
+                            SizeFormatter.getInstance().format(totalRead));
+                    });
                 }
                 response.Close();	
                 if(m_status == DownloadStatus.CANCELLED) {
-                    Close();
+                    Invoke((MethodInvoker) delegate { Close(); });
                     cleanupTarget();
                 } else {
-                    progress.Value = progress.Maximum;
+                    Invoke((MethodInvoker) delegate { progress.Value = progress.Maximum; });
                     // The check is against the archive's declared size, not ContentLength. A short
                     // or long transfer falls into the catch below, which deletes the file and
                     // reports the failure.
                     if(totalRead == m_expectedSize) {
                         m_outputStream.Close();
                         m_status = DownloadStatus.DONE;
-                        if(closeWhenDone.Checked) {
-                            this.Close();
-                        } else {
-                            this.cancelButton.Text = "Close";
-                            this.downloadStatus.Text = "Download complete";
-                        }
+                        Invoke((MethodInvoker) delegate {
+                            if(closeWhenDone.Checked) {
+                                this.Close();
+                            } else {
+                                this.cancelButton.Text = "Close";
+                                this.downloadStatus.Text = "Download complete";
+                            }
+                        });
                     } else {
                         throw new ApplicationException("server cannot retrieve archive");
                     }
@@ -223,9 +231,11 @@ namespace TELLERA.Recovery.UI {
                 // partial file before the error is shown.
                 cleanupTarget();
                 m_status = DownloadStatus.FAILED;
-                System.Windows.Forms.MessageBox.Show(this, "Download failed: " + e.Message,
-                    "Download Error", MessageBoxButtons.OK, MessageBoxIcon.Stop);
-                this.Close();
+                Invoke((MethodInvoker) delegate {
+                    System.Windows.Forms.MessageBox.Show(this, "Download failed: " + e.Message,
+                        "Download Error", MessageBoxButtons.OK, MessageBoxIcon.Stop);
+                    this.Close();
+                });
             }
         }
 
