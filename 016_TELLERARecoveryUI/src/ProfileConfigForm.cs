@@ -48,6 +48,7 @@ namespace TELLERA.Recovery.UI
 					m_currentMailboxEditor.BackgroundImage = this.BackgroundImage;
 					m_currentMailboxEditor.Dock = DockStyle.Fill;
 					m_currentMailboxEditor.Show();
+					m_groupBoxMailbox.Enabled = true;
 					m_groupBoxMailbox.Invalidate( true );
 				}
 				else
