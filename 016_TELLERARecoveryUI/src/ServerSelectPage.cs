@@ -268,8 +268,8 @@ namespace TELLERA.Recovery.UI
       }
 
       /// <summary>
-      /// A parent takes the new state only when every child already has it, and the same check then
-      /// moves up to the next level.
+      /// A parent becomes checked only when every child is already checked, and becomes unchecked as
+      /// soon as any child is unchecked; the same rule then moves up to the next level.
       /// </summary>
       private void CheckParents( TreeNode parent, bool state )
       {
@@ -280,7 +280,7 @@ namespace TELLERA.Recovery.UI
          
          foreach ( TreeNode node in parent.Nodes )
          {
-            if ( node.Checked != state )
+            if ( state && node.Checked != state )
             {
                return;
             }
