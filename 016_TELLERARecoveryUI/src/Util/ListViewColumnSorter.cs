@@ -47,12 +47,12 @@ namespace TELLERA.Recovery.UI.Util
             ListViewItem lvi1 = (ListViewItem)x;
             ListViewItem lvi2 = (ListViewItem)y;
 
-            // Items that lack the sort column are placed first.
+            // Items that lack the sort column are placed first when ascending.
             if (lvi1.SubItems.Count <= m_sortColumn)
             {
                 if (lvi2.SubItems.Count <= m_sortColumn)
                     return 0;
-                return -1;
+                return -m_sortDirection;
             }
 
             string v1 = lvi1.SubItems.Count <= m_sortColumn ? null : lvi1.SubItems[m_sortColumn].Text;
