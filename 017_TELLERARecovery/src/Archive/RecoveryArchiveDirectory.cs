@@ -166,7 +166,7 @@ namespace TELLERA.Recovery.Archive
         bool m_journalConfigLoaded;
 
         /// <summary>
-        /// This loads only once, and only after a file was found; an Inherit entry for an item is
+        /// This loads only once per analysis, and only after a file was found; an Inherit entry for an item is
         /// replaced by the saved one. It needs Topology, so BeginAnalysis must run first, and
         /// BeginAnalysis also clears what was loaded here.
         /// </summary>
@@ -614,6 +614,7 @@ namespace TELLERA.Recovery.Archive
             m_usersByStore.Clear();
             m_countsByStore.Clear();
             m_journalMailboxes.Clear();
+            m_journalConfigLoaded = false;
             m_mailboxesBySysId.Clear();
 
             // Setting the default to None makes the inheritance chain in GetJournalMailUser end at
@@ -739,8 +740,7 @@ namespace TELLERA.Recovery.Archive
                 Hashtable hashBatch = null;
 
                 // Members are looked up a batch of 100 at a time. When a batch returns nothing,
-                // lastBatchIndex does not move forward, so the same batch is requested again for
-                // the next member.
+                // lastBatchIndex still moves forward, so the next batch is requested at its start.
                 for (int i = 0; i < group.Members.Length; ++i)
                 {
                     DistributionListMember member = group.Members[i];
@@ -748,8 +748,7 @@ namespace TELLERA.Recovery.Archive
                     if (i == lastBatchIndex)
                     {
                         hashBatch = GetNextBatchOfUsers(group, lastBatchIndex, 100);
-                        if (hashBatch != null)
-                            lastBatchIndex += 100;
+                        lastBatchIndex += 100;
                     }
 
                     DirectoryUser dirUser = null;
@@ -1039,7 +1038,7 @@ namespace TELLERA.Recovery.Archive
                     {
                         DirectoryUser temp = (DirectoryUser)iterator.Current;
                         // The result stays null when nothing matched, and UpdateGroup treats null
-                        // as "no batch" and tries again on the next member.
+                        // as "no batch" for the members of that batch.
                         if (ret == null)
                             ret = new Hashtable();
                         ret[temp.DistinguishedName] = temp;
