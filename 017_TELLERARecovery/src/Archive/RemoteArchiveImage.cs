@@ -55,6 +55,7 @@ namespace TELLERA.Recovery.Archive {
         throw new ApplicationException(workDir + " doesn't exist");
       }
 
+      m_dataUrl = dataUrl;
       m_workDir = workDir;
 
       // Until this runs, TimeOut holds the raw default of 15 rather than a millisecond value.
