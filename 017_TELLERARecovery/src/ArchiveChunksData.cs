@@ -627,7 +627,7 @@ namespace TELLERA.Recovery
                                 {
                                     NumberOfChunksInError += 1;
                                 }
-                                else if (newStage == ChunkProcessingStage.Processed)
+                                if (newStage == ChunkProcessingStage.Processed)
                                 {
                                     NumberOfChunksInProcessed += 1;
                                 }
