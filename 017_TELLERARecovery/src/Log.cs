@@ -86,7 +86,7 @@ namespace TELLERA.Recovery
 			_output.WriteLine("<div class=\"user{0}\">", _userStyleNum);
 			// Alternates 1, 2, 1 (3 - 1 = 2, 3 - 2 = 1) for striped user1/user2 entries.
 			_userStyleNum = 3 - _userStyleNum;
-			_output.WriteLine("<div><strong>{1}</strong> ({0})", name, id);
+			_output.WriteLine("<div><strong>{1}</strong> ({0})", HttpUtility.HtmlEncode(name), HttpUtility.HtmlEncode(id));
 			_hasMessages = false;
 		}
 
