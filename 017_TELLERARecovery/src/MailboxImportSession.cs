@@ -291,12 +291,13 @@ namespace TELLERA.Recovery
 			{
 				// Create the journal session
 				JournalMailboxSession journalSession = this.GetJournalSession(mailbox);
-				// The BCC list is set on the shared journal session, so it is overwritten by
-				// whichever mailbox on the same store was imported most recently.
+				// The BCC list is set on the shared journal session, so it is set again under a
+				// lock on that session before each message is journaled.
+				IList bccAddrs = null;
 				if(journalSession != null && RecoveryContext.Instance.ArchiveDirectory.BccJournaling)
 				{
 					// Setup BCC list so that journal gets updated with the real mailbox even if NDR is sent
-					IList bccAddrs = new ArrayList();
+					bccAddrs = new ArrayList();
 					bccAddrs.Add(new Address(mailbox.DisplayName, mailbox.PrimaryEmail));
 					if(targetAccount.PrimaryEmail != null)
 						bccAddrs.Add(new Address(targetAccount.DisplayName, targetAccount.PrimaryEmail));
@@ -385,9 +386,16 @@ namespace TELLERA.Recovery
 								// Journal it, if we're doing that
 								if (journalSession != null)
 								{
-									// An invalid journal session counts every message as not
-									// journaled and does not attempt journaling.
-									if(!journalSession.Valid || !journalSession.JournalMessage(mm))
+									bool journaled;
+									lock (journalSession)
+									{
+										if (bccAddrs != null)
+											journalSession.JournaledBccAddresses = bccAddrs;
+										// An invalid journal session counts every message as not
+										// journaled and does not attempt journaling.
+										journaled = journalSession.Valid && journalSession.JournalMessage(mm);
+									}
+									if(!journaled)
 									{
 										importStats.NotJournaled++;
 										s_logger.Warn(String.Format("Message \"{0}\" not journaled", subject));
@@ -477,10 +485,11 @@ namespace TELLERA.Recovery
 			{
 				// Create the journal session
 				JournalMailboxSession journalSession = this.GetJournalSession(mailbox);
+				IList bccAddrs = null;
 				if (journalSession != null && RecoveryContext.Instance.ArchiveDirectory.BccJournaling)
 				{
 					// Setup BCC list so that journal gets updated with the real mailbox even if NDR is sent
-					IList bccAddrs = new ArrayList();
+					bccAddrs = new ArrayList();
 					bccAddrs.Add(new Address(mailbox.DisplayName, mailbox.PrimaryEmail));
 					if (targetAccount.PrimaryEmail != null)
 						bccAddrs.Add(new Address(targetAccount.DisplayName, targetAccount.PrimaryEmail));
@@ -558,7 +567,14 @@ namespace TELLERA.Recovery
 								// Journal it, if we're doing that
 								if (journalSession != null)
 								{
-									if (!journalSession.Valid || !journalSession.JournalMessage(mm))
+									bool journaled;
+									lock (journalSession)
+									{
+										if (bccAddrs != null)
+											journalSession.JournaledBccAddresses = bccAddrs;
+										journaled = journalSession.Valid && journalSession.JournalMessage(mm);
+									}
+									if (!journaled)
 									{
 										importStats.NotJournaled++;
 										s_logger.Warn(String.Format("Message \"{0}\" not journaled", subject));
