@@ -140,7 +140,7 @@ namespace TELLERA.Recovery
 				{
 					// AllThreadsBusy also returns true when nothing can be handed out, so here it
 					// means "nothing to do right now".
-					while (AllThreadsBusy())
+					while (AllThreadsBusy() && (_workerCount > 0 || _promptThreadBusy))
 					{
 						Monitor.Wait(this);
 					}

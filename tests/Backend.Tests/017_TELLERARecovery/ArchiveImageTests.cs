@@ -137,17 +137,20 @@ namespace Backend.Tests.Recovery
                 Assert.Equal(1, context.ArchiveDirectory.MatchedCount);
                 context.Session.RecoverySetSelection.Add(new AllUsersSet());
 
-                // The import page.
-                string result = null;
-                using (ManualResetEvent done = new ManualResetEvent(false))
-                using (MailboxImporter importer = new MailboxImporter())
+                // The import page, then a rerun, which finds nothing left to import.
+                foreach (string expected in new[] { "Imported mail for 1 users.", "Imported mail for 0 users." })
                 {
-                    importer.ProgressCallback += (message, percent) => { if (percent == MailboxImporter.ImportPostProgressId) { result = message; done.Set(); } };
-                    Assert.True(importer.StartImport());
-                    Assert.True(done.WaitOne(TimeSpan.FromMinutes(2)));
+                    string result = null;
+                    using (ManualResetEvent done = new ManualResetEvent(false))
+                    using (MailboxImporter importer = new MailboxImporter())
+                    {
+                        importer.ProgressCallback += (message, percent) => { if (percent == MailboxImporter.ImportPostProgressId) { result = message; done.Set(); } };
+                        Assert.True(importer.StartImport());
+                        Assert.True(done.WaitOne(TimeSpan.FromMinutes(2)));
+                    }
+                    Assert.Equal(expected, result);
                 }
 
-                Assert.Equal("Imported mail for 1 users.", result);
                 string mailbox = Path.Combine(store, "ann@contoso.local", "Top of Information Store");
                 Assert.Contains("Hi Ann", File.ReadAllText(Directory.GetFiles(Path.Combine(mailbox, "Inbox"), "*.item.json").Single()));
                 Assert.Contains("Hi Bob", File.ReadAllText(Directory.GetFiles(Path.Combine(mailbox, "Sent Items"), "*.item.json").Single()));
