@@ -1123,8 +1123,7 @@ namespace RedirectorManager
 			if(m_valderaConfig == null)
 			{
 				ValderaDataResponse valderaDataResponse;
-				// This loops until the back end returns StatusOk. Each failure shows a message box
-				// and asks again, and nothing else ends the loop but an exception.
+				// A status other than StatusOk shows a message box and ends the current refresh.
 				do
 				{
 					Cursor.Current = Cursors.WaitCursor;
@@ -1140,7 +1139,7 @@ namespace RedirectorManager
 					if (valderaDataResponse.status != (int)ValderaStatus.StatusOk)
 					{
 						ShowVALDERAErrorMessage((int)valderaDataResponse.status);
-						valderaDataResponse = null;
+						return false;
 					}
 					else
 					{

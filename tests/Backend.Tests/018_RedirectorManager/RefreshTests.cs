@@ -29,7 +29,7 @@ namespace Backend.Tests.RedirectorManagerPart
                 config.SetValue("SYNC_REGISTRATION_COMPONENT", "Org Name", "Example");
                 config.SetValue("VALDERA_COMPONENT", "name", "valdera1");
                 config.SetValue("VALDERA_COMPONENT", "port", "9000");
-                config.SetValue("VALDERA_COMPONENT", "registrationKey", "VALDERA-KEY");
+                config.SetValue("VALDERA_COMPONENT", "registrationKey", "OLD-KEY");
                 config.SetValue(ConfigManager.REDIRECTOR_MANAGER_COMPONENT, "ShowResults", 0);
                 string providers = ProgramRunner.NewFolder();
                 File.WriteAllText(Path.Combine(providers, "E2K.xml"),
@@ -39,9 +39,29 @@ namespace Backend.Tests.RedirectorManagerPart
                 ProviderManager providerManager = new ProviderManager();
                 providerManager.SaveProviderConfig("E2K.Directory", providerManager.CreateProviderConfig("E2K.Directory"));
 
+                int messages = 0;
+                using (Timer closer = new Timer { Interval = 200 })
                 using (Form manager = new RedirectorManager.RedirectorManager())
                 {
-                    manager.GetType().GetMethod("btn_serverList_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(manager, null);
+                    // A key the Datacenter does not know is reported once and ends the refresh. The messages are closed; at a
+                    // second one the Datacenter learns the key, so that asking again would end.
+                    closer.Tick += delegate
+                    {
+                        foreach (Form message in Application.OpenForms.Cast<Form>().Where(f => f.Text == "VALDERA").ToList())
+                        {
+                            message.Close();
+                            string valderas = Path.Combine(datacenter.DataFolder, "valderas.xml");
+                            if (++messages == 2) File.WriteAllText(valderas, File.ReadAllText(valderas).Replace("VALDERA-KEY", "OLD-KEY"));
+                        }
+                    };
+                    closer.Start();
+                    MethodInfo refresh = manager.GetType().GetMethod("btn_serverList_Click", BindingFlags.NonPublic | BindingFlags.Instance);
+                    refresh.Invoke(manager, null);
+                    Assert.Equal(1, messages);
+                    Assert.Empty(manager.Controls.OfType<ListView>().Single().Items);
+
+                    config.SetValue("VALDERA_COMPONENT", "registrationKey", "VALDERA-KEY");
+                    refresh.Invoke(manager, null);
 
                     ListView servers = manager.Controls.OfType<ListView>().Single();
                     Assert.Equal(new[]
