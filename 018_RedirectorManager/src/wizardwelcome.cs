@@ -22,6 +22,7 @@ namespace RedirectorManager
 		public WizardWelcome()
 		{
 			wizardText = WizardText.getInstance();
+			InitializeComponent();
 			initializeBrandedData();
 		}
 
