@@ -194,7 +194,8 @@ namespace TELLERA.SyncManager.Console.Common
             label_TimestampLabel.Text = "Started:";
 
             this.DialogResult = DialogResult.OK;
-            return ShowDialog(owner);
+            DialogResult result = ShowDialog(owner);
+            return m_finished ? DialogResult.OK : result;
         }
 
         private void ShowTaskStatus(TaskStatus status)
@@ -251,6 +252,8 @@ namespace TELLERA.SyncManager.Console.Common
 
                     if (taskStatus.State == TaskState.FINISHED)
                     {
+                        m_finished = true;
+
                         // Only FINISHED can auto-close. Any other final state stays on screen for
                         // the operator to read.
                         if (checkBox_AutoClose.Checked)
@@ -288,5 +291,7 @@ namespace TELLERA.SyncManager.Console.Common
         public event EventHandler TimerRefresh;
 
         bool m_canClose;
+
+        bool m_finished;
     }
 }
