@@ -69,6 +69,7 @@ namespace TELLERA.SyncManager.Console.Main
                 if (m_syncData.DistributedSync != 1)
                 {
                     s_log.Info("Sync not distributed. Not loading data.");
+                    return;
                 }
 
                 m_isPrimary = (m_syncData.isPrimary == 1);
