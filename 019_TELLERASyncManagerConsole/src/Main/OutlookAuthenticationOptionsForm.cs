@@ -92,6 +92,7 @@ namespace TELLERA.SyncManager.Console.Main
                 if (this.TaskManager.SaveTask(this.m_outlookAuthTask) == null)
                 {
                     s_logger.Error("Can't save the OutlookAuth task, check SyncManagerService log for further detail");
+                    return false;
                 }
 
                 return true;
@@ -106,7 +107,7 @@ namespace TELLERA.SyncManager.Console.Main
                 Cursor.Current = Cursors.Default;
             }
 
-            return true;
+            return false;
         }
 
         private void m_buttonOK_Click(object sender, EventArgs e)
