@@ -233,13 +233,17 @@ namespace TELLERA.SyncManager.Console.Main
                     return;
                 }
 
-                // The order is delete, persist, then point the task at the config. When Persist
-                // returns false, the method returns before the task changes, but the earlier
-                // config has already been deleted.
-                ProviderManager.DeleteProviderConfig(config.ProviderID);
+                // The order is persist, delete the earlier config when its ID differs, then point
+                // the task at the config. When Persist returns false, the method returns before
+                // anything is deleted or the task changes.
+                string oldProviderID = config.ProviderID;
                 if (!config.Persist())
                 {
                     return;
+                }
+                if (oldProviderID != config.ProviderID)
+                {
+                    ProviderManager.DeleteProviderConfig(oldProviderID);
                 }
 
                 this.m_rimTask.ProviderID = config.ProviderID;
