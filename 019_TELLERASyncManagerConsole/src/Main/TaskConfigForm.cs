@@ -260,13 +260,10 @@ namespace TELLERA.SyncManager.Console.Main
 					}
 
 					((MailboxSyncTaskParameters)(CalendarTaskParameters)m_calendarTask.Parameters).DirectoryProviderID = m_directoryTask.ProviderID;
-					if (providerId != m_calendarTask.ProviderID)
+					// Save updated configuration
+					if (TaskManager.SaveTask(m_calendarTask) == null)
 					{
-						// Save updated configuration
-						if (TaskManager.SaveTask(m_calendarTask) == null)
-						{
-							throw new ApplicationException("Can't update calendar sync task");
-						}
+						throw new ApplicationException("Can't update calendar sync task");
 					}
 				}
 
