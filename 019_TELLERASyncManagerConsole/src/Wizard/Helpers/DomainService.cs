@@ -36,8 +36,8 @@ namespace TELLERA.SyncManager.Console.Wizard.Helpers
         }
 
         /// <summary>
-        /// async void: exceptions from the tree lookup, including ADSI failures, are not caught
-        /// here and reach the synchronization context.
+        /// async void: exceptions from the tree lookup, including ADSI failures, are caught
+        /// here and leave the tree list empty.
         /// </summary>
         public async void LoadDomains(PortsAndProtocolsViewModel model)
         {
@@ -58,8 +58,19 @@ namespace TELLERA.SyncManager.Console.Wizard.Helpers
             });
 
             model.LoadingDomains = true;
-            List<string> domains = await task;
-            model.LoadingDomains = false;
+            List<string> domains;
+            try
+            {
+                domains = await task;
+            }
+            catch (Exception)
+            {
+                domains = new List<string>();
+            }
+            finally
+            {
+                model.LoadingDomains = false;
+            }
 
             var trees = new StringBuilder();
             foreach (string domain in domains)
