@@ -85,9 +85,9 @@ namespace TELLERA.SyncManager.Console.Wizard.Helpers
             TELLERA.SyncManager.Core.TaskStatus stat = taskManager.GetTaskStatus(taskToExecute.Task.ID);
             model.CurrentMessage = stat.Text;
             
-            // The timer stops as soon as the task is no longer running. The switch below still
+            // The timer stops as soon as the task is no longer running or queued. The switch below still
             // records the final state from this same reading.
-            if (!stat.IsRunning())
+            if (!stat.IsRunning() && stat.State != TELLERA.SyncManager.Core.TaskState.NotFound)
             {
                 statusUpdateTimer.Stop();
             }
