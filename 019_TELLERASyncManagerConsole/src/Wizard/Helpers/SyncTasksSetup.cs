@@ -43,15 +43,14 @@ namespace TELLERA.SyncManager.Console.Wizard.Helpers
         }
 
         /// <summary>
-        /// Each call overwrites Result, so only SetupMailboxTasks decides the outcome. The earlier
-        /// failures from the provider and task setup are dropped, but those steps still run first
-        /// because later steps read the provider IDs they store.
+        /// Each step's outcome is combined into Result, so a failure in any step fails the setup.
+        /// All steps still run in order because later steps read the provider IDs they store.
         /// </summary>
         public SyncTasksSetupResult Setup()
         {
             this.result.Result = SetupDirectoryProvider();
-            this.result.Result = SetupDirectoryTask();
-            this.result.Result = SetupMailboxTasks();
+            this.result.Result = SetupDirectoryTask() && this.result.Result;
+            this.result.Result = SetupMailboxTasks() && this.result.Result;
             return this.result;
         }
 
@@ -86,20 +85,23 @@ namespace TELLERA.SyncManager.Console.Wizard.Helpers
         #region Mailbox Setup
         private bool SetupMailboxTasks()
         {
-            // Setup failures are only logged here. The EWS validation result alone decides the
-            // return value.
+            // Setup failures are logged here and fail the result, as does the EWS validation.
+            bool success = true;
             if (!SetupMailboxProvider())
             {
                 logger.Error("Error setting up the Mailbox provider");
+                success = false;
             }
             if (!SetupContactsSync())
             {
                 logger.Error("Error setting up the contacts sync task");
+                success = false;
             }
 
             if (!SetupCalendarSync())
             {
                 logger.Error("Error setting up the calendar sync task");
+                success = false;
             }
 
             var emailRetriever = new UserEmailRetriever();
@@ -109,7 +111,7 @@ namespace TELLERA.SyncManager.Console.Wizard.Helpers
                 logger.Error("Failed to validate connectivity to Exchange Web Services");
                 return false;
             }
-            return true;
+            return success;
         }
 
         private bool SetupMailboxProvider()
