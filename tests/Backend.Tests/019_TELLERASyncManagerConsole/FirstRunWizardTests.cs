@@ -169,6 +169,14 @@ namespace Backend.Tests.SyncManagerConsole
                     XElement calendar = XDocument.Load(Path.Combine(datacenter.DataFolder, "calendar.xml")).Root;
                     Assert.Equal(new[] { "ann@contoso.local:Review", "bob@contoso.local:Budget" }, calendar.Elements("Calendar")
                         .Select(c => (string) c.Attribute("email") + ":" + c.Element("Entry").Element("eventTitle").Value).OrderBy(t => t));
+
+                    // The welcome pane once this version is no longer supported: its notice dismissed, the wizard ends.
+                    File.WriteAllText(Path.Combine(datacenter.DataFolder, "accounts.xml"), accounts.Replace(TELLERA.Components.VersionStamp.thisVersion, "99.0"));
+                    object outdated = ((CheckForUpdatesTaskResult) Call(checks, "CheckForUpdates")).Detail;
+                    timer.Start();
+                    Assert.False((bool) checks.GetType().GetMethod("UserAcceptsThisVersion", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(checks, new[] { outdated }));
+                    timer.Stop();
+                    Assert.Single(shown);
                     appState.SyncManagerClient.Dispose();
                 }
                 finally

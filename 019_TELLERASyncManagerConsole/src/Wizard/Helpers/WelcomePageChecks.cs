@@ -101,7 +101,7 @@ namespace TELLERA.SyncManager.Console.Wizard.Helpers
             {
                 return false;
             }
-            return isMandatory;
+            return !isMandatory;
         }
 
         void LaunchValidateRegistration()
