@@ -311,6 +311,8 @@ namespace TELLERA.UI.UserControls.WPF.ViewModels
                     {
                         Task.Factory.StartNew(() =>
                         {
+                          try
+                          {
                             // sleep briefly before checking
                             Thread.Sleep(interval);
 
@@ -320,6 +322,13 @@ namespace TELLERA.UI.UserControls.WPF.ViewModels
                             // SetAuthenticationSuccessDetails if a later check succeeds.
                             var response1 = registration.checkLoginStatus(emailAddress);
                             this.ProcessLoginResults(response1, emailAddress, password, interval, maxRetries, numRetries + 1);
+                          }
+                          catch (Exception ex)
+                          {
+                            this.AttemptingLogin = false;
+                            this.ClearBusy();
+                            Logger.Error("Error checking login status with TELLERA datacenter.", ex);
+                          }
                         });
                     }
                     catch (Exception)
