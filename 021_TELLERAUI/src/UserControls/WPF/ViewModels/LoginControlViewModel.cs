@@ -213,16 +213,7 @@ namespace TELLERA.UI.UserControls.WPF.ViewModels
             {
                 if (_telleraServicesManager == null)
                 {
-                    if (DiscoveryUrl == null)
-                    {
-                        _telleraServicesManager = ServicesManager.GetInstance();
-                    }
-                    else
-                    {
-
-                        var config = ServicesConfiguration.FromDiscoveryUrl(DiscoveryUrl);
-                        _telleraServicesManager = new ServicesManager(config);
-                    }
+                    _telleraServicesManager = ServicesManager.GetInstance();
                 }
                 return _telleraServicesManager;
             }
