@@ -512,9 +512,8 @@ namespace TELLERA.Components.Synchronization.Directory.Exchange
 					{
 						string netbiosName = ((string)searchResult.Properties["netbiosname"][0]).ToLower();
 						string dnsRoot = ((string)searchResult.Properties["dnsroot"][0]).ToLower();
-						// dnsRoot is lowercased but domain is compared as given, so a domain with
-						// capitals never matches and null is returned.
-						if (dnsRoot.Equals(domain))
+						// dnsRoot is lowercased and compared with domain ignoring case.
+						if (dnsRoot.Equals(domain, StringComparison.OrdinalIgnoreCase))
 						{
 							authDomainName = netbiosName;
 							break;
