@@ -266,7 +266,7 @@ namespace TELLERA.Components.Synchronization.Directory.Exchange
 		{
 			// A value without "/cn" and "/ou" is not treated as a legacy DN. A null argument
 			// throws before the try block.
-			if (legacyExchangeDN.IndexOf("/cn") == -1 || legacyExchangeDN.IndexOf("/ou") == -1)
+			if (legacyExchangeDN.IndexOf("/cn", StringComparison.OrdinalIgnoreCase) == -1 || legacyExchangeDN.IndexOf("/ou", StringComparison.OrdinalIgnoreCase) == -1)
 			{
 				return null;
 			}
