@@ -493,10 +493,10 @@ namespace TELLERA.Components.Synchronization.MailScan.Exchange
 													continue;
 												}
 
-												// Uses local time, unlike the UTC scan window. This
+												// Uses UTC time, like the scan window. This
 												// value is passed as modifiedSince when the retry
 												// pass rereads changed messages.
-												m_sessionState.LastImportTime = DateTime.Now;
+												m_sessionState.LastImportTime = DateTime.UtcNow;
 
 												IEnumerator<TItem> e = GetAllMessages(CurrentUser, syncSession, folder, mapiRange).GetEnumerator();
 												while ((m_scanStep = SafeAdvance(e, MailScanIterationStep.EndFolder, folder.Name)) == MailScanIterationStep.Continue)
