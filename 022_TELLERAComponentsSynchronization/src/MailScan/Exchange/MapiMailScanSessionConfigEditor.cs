@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Windows.Forms;
 using TELLERA.Components.Utils;
@@ -85,25 +86,34 @@ namespace TELLERA.Components.Synchronization.MailScan.Exchange
 
 			// commit changes to users data
 			if (m_grdUsers.IsCurrentRowDirty)
+			{
 				m_grdUsers.CommitEdit(DataGridViewDataErrorContexts.Commit);
+				m_grdUsers.EndEdit();
+				m_grdUsers.BindingContext[m_users].EndCurrentEdit();
+			}
 
 			// apply user list configuration
-			config.Users.Clear();
-			// The user list is already cleared here, so a row without a System ID throws after
-			// earlier rows were added and later rows are dropped.
+			// All rows are read first, so a row without a System ID or User ID throws before the
+			// existing user list is changed.
+			List<MailScanUser> users = new List<MailScanUser>();
 			foreach (DataRow row in m_users.Rows) 
 			{
 				string systemId = row[SYSTEM_ID_COLUMN_NAME] as string;
-				int userId = (int)row[USER_ID_COLUMN_NAME];
-				if (systemId != null)
+				object userIdValue = row[USER_ID_COLUMN_NAME];
+				if (systemId != null && userIdValue is int)
 				{
-					MailScanUser user = new MailScanUser(systemId, userId);
-					config.Users.Add(user);
+					MailScanUser user = new MailScanUser(systemId, (int)userIdValue);
+					users.Add(user);
 				}
 				else 
 				{
 					throw CreateInvalidConfigFormatException();
 				}
+			}
+			config.Users.Clear();
+			foreach (MailScanUser user in users)
+			{
+				config.Users.Add(user);
 			}
 
 			config.IncludeDeletedItemsFolder = m_scanDeletedItems.Checked;
