@@ -44,8 +44,8 @@ namespace TELLERA.Components.Synchronization.MailScan.Exchange
             : this()
         {
             m_currentUserIndex = source.CurrentUserIndex;
-            // LastImportTime is not copied, so a clone starts with DateTime's default value for
-            // it.
+            // LastImportTime is copied as well, so a clone keeps when the last import ran.
+            m_lastImportTime = source.LastImportTime;
             m_currentIterationTime = source.CurrentIterationTime;
             foreach(MapiMailScanFolder mapiMailScanFolder in source.ProcessedFolders)
             {
