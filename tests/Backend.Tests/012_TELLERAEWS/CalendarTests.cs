@@ -132,6 +132,12 @@ namespace Backend.Tests.Exchange
                 Assert.Equal(entry.EntryID, calendar.GetModifiedCalendarEntries(started).Cast<CalendarEntry>().Single().EntryID);
                 Assert.Empty(calendar.GetModifiedCalendarEntries(DateTime.UtcNow.AddMinutes(1)));
             }
+
+            // A series in the plain GMT zone, whose name carries no offset, keeps its exceptions.
+            request.SetExtendedProperty(OutlookCalendarExtendedProps.TIMEZONE, "(GMT) Greenwich Mean Time : Dublin, Edinburgh, Lisbon, London");
+            request.Update(ConflictResolutionMode.AlwaysOverwrite);
+            using (var calendar = new TELLERA.Components.Synchronization.Mailbox.Exchange.CalendarFolder(mailbox) { BaseDate = new DateTime(2026, 12, 1) })
+                Assert.Equal(2, calendar.GetAllCalendarEntries().Cast<CalendarEntry>().Single().RecurrencePattern.Exceptions.Count);
         }
 
         /// <summary>The meeting request as the recovery hands it over: its only part is the iCalendar.</summary>

@@ -886,7 +886,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
 		/// calendar entry</param>
 		private TimeSpan ParseTimeZone(string tzStr)
 		{
-			if (tzStr.StartsWith("(GMT"))
+			if (tzStr.StartsWith("(GMT+") || tzStr.StartsWith("(GMT-"))
 			{
 				// parse (GMT+08:00)..ignore details
 				int hours = int.Parse(tzStr.Substring(5, 2));
