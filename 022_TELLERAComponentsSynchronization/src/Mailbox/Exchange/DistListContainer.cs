@@ -402,26 +402,20 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
 				int start = offset;
 
 				// Find terminating zero(s)
-				while (offset < data.Length)
+				while (offset + termZeroCount <= data.Length)
 				{
-					// In Unicode mode two zero bytes in a row end the string, not a zero byte at
-					// an odd offset; a non-zero byte resets the count.
-					if (data[offset] == 0)
-					{
+					// The string is read in whole code units; one whose bytes are all zero ends it.
+					zeros = 0;
+					while (zeros < termZeroCount && data[offset + zeros] == 0)
 						zeros++;
-						// full termination
-						if (zeros == termZeroCount)
-							break;
-					}
-					else
-						// Can happen in Unicode strings, if the counts don't work out
-						zeros = 0;
+					// full termination
+					if (zeros == termZeroCount)
+						break;
 
-					offset++;
+					offset += termZeroCount;
 				}
 
-				// The length excludes the terminators found so far; with two terminators one zero
-				// byte is counted before break, giving e.g. 8 for "name" in UTF-16 plus 1.
+				// The length excludes the terminator, giving e.g. 8 for "name" in UTF-16.
 				int length = offset - start;
 
 				// Skip string plus  terminating zeros for the next parse run
