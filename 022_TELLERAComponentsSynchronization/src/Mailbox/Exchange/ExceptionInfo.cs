@@ -85,16 +85,16 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
 				binaryWriter.Write( OriginalStartDateTime );
 				binaryWriter.Write( OverrideFlags );
 
-				// Subject and location blocks are written only when text is present; a changed but
-				// empty subject sets the flag yet writes no block.
-				if( SubjectLength2 > 0 )
+				// The subject block is written when the subject changed or text is present, so a
+				// changed but empty subject writes its length fields; the location block needs text.
+				if( HasSubjectChanged || SubjectLength2 > 0 )
 				{
 					binaryWriter.Write( SubjectLength );
 					binaryWriter.Write( SubjectLength2 );
 
 					// BinaryWriter writes each Char in its default UTF-8 encoding, so non-ASCII
 					// characters take more than one byte while the length fields count characters.
-					foreach( Char c in Subject ) binaryWriter.Write( c );
+					if( SubjectLength2 > 0 ) foreach( Char c in Subject ) binaryWriter.Write( c );
 				}
 
 				if( LocationLength2 > 0 )
