@@ -102,7 +102,7 @@ namespace Backend.Tests.MAPICDORpcHttpConfig
                 string output;
                 string log = Logged(out output, "-v", "-d", "x.com, *.y.com", "-p", "admin@localhost:" + autodiscover.Port, "-w");
                 Assert.Contains("Completed writing MAPI CDO - RPC over HTTP configuring to the registry", output);
-                Assert.Equal("x.com,*.y.com,localhost:" + autodiscover.Port + "=https://mail.lab.example,NTLM,Kerberos,True", ProxyMapValue());
+                Assert.Equal("x.com,*.y.com,localhost:" + autodiscover.Port + "=https://mail.lab.example,NTLM,Kerberos,False", ProxyMapValue());
                 Assert.Contains("DEBUG TELLERA.EWS.AutodiscoverPOX - \tType: EXHTTP", log);
             }
         }

@@ -72,7 +72,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
         /// <summary>
         /// Create proper string format for MAPI CDO rpchttp registry value, then write it to the registry
         /// Format: String.Format(@"{0}={1},{2},{3},{4}", domainlist, exHttpServer, exHttpAuthPackage, exhAuthPackage, ignoreSSLCert);
-        /// Example: "example.com,example.org,example.it=https://testServer.example.com,NTLM,NTLM,True"
+        /// Example: "example.com,example.org,example.it=https://testServer.example.com,NTLM,NTLM,False"
         /// </summary>
         public static Boolean WriteMAPICDORpcHttpConfigToRegistry(ProtocolXml[] exchangeProtocols, HashSet<String> domains, ref String errorMessage)
         {
@@ -86,7 +86,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
             String exchAuthPackage = "NTLM";
             String exhttpServer = String.Empty;
             String exhttpAuthPackage = "NTLM";
-            String ignoreSSLCert = "True";
+            String ignoreSSLCert = "False";
 
             try
             {
@@ -118,7 +118,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
                     //    
                     // RPC/HTTP endpoint-proxy server: mailbox1.example.com
                     // RPC/HTTP Authentication Method: NTLM
-                    // IgnoreSSLCert                 : True
+                    // IgnoreSSLCert                 : False
                     //
                     else if (protocol.Type.ToUpper().Equals("EXHTTP") && !isExhttpProtocolSet)
                     {
@@ -201,13 +201,13 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
         /// <summary>
         /// Create proper string format for MAPI CDO rpchttp registry value, then write it to the registry
         /// Format: String.Format(@"{0}={1},{2},{3},{4}", domainlist, exHttpServer, exHttpAuthPackage, exhAuthPackage, ignoreSSLCert);
-        /// Example: "example.com,example.org,example.it=https://testserver.example.com,NTLM,NTLM,True"
+        /// Example: "example.com,example.org,example.it=https://testserver.example.com,NTLM,NTLM,False"
         /// </summary>
         /// <param name="domains">Required</param>
         /// <param name="exhttpServer">Required</param>
         /// <param name="exhttpAuthPackage">Default value is NTLM.</param>
         /// <param name="exchAuthPackage">Default value in the caller is NTLM.</param>
-        /// <param name="ignoreSSLCert">Default value is True.</param>
+        /// <param name="ignoreSSLCert">Default value in the caller is False.</param>
         static private void WriteToRegistry(HashSet<String> domains, String exhttpServer, String exhttpAuthPackage, String exchAuthPackage, String ignoreSSLCert)
         {
             //
