@@ -1231,6 +1231,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
                     if (dialogResult == DialogResult.Yes)
                     {
                         MAPIProfileROTConfigurationData configData = GetROTProfileData();
+                        configData.ProfileName = MAPI_PROFILE_NAME_ROT;
                         if (!EditROTProfile(configData))
                             return null;
                     }
@@ -1268,6 +1269,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
                             MAPIProfileROHConfigurationData configData = GetROHProfileData();
                             if (configData == null)
                                 return null;
+                            configData.ProfileName = MAPI_PROFILE_NAME_ROH;
 
                             if (!EditROHProfile(configData))
                                 return null;
