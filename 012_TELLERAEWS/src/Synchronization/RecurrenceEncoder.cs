@@ -681,6 +681,10 @@ namespace TELLERA.EWS.Synchronization {
                     logger.Warn("Failed to parse the day of the month the event recurs on.");
                     IsValid = false;
                 }
+                // The last day of the month (-1) is stored as day 31, which falls on the last day
+                // of shorter months.
+                if (_recurrenceDay == -1)
+                    _recurrenceDay = 31;
             }
 
             protected override void WriteRecurrenceTypeData(BinaryWriter writer) {

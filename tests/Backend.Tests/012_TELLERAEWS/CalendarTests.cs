@@ -103,6 +103,19 @@ namespace Backend.Tests.Exchange
         }
 
         [Fact]
+        public void MonthlySeriesOnTheLastDayOfTheMonthIsImportedAsASeries()
+        {
+            string lastDays = Meeting.Replace("FREQ=WEEKLY;COUNT=10;INTERVAL=1;BYDAY=MO;WKST=MO", "FREQ=MONTHLY;COUNT=3;BYMONTHDAY=-1").Replace("20270104T", "20270131T");
+            Microsoft.Exchange.WebServices.Data.CalendarFolder calendarFolder = ImportMeeting(lastDays).GetCalendarFolder();
+            Appointment appointment = calendarFolder.FindAppointments(new CalendarView(new DateTime(2027, 1, 1), new DateTime(2027, 2, 1))).Single();
+            CalendarEntry entry = AppointmentConverter.ConvertAppointment(appointment, new DateTime(2026, 12, 1), calendarFolder);
+
+            Assert.True(entry.IsRecurringEvent);
+            Assert.Equal(RecurrenceType.MonthlyFixed, entry.RecurrencePattern.RecurrenceType);
+            Assert.Equal(31, entry.RecurrencePattern.DayOfMonth);
+        }
+
+        [Fact]
         public void CalendarOverMapiReadsTheImportedSeriesAsTheCalendarSyncSendsIt()
         {
             DateTime started = DateTime.UtcNow.AddSeconds(-1);

@@ -626,7 +626,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
                     // Bit n of the DaysOfWeek mask is taken to stand for System.DayOfWeek n,
                     // counting Sunday as 0.
                     Int32 currentDayValue = 1 << currentDayNum;
-                    if((currentDayValue & recurrenceValue) > 0)
+                    if(((currentDayValue & recurrenceValue) > 0) || (currentDayNum == startDayNum))
                     {
                         break;
                     }
@@ -723,6 +723,12 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
                 {
                     s_logger.Warn("Failed to parse the day of the month the event recurs on.");
                     IsValid = false;
+                }
+                // The last day of the month (-1) is stored as day 31, which falls on the last day
+                // of shorter months.
+                if(m_recurrenceDay == -1)
+                {
+                    m_recurrenceDay = 31;
                 }
             }
 
