@@ -220,7 +220,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
             if (m_isDisposed)
                 return;
 
-            if (m_message != null)
+            if (isDisposing && m_message != null)
             {
                 // Close is called while the reference is still live, then the runtime wrapper is
                 // released and the field cleared.
