@@ -27,7 +27,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
         private HashSet<string> m_domains = new HashSet<string>();
         private const int MAX_HOPS = 10;
         private int m_maxHops = MAX_HOPS;
-        private Boolean m_allowSelfSignedCerts = true;
+        private Boolean m_allowSelfSignedCerts = false;
 
         #endregion 
 
