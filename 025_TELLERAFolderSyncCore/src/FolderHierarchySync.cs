@@ -222,11 +222,12 @@ namespace TELLERA.FolderSync.Core
                 {
                     var fcs = CreateFolderHierarchySyncChange(uss, change, stats, itemsSyncDisabledWellKnownFolders);
                     telleraPayload.FolderChangeList.Add(fcs);
-                    // Only folders enabled for item sync are tracked in the local state; the
-                    // payload still carries every non-excluded change.
-                    if (fcs.EnableFolderItemsSync)
+                    // Only folders enabled for item sync are tracked in the local state, and a
+                    // Delete removes the folder from it; the payload still carries every
+                    // non-excluded change.
+                    if (fcs.EnableFolderItemsSync || change.ChangeType == ChangeType.Delete)
                     {
-                        var folderPath = EWSUtils.GetFolderPath(service, change.FolderId);
+                        var folderPath = change.ChangeType == ChangeType.Delete ? string.Empty : EWSUtils.GetFolderPath(service, change.FolderId);
                         SaveFolderChangeToUserSyncState(uss, change, fcs, stats, folderPath);
                     }
                 }
