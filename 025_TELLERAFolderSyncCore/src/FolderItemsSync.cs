@@ -142,6 +142,8 @@ namespace TELLERA.FolderSync.Core
             string folderId = folderSyncInfo.Key;
 
             FolderSyncState fss = folderSyncInfo.Value;
+            string previousSyncState = fss.SyncState;
+            string previousLastSyncDateTime = fss.LastSyncDateTime;
 
             string folderInfo = String.Format("For user: {0} with folder display name: {1}, folder path: {2} and last Exchange folder items sync (in UTC): {3}",
                                               uss.PrimarySmtpEmailAddress, fss.DisplayName, fss.FolderPath, (String.IsNullOrEmpty(fss.LastSyncDateTime) ? "[not available]" : fss.LastSyncDateTime));
@@ -242,17 +244,23 @@ namespace TELLERA.FolderSync.Core
                     else
                     {
                         _logger.Error(folderInfo + ", completed the folder item syncs. However, the folder payload is not stored on disk. Folder item change stats: " + folderItemsSyncStats.GetFullStats());
+                        fss.SyncState = previousSyncState;
+                        fss.LastSyncDateTime = previousLastSyncDateTime;
                     }
                 }
             }
             catch (OperationCanceledException)
             {
+                fss.SyncState = previousSyncState;
+                fss.LastSyncDateTime = previousLastSyncDateTime;
                 throw;
             }
             catch (Exception ex)
             {
                 // Any other failure is handled here so the remaining folders of the user still get
                 // synced.
+                fss.SyncState = previousSyncState;
+                fss.LastSyncDateTime = previousLastSyncDateTime;
                 this.HandleFolderItemsSyncException(ex, fss, uss, folderInfo, folderId);
             }
             finally
