@@ -81,13 +81,25 @@ namespace TELLERA.FolderSyncService
         {
             // Due time zero starts the first run right away on a thread-pool thread. A
             // SyncInterval of 0 gives a period of zero, which makes the timer fire only once.
-            _folderSyncRunTimer = new Timer(RunFolderSync, null, TimeSpan.Zero, TimeSpan.FromHours(syncIntervalInHour));
+            _folderSyncRunTimer = new Timer(state => RunSafely(RunFolderSync, state), null, TimeSpan.Zero, TimeSpan.FromHours(syncIntervalInHour));
             _logger.Info("Created a timer to run folder sync once every " + syncIntervalInHour + " hour(s)");
 
             // The interval is passed as timer state so the checker can recreate the run timer with
             // the same period. 5*60 seconds is 300 s, matching SYNC_INTERVAL_CHECKER.
-            _folderSyncRunCheckerTimer = new Timer(CheckFolderSyncRun, syncIntervalInHour, TimeSpan.FromSeconds(5*60), TimeSpan.FromSeconds(5 * 60));
+            _folderSyncRunCheckerTimer = new Timer(state => RunSafely(CheckFolderSyncRun, state), syncIntervalInHour, TimeSpan.FromSeconds(5*60), TimeSpan.FromSeconds(5 * 60));
             _logger.Info("Created a timer to check for folder sync run once every " + SYNC_INTERVAL_CHECKER + " minutes - this timer's start will be delayed for " + SYNC_INTERVAL_CHECKER + " minutes.");
+        }
+
+        private void RunSafely(TimerCallback callback, object state)
+        {
+            try
+            {
+                callback(state);
+            }
+            catch (Exception ex)
+            {
+                _logger.Error("Timer callback failed", ex);
+            }
         }
 
         /// <summary>
@@ -214,7 +226,7 @@ namespace TELLERA.FolderSyncService
                     // Unboxes the interval passed as state when the timer was created.
                     int syncIntervalInHour = (int)objectState;
 
-                    _folderSyncRunTimer = new Timer(RunFolderSync, null, TimeSpan.Zero, TimeSpan.FromHours(syncIntervalInHour));
+                    _folderSyncRunTimer = new Timer(state => RunSafely(RunFolderSync, state), null, TimeSpan.Zero, TimeSpan.FromHours(syncIntervalInHour));
                     _logger.Info("Recreated the timer to run folder sync once every " + syncIntervalInHour + " hour(s)");
                 }
                 return;

@@ -94,5 +94,20 @@ namespace Backend.Tests
                 Assert.Empty(Directory.GetFiles(work, "*.zip"));
             }
         }
+
+        [Fact]
+        public void AnExcludedHourOutsideTheDayFailsTheRunAndLeavesTheServiceRunning()
+        {
+            using (var datacenter = new DatacenterStandIn(Accounts))
+            using (var service = new TELLERA.FolderSyncService.FolderSyncService())
+            {
+                string work = Configure(datacenter, 24, 0, 64);
+                Call(service, "OnStart", (object)new string[0]);
+                Thread.Sleep(3000);
+                Call(service, "OnStop");
+
+                Assert.False(File.Exists(Path.Combine(work, "Metadata", "users.json")), "the Datacenter was asked for the users to sync");
+            }
+        }
     }
 }
