@@ -62,11 +62,11 @@ namespace LANDETRO.OneMail.Installation.UI
                     {
                         // Need to understand following command-line ways of setting the properties:
                         // 1. start setup.exe /MAIN_INSTALLATION_PATH="C:\Program Files\LANDETRO\OneConnect"
-                        string[] cl_variable = arg.Split('=');
-                        // The name and value are trimmed of whitespace only, so the name is stored
-                        // exactly as typed up to the first '='. These values are applied in
+                        string[] cl_variable = arg.Split(new[] { '=' }, 2);
+                        // The name is trimmed of whitespace and a leading '/', and the value of
+                        // whitespace; only the first '=' separates them. These values are applied in
                         // OnDetectComplete, after detection.
-                        _commandLineVariables.Add(cl_variable[0].Trim(), cl_variable[1].Trim());
+                        _commandLineVariables.Add(cl_variable[0].Trim().TrimStart('/'), cl_variable[1].Trim());
                     }
                 });
             }
@@ -784,12 +784,16 @@ namespace LANDETRO.OneMail.Installation.UI
                             if (!_installationHelper.GetInstallProperty("RebootPending").Equals("0"))
                             {
                                 MessageBox.Show("This installation requires a reboot", "Installer requires reboot", MessageBoxButton.OK, MessageBoxImage.Error);
+                                (currentWizardPane as IWizardPane).Locked = false;
+                                InstallData.IsBusy = false;
                                 return;
                             }
 
                             if (!welcomeModel.AgreedToLicense)
                             {
                                 (currentWizardPane as WelcomePane).ChangeValidationVisibility(System.Windows.Visibility.Visible);
+                                (currentWizardPane as IWizardPane).Locked = false;
+                                InstallData.IsBusy = false;
                                 return;
                             }
                             else
@@ -1140,8 +1144,8 @@ namespace LANDETRO.OneMail.Installation.UI
                             credErrorModel.IsAuthenticationFailed = true;
                         }
 
-                        // IsBusy is cleared only on this branch. Forward steps leave clearing it
-                        // to the pane or the engine callbacks.
+                        // IsBusy is cleared on this branch and when the Welcome pane cannot move on.
+                        // Other forward steps leave clearing it to the pane or the engine callbacks.
                         InstallData.IsBusy = false;
                     }
                 }
