@@ -44,9 +44,9 @@ namespace LANDETRO.OneMail.Installation.UI.Views.Panes
             // Set the EULA text
             try
             {
-                // Assembly.FullName includes version, culture and key token, and this is what
-                // fills the component part of the path.
-                var eulaResourceUrl = string.Format(this.EulaResourceUriFormat, Assembly.GetExecutingAssembly().FullName);
+                // The assembly's simple name, without version, culture or key token, fills the
+                // component part of the path.
+                var eulaResourceUrl = string.Format(this.EulaResourceUriFormat, Assembly.GetExecutingAssembly().GetName().Name);
                 Stream eulaResourceStream;
                 // If the resource is missing, the box is left empty and no error is shown.
                 if (!this.TryGetResourceStream(eulaResourceUrl, out eulaResourceStream))
