@@ -267,14 +267,23 @@ namespace TELLERA.Harvester.HarvesterCore
             EnsureSettingsPath();
 
             string dataFile = Path.Combine(directory, id + fileType);
+            string tempFile = Path.Combine(directory, id + fileType.Replace(".xml", ".tmp"));
             try
             {
-                // FileMode.Create truncates an existing file, so a failed save can leave behind a
-                // partly written file in place of the previous contents.
-                using (Stream file = File.Open(dataFile, FileMode.Create, FileAccess.Write))
+                // The data is written to a temporary file first and only then put in place of
+                // the existing file, so a failed save leaves the previous contents intact.
+                using (Stream file = File.Open(tempFile, FileMode.Create, FileAccess.Write))
                 {
                     ComponentSerializer serializer = new ComponentSerializer(typeof(TData));
                     serializer.Serialize(file, data);
+                }
+                if (File.Exists(dataFile))
+                {
+                    File.Replace(tempFile, dataFile, null);
+                }
+                else
+                {
+                    File.Move(tempFile, dataFile);
                 }
                 return dataFile;
             }
@@ -282,7 +291,7 @@ namespace TELLERA.Harvester.HarvesterCore
             {
                 // If an error occurs in serializing, delete the file so
                 // that an incomplete file doesn't remain.
-                CleanupFileError(dataFile);
+                CleanupFileError(tempFile);
                 throw;
             }
         }
@@ -306,18 +315,13 @@ namespace TELLERA.Harvester.HarvesterCore
         }
 
         /// <summary>
-        /// Deletes the file only if it is empty. A partly written file with a nonzero length is
-        /// kept.
+        /// Deletes the file, including a partly written file with a nonzero length.
         /// </summary>
         private void CleanupFileError(string path)
         {
             if (File.Exists(path))
             {
-                FileInfo dataFile = new FileInfo(path);
-                if(dataFile.Length == 0)
-                {
-                    File.Delete(path);
-                }   
+                File.Delete(path);
             }
         }
 
