@@ -55,9 +55,13 @@ namespace TELLERA.Harvester.HarvesterCore.Client
                 if (null == serverObjectConfig)
                     return false;
 
-                _channel = new TcpClientChannel();
-                // Registration is process-wide and lasts until Dispose unregisters this channel.
-                ChannelServices.RegisterChannel(_channel, false);
+                if (null == _channel)
+                {
+                    IChannel channel = new TcpClientChannel(Guid.NewGuid().ToString(), null);
+                    // Registration is process-wide and lasts until Dispose unregisters this channel.
+                    ChannelServices.RegisterChannel(channel, false);
+                    _channel = channel;
+                }
 
                 // Activator.GetObject only builds a proxy and makes no network call, so an
                 // unreachable server shows up on the first remote call, not here.

@@ -55,6 +55,9 @@ namespace Backend.Tests.HarvesterCore
             using (HarvesterClient client = new HarvesterClient())
             {
                 Assert.True(client.Initialize());
+                // A second client of the same process, as the vault box monitor's two task monitors may be.
+                using (HarvesterClient other = new HarvesterClient())
+                    Assert.True(other.Initialize());
                 string id = Guid.NewGuid().ToString("N");
                 TaskDesc desc = new TaskDesc(id, TaskCategory.Import, "Import", new Schedule(), "TELLERA.Harvester.HarvesterCore.ImportTask, TELLERA.Harvester.HarvesterCore",
                     "TELLERA.Harvester.HarvesterCore.ImportTaskParameters, TELLERA.Harvester.HarvesterCore") { Parameters = new ImportTaskParameters() };
