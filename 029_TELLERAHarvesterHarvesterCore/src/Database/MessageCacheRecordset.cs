@@ -166,6 +166,7 @@ namespace TELLERA.Harvester.HarvesterCore.Database
                                     ++results;
                                 }
                             }
+                            session.Flush();
                         }
                     }
                 }
@@ -272,7 +273,9 @@ namespace TELLERA.Harvester.HarvesterCore.Database
                     {
                         string deleteStatement = string.Format("from {0} CacheItems where CacheItems.ImportStatus = ?",
                                 typeof(MessageCacheData).Name);
-                        results = session.Delete(deleteStatement, (int)status, NHibernateUtil.Int32);
+                        int deleted = session.Delete(deleteStatement, (int)status, NHibernateUtil.Int32);
+                        session.Flush();
+                        results = deleted;
                     }
                 }
             }
