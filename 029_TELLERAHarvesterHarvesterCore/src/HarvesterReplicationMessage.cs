@@ -290,10 +290,10 @@ namespace TELLERA.Harvester.HarvesterCore
 					}
 					else
 					{
-						// This line is not checked against the bcc pattern again; it goes back out
-						// as an ordinary header.
+						// This line is handled as a new header and checked against the bcc pattern
+						// again.
 						m_state = MailHeaderFilterState.Header;
-						result = true;
+						result = HandleHeaderState(content);
 					}
 				}
 

@@ -43,7 +43,7 @@ namespace Backend.Tests.HarvesterCore
             MailStore.OpenMailbox(mailbox);
             var ews = new EwsMailboxConnection().CreateExchangeServiceToImpersonateUser(mailbox, null);
             var message = new EmailMessage(ews) { Subject = subject };
-            message.MimeContent = new MimeContent("UTF-8", Encoding.UTF8.GetBytes("From: carl@example.com\r\nTo: " + mailbox + "\r\nSubject: " + subject + "\r\n\r\nSigned.\r\n"));
+            message.MimeContent = new MimeContent("UTF-8", Encoding.UTF8.GetBytes("From: carl@example.com\r\nTo: " + mailbox + "\r\nBcc: dan@example.com\r\nBcc: eve@example.com\r\nSubject: " + subject + "\r\n\r\nSigned.\r\n"));
             message.Save(WellKnownFolderName.Inbox);
         }
 
@@ -75,7 +75,10 @@ namespace Backend.Tests.HarvesterCore
                 Assert.Contains("Task finished: Success", install.Run("HarvesterTaskHost", "@task1.taskdesc.xml"));
                 // Run again by the console host: the Datacenter now knows the message, so it is not copied again.
                 Assert.Contains("Task completed with status Success", install.Run("HarvesterCommand", "task1.taskdesc.xml -r"));
-                Assert.Single(Directory.GetFiles(Path.Combine(install.Folder, "Transfer"), "*.gz.done"));
+                string copy = Assert.Single(Directory.GetFiles(Path.Combine(install.Folder, "Transfer"), "*.gz.done"));
+                // The vault box's copy names no blind copy recipient, the second of two Bcc lines in a row included.
+                using (var reader = new StreamReader(new GZipStream(File.OpenRead(copy), CompressionMode.Decompress)))
+                    Assert.DoesNotContain("eve@example.com", reader.ReadToEnd());
             }
         }
 
