@@ -308,9 +308,9 @@ namespace TELLERA.Harvester.HarvesterCore
 
     private void SaveState()
     {
-      // After an abort the session position isn't trusted, so the last good state is saved again
-      // and a later run starts over from that point.
-      if (_state != ScanState.Aborted)
+      // After an abort or connection error the session position isn't trusted, so the last good
+      // state is saved again and a later run starts over from that point.
+      if (_state != ScanState.Aborted && _state != ScanState.ConnectionError)
       {
         _lastGoodMailScanState = _session.SaveSessionState();
       }
