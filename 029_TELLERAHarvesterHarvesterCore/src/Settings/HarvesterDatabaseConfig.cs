@@ -23,6 +23,7 @@ namespace TELLERA.Harvester.HarvesterCore.Settings
          MaxDatabaseSizeAllowed = UNSET_VALUE_DATABASE_SIZE;
          LimitMessageCount = UNSET_VALUE_MSG_LIMIT_;
          HarvesterStatsDatabaseTimeout = UNSET_VALUE_HARVESTER_DATABASE_TIMEOUT;
+         HarvesterCacheDatabaseTimeout = UNSET_VALUE_HARVESTER_DATABASE_TIMEOUT;
       }
 
       public int MaxDatabaseSizeAllowed
