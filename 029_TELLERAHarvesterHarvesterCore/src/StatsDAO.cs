@@ -71,6 +71,7 @@ namespace TELLERA.Harvester.HarvesterCore
                         //save the object
                         stats.TaskId = m_taskId;
                         session.SaveOrUpdate(stats);
+                        session.Flush();
                     }
                 }
             }
@@ -237,6 +238,7 @@ namespace TELLERA.Harvester.HarvesterCore
                         //delete all in task
                         returnval = session.Delete(Format(
                             "from {0} as stat where stat.TaskId = ?"), m_taskId, NHibernateUtil.String);
+                        session.Flush();
                     }
                 }
             }
