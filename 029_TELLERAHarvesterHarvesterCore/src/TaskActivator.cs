@@ -217,7 +217,7 @@ namespace TELLERA.Harvester.HarvesterCore
             {
                 if (at.Task.Desc.Schedule.IsScheduled)
                 {
-                    at.RunOnSchedule(false, 0);
+                    at.RunOnSchedule(false);
                 }
             }
         }
