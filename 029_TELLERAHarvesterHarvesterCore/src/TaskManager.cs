@@ -77,7 +77,7 @@ namespace TELLERA.Harvester.HarvesterCore
         /// </summary>
         public ITaskCollection TaskDescs
         {
-            get { return new TaskDescList(m_tasks); }
+            get { lock (m_tasks) { return new TaskDescList(m_tasks); } }
         }
 
         public bool LoadTaskDirectoryOnStartup
@@ -94,11 +94,14 @@ namespace TELLERA.Harvester.HarvesterCore
         public ITaskCollection GetTaskDescsByCategory(string category)
         {
             IDictionary<string, Task> tasks = new Dictionary<string, Task>();
-            foreach (KeyValuePair<string, Task> pair in m_tasks)
+            lock (m_tasks)
             {
-                if (pair.Value.Desc.Category.Equals(category))
+                foreach (KeyValuePair<string, Task> pair in m_tasks)
                 {
-                    tasks.Add(pair.Key, pair.Value);
+                    if (pair.Value.Desc.Category.Equals(category))
+                    {
+                        tasks.Add(pair.Key, pair.Value);
+                    }
                 }
             }
             return new TaskDescList(tasks);
@@ -106,18 +109,18 @@ namespace TELLERA.Harvester.HarvesterCore
 
         public TaskDesc this[string taskId]
         {
-            get { return m_tasks[taskId].Desc; }
+            get { return GetTask(taskId).Desc; }
         }
 
         public void ReportTaskError(string taskID, string errorMessage)
         {
-            Task t = m_tasks[taskID];
+            Task t = GetTask(taskID);
             t.ReportTaskError(errorMessage);
         }
 
         public void SetTaskToExecuting(string taskID)
         {
-            Task t = m_tasks[taskID];
+            Task t = GetTask(taskID);
             t.Status.IsExecuting = true;
         }
         /// <summary>
@@ -126,7 +129,7 @@ namespace TELLERA.Harvester.HarvesterCore
         /// </summary>
         public void SetTaskToNotExecuting(string taskID, TaskStatus.CompletionStatus completion, int rerunDelayMinutes)
         {
-            Task t = m_tasks[taskID];
+            Task t = GetTask(taskID);
             t.Status.IsExecuting = false;
 
             t.Status.Completion = completion;
@@ -150,7 +153,7 @@ namespace TELLERA.Harvester.HarvesterCore
 
         public TaskStatus GetTaskStatus(string taskId)
         {
-            return m_tasks[taskId].Status;
+            return GetTask(taskId).Status;
         }
 
         /// <summary>
@@ -161,13 +164,13 @@ namespace TELLERA.Harvester.HarvesterCore
         /// <param name="state">agent's state</param>
         public bool SetTaskState(string taskId, ICloneable state)
         {
-            m_tasks[taskId].Status.SetState(state);
+            GetTask(taskId).Status.SetState(state);
             return true;
         }
 
         public bool SaveTaskStatus(string taskID)
         {
-            Task task = m_tasks[taskID];
+            Task task = GetTask(taskID);
             task.SaveStatus();
             return true;
         }
@@ -178,33 +181,36 @@ namespace TELLERA.Harvester.HarvesterCore
         /// </summary>
         public bool SaveTask(TaskDesc desc)
         {
-            string id = desc.ID;
-            if (!m_tasks.ContainsKey(desc.ID))
+            lock (m_tasks)
             {
-                Task newTask = new Task(desc);
-                if (!newTask.SaveTaskEntry())
+                string id = desc.ID;
+                if (!m_tasks.ContainsKey(desc.ID))
                 {
-                    return false;
+                    Task newTask = new Task(desc);
+                    if (!newTask.SaveTaskEntry())
+                    {
+                        return false;
+                    }
+
+                    m_tasks.Add(id, newTask);
+                    m_logger.Info("Added task " + id);
+                }
+                else
+                {
+                    Task task = m_tasks[desc.ID];
+                    task.Desc = desc;
+                    // Returns false without error when the task is scheduled; in that case the timer
+                    // keeps its old schedule.
+                    m_activeTasks.UpdateSchedule(task); //not going to schedule forward, only
+                                                        //the next schedule change will affect this task
+                    if (!task.SaveTaskEntry())
+                    {
+                        return false;
+                    }
                 }
 
-                m_tasks.Add(id, newTask);
-                m_logger.Info("Added task " + id);
+                return true;
             }
-            else
-            {
-                Task task = m_tasks[desc.ID];
-                task.Desc = desc;
-                // Returns false without error when the task is scheduled; in that case the timer
-                // keeps its old schedule.
-                m_activeTasks.UpdateSchedule(task); //not going to schedule forward, only
-                                                    //the next schedule change will affect this task
-                if (!task.SaveTaskEntry())
-                {
-                    return false;
-                }
-            }
-
-            return true;
         }
 
         public string GetActiveTask(string category)
@@ -213,47 +219,57 @@ namespace TELLERA.Harvester.HarvesterCore
         }
         public bool DeleteTask(string taskId)
         {
-            if (m_tasks.ContainsKey(taskId)) //safe to remove
+            lock (m_tasks)
             {
-                Task t = m_tasks[taskId];
-                // Deactivation is refused for a scheduled task, so it has to be suspended before
-                // it can be deleted.
-                if (!m_activeTasks.Deactivate(t))
-                {//unable to deactivate for some reason, can't remove
-                    return false;
+                if (m_tasks.ContainsKey(taskId)) //safe to remove
+                {
+                    Task t = m_tasks[taskId];
+                    // Deactivation is refused for a scheduled task, so it has to be suspended before
+                    // it can be deleted.
+                    if (!m_activeTasks.Deactivate(t))
+                    {//unable to deactivate for some reason, can't remove
+                        return false;
+                    }
+
+                    m_tasks.Remove(taskId);
+
+                    ApplicationData ad = ApplicationData.GetInstance();
+                    ad.DeleteTask(taskId);
+                    return true;
                 }
 
-                m_tasks.Remove(taskId);
-
-                ApplicationData ad = ApplicationData.GetInstance();
-                ad.DeleteTask(taskId);
-                return true;
+                return false;
             }
-
-            return false;
-           
         }
 
         public bool RunOnSchedule(string taskID)
         {
-            return m_activeTasks.RunOnSchedule(m_tasks[taskID], 0);
+            return m_activeTasks.RunOnSchedule(GetTask(taskID), 0);
         }
 
         public bool Suspend(string taskID)
         {
-            return m_activeTasks.Suspend(m_tasks[taskID]);
+            return m_activeTasks.Suspend(GetTask(taskID));
         }
 
         public bool Activate(string taskID)
         {
-            return m_activeTasks.Activate(this.m_tasks[taskID]);
+            return m_activeTasks.Activate(GetTask(taskID));
         }
 
         public bool Deactivate(string taskID)
         {
-            return m_activeTasks.Deactivate(this.m_tasks[taskID]);
+            return m_activeTasks.Deactivate(GetTask(taskID));
         }
         #endregion
+
+        private Task GetTask(string taskID)
+        {
+            lock (m_tasks)
+            {
+                return m_tasks[taskID];
+            }
+        }
 
         /// <summary>
         /// Timers are stopped without saving, so scheduled tasks still count as scheduled at the
@@ -269,12 +285,12 @@ namespace TELLERA.Harvester.HarvesterCore
 
         public bool ProcessHasExited(string id)
         { 
-            Task t = m_tasks[id];
+            Task t = GetTask(id);
             return t.ProcessHasExited();
         }
 
         /// <summary>
-        /// Access to this dictionary takes no lock, unlike TaskActivator.
+        /// Lookups, saving and deleting lock on this dictionary.
         /// </summary>
         private Dictionary<string, Task> m_tasks = new Dictionary<string, Task>(2);
         private TaskActivator m_activeTasks = new TaskActivator();
