@@ -132,6 +132,8 @@ namespace TELLERA.Harvester.HarvesterCore {
                     } else {
                         m_logger.Error("Failed to unstub Message: " + stubMessage.TimeReceived + " - " + stubMessage.Subject + " - " + msgItem.PartitionId + " - " + msgItem.StorageId);
                     }
+                } catch (Exception ex) {
+                    m_logger.Error("Failed to unstub Message: " + msgItem.PartitionId + " - " + msgItem.StorageId, ex);
                 } finally {
                     // Temporary attachment files are always deleted, whether or not the restore
                     // succeeded; a failed delete is logged and does not stop the loop.
