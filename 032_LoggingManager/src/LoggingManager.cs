@@ -1136,8 +1136,9 @@ namespace LoggingManager
 				// Expects a whole number followed by "MB", e.g. "10MB" gives 10. Without "MB",
 				// IndexOf returns -1 and Substring throws.
 				m_logFileSize = int.Parse( maxSize.Substring( 0, maxSize.IndexOf("MB")));
-				// NumericUpDown throws if the value is below the Minimum of 1 or above the default
-				// Maximum of 100.
+				// NumericUpDown throws if the value is below the Minimum of 1. The Maximum is
+				// raised when the stored size is larger.
+				m_numericFileSize.Maximum = Math.Max(m_numericFileSize.Maximum, m_logFileSize);
 				m_numericFileSize.Value = m_logFileSize;
 			}
 

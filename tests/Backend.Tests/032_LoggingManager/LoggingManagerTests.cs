@@ -50,6 +50,10 @@ namespace Backend.Tests.LoggingManager
                 Assert.Equal(@"D:\logs\sm.log", Find<TextBox>(form, "m_textBoxSMFileName").Text);
                 Assert.Equal(25, Find<NumericUpDown>(form, "m_numericUpDownSM").Value);
             }
+            // A size above the box's default maximum of 100 is shown too.
+            File.WriteAllText(config, File.ReadAllText(config).Replace("25MB", "250MB"));
+            using (Form form = new global::LoggingManager.LoggingManager())
+                Assert.Equal(250, Find<NumericUpDown>(form, "m_numericUpDownSM").Value);
         }
     }
 }
