@@ -94,9 +94,8 @@ namespace TELLERA.Components.Synchronization.Directory.LotusNotes
         }
 
         /// <summary>
-        /// Collects every document of the view into results. Any error ends the walk and is only
-        /// logged, so the caller gets whatever was gathered before it, possibly an empty
-        /// collection.
+        /// Collects every document of the view into results. Any error ends the walk, is logged
+        /// and is then rethrown to the caller.
         /// </summary>
         public NotesResults FindAll(string viewName)
         {
@@ -121,6 +120,7 @@ namespace TELLERA.Components.Synchronization.Directory.LotusNotes
             catch (Exception ex)
             {
                 log.Error("Error in NotesDirectory.FindAll()", ex);
+                throw;
             }
 
             return results;

@@ -149,8 +149,8 @@ namespace TELLERA.Components.Synchronization.Directory.LotusNotes
 		}
 
 		/// <summary>
-		/// There is no catch here, so exceptions propagate after the directory is disposed. FindAll
-		/// already swallows its own errors. Returns null when Init fails.
+		/// There is no catch here, so exceptions, FindAll's included, propagate after the directory
+		/// is disposed. Returns null when Init fails.
 		/// </summary>
 		public TopologyData GetTopology()
 		{
