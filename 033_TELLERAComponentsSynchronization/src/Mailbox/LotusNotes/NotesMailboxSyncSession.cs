@@ -269,9 +269,9 @@ namespace TELLERA.Components.Synchronization.Mailbox.LotusNotes
                 Domino.NotesDatabase db = (Domino.NotesDatabase)m_session.GetDatabase(m_user.MailboxLocation, m_user.MailboxID, false);
                 // Retrieve the view 
                 Domino.NotesView nview = (Domino.NotesView)db.GetView("iNotes_Contacts");
-                // The invariant culture gives Notes a fixed date text format whatever the machine
-                // culture is.
-                Domino.NotesDateTime notesDateTimeMSince = m_session.CreateDateTime(modifiedSince.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                // The machine culture is used, as for LastModified below, so Notes reads both date
+                // texts in the same format.
+                Domino.NotesDateTime notesDateTimeMSince = m_session.CreateDateTime(modifiedSince.ToString());
 
 
                 Domino.NotesDocument notesDocument = (Domino.NotesDocument)nview.GetFirstDocument();
