@@ -274,7 +274,17 @@ namespace LyncArchiveService
             }
 
             // Do not run if it is currently within the excluded hours
-            if (IsExcludedHours())
+            bool isExcluded;
+            try
+            {
+                isExcluded = IsExcludedHours();
+            }
+            catch (ArgumentException)
+            {
+                return false;
+            }
+
+            if (isExcluded)
             {
                 _logger.Info(string.Format("Lync archiving will not run since it is within the excluded hours (between {0}:00-{1}:00).",
                             ExcludedStartHour, ExcludedEndHour));
@@ -297,7 +307,17 @@ namespace LyncArchiveService
         {
             // Outside excluded hours the checker only recreates a run timer that was disposed. A
             // live timer is left untouched.
-            if (!IsExcludedHours())
+            bool isExcluded;
+            try
+            {
+                isExcluded = IsExcludedHours();
+            }
+            catch (ArgumentException)
+            {
+                return;
+            }
+
+            if (!isExcluded)
             {
                 if (_lyncArchiveRunTimer == null)
                 {

@@ -105,6 +105,8 @@ namespace Backend.Tests.LyncArchiveService
             Assert.False(excluded((hour + 1) % 24, (hour + 2) % 24));
             Assert.True(hour == 0 ? excluded(23, 1) : excluded(hour, 0));
             Assert.IsType<ArgumentException>(Assert.Throws<TargetInvocationException>(() => excluded(24, 2)).InnerException);
+            // The checker timer's callback skips its check on them and the service keeps running.
+            Call(service, "CheckLyncArchivingRun", 6);
         }
     }
 }
