@@ -476,8 +476,12 @@ namespace TELLERA.ManagedSinks
             {
                 // size of stream reader is the buffer size
                 contentIdentifier = Rfc822HeaderParser.GetHeaderValue(reader, HEADER_CONTENT_IDENTIFIER );
-                // Both spellings of the header name are accepted. Both values are read from the
-                // same reader, one after the other.
+            }
+
+            using (StreamReader reader = new StreamReader(new MessageStream(m_msg), Encoding.ASCII, false, MESSAGE_BUFFER_SIZE))
+            {
+                // Both spellings of the header name are accepted. Each value is read from its
+                // own reader, one after the other.
                 contentIdentifer = Rfc822HeaderParser.GetHeaderValue(reader, HEADER_CONTENT_IDENTIFER );
             }
           

@@ -33,8 +33,8 @@ namespace Backend.Tests.ManagedSinks
                 }
 
                 string done = StoreDriverParameters.FILE_DONE_SUFFIX;
-                Assert.Single(Directory.GetFiles(outbox, "*" + StoreDriverParameters.JOURNAL_ZIP_FILE_NAME_SUFFIX + done));
-                Assert.Equal(2, Directory.GetFiles(outbox, "*" + StoreDriverParameters.ZIP_FILE_NAME_SUFFIX + done).Length);
+                Assert.Equal(2, Directory.GetFiles(outbox, "*" + StoreDriverParameters.JOURNAL_ZIP_FILE_NAME_SUFFIX + done).Length);
+                Assert.Equal(3, Directory.GetFiles(outbox, "*" + StoreDriverParameters.ZIP_FILE_NAME_SUFFIX + done).Length);
                 string index = File.ReadAllText(Directory.GetFiles(outbox, "*" + StoreDriverParameters.INDEX_FILE_NAME_SUFFIX + done)
                     .Single(f => !f.EndsWith(StoreDriverParameters.JOURNAL_INDEX_FILE_NAME_SUFFIX + done)));
                 Assert.Contains("bob@example.com", index);
@@ -60,6 +60,8 @@ namespace Backend.Tests.ManagedSinks
             MailMsg regular = Deliver(driver, "<1@example.com>", "", "bob__m1at__example.com@vb.example");
             // A journal report goes to the customer's journaling address, a 64 character id.
             MailMsg journal = Deliver(driver, "<2@example.com>", "X-MS-Journal-Report: \r\n", new string('7', 64) + "@vb.example");
+            // An Exchange 2003 journal report, its header in the misspelling that is accepted too.
+            Deliver(driver, "<3@example.com>", "Content-Identifer: ExJournalReport\r\n", new string('7', 64) + "@vb.example");
             driver.PrepareForShutdown(TELLERAStoreDriver.SMTP_TERM_VSERVER_SHUTDOWN);
 
             AppDomain.CurrentDomain.SetData("result", string.Join(", ", started == driver ? "started" : "not started",
