@@ -56,11 +56,11 @@ namespace TELLERA.ReadinessLib
 				{
 					switch (version)
 					{
-						// For 2.0, the key opening without error is taken as enough; even a null
-						// key reaches this case without a dereference, so it reports true.
+						// For 2.0, the key being present is taken as enough; a null key, meaning
+						// the key is absent, reports false.
 						case NETFrameworkVersion.DOTNET20:
 							{
-								isInstalled = true;
+								isInstalled = registryKey != null;
 								break;
 							}
 						case NETFrameworkVersion.DOTNET35:
