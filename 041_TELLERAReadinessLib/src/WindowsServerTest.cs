@@ -51,7 +51,7 @@ namespace TELLERA.ReadinessLib
                 }
             }
             //Running x64 Windows
-            else if (osInfo.Version.Major == 6)
+            else if (osInfo.Version.Major >= 6)
             {
                 result.TestPassed = SoftwareChecker.IsWindowsServer();
             }
