@@ -45,12 +45,13 @@ namespace TELLERA.StorageManagementUtil
                 try
                 {
                     // The provider is initialised on the thread that uses it. On failure nothing
-                    // runs and _finished is not called.
+                    // runs and _finished is called at once.
                     mailboxProvider.ThreadInitialize();
                 }
                 catch (Exception ex)
                 {
                     _logger.Error("Error calling ThreadInitialize for mailbox provider from thread " + Thread.CurrentThread.Name, ex);
+                    _finished();
                     return;
                 }
 
@@ -76,7 +77,7 @@ namespace TELLERA.StorageManagementUtil
                             string reason = string.Empty;
                             if (!mailboxProvider.CheckUserAgainstConfiguredMAPIProfile(account, ref reason))
                             {
-                                string skipResult = string.Format("Skipping {0}, the mailbox is not processed. Reason: " + reason, account.DisplayName);
+                                string skipResult = string.Format("Skipping {0}, the mailbox is not processed. Reason: {1}", account.DisplayName, reason);
                                 result.ReportResults.Add(Environment.NewLine + skipResult);
                                 // continue skips this mailbox's progress update; cnt already
                                 // includes it, so the next update catches up.
@@ -114,12 +115,13 @@ namespace TELLERA.StorageManagementUtil
                     }
 
                     // Reached only when every account finished without an unhandled exception; on
-                    // error it is logged and _finished is skipped.
+                    // error it is logged and _finished is called from the handler.
                     _finished();
                 }
                 catch (Exception ex)
                 {
                     _logger.Error("Unhandled exception in worker thread. " + Thread.CurrentThread.Name, ex);
+                    _finished();
                     return;
                 }
                 finally
