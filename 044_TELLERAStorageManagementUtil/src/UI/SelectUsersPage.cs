@@ -41,6 +41,8 @@ namespace TELLERA.StorageManagementUtil.UI
 			base.Wizard.ShowNavigationButtons(visible: true);
 			using (IDirectorySyncProvider directoryProvider = StorageManagementUtilApp.GetDirectoryProvider())
 			{
+				_selectAllUsersCB.Checked = false;
+				_userGrid.Rows.Clear();
 				// Values follow the column order: selected flag, mailbox ID, user name, server,
 				// account object.
 				foreach (UserAccount item in directoryProvider.GetUserAccountEnumerable(new string[0]))
@@ -63,6 +65,7 @@ namespace TELLERA.StorageManagementUtil.UI
 			{
 				return false;
 			}
+			StorageManagementUtilApp.Options.SelectedMailboxes.Clear();
 			StorageManagementUtilApp.Options.SelectedMailboxes.AddRange(list);
 			return true;
 		}

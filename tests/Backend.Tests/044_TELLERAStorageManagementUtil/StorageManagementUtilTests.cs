@@ -62,6 +62,11 @@ namespace Backend.Tests.StorageManagementUtil
                     Assert.Equal("Ann Lee", Find<DataGridView>(wizard, "_userGrid").Rows.Cast<DataGridViewRow>().Single().Cells[2].Value);
                     Find<CheckBox>(wizard, "_selectAllUsersCB").Checked = true;
                     Click(wizard, "Next >");
+                    // Back to the users: the list is shown afresh, with Ann once.
+                    Click(wizard, "< Back");
+                    Assert.Single(Find<DataGridView>(wizard, "_userGrid").Rows);
+                    Find<CheckBox>(wizard, "_selectAllUsersCB").Checked = true;
+                    Click(wizard, "Next >");
                     Find<CheckBox>(wizard, "_allMailCB").Checked = true;
                     Find<CheckBox>(wizard, "_stubbedMailCB").Checked = true;
                     Find<CheckBox>(wizard, "_unstubbedMailCB").Checked = true;
