@@ -495,8 +495,9 @@ namespace TELLERA.SyncManager.Core
 
                     if (user != null)
                     {
-                        // A failed user is saved with count 0 and fresh times.
-                        this.SaveMailboxData(user.SystemID.ToLower(), 0, null);
+                        // A failed user is saved with count 0 and no last sync time, so every entry
+                        // in the look-back window is sent again next run.
+                        this.SaveMailboxData(user.SystemID, 0, new CalendarDatabaseData(user.SystemID, 0, DateTime.MinValue, this.CreateLastFullSyncTime()));
                     }
                 }
 
