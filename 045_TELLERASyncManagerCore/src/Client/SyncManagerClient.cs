@@ -108,6 +108,7 @@ namespace TELLERA.SyncManager.Core.Client
             if (m_channel != null)
             {
                 ChannelServices.UnregisterChannel(m_channel);
+                m_channel = null;
             }
         }
 
