@@ -547,7 +547,7 @@ namespace TELLERA.SyncManager.Core
             {
                 if (pdl.HasBeenModified)
                     return true;
-                if (pdl.isDiff && pdl.AddMembers.Count > 0 && pdl.DeletedMembers.Count > 0)
+                if (pdl.isDiff && (pdl.AddMembers.Count > 0 || pdl.DeletedMembers.Count > 0))
                     return true;
                 else if (!pdl.isDiff)
                     return true;
@@ -695,10 +695,10 @@ namespace TELLERA.SyncManager.Core
                     var user = (UserAccount)emailToUserMap[result.primaryEmail.ToLower()];
                     if(user != null)
                     {
-                        // A failed user's row is reset to zero counts, so the next run sees a
-                        // count mismatch and resends that user. The map is keyed by lower-case
-                        // primary email.
-                        SaveMailboxData(user.SystemID.ToLower(), 0, 0, null);
+                        // A failed user's row is reset to zero counts and no last sync time, so
+                        // the next run sends all of that user's contacts and lists again. The map
+                        // is keyed by lower-case primary email.
+                        SaveMailboxData(user.SystemID, 0, 0, new ContactDatabaseData(user.SystemID, 0, 0, DateTime.MinValue));
                     }
                 }
                 m_counts.IncErrorCount(1);
