@@ -367,6 +367,10 @@ namespace TELLERA.SyncManager.Core
                 m_status.Text = "Processing mailing list " + info.DisplayName;
                 m_logger.Debug("Starting to expand mailing list " + info.DisplayName);
                 ProviderDistributionList indList = GetDLMembers(info.DistinguishedName, members, groups);
+                if (indList == null)
+                {
+                    continue;
+                }
                 indList.DList.ReplaceMembers(members.Values);
                 m_logger.Debug("Finished expanding mailing list " + info.DisplayName);
                 if (m_logger.IsDebugEnabled)
@@ -633,7 +637,7 @@ namespace TELLERA.SyncManager.Core
         /// Recursively flattens nested lists into expandedMembers, keyed by member DN so a user
         /// reached through several groups appears once. processedGroups is filled before recursing
         /// so that cyclic nesting terminates. Returns null when the DN is not in
-        /// DistributionListDB; the caller dereferences the result without checking.
+        /// DistributionListDB; the caller then skips that list.
         /// </summary>
         private ProviderDistributionList GetDLMembers(string dlDN, Hashtable expandedMembers, Hashtable processedGroups)
         {
