@@ -351,9 +351,10 @@ namespace TELLERA.SyncManager.Core
                             m_logger.Error(String.Format("Pointer to a Distribution List [{0}] did not return distribution list.", tdlist.LegacyExchangeDN));
                         }
                     }
-                    else
+                    else if (!expandedMembers.ContainsKey(dlist.DistinguishedName))
                     {
-                        m_logger.Error(String.Format("Pointer to a Distribution List [{0}] did not return distribution list.", dlist.LegacyExchangeDN));
+                        processedGroups[dlist.DistinguishedName] = dlist.DistinguishedName;
+                        expandedMembers[dlist.DistinguishedName] = new DistributionListMember(dlist.DistinguishedName, dlist.DisplayName, (string)dlist.EmailAddresses[0], DListDataType.GROUP);
                     }
                     continue;
                 }
