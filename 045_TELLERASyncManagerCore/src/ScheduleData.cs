@@ -272,9 +272,9 @@ namespace TELLERA.SyncManager.Core  {
                 {
                     Day++;
 
-                    if (Period == TaskPeriod.WEEKS && Day > 7)
+                    if (Period == TaskPeriod.WEEKS && Day > 6)
                     {
-                        Day = 1;
+                        Day = 0;
                     }
 
                     if (Period == TaskPeriod.MONTHS && Day > 28)
