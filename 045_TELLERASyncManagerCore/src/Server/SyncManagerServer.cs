@@ -41,6 +41,7 @@ namespace TELLERA.SyncManager.Core.Server
             IDictionary properties = new Hashtable();
             properties["port"] = "0";
             properties["name"] = CHANNEL_NAME;
+            properties["rejectRemoteRequests"] = true;
 
             TcpServerChannel channel = new TcpServerChannel(properties, sinkProvider);
             ChannelServices.RegisterChannel(channel, false);
