@@ -78,7 +78,7 @@ namespace TELLERA.Harvester.HarvesterCore
                 m_status.StopChecked = false;
                 processHasExited = m_taskProc.WaitForExit(waitIntervalMillis);
             }
-            while (!processHasExited && !m_status.StopChecked);
+            while (!processHasExited && m_status.StopChecked);
 
             if (!processHasExited)
             {

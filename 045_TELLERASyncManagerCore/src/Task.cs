@@ -489,16 +489,16 @@ namespace TELLERA.SyncManager.Core
 
                             // background thread will quickly timeout out it waits, we will loop back around until
                             // either it times out or we get an explicit request to stop the task
+                            // The watchdog sets m_stopChecked after a timeout, so the wait
+                            // repeats until the process exits, the watchdog has fired or a stop is requested.
+                            m_stopChecked = false;
                             do
                             {
-                                // The watchdog sets m_stopChecked after a timeout, so the wait
-                                // repeats until the process exits or the watchdog has fired.
-                                m_stopChecked = false;
                                 // Each wait lasts one whole watchdog period; with the default of
                                 // 240 minutes, a single wait can take up to four hours.
                                 taskProcessComplete = p.WaitForExit((int)Desc.WatchdogTimeout.TotalMilliseconds);
                             }
-                            while (!taskProcessComplete && !m_stopChecked);
+                            while (!taskProcessComplete && !m_stopChecked && !Status.StopTask);
 
                             if (!taskProcessComplete)
                             {
@@ -643,6 +643,18 @@ namespace TELLERA.SyncManager.Core
                         // Reached when the helper was killed after a timeout, or when the run
                         // ended before the process was started.
                         m_currentStatus.SetCompleted(TaskState.Failed);
+                        if (runType.Equals(RunType.MANUAL_NOCOMMIT) && m_savedStatus != null)
+                        {
+                            if (m_currentTestStatus != null)
+                            {
+                                m_currentTestStatus.SetCompleted(TaskState.Failed);
+                            }
+                            CopyStatus(m_savedStatus, m_currentStatus);
+                            m_currentStatus.LastSerial = 0;
+                            m_currentStatus.CurrentSerial = 0;
+                            SaveStatus();
+                            return;
+                        }
                         m_currentStatus.Text = "Synchronization took longer than the timeout duration";
                         m_currentStatus.CurrentSerial = 0;
                         m_currentStatus.Timestamp = DateTime.Now;
@@ -713,6 +725,7 @@ namespace TELLERA.SyncManager.Core
                 // Setting MaxValue keeps the hung warning from repeating on each later tick, until
                 // a run or StopSignalled resets the time.
                 m_lastStopCheck = DateTime.MaxValue;
+                m_stopChecked = true;
 
                 m_logger.Fatal(err);
 
