@@ -107,6 +107,8 @@ namespace TELLERA.SyncManager.TaskExecHost
                 m_logger.Debug(msg);
                 currentStatus.Text = msg;
 
+                TaskState previousState = currentStatus.State;
+                DateTime previousTimestamp = currentStatus.Timestamp;
                 currentStatus.State = TaskState.InProgress;
                 currentStatus.ExecutorProcessState = TaskState.InProgress;
                 currentStatus.Timestamp = DateTime.Now;
@@ -122,6 +124,12 @@ namespace TELLERA.SyncManager.TaskExecHost
                 {
                     m_logger.Info("TELLERA asked to send logs.");
                     SendLogs(desc, cc.synchronizationComponent, cc.logComponent, currentStatus);
+                }
+
+                if (runType == RunType.MANUAL_NOCOMMIT)
+                {
+                    currentStatus.State = previousState;
+                    currentStatus.Timestamp = previousTimestamp;
                 }
 
                 SaveStatus(runType, state, currentStatus, desc);
