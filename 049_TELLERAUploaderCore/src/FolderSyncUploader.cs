@@ -114,7 +114,22 @@ namespace TELLERA.Uploader.Core
             //Cleanup the directory scanner
             if (_directoryScanner != null)
             {
-                _directoryScanner.Dispose();
+                using (var scannerDisposed = new ManualResetEvent(false))
+                {
+                    if (_directoryScanner.Dispose(scannerDisposed))
+                    {
+                        scannerDisposed.WaitOne();
+                    }
+                }
+            }
+
+            //Cleanup the directory watcher
+            if (_fileWatcher != null)
+            {
+                _fileWatcher.EnableRaisingEvents = false;
+                _fileWatcher.Renamed -= OnRenamed;
+                _fileWatcher.Error -= OnFileWatcherError;
+                _fileWatcher.Dispose();
             }
 
             //Cleanup consumer for uploading files by marking as completed
