@@ -205,6 +205,7 @@ namespace SinkMessaging
             // an entry in the queue ready to send.  It then attempts to send that
             // message and, if a failure is found, waits before trying to send the
             // next message.
+            try {
             while (true) {
 
                 OrderedPushMessage pinMsg;
@@ -288,6 +289,9 @@ namespace SinkMessaging
                 if (wait) {
                     DoQuietTime();
                 }
+            }
+            } catch (ThreadInterruptedException) {
+                // Only Stop interrupts this thread, and it sets the stop flag first.
             }
 
             s_logger.Debug("SendRimPushesThread ended.");
