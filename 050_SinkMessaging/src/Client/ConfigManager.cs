@@ -143,11 +143,10 @@ namespace SinkMessaging.Client
                     }
                     catch (Exception ex)
                     {
-                        m_logger.Error("Config update queue thread unexpectedly terminated because of an excpetion", ex);
-                        // Any exception ends the loop for good. After that, queued config updates
-                        // and connection refreshes are no longer processed, although the timer
-                        // keeps calling CheckConfigRegistry directly.
-                        break;
+                        m_logger.Error("Config update queue thread caught an exception while processing an item", ex);
+                        // An exception only skips the current item. The loop carries on with the
+                        // next queued config update or connection refresh.
+                        continue;
                     }
                 }                
             }
@@ -612,6 +611,9 @@ namespace SinkMessaging.Client
         public void Shutdown()
         {
             m_logger.Info("Shutdown started");
+            // The handler is terminated before m_configLock is taken, so the message thread can
+            // finish any item that needs that lock and the join completes.
+            m_configUpdateHandler.Terminate();
             lock (m_configLock)
             {
                 foreach (var conn in m_connections)
@@ -620,10 +622,6 @@ namespace SinkMessaging.Client
                     conn.Dispose();
                 }
                 m_connections.Clear();
-                // This runs while m_configLock is held, and it joins the message thread. If that
-                // thread is blocked waiting for the same lock inside UpdateConfiguration or
-                // RefreshConnections, the join cannot complete.
-                m_configUpdateHandler.Terminate();
             }
             m_logger.Info("Shutdown complete");
         }
