@@ -337,16 +337,18 @@ namespace SinkMessaging.Client
           }
           continue;
         }
+        bool dispatched;
         lock (m_connectionLock)
         {
-          if (!ParseAndDispatchMessage(msg))
-          {
-            m_logger.Debug(string.Format(
-                            "Handler for message id={0} returned FALSE",
-                            msg.MessageType));
-            proceed = HandleProtocolError();
-            continue;
-          }
+          dispatched = ParseAndDispatchMessage(msg);
+        }
+        if (!dispatched)
+        {
+          m_logger.Debug(string.Format(
+                          "Handler for message id={0} returned FALSE",
+                          msg.MessageType));
+          proceed = HandleProtocolError();
+          continue;
         }
       }
     }
@@ -468,8 +470,16 @@ namespace SinkMessaging.Client
     private bool OnCustomerIdData(RawMessage msg)
     {
       m_logger.Debug("CustomerIdMessage received");
-      CustomerIdMessage message = new CustomerIdMessage(msg);
-      m_configManager.CustomerId = message.CustomerId;
+      try
+      {
+        CustomerIdMessage message = new CustomerIdMessage(msg);
+        m_configManager.CustomerId = message.CustomerId;
+      }
+      catch (Exception e)
+      {
+        m_logger.Debug("Exception in OnCustomerIdData. ", e);
+        return false;
+      }
       return true;
     }
 
