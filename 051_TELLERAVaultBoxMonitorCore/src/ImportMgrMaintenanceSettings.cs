@@ -243,9 +243,9 @@ namespace TELLERA.VaultBoxMonitor.Core
         public static Double GetServiceMaintenancePercentage(String valueKeyNameKey, Double DefaultValue)
         {
             // Returned when the key is missing, when the value is empty, or when reading or
-            // parsing throws; DefaultValue only applies when the key exists but the value name
+            // parsing throws; DefaultValue also applies when the key exists but the value name
             // does not.
-            Double percentage = 10;
+            Double percentage = DefaultValue;
             try
             {
                 // Opens HKLM read-only; null is returned rather than an exception when the key
@@ -263,7 +263,7 @@ namespace TELLERA.VaultBoxMonitor.Core
                     else
                     {
                         // The cast throws if the value is stored as a DWORD; the catch then logs
-                        // it and returns 10.
+                        // it and returns DefaultValue.
                         string valueString = (string)sRegistrtyKey.GetValue(valueKeyNameKey, DefaultValue.ToString());
 
                         if (!String.IsNullOrEmpty(valueString))

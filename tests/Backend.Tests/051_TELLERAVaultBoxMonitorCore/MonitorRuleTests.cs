@@ -74,6 +74,9 @@ namespace Backend.Tests.VaultBoxMonitor
         [Fact]
         public void DatabaseNeedsMaintenanceFromTheLowerOfTheImportServiceLimits()
         {
+            // Without the import service's key its defaults stand: stop accepting at 80%, shut down at 90%.
+            Registry.LocalMachine.DeleteSubKeyTree(ImportMgrMaintenanceSettings.AutoPickImportServiceRegistryKey, false);
+            Assert.Equal(new[] { 80d, 90d }, new[] { ImportMgrMaintenanceSettings.GetStopAcceptingAtPercentage(), ImportMgrMaintenanceSettings.GetShutdownServicePercentage() });
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey(ImportMgrMaintenanceSettings.AutoPickImportServiceRegistryKey))
             {
                 key.SetValue("db-stop-accepting-at", "90");
