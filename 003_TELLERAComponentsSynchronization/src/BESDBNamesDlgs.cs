@@ -43,7 +43,7 @@ namespace TELLERA.Components.Synchronization.BB
             {
                 int DBIndex = -1;
                 s_logger.Debug("Attempting to get tables for " + m_serverName + "  " + m_instanceName);
-                String[] DBnames = BESDatabase.GetTables(m_serverName, m_instanceName);
+                String[] DBnames = BESDatabase.GetDatabaseNames(m_serverName, m_instanceName);
                 for (int i = 0; i < DBnames.Length; i++)
                 {
                     // Progress runs from 0 up to just under 100 during the loop. finally then sets

@@ -173,14 +173,14 @@ namespace TELLERA.Components.Synchronization.BB
 			return sqldata;
 		}
 
-		static public string[]	GetTables(string serverName, string instanceName)
+		static public string[]	GetDatabaseNames(string serverName, string instanceName)
 		{
-			return GetTables(serverName, instanceName, null /* userId */, null /* password */);
+			return GetDatabaseNames(serverName, instanceName, null /* userId */, null /* password */);
 		}
 
-		static public string[] GetTables(string serverName, string instanceName, string userId, string password)
+		static public string[] GetDatabaseNames(string serverName, string instanceName, string userId, string password)
 		{
-			ArrayList	tableNames = new ArrayList();
+			ArrayList	databaseNames = new ArrayList();
 
 			AuthType	authType;
 			// Only a null userId selects Windows authentication; an empty string still selects a
@@ -208,7 +208,7 @@ namespace TELLERA.Components.Synchronization.BB
 
 				while(reader.Read()) {
 					string name = (string)reader["name"];
-					tableNames.Add(name);
+					databaseNames.Add(name);
 				}
 
 			} catch(Exception exc) {		// Excpetion in query means that we can't count.
@@ -219,7 +219,7 @@ namespace TELLERA.Components.Synchronization.BB
 				SafeClose(conn);
 			}
 
-			return (string[])tableNames.ToArray(typeof(string));
+			return (string[])databaseNames.ToArray(typeof(string));
 		}
 
 		/// <summary>
