@@ -129,31 +129,31 @@ namespace TELLERA.Components.Synchronization.BB
                 * parse the instance names, ignoring version & tcp data for now
                 */
 
-                bool instanceNameKey = false;
-                bool tmpInstName = false;
+                bool expectValue = false;
+                bool keyWasInstanceName = false;
                 int tmpIndex = -1;
                 foreach (string tok in tokens)
                 {
-                    if (instanceNameKey == true) // Gets the instance name
+                    if (expectValue == true) // Gets the instance name
                     {
                         // The default instance, MSSQLSERVER in any case, is shown as "<Default>"
                         // and selected. Other names are added as they are.
-                        if (tmpInstName == true && !"MSSQLSERVER".Equals(tok.ToUpper())) 
+                        if (keyWasInstanceName == true && !"MSSQLSERVER".Equals(tok.ToUpper())) 
                             BoxToPopulate.Items.Add(tok);
-                        else if (tmpInstName == true && "MSSQLSERVER".Equals(tok.ToUpper()))
+                        else if (keyWasInstanceName == true && "MSSQLSERVER".Equals(tok.ToUpper()))
                         {
                             tmpIndex = BoxToPopulate.Items.Add("<Default>");
                             BoxToPopulate.SelectedIndex = tmpIndex;
                         }
-                        tmpInstName = false;//Skip tcpkey below
+                        keyWasInstanceName = false;//Skip tcpkey below
                     }
                     else if (tok != "" && tok.ToLower().Equals("instancename")) 
-                        tmpInstName = true;                   
+                        keyWasInstanceName = true;                   
 
 
                     // Tokens alternate key, value. This flag is true when the next token is a
                     // value.
-                    instanceNameKey = !instanceNameKey;
+                    expectValue = !expectValue;
                 }
                 if (BoxToPopulate.Items.Count == 0)
                 {

@@ -386,10 +386,10 @@ namespace TELLERA.Components.Synchronization.BB
                         IList<BESServer> bes = db.GetServers();
                         // The version comes only from the central push server. If none is found,
                         // the line ends without a version.
-                        BESServer cons = BESSyncProvider.GetCentralPushServer(bes);
-                        if (cons != null)
+                        BESServer centralPushServer = BESSyncProvider.GetCentralPushServer(bes);
+                        if (centralPushServer != null)
 						{
-                            mdsVersion = cons.MdsVersion;
+                            mdsVersion = centralPushServer.MdsVersion;
 						}
                     }
 				    
@@ -434,9 +434,9 @@ namespace TELLERA.Components.Synchronization.BB
                 bool serverIsValid = ValidateServerName();
                 if (serverIsValid)
                 {
-                    PopulateComboBox des = new PopulateDBNamesDlg(tb_serverName.Text,
+                    PopulateComboBox dialog = new PopulateDBNamesDlg(tb_serverName.Text,
                         cb_databaseInstance.Text, this.cb_databaseName, "Populating Database Names");
-                    des.ShowDialog(this);
+                    dialog.ShowDialog(this);
                 }
             }
             // This works the same way as the instance box. Database names are fetched only when
@@ -452,9 +452,9 @@ namespace TELLERA.Components.Synchronization.BB
                 bool serverIsValid = ValidateServerName();
                 if (serverIsValid)
                 {
-                    PopulateComboBox des = new PopulateInstanceNames(
+                    PopulateComboBox dialog = new PopulateInstanceNames(
                         tb_serverName.Text,this.cb_databaseInstance, "Populating Database Instances");
-                    des.ShowDialog(this);
+                    dialog.ShowDialog(this);
                 }
             }
             // The flag is reset whether or not the fetch ran. The server is queried again only

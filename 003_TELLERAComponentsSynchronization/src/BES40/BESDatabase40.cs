@@ -71,10 +71,10 @@ namespace TELLERA.Components.Synchronization.BB.BES40
 					}
 
 					// IsPushServer is optional: a null or non-bool value leaves the default.
-					object obj2 = dr["IsPushServer"];
-					if (obj2 is bool)
+					object isPushServerValue = dr["IsPushServer"];
+					if (isPushServerValue is bool)
 					{
-						server.IsPushServer = (bool) obj2;
+						server.IsPushServer = (bool) isPushServerValue;
 					}
 
 					server.MdsVersion = GetRequiredStringField(dr, "Version", server.MdsHost);
