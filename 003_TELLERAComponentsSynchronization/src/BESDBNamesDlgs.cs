@@ -250,11 +250,10 @@ namespace TELLERA.Components.Synchronization.BB
                     // TimeSpan.Seconds is only the seconds part, 0-59, not total seconds. The loop
                     // ends once 5 seconds have passed or Done is set.
                     i = DateTime.Now.Subtract(timedProgress).Seconds;
-                    int percent = (((int)i) * 100) / timeToWait;
+                    int percent = (i * 100) / timeToWait;
                     DataProgress.Value = percent;
                     DataProgress.Refresh();
-                    TimeSpan x = DateTime.Now.Subtract(timedProgress);
-                    i = x.Seconds;
+                    i = DateTime.Now.Subtract(timedProgress).Seconds;
                     //Check for timeout;
                     if ( i>timeToWait)
                         break;

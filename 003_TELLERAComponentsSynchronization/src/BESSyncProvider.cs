@@ -333,8 +333,7 @@ namespace TELLERA.Components.Synchronization.BB
                     bool validMds = TestValidPush(user);
                     if (!validMds)
                     {
-                        string error = "Test push failed.  Check BES MDS.  " + hostPort;
-                        return error;
+                        return "Test push failed.  Check BES MDS.  " + hostPort;
                     }
                     lastHostPort = hostPort;
                 }
