@@ -162,7 +162,7 @@ namespace TELLERA.Components.Synchronization.BB
             bld.Append("&PORT=");
             // The device-side port is fixed at 5122 for every user; only the MDS host and port
             // vary per user.
-            bld.Append(5122);
+            bld.Append(BESSyncProvider.DEVICE_PUSH_LISTENING_PORT);
             bld.Append("&REQUESTURI=localhost");
             return bld.ToString();
         }
