@@ -207,7 +207,7 @@ namespace TELLERA.AuthController.AuthCore
 				reps[i]=new AuthenticationReply();
 				reps[i].id=req.id;
 				// Stays 0 (RESULT_OK) if authenticateUser throws.
-				reps[i].status=0;
+				reps[i].status=RESULT_OK;
 
 				try
 				{
