@@ -1250,7 +1250,7 @@ namespace TELLERA.Customer
             {
                 case 0:
                     return "An unknown error occured.";
-                case 1:
+                case STATUS_OK:
                     return " ";
                 case 2:
                     return "The username or password was incorrect.  Please try again.";
