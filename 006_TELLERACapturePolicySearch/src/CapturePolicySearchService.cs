@@ -135,8 +135,8 @@ namespace TELLERA.CapturePolicySearch
             // check runs hourly.
             IntervalToCheckDirectorySyncSchedule = checkDirectorySyncScheduleInterval;
 
-            // In ticks, 600000000 is a 60 second first delay and 36000000000 is a one hour period.
-            m_directorySyncScheduleCheckTimer = new Timer(new TimerCallback(CheckDirectorySyncSchedule), null, new TimeSpan(600000000L), new TimeSpan(36000000000L));//the value after timespan is for 1 hour
+            // A one minute first delay and a one hour period.
+            m_directorySyncScheduleCheckTimer = new Timer(new TimerCallback(CheckDirectorySyncSchedule), null, new TimeSpan(TimeSpan.TicksPerMinute), new TimeSpan(TimeSpan.TicksPerHour));//the value after timespan is for 1 hour
 
             m_logger.Info("OnStart: the service will check for any changes to the Directory Sync schedule once every hour");
 
@@ -294,9 +294,8 @@ namespace TELLERA.CapturePolicySearch
                         if (SetCapturePolicySearchTimer(currentDirectorySchedule))
                         {
                             m_logger.Debug("This is the first time we have a valid Directory sync schedule in memory. Adjust the interval to check the Directory sync schedule to once every " + IntervalToCheckDirectorySyncSchedule + " hour(per configuration)");
-                            // The interval is in hours and 36000000000 ticks is one hour. For
-                            // example, 12 gives 432000000000 ticks, which is 12 hours.
-                            m_directorySyncScheduleCheckTimer.Change(new TimeSpan(IntervalToCheckDirectorySyncSchedule * 36000000000), new TimeSpan(IntervalToCheckDirectorySyncSchedule * 36000000000));
+                            // The interval setting is in hours.
+                            m_directorySyncScheduleCheckTimer.Change(new TimeSpan(IntervalToCheckDirectorySyncSchedule * TimeSpan.TicksPerHour), new TimeSpan(IntervalToCheckDirectorySyncSchedule * TimeSpan.TicksPerHour));
                             // Stored only after the timer was set. A rejected schedule is retried
                             // on the next hourly check.
                             DirectorySyncSchedule = currentDirectorySchedule;
@@ -356,7 +355,7 @@ namespace TELLERA.CapturePolicySearch
                 switch (directorySchedule.Period)
                 {
                     case Period.DAYS:
-                        searchInterval = new TimeSpan(864000000000); //once a day(ticks)
+                        searchInterval = new TimeSpan(TimeSpan.TicksPerDay); //once a day(ticks)
                         daily = true;
                         break;
                     case Period.MONTHS:
@@ -366,7 +365,7 @@ namespace TELLERA.CapturePolicySearch
                         searchInterval = new TimeSpan(6048000000000); //7 days(ticks)
                         break;
                     default:
-                        searchInterval = new TimeSpan(864000000000); //once a day(ticks)
+                        searchInterval = new TimeSpan(TimeSpan.TicksPerDay); //once a day(ticks)
                         m_logger.Warn("The Directory schedule period is invalid, set the CapturePolicy interval to run once per day");
                         daily = true;
                         break;
