@@ -56,8 +56,7 @@ namespace Cmdline
             // loading the sync location leave Main unhandled.
             try
             {
-                Program list = new Program();
-                list.Run();
+                new Program().Run();
             }
             catch (Exception ex)
             {
