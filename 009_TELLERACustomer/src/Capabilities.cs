@@ -83,18 +83,18 @@ namespace TELLERA.Customer
                     return _MachineFriendlyName;
                 }
 
-                RegistryKey newVarHome = Registry.LocalMachine.OpenSubKey(REG_TCP_PATH);
-                if (!String.IsNullOrEmpty((String)newVarHome.GetValue("Hostname")))
+                RegistryKey tcpParameters = Registry.LocalMachine.OpenSubKey(REG_TCP_PATH);
+                if (!String.IsNullOrEmpty((String)tcpParameters.GetValue("Hostname")))
                 {
-                    _MachineFriendlyName = (String)newVarHome.GetValue("Hostname");
+                    _MachineFriendlyName = (String)tcpParameters.GetValue("Hostname");
                     m_logger.Debug(String.Format("Found machine name ({0}) at {1}\\Hostname", _MachineFriendlyName, REG_TCP_PATH));
                 }
                 else
                 {
                     m_logger.Debug(String.Format("Couldn't find machine name at {0}\\Hostname", REG_TCP_PATH));
-                    if (!String.IsNullOrEmpty((String)newVarHome.GetValue("NV Hostname")))
+                    if (!String.IsNullOrEmpty((String)tcpParameters.GetValue("NV Hostname")))
                     {
-                        _MachineFriendlyName = (String)newVarHome.GetValue("NV Hostname");
+                        _MachineFriendlyName = (String)tcpParameters.GetValue("NV Hostname");
                         m_logger.Debug(String.Format("Found machine name ({0}) at {1}\\NV Hostname", _MachineFriendlyName, REG_TCP_PATH));
                     }
                     else
@@ -126,18 +126,18 @@ namespace TELLERA.Customer
                 {
                     return _MachineFQDN;
                 }
-                RegistryKey newVarHome = Registry.LocalMachine.OpenSubKey(REG_TCP_PATH);
-                if (!String.IsNullOrEmpty((String)newVarHome.GetValue("Domain")))
+                RegistryKey tcpParameters = Registry.LocalMachine.OpenSubKey(REG_TCP_PATH);
+                if (!String.IsNullOrEmpty((String)tcpParameters.GetValue("Domain")))
                 {
-                    _MachineFQDN = (String)newVarHome.GetValue("Domain");
+                    _MachineFQDN = (String)tcpParameters.GetValue("Domain");
                     m_logger.Debug(String.Format("Found domain name ({0}) at {1}", _MachineFriendlyName, @"SYSTEM\CurrentControlSet\Services\Tcpip\Parameters\Domain"));
                 }
                 else
                 {
                     m_logger.Debug(String.Format("Couldn't find machine name at {0}\\Hostname", REG_TCP_PATH));
-                    if (!String.IsNullOrEmpty((String)newVarHome.GetValue("NV Domain")))
+                    if (!String.IsNullOrEmpty((String)tcpParameters.GetValue("NV Domain")))
                     {
-                        _MachineFQDN = (String)newVarHome.GetValue("NV Domain");
+                        _MachineFQDN = (String)tcpParameters.GetValue("NV Domain");
                         m_logger.Debug(String.Format("Found domain name ({0}) at {1}\\NV Domain", _MachineFriendlyName, REG_TCP_PATH));
                     }
                     else
@@ -338,22 +338,22 @@ namespace TELLERA.Customer
             {
                 String smtpProvisioningLocation = String.Format("/LM/SmtpSvc/1/Domain/{0}", domainName);
                 String xpath = String.Format("MBProperty/IIsSmtpDomain[@Location='{0}']", smtpProvisioningLocation);
-                XmlElement newTestNode = (XmlElement)docroot.SelectSingleNode(xpath);
-                if (newTestNode == null)
+                XmlElement domainNode = (XmlElement)docroot.SelectSingleNode(xpath);
+                if (domainNode == null)
                 {
-                    newTestNode = d.CreateElement("IisSmtpDomain");
-                    docroot.AppendChild(newTestNode);
+                    domainNode = d.CreateElement("IisSmtpDomain");
+                    docroot.AppendChild(domainNode);
                     XmlAttribute newAttribute = d.CreateAttribute("Location");
-                    newTestNode.Attributes.Append(newAttribute);
+                    domainNode.Attributes.Append(newAttribute);
                     newAttribute.Value = smtpProvisioningLocation;
                 }
-                XmlAttribute test = newTestNode.Attributes["RouteAction"];
-                if (test == null)
+                XmlAttribute routeAction = domainNode.Attributes["RouteAction"];
+                if (routeAction == null)
                 {
-                    test = d.CreateAttribute("RouteAction");
-                    newTestNode.Attributes.Append(test);
+                    routeAction = d.CreateAttribute("RouteAction");
+                    domainNode.Attributes.Append(routeAction);
                 }
-                test.Value = "16";
+                routeAction.Value = "16";
             }
 
             d.Save("d:\\MetaBase_storedriver_modified.xml");
@@ -382,23 +382,23 @@ namespace TELLERA.Customer
         /// <returns>true if the process exited with code 0, otherwise false</returns>
         public static bool ExecuteApplication(String ExecutableName, String Args, System.Diagnostics.ProcessWindowStyle WindowStyle, Int32 Timeout)
         {
-            System.Diagnostics.Process e = new System.Diagnostics.Process();
-            System.Diagnostics.ProcessStartInfo i = new System.Diagnostics.ProcessStartInfo(ExecutableName, Args);
-            e.StartInfo = i;
-            i.WindowStyle = WindowStyle;
+            System.Diagnostics.Process process = new System.Diagnostics.Process();
+            System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(ExecutableName, Args);
+            process.StartInfo = startInfo;
+            startInfo.WindowStyle = WindowStyle;
 
             m_logger.Debug(string.Format("Attempting to start application '{0}' with arguments '{1}'", ExecutableName, Args));
             try
             {
-                if(!e.Start())
+                if(!process.Start())
                 {
                     throw new Exception("Unable to launch application");
                 }
-                while(!e.HasExited)
+                while(!process.HasExited)
                 {
                     System.Threading.Thread.Sleep(500);
                 }
-                if (e.ExitCode == 0)
+                if (process.ExitCode == 0)
                 {
                     m_logger.Debug("Successfully launched application");
                     return true;
@@ -987,11 +987,11 @@ namespace TELLERA.Customer
         public static void UnRegisterAuth(Uri webservicesUrl)
         {
             RegistryKey myKey = Registry.LocalMachine;
-            ConfigManager port = ConfigManager.Instance;
+            ConfigManager configManager = ConfigManager.Instance;
 
-            string registrationKey = port.GetValue<string>("AUTH_COMPONENT", "registrationKey");
+            string registrationKey = configManager.GetValue<string>("AUTH_COMPONENT", "registrationKey");
 
-            String name = port.GetValue<string>("AUTH_COMPONENT", "name");
+            String name = configManager.GetValue<string>("AUTH_COMPONENT", "name");
             if (registrationKey != null && registrationKey.Length > 0)
             {
                 UnRegisterAuth(webservicesUrl, registrationKey);
@@ -1263,11 +1263,11 @@ namespace TELLERA.Customer
 
         private static ArrayList GetServiceList()
         {
-            ServiceController[] ILL_Services = ServiceController.GetServices();
+            ServiceController[] services = ServiceController.GetServices();
             ArrayList _serviceList = new ArrayList();
-            foreach (ServiceController ILL_Serv in ILL_Services)
+            foreach (ServiceController service in services)
             {
-                _serviceList.Add(ILL_Serv.ServiceName.ToLower());
+                _serviceList.Add(service.ServiceName.ToLower());
             }
             return _serviceList;
         }
