@@ -286,7 +286,6 @@ namespace TELLERA.Customer
             XmlDocument d = new XmlDocument();
             d.XmlResolver = null;
             d.Load(MetabaseFilename);
-            XmlSchema schema = new XmlSchema();
 
             XmlElement docroot = d.DocumentElement;
 
@@ -634,14 +633,11 @@ namespace TELLERA.Customer
         public static string GuidToStructRepresentation(Guid toConvert)
         {
             string guidValue = toConvert.ToString("n");
-            string retValue;
             StringBuilder valueBuilder = new StringBuilder(32);
 
             m_logger.Debug(string.Format("guidValue={0}", guidValue));
             int index = 0;
             int count = 8;
-            retValue = guidValue.Substring(index, count);
-            retValue = new string(retValue.Reverse().ToArray());
             valueBuilder.Append(new string(guidValue.Substring(index, count).Reverse().ToArray()));
             index += count;
             count = 4;
@@ -749,7 +745,6 @@ namespace TELLERA.Customer
             RegistrationResp registration;
             using (ServicesManager serviceManager = new ServicesManager(new ServicesConfiguration(webservicesUrl)))
             {
-                IRegistrationService regService = serviceManager.Registration;
                 registration = serviceManager.Registration.registerAuthController(telleraRootUserName, telleraRootPassword, friendlyName, fullMachineName, version);
             }
 
@@ -986,7 +981,6 @@ namespace TELLERA.Customer
         /// <returns>none</returns>
         public static void UnRegisterAuth(Uri webservicesUrl)
         {
-            RegistryKey myKey = Registry.LocalMachine;
             ConfigManager configManager = ConfigManager.Instance;
 
             string registrationKey = configManager.GetValue<string>("AUTH_COMPONENT", "registrationKey");
