@@ -206,24 +206,24 @@ namespace TELLERA.CapturePolicySearch
 
             // The pattern matches only final data files, never the .temp files, so pruning never
             // touches a write in progress.
-            List<FileInfo> s = directory.GetFiles(CAPTURE_POLICY_FILE_SEARCH_PATTERN, SearchOption.TopDirectoryOnly)
+            List<FileInfo> files = directory.GetFiles(CAPTURE_POLICY_FILE_SEARCH_PATTERN, SearchOption.TopDirectoryOnly)
                                             .OrderBy(t => t.LastWriteTimeUtc).ToList();
 
-            if (s.Count <= Parameters.MaxNumReportFiles)
+            if (files.Count <= Parameters.MaxNumReportFiles)
             {
                 return;
             }
 
             // Files are sorted oldest first, so the first Count minus MaxNumReportFiles entries
-            // go; with 7 files and a limit of 5, s[0] and s[1] are deleted.
-            for (int i = 0; i < (s.Count - Parameters.MaxNumReportFiles); i++)
+            // go; with 7 files and a limit of 5, files[0] and files[1] are deleted.
+            for (int i = 0; i < (files.Count - Parameters.MaxNumReportFiles); i++)
             {
                 FileInfo f = null;
 
                 // A failed delete is logged and the loop moves on to the next file.
                 try
                 {
-                    f = s[i];
+                    f = files[i];
                     m_logger.Debug("Deleting file: " + f.Name);
                     f.Delete();
                     m_logger.Debug("Deleted file: " + f.Name);
