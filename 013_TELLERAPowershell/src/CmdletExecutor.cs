@@ -162,7 +162,7 @@ namespace TELLERA.Powershell
                     }
                     // Values are rendered with their ToString, so collections and SecureString
                     // show as type names rather than their contents.
-                    result += ("-" + (string) parametersKey.Key + " " + (addDoubleQuotes ? "\"" : string.Empty) + parametersKey.Value + (addDoubleQuotes ? "\"" : string.Empty));
+                    result += ("-" + parametersKey.Key + " " + (addDoubleQuotes ? "\"" : string.Empty) + parametersKey.Value + (addDoubleQuotes ? "\"" : string.Empty));
                 }
             }
             return result;

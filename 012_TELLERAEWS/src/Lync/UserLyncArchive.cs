@@ -142,7 +142,7 @@ namespace TELLERA.EWS.Lync
 
                 // The counter grows once per page, by the number of items that still failed after
                 // all retry passes.
-                LyncArchiveCounters.IncrementMessagesFailedFromExchange((long)failedMessageItemIds.Count);
+                LyncArchiveCounters.IncrementMessagesFailedFromExchange(failedMessageItemIds.Count);
 
                 // this is controlled by pageSize and pageOffset
                 // If there are more items available than returned in the FindItems call,

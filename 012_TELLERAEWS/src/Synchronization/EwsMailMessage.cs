@@ -137,9 +137,6 @@ namespace TELLERA.EWS.Synchronization
                                                                                                             LoadedProps.
                                                                                                                 MESSAGE_ATTACHMENTS_WERE_HIDDEN
                                                                                                             ,
-                                                                                                            (
-                                                                                                            ExtendedPropertyDefinition
-                                                                                                            )
                                                                                                             TelleraExtendedProperties
                                                                                                                 .
                                                                                                                 StubbingProperties
@@ -150,9 +147,6 @@ namespace TELLERA.EWS.Synchronization
                                                                                                             LoadedProps.
                                                                                                                 HIDE_ATTACHMENTS
                                                                                                             ,
-                                                                                                            (
-                                                                                                            ExtendedPropertyDefinition
-                                                                                                            )
                                                                                                             OutlookCommonExtendedProps
                                                                                                                 .
                                                                                                                 HIDE_ATTACHMENTS
@@ -656,7 +650,7 @@ namespace TELLERA.EWS.Synchronization
 
                         string attFileName;
                         stubs.Add(new StubInfo(entry.Name, Convert.ToBase64String(hash), att.GetPreservableProperties(false, out attFileName), att.Size));
-                        DeleteAttachment((IAttachment)entry);
+                        DeleteAttachment(entry);
                     }
                 }
             if (stubs.Count == 0)
@@ -726,7 +720,7 @@ namespace TELLERA.EWS.Synchronization
                             try
                             {
                                 RestoreFromStubAttachment(attachmentName, fileName, props);
-                                DeleteAttachment((IAttachment)entry);
+                                DeleteAttachment(entry);
                             }
                             catch (Exception e)
                             {

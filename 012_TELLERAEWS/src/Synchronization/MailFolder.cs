@@ -371,10 +371,8 @@ namespace TELLERA.EWS.Synchronization
                 {
                     TelleraMessageIdentity telleraMessageAddress =
                         TelleraMessageIdentity.Create(item.TryGetLoadedProperty(addressProp, (byte[])null));
-                    // The cast throws InvalidCastException if CreateMessage returns something that
-                    // does not implement IMailMessageStubbable.
                     return new StubbableMessageItem(user, telleraMessageAddress.P, telleraMessageAddress.ID,
-                        (IMailMessageStubbable)_folderHelper.CreateMessage(item as EmailMessage));
+                        _folderHelper.CreateMessage(item as EmailMessage));
                 });
         }
 

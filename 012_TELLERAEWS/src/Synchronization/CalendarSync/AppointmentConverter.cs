@@ -326,7 +326,7 @@ namespace TELLERA.EWS.Synchronization.CalendarSync
             const int     iExceptionOffset     = 30;
 
             // Only a single byte is read, so just the low 8 bits of the weekday mask are used.
-            pattern.DayOfWeekMask = (int) sbMysteryData[ iPatternOffset ];
+            pattern.DayOfWeekMask = sbMysteryData[ iPatternOffset ];
             pattern.Interval = (int) BitConverter.ToUInt32( sbMysteryData, iFrequencyOffset );
 
             DecodeExceptions( sbMysteryData, iExceptionOffset + 8, adapter, pattern );
