@@ -116,13 +116,11 @@ namespace TELLERA.Datacenter
 
         public static ServicesConfiguration FromDiscoveryUrl(Uri discoveryUrl)
         {
-            var servicesConfig = new ServicesConfiguration()
+            return new ServicesConfiguration()
                                      {
                                          DiscoveryServiceURL = discoveryUrl,
                                          WebServicesBaseURL = new Uri(discoveryUrl, @"tellera")
                                      };
-
-            return servicesConfig;
         }
 
         /// <summary>

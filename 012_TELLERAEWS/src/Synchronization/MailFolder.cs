@@ -239,8 +239,7 @@ namespace TELLERA.EWS.Synchronization
         {
             // Items that are not EmailMessage reach CreateMessage as null.
             EmailMessage message = messageItem as EmailMessage;
-            EwsMailMessage mailMessage = _folderHelper.CreateMessage(message);
-            return mailMessage;
+            return _folderHelper.CreateMessage(message);
         }
 
         private SearchFilter GetSearchFilter(MailMessageFilter filter)

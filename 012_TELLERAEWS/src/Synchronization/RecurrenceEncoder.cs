@@ -892,8 +892,7 @@ namespace TELLERA.EWS.Synchronization {
             public static MonthRecurrenceInfo Parse(string day, string setPos) {
                 // The parsers are tried in order: "N DD" with a space, then BYDAY plus BYSETPOS,
                 // then compact "NDD" like "1SA" or "-1FR". Whichever parses first wins.
-                MonthRecurrenceInfo info = ParseSpace(day) ?? ParseWeek(day, setPos) ?? ParseNoSpace(day);
-                return info;
+                return ParseSpace(day) ?? ParseWeek(day, setPos) ?? ParseNoSpace(day);
             }
 
             private static MonthRecurrenceInfo ParseSpace(string recurrence) {

@@ -20,8 +20,7 @@ namespace TELLERA.Powershell.ActiveDirectory
         public PSDataCollection<PSObject> GetActiveDirectoryGroups(RunspacePool runspacePool, IDictionary<string, object> parameters = null, IList<object> arguments = null)
         {
             _logger.Debug("Enter Get-ADGroup");
-            var result = ExecuteCmdlet(runspacePool, ActiveDirectoryCmdletName.GetGroup, parameters, arguments);
-            return result;
+            return ExecuteCmdlet(runspacePool, ActiveDirectoryCmdletName.GetGroup, parameters, arguments);
         }
 
         /// <summary>
@@ -30,8 +29,7 @@ namespace TELLERA.Powershell.ActiveDirectory
         public PSDataCollection<PSObject> GetActiveDirectoryUsers(RunspacePool runspacePool, IDictionary<string, object> parameters = null, IList<object> arguments = null)
         {
             _logger.Debug("Enter Get-ADUser");
-            var result = ExecuteCmdlet(runspacePool, ActiveDirectoryCmdletName.GetUser,parameters, arguments);
-            return result;
+            return ExecuteCmdlet(runspacePool, ActiveDirectoryCmdletName.GetUser,parameters, arguments);
         }
 
         /// <summary>
@@ -40,15 +38,13 @@ namespace TELLERA.Powershell.ActiveDirectory
         public PSDataCollection<PSObject> CreateActiveDirectoryUser(RunspacePool runspacePool, IDictionary<string, object> parameters = null, IList<object> arguments = null)
         {
             _logger.Debug("Enter New-ADUser");
-            var result = ExecuteCmdlet(runspacePool, ActiveDirectoryCmdletName.NewUser, parameters, arguments);
-            return result;
+            return ExecuteCmdlet(runspacePool, ActiveDirectoryCmdletName.NewUser, parameters, arguments);
         }
 
         public PSDataCollection<PSObject> CreateActiveDirectoryGroup(RunspacePool runspacePool, IDictionary<string, object> parameters = null, IList<object> arguments = null)
         {
             _logger.Debug("Enter New-ADGroup");
-            var result = ExecuteCmdlet(runspacePool, ActiveDirectoryCmdletName.NewGroup, parameters, arguments);
-            return result;
+            return ExecuteCmdlet(runspacePool, ActiveDirectoryCmdletName.NewGroup, parameters, arguments);
         }
 
         /// <summary>
@@ -58,8 +54,7 @@ namespace TELLERA.Powershell.ActiveDirectory
         public PSDataCollection<PSObject> DeleteActiveDirectoryUser(RunspacePool runspacePool, IDictionary<string, object> parameters = null, IList<object> arguments = null)
         {
             _logger.Debug("Enter Remove-ADUser");
-            var result = ExecuteCmdlet(runspacePool, ActiveDirectoryCmdletName.RemoveUser, parameters, arguments);
-            return result;
+            return ExecuteCmdlet(runspacePool, ActiveDirectoryCmdletName.RemoveUser, parameters, arguments);
         }
 
         /// <summary>
@@ -69,21 +64,18 @@ namespace TELLERA.Powershell.ActiveDirectory
         public PSDataCollection<PSObject> DeleteActiveDirectoryGroup(RunspacePool runspacePool, IDictionary<string, object> parameters = null, IList<object> arguments = null)
         {
             _logger.Debug("Enter Remove-ADGroup");
-            var result = ExecuteCmdlet(runspacePool, ActiveDirectoryCmdletName.RemoveGroup, parameters, arguments);
-            return result;
+            return ExecuteCmdlet(runspacePool, ActiveDirectoryCmdletName.RemoveGroup, parameters, arguments);
         }
         public PSDataCollection<PSObject> UpdateActiveDirectoryGroup(RunspacePool runspacePool, IDictionary<string, object> parameters = null, IList<object> arguments = null)
         {
             _logger.Debug("Enter Set-ADGroup");
-            var result = ExecuteCmdlet(runspacePool, ActiveDirectoryCmdletName.SetGroup, parameters, arguments);
-            return result;
+            return ExecuteCmdlet(runspacePool, ActiveDirectoryCmdletName.SetGroup, parameters, arguments);
         }
 
         public PSDataCollection<PSObject> UpdateActiveDirectoryUser(RunspacePool runspacePool, IDictionary<string, object> parameters = null, IList<object> arguments = null)
         {
             _logger.Debug("Enter Set-ADUser");
-            var result = ExecuteCmdlet(runspacePool, ActiveDirectoryCmdletName.SetUser, parameters, arguments);
-            return result;
+            return ExecuteCmdlet(runspacePool, ActiveDirectoryCmdletName.SetUser, parameters, arguments);
         }
     }
 }

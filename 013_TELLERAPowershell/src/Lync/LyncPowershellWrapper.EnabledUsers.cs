@@ -15,8 +15,7 @@ namespace TELLERA.Powershell.Lync
 			parameters.Add("OnLyncServer", true);
 			// The filter is passed to Get-CsUser as a PowerShell expression, so $Null must keep
 			// its PowerShell spelling and it limits results to users with a registrar pool.
-			var filter = "RegistrarPool -ne $Null";
-			parameters.Add("Filter", filter);
+			parameters.Add("Filter", "RegistrarPool -ne $Null");
 
 			foreach (dynamic user in ExecuteCmdlet(runspacePool, "Get-CsUser", parameters, null, true))
 			{

@@ -24,8 +24,7 @@ namespace TELLERA.Powershell.Lync
             _logger.Debug("Enter GetCsPool");
 
             var poolInfos = new List<LyncPoolInfo>();
-            var result = this.ExecuteCmdlet(runspacePool, "Get-CsPool", null, null, true);
-            foreach (dynamic item in result)
+            foreach (dynamic item in this.ExecuteCmdlet(runspacePool, "Get-CsPool", null, null, true))
             {
                 // Each field is read off a dynamic object, so a property absent from the result
                 // fails only at run time. DynamicResult keeps the whole object for fields not

@@ -19,8 +19,7 @@ namespace TELLERA.Powershell.Lync
             _logger.Debug("Enter GetCsComputer");
             List<LyncComputerInfo> results = new List<LyncComputerInfo>();
 
-            var computers = base.ExecuteCmdlet(runspacePool, "Get-CsComputer", null, null, true);
-            foreach (dynamic computer in computers)
+            foreach (dynamic computer in base.ExecuteCmdlet(runspacePool, "Get-CsComputer", null, null, true))
             {
                 // Members are read late-bound, so a missing property fails only at run time; the
                 // raw object is kept for later lookups.
@@ -36,8 +35,7 @@ namespace TELLERA.Powershell.Lync
             _logger.Debug("Enter GetCsSite");
             List<LyncSiteInfo> results = new List<LyncSiteInfo>();
 
-            var Sites = base.ExecuteCmdlet(runspacePool, "Get-CsSite", null, null, true);
-            foreach (dynamic site in Sites)
+            foreach (dynamic site in base.ExecuteCmdlet(runspacePool, "Get-CsSite", null, null, true))
             {
                 // Each site copies eight cmdlet properties plus the raw result; a property absent
                 // on the object throws when the list is built.

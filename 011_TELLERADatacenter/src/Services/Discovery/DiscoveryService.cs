@@ -134,8 +134,7 @@ namespace TELLERA.Datacenter.Services.Discovery
             // If discovery fails, this gets the fallback entry built from the discovery URL, so an
             // authentication service is still returned.
             ServiceEntry authTypeSvcEntry = GetAuthenticationTypeServiceEntry();
-            var authenticationTypeService = new AuthenticationTypeService(authTypeSvcEntry.Href);
-            return authenticationTypeService;
+            return new AuthenticationTypeService(authTypeSvcEntry.Href);
         }
 
         /// <summary>
@@ -362,8 +361,7 @@ namespace TELLERA.Datacenter.Services.Discovery
         {
             // Each call creates a new client on the current DiscoveryServiceUrl; subclasses can
             // override this to return a stub.
-            var restClient = new RestClient(DiscoveryServiceUrl);
-            return restClient;
+            return new RestClient(DiscoveryServiceUrl);
         }
     }
 
