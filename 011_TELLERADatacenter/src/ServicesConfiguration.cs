@@ -186,17 +186,16 @@ namespace TELLERA.Datacenter
         }
 
         /// <summary>
-        /// Caches the file version of the assembly holding this class, not of the host executable,
-        /// despite the local name.
+        /// Caches the file version of the assembly holding this class, not of the host executable.
         /// </summary>
         private static string GetAssemblyFileVersion()
         {
             if (assemblyFileVersion != null)
                 return assemblyFileVersion;
 
-            Assembly exeAsm = Assembly.GetExecutingAssembly();
-            var thisExe = FileVersionInfo.GetVersionInfo(exeAsm.Location);
-            assemblyFileVersion = thisExe.FileVersion;
+            Assembly thisAssembly = Assembly.GetExecutingAssembly();
+            var versionInfo = FileVersionInfo.GetVersionInfo(thisAssembly.Location);
+            assemblyFileVersion = versionInfo.FileVersion;
             return assemblyFileVersion;
         }
 

@@ -129,9 +129,9 @@ namespace TELLERA.Powershell
         {
             if (parameters != null)
             {
-                foreach (var parametersKey in parameters)
+                foreach (var parameter in parameters)
                 {
-                    powershell.AddParameter(parametersKey.Key, parametersKey.Value);
+                    powershell.AddParameter(parameter.Key, parameter.Value);
                 }
             }
             if (arguments != null)
@@ -152,17 +152,17 @@ namespace TELLERA.Powershell
             var result = string.Empty;
             if (parameters != null)
             {
-                foreach (var parametersKey in parameters)
+                foreach (var parameter in parameters)
                 {
                     result += " ";
                     bool addDoubleQuotes = false;
-                    if (parametersKey.Key.Equals("StartDate", StringComparison.InvariantCultureIgnoreCase) || parametersKey.Key.Equals("EndDate", StringComparison.InvariantCultureIgnoreCase))
+                    if (parameter.Key.Equals("StartDate", StringComparison.InvariantCultureIgnoreCase) || parameter.Key.Equals("EndDate", StringComparison.InvariantCultureIgnoreCase))
                     {
                         addDoubleQuotes = true;
                     }
                     // Values are rendered with their ToString, so collections and SecureString
                     // show as type names rather than their contents.
-                    result += ("-" + parametersKey.Key + " " + (addDoubleQuotes ? "\"" : string.Empty) + parametersKey.Value + (addDoubleQuotes ? "\"" : string.Empty));
+                    result += ("-" + parameter.Key + " " + (addDoubleQuotes ? "\"" : string.Empty) + parameter.Value + (addDoubleQuotes ? "\"" : string.Empty));
                 }
             }
             return result;

@@ -53,12 +53,12 @@ namespace TELLERA.EWS.Common
         /// </summary>
         public static string ConvertFolderId(ExchangeService service, string primaryEmailAddress, string hexId)
         {
-            AlternateId ewsIdMbx2 = new AlternateId();
-            ewsIdMbx2.Mailbox = primaryEmailAddress;
-            ewsIdMbx2.UniqueId = hexId;
-            ewsIdMbx2.Format = IdFormat.HexEntryId;
+            AlternateId alternateId = new AlternateId();
+            alternateId.Mailbox = primaryEmailAddress;
+            alternateId.UniqueId = hexId;
+            alternateId.Format = IdFormat.HexEntryId;
 
-            AlternateIdBase convertedId = service.ConvertId(ewsIdMbx2, IdFormat.EwsId);
+            AlternateIdBase convertedId = service.ConvertId(alternateId, IdFormat.EwsId);
             AlternateId convertedAlternateId = (AlternateId)convertedId;
             return convertedAlternateId.UniqueId;
         }
@@ -76,11 +76,11 @@ namespace TELLERA.EWS.Common
             List<AlternateIdBase> list = new List<AlternateIdBase>();
             foreach (string hexId in hexIds)
             {
-                AlternateId ewsIdMbx2 = new AlternateId();
-                ewsIdMbx2.Mailbox = primaryEmailAddress;
-                ewsIdMbx2.UniqueId = hexId;
-                ewsIdMbx2.Format = IdFormat.HexEntryId;
-                list.Add(ewsIdMbx2);
+                AlternateId alternateId = new AlternateId();
+                alternateId.Mailbox = primaryEmailAddress;
+                alternateId.UniqueId = hexId;
+                alternateId.Format = IdFormat.HexEntryId;
+                list.Add(alternateId);
             }
 
             // All ids go in one request. Results are added in response order.

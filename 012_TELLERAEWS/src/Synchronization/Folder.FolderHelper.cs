@@ -213,7 +213,7 @@ namespace TELLERA.EWS.Synchronization
 
                     // Kept before parentFolder is reassigned so a missing folder is created under
                     // the previous level.
-                    var opearFolderId = parentFolder.Id;
+                    var parentFolderId = parentFolder.Id;
 
                     // This token restarts the walk at the message folder root instead of searching
                     // by name.
@@ -231,7 +231,7 @@ namespace TELLERA.EWS.Synchronization
 
                         // Only the first display-name match is used; with duplicates the choice is
                         // up to the server.
-                        parentFolder = _service.FindFolders(opearFolderId, searchFilterCollection, new FolderView(1)).FirstOrDefault();
+                        parentFolder = _service.FindFolders(parentFolderId, searchFilterCollection, new FolderView(1)).FirstOrDefault();
                         _logger.Debug("End search folder DisplayName='" + folder + "'");
                     }
 
@@ -241,7 +241,7 @@ namespace TELLERA.EWS.Synchronization
                         _logger.InfoFormat("Folder {0} doesn't exist in parent folder {1}, so will create new one", folder, sb);
                         parentFolder = new Folder(_service);
                         parentFolder.DisplayName = folder;
-                        parentFolder.Save(opearFolderId);
+                        parentFolder.Save(parentFolderId);
                     }
 
                     // Appended after each level so the log shows the parent path of the next part.

@@ -46,9 +46,9 @@ namespace TELLERA.Powershell.Exchange
         /// </summary>
         public void NewMailBoxes(RunspacePool runspacePool, IEnumerable<NewMailboxArgs> args)
         {
-            foreach (var mailboxArgse in args)
+            foreach (var mailboxArgs in args)
             {
-                NewMailBox(runspacePool, mailboxArgse);
+                NewMailBox(runspacePool, mailboxArgs);
             }
         }
         public void RemoveMailBox(RunspacePool runspacePool, RemoveMailboxArgs args)
@@ -61,9 +61,9 @@ namespace TELLERA.Powershell.Exchange
         /// </summary>
         public void RemoveMailBoxes(RunspacePool runspacePool, IEnumerable<RemoveMailboxArgs> args)
         {
-            foreach (var mailboxArgse in args)
+            foreach (var mailboxArgs in args)
             {
-                RemoveMailBox(runspacePool, mailboxArgse);
+                RemoveMailBox(runspacePool, mailboxArgs);
             }
         }
         /// <summary>
@@ -91,9 +91,9 @@ namespace TELLERA.Powershell.Exchange
         public void NewDistributionGroups(RunspacePool runspacePool, IEnumerable<NewDistributionGroupArgs> args)
         {
             logger.Debug("Enter New-DistributionGroup");
-            foreach (var distributionGroupArgse in args)
+            foreach (var distributionGroupArgs in args)
             {
-                NewDistributionGroup(runspacePool, distributionGroupArgse);
+                NewDistributionGroup(runspacePool, distributionGroupArgs);
             }
         }
         public PSDataCollection<PSObject> SetDistributionGroup(RunspacePool runspacePool, SetDistributionGroupArgs args)
@@ -117,9 +117,9 @@ namespace TELLERA.Powershell.Exchange
         /// </summary>
         public void RemoveDistributionGroups(RunspacePool runspacePool, IEnumerable<RemoveDistributionGroupArgs> args)
         {
-            foreach (var distributionGroupArgse in args)
+            foreach (var distributionGroupArgs in args)
             {
-                RemoveDistributionGroup(runspacePool, distributionGroupArgse);
+                RemoveDistributionGroup(runspacePool, distributionGroupArgs);
             }
         }
         /// <summary>
