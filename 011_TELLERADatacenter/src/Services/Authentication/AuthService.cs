@@ -11,14 +11,14 @@ namespace TELLERA.Datacenter.Services.Authentication
         {
         }
 
-        public AuthenticationRequest[] GetAuthenticationRequests(string String_1, string String_2, int int_3)
+        public AuthenticationRequest[] GetAuthenticationRequests(string registrationKey, string orgName, int updateStatus)
         {
-            return WebServiceObject.getAuthenticationRequests(String_1, String_2, int_3);
+            return WebServiceObject.getAuthenticationRequests(registrationKey, orgName, updateStatus);
         }
 
-        public void SendAuthenticationReplies(string String_1, AuthenticationReply[] arrayOfAuthenticationReply_2)
+        public void SendAuthenticationReplies(string registrationKey, AuthenticationReply[] replies)
         {
-            WebServiceObject.sendAuthenticationReplies(String_1, arrayOfAuthenticationReply_2);
+            WebServiceObject.sendAuthenticationReplies(registrationKey, replies);
         }
     }
 }

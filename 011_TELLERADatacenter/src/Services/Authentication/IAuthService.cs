@@ -10,8 +10,8 @@ namespace TELLERA.Datacenter.Services.Authentication
 		/// Returns an array, which may be empty when no requests are waiting. Replies go back
 		/// through SendAuthenticationReplies.
 		/// </summary>
-		TELLERA.Datacenter.Legacy.AuthService.AuthenticationRequest[] GetAuthenticationRequests(string String_1, string String_2, int int_3);
-		void SendAuthenticationReplies(string String_1, TELLERA.Datacenter.Legacy.AuthService.AuthenticationReply[] arrayOfAuthenticationReply_2);
+		TELLERA.Datacenter.Legacy.AuthService.AuthenticationRequest[] GetAuthenticationRequests(string registrationKey, string orgName, int updateStatus);
+		void SendAuthenticationReplies(string registrationKey, TELLERA.Datacenter.Legacy.AuthService.AuthenticationReply[] replies);
 		#endregion
 	}
 }

@@ -18,41 +18,41 @@ namespace TELLERA.Datacenter.Services.Directory
         {
         }
 
-        public BeginSyncResult BeginSync(string String_1, int int_2, int int_3, string String_4, int int_5, int int_6, bool boolean_7) { return WebServiceObject.beginSync(String_1, int_2, int_3, String_4, int_5, int_6, boolean_7); }
+        public BeginSyncResult BeginSync(string registrationKey, int serialNumber, int lastSerialNumber, string source, int dataType, int runType, bool isDiff) { return WebServiceObject.beginSync(registrationKey, serialNumber, lastSerialNumber, source, dataType, runType, isDiff); }
 
-        public bool CanSyncContactData(string String_1, int int_2) { return WebServiceObject.canSyncContactData(String_1, int_2); }
+        public bool CanSyncContactData(string registrationKey, int runType) { return WebServiceObject.canSyncContactData(registrationKey, runType); }
 
-        public bool CanSyncDirectoryData(string String_1, int int_2) { return WebServiceObject.canSyncDirectoryData(String_1, int_2); }
+        public bool CanSyncDirectoryData(string registrationKey, int runType) { return WebServiceObject.canSyncDirectoryData(registrationKey, runType); }
 
-        public void EndSync(string String_1, int int_2, string String_3, int int_4, string String_5) { WebServiceObject.endSync(String_1, int_2, String_3, int_4, String_5); }
+        public void EndSync(string registrationKey, int serialNumber, string source, int dataType, string message) { WebServiceObject.endSync(registrationKey, serialNumber, source, dataType, message); }
 
-        public void FinishDataSend2(int int_1, string String_2, int int_3, string String_4, DateTime Date_5, string String_6) { WebServiceObject.finishDataSend2(int_1, String_2, int_3, String_4, Date_5, String_6); }
+        public void FinishDataSend2(int serialNumber, string source, int dataType, string registrationKey, DateTime finishTime, string message) { WebServiceObject.finishDataSend2(serialNumber, source, dataType, registrationKey, finishTime, message); }
 
-        public string FinishedDistributionListData2(string String_1, int int_2, int int_3, string String_4) { return WebServiceObject.finishedDistributionListData2(String_1, int_2, int_3, String_4); }
+        public string FinishedDistributionListData2(string registrationKey, int serialNumber, int runType, string sourceName) { return WebServiceObject.finishedDistributionListData2(registrationKey, serialNumber, runType, sourceName); }
 
-        public ChunkResults FinishedRimChunks(string String_1, string String_2, int int_3, int int_4, ScheduleData ScheduleData_5) { return WebServiceObject.finishedRimChunks(String_1, String_2, int_3, int_4, ScheduleData_5); }
+        public ChunkResults FinishedRimChunks(string registrationKey, string sourceName, int serialNumber, int runType, ScheduleData scheduleData) { return WebServiceObject.finishedRimChunks(registrationKey, sourceName, serialNumber, runType, scheduleData); }
 
-        public ServerInfoResponse GetServerInfoForOrgByKey(string String_1, string String_2) { return WebServiceObject.getServerInfoForOrgByKey(String_1, String_2); }
+        public ServerInfoResponse GetServerInfoForOrgByKey(string registrationKey, string orgName) { return WebServiceObject.getServerInfoForOrgByKey(registrationKey, orgName); }
 
-        public AttributeData[] GetSyncronizationAttributes(string String_1) { return WebServiceObject.getSyncronizationAttributes(String_1); }
+        public AttributeData[] GetSyncronizationAttributes(string registrationKey) { return WebServiceObject.getSyncronizationAttributes(registrationKey); }
 
-        public SyncResult GetSyncStatus(string String_1, int int_2, int int_3) { return WebServiceObject.getSyncStatus(String_1, int_2, int_3); }
+        public SyncResult GetSyncStatus(string registrationKey, int serialNumber, int dataType) { return WebServiceObject.getSyncStatus(registrationKey, serialNumber, dataType); }
 
-        public string LogScheduleChange(string String_1, DateTime Date_2, int int_3, string String_4, ScheduleData ScheduleData_5, string String_6) { return WebServiceObject.logScheduleChange(String_1, Date_2, int_3, String_4, ScheduleData_5, String_6); }
+        public string LogScheduleChange(string sourceName, DateTime startTime, int runType, string registrationKey, ScheduleData scheduleData, string statusMessage) { return WebServiceObject.logScheduleChange(sourceName, startTime, runType, registrationKey, scheduleData, statusMessage); }
 
-        public PersonalDListResultWrapper SavePDLS(PersonalDListWrapper[] arrayOfPersonalDListWrapper_1) { return WebServiceObject.savePDLS(arrayOfPersonalDListWrapper_1); }
+        public PersonalDListResultWrapper SavePDLS(PersonalDListWrapper[] personalDLists) { return WebServiceObject.savePDLS(personalDLists); }
 
-        public void SendAvailableAttributes(string String_1, AttributeData[] arrayOfAttributeData_2) { WebServiceObject.sendAvailableAttributes(String_1, arrayOfAttributeData_2); }
+        public void SendAvailableAttributes(string registrationKey, AttributeData[] attributes) { WebServiceObject.sendAvailableAttributes(registrationKey, attributes); }
 
-        public DiffSavedResultSet SendCalendarData(CalendarData[] arrayOfCalendarData_1) { return WebServiceObject.sendCalendarData(arrayOfCalendarData_1); }
+        public DiffSavedResultSet SendCalendarData(CalendarData[] calendarData) { return WebServiceObject.sendCalendarData(calendarData); }
 
-        public string SendContactData(ContactData ContactData_1) { return WebServiceObject.sendContactData(ContactData_1); }
+        public string SendContactData(ContactData contactData) { return WebServiceObject.sendContactData(contactData); }
 
-        public ChunkResults SendRimData(int int_1, RimData RimData_2) { return WebServiceObject.sendRimData(int_1, RimData_2); }
+        public ChunkResults SendRimData(int serialNumber, RimData rimData) { return WebServiceObject.sendRimData(serialNumber, rimData); }
 
-        public string SendTopologyData3(TopologyData3 TopologyData3_1) { return WebServiceObject.sendTopologyData3(TopologyData3_1); }
+        public string SendTopologyData3(TopologyData3 topologyData) { return WebServiceObject.sendTopologyData3(topologyData); }
 
-        public int SyncScheduleData(string String_1, int int_2, string String_3, ScheduleData ScheduleData_4) { return WebServiceObject.syncScheduleData(String_1, int_2, String_3, ScheduleData_4); }
+        public int SyncScheduleData(string registrationKey, int serialNumber, string sourceName, ScheduleData scheduleData) { return WebServiceObject.syncScheduleData(registrationKey, serialNumber, sourceName, scheduleData); }
 
         public bool UploadFile(string url, string file, int maxNumUploadRetry = 3, int uploadTimeOutInMinute = 15)
         {
