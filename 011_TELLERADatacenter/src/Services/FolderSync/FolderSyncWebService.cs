@@ -300,7 +300,6 @@ namespace TELLERA.Datacenter.Services.FolderSync
         public string GetUsersEnabledForFolderSyncInJson()
         {
             var restClient = new RestClient(WebServiceRootUrl);
-            //https://github.com/restsharp/RestSharp/issues/638
             var request = new RestRequest(ListOfUsersRestResource, Method.GET) {RequestFormat = DataFormat.Json};
             request.AddHeader(HTTP_HEADER_AUTHORIZATION, ClientRegistration);
             IRestResponse response = restClient.Execute(request);
