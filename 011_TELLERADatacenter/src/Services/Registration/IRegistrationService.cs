@@ -14,9 +14,9 @@ namespace TELLERA.Datacenter.Services.Registration
 
 		string[] getActiveMailBoxZones(string registrationKey);
 
-		TELLERA.Datacenter.Legacy.RegistrationService.BrandingInfo getBrandingInfo(string String_1, string String_2);
+		TELLERA.Datacenter.Legacy.RegistrationService.BrandingInfo getBrandingInfo(string userName, string password);
 
-		TELLERA.Datacenter.Legacy.RegistrationService.BrandingInfo getBrandingInfo3(string String_1, string String_2, string String_3);
+		TELLERA.Datacenter.Legacy.RegistrationService.BrandingInfo getBrandingInfo3(string userName, string password, string version);
 
 		TELLERA.Datacenter.Legacy.RegistrationService.VersionInfo getCurrentVersion();
 
@@ -51,7 +51,7 @@ namespace TELLERA.Datacenter.Services.Registration
 		LoginResponse login(string user, string password);
 		LoginResponse login(string user, string password, string originator);
 		LoginResponse login(string user, string password, string originator, bool adminAccessRequired);
-		LoginResponse login(TELLERA.Datacenter.Legacy.RegistrationService.RegistrationData RegistrationData_1);
+		LoginResponse login(TELLERA.Datacenter.Legacy.RegistrationService.RegistrationData registration);
 
 		bool renameSyncManagerInstance(string registrationKey, string oldOrganizationName, string newOrganizationName);
 

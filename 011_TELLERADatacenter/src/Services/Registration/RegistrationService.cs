@@ -18,9 +18,9 @@ namespace TELLERA.Datacenter.Services.Registration
 
         public string[] getActiveMailBoxZones(string registrationKey) { return WebServiceObject.getActiveMailBoxZones(registrationKey); }
 
-        public BrandingInfo getBrandingInfo(string String_1, string String_2) { return WebServiceObject.getBrandingInfo(String_1, String_2); }
+        public BrandingInfo getBrandingInfo(string userName, string password) { return WebServiceObject.getBrandingInfo(userName, password); }
 
-        public BrandingInfo getBrandingInfo3(string String_1, string String_2, string String_3) { return WebServiceObject.getBrandingInfo3(String_1, String_2, String_3); }
+        public BrandingInfo getBrandingInfo3(string userName, string password, string version) { return WebServiceObject.getBrandingInfo3(userName, password, version); }
 
         public VersionInfo getCurrentVersion() { return WebServiceObject.getCurrentVersion(); }
 
@@ -50,7 +50,7 @@ namespace TELLERA.Datacenter.Services.Registration
 
         public LoginResponse login(string user, string password, string originator, bool adminAccessRequired) { return new LoginResponse(WebServiceObject.login3(user, password, originator, adminAccessRequired)); }
 
-        public LoginResponse login(RegistrationData RegistrationData_1) { return new LoginResponse(WebServiceObject.loginUsingRegistration(RegistrationData_1)); }
+        public LoginResponse login(RegistrationData registration) { return new LoginResponse(WebServiceObject.loginUsingRegistration(registration)); }
 
         public bool renameSyncManagerInstance(string registrationKey, string oldOrganizationName, string newOrganizationName) { return WebServiceObject.renameSyncManagerInstance(registrationKey, oldOrganizationName, newOrganizationName); }
 
