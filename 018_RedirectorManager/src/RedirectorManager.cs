@@ -645,7 +645,6 @@ namespace RedirectorManager
 										uiServer.SetEsdmInstalled((int)sinkKey.GetValue("ESDMInstalled"));
 
 										// Support upgrading a 6.9.405.2 version to 6.9.0
-										// See Bug 9217 and Bug 9403
 										Version sinkVersionLoaded = new Version(uiServer.SinkVersion);
 										if(sinkVersionLoaded.CompareTo(new Version("6.9.405.2")) == 0)
 										{
@@ -664,7 +663,7 @@ namespace RedirectorManager
 										// Starting with version 7.0 of the Redirector Manager, we do not support
 										// ESDM 3.1 or earlier versions.  The uninstall for version 3.1 does not behave
 										// the same as the newer version so it is hard to tell with certainty what is going
-										// on with this sink version...Bug 12076
+										// on with this sink version.
 										if (!uiServer.IsEsdmInstalled)
 										{
 											uiServer.Status = "Event Sinks installed by older versions of the Event Sink Installer cannot be modified by the Redirector Manager";
