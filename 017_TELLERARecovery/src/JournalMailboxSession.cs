@@ -55,7 +55,7 @@ namespace TELLERA.Recovery
 				{
 					// The extra BCC addresses are written into the caller's message before the
 					// connection is tried, so they stay on it even when journaling fails.
-					ArrayList bcc = new ArrayList(((IMailMessage)msg).BCC);
+					ArrayList bcc = new ArrayList(msg.BCC);
 					bcc.AddRange(_journaledBccAddresses);
 					msg.setBCC(bcc);
 				}
@@ -87,7 +87,7 @@ namespace TELLERA.Recovery
 
 					try
 					{
-						_session.ImportMessage(Folder.Inbox, (IMailMessage)msg, false);
+						_session.ImportMessage(Folder.Inbox, msg, false);
 					}
 					catch (Exception e)
 					{

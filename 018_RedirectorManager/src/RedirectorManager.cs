@@ -913,9 +913,7 @@ namespace RedirectorManager
 				// The lookup uses the lower-cased display name, to match the table key. A server
 				// the back end does not list is treated as enabled.
 				ExchServer exchServer = (ExchServer)m_backEndServerTable[server.Name.ToLower()];
-				// The cast to object makes the null test a reference comparison, bypassing any ==
-				// operator the proxy type defines.
-				if (((object)exchServer != null && exchServer.e2k) && !exchServer.sinkEnabled)
+				if ((exchServer != null && exchServer.e2k) && !exchServer.sinkEnabled)
 				{
 					return true;
 				}
@@ -1080,7 +1078,7 @@ namespace RedirectorManager
 		{
 			actionProgress.UpdateProgress("Querying DalroNex for server list.");
             logger.Info("Querying DalroNex for server list.");
-            string orgName = ((Registration)rc.LocalRegistration).OrgName;
+            string orgName = rc.LocalRegistration.OrgName;
 
             ServerInfoResponse serverInfoResponse = syncComponent.GetServerInfoForOrg(orgName);
 			if(serverInfoResponse.status == (int)ServerInfoStatus.BadOrgName)
@@ -1137,7 +1135,7 @@ namespace RedirectorManager
 
 					if (valderaDataResponse.status != (int)ValderaStatus.StatusOk)
 					{
-						ShowVALDERAErrorMessage((int)valderaDataResponse.status);
+						ShowVALDERAErrorMessage(valderaDataResponse.status);
 						return false;
 					}
 					else
@@ -1180,7 +1178,7 @@ namespace RedirectorManager
 					}
 					
 					// Configure the Controller with the selected org setting...
-					((Registration)rc.LocalRegistration).OrgName = orgName;
+					rc.LocalRegistration.OrgName = orgName;
 					rc.LocalRegistration.OrgNameConfigured = true;
 					// This is saved so that the org choice is not asked for again on later runs.
 					rc.LocalRegistration.Save();

@@ -21,8 +21,7 @@ namespace TELLERA.Harvester.Console.Main
       {
         throw new ArgumentNullException( "action" );
       }
-      // Casting to object compares references, so any == overload on TaskDesc is bypassed.
-      if ( (object) task == null )
+      if ( task == null )
       {
         throw new ArgumentNullException( "task" );
       }

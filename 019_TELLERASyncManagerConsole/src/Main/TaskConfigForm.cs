@@ -67,7 +67,7 @@ namespace TELLERA.SyncManager.Console.Main
 
             // The organization panel is shown only for customers with multi-org enabled.
             m_orgInfoPanel.Visible = customerCapabilites.MultiOrgEnabled;
-            Components.Registration.Registration localRegistration = (Components.Registration.Registration)registrationComponent.LocalRegistration;
+            Components.Registration.Registration localRegistration = registrationComponent.LocalRegistration;
             // The org name text box is read-only, so its text changes only through the Rename
             // button.
             m_orgNameTextBox.Text = localRegistration.OrgName;
@@ -242,7 +242,7 @@ namespace TELLERA.SyncManager.Console.Main
 						return;
 					}
 
-					((MailboxSyncTaskParameters)(ContactTaskParameters)m_contactsTask.Parameters).DirectoryProviderID = m_directoryTask.ProviderID;
+					((ContactTaskParameters)m_contactsTask.Parameters).DirectoryProviderID = m_directoryTask.ProviderID;
 					// Save updated configuration
 					if (TaskManager.SaveTask(m_contactsTask) == null)
 					{
@@ -259,7 +259,7 @@ namespace TELLERA.SyncManager.Console.Main
 						return;
 					}
 
-					((MailboxSyncTaskParameters)(CalendarTaskParameters)m_calendarTask.Parameters).DirectoryProviderID = m_directoryTask.ProviderID;
+					((CalendarTaskParameters)m_calendarTask.Parameters).DirectoryProviderID = m_directoryTask.ProviderID;
 					// Save updated configuration
 					if (TaskManager.SaveTask(m_calendarTask) == null)
 					{
