@@ -67,7 +67,7 @@ namespace TELLERA.Harvester.Console.Main
       m_manager = manager;
       m_task = task;
       // Ten seconds between refreshes. The timer runs only while the schedule is started.
-      m_timRefresh.Interval = 10000;
+      m_timRefresh.Interval = ConsoleUtils.REFRESH_INTERVAL_MILLISECONDS;
     }
     #endregion
 

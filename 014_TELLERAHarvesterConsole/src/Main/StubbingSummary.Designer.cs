@@ -34,7 +34,7 @@ namespace TELLERA.Harvester.Console.Main
 			InitializeComponent();
 
 			m_manager = ApplicationState.GetInstance().GetTaskManager();
-			m_timRefresh.Interval = 10000;      // 10 sec
+			m_timRefresh.Interval = ConsoleUtils.REFRESH_INTERVAL_MILLISECONDS;
 		}
 
 		protected override void OnLoad( EventArgs e )

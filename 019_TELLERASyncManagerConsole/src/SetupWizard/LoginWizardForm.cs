@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Forms;
+using TELLERA.Datacenter.Services.Registration;
 
 namespace TELLERA.SyncManager.Console.SetupWizard
 {
@@ -31,7 +32,7 @@ namespace TELLERA.SyncManager.Console.SetupWizard
 				MessageBox.Show(this, ex.Message, "Sign in", MessageBoxButtons.OK, MessageBoxIcon.Error);
 				return false;
 			}
-			if (result != 1)
+			if (result != (int)LoginResponse.LoginStatus.Success)
 			{
 				MessageBox.Show(this, "The user name or password is incorrect.", "Sign in", MessageBoxButtons.OK, MessageBoxIcon.Error);
 				return false;

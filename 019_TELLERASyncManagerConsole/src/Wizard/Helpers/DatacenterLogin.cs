@@ -1,5 +1,6 @@
 using TELLERA.Components.Registration;
 using TELLERA.Components.Utils;
+using TELLERA.Datacenter.Services.Registration;
 using System;
 using System.Threading.Tasks;
 
@@ -37,11 +38,11 @@ namespace TELLERA.SyncManager.Console.Wizard.Helpers
                     // generic UnknownFailure below.
                     switch (loginResult)
                     {
-                        case 2:
+                        case (int)LoginResponse.LoginStatus.InvalidLogin:
                             error = $"The {Brander.GetBrandFullProductName()} credentials are incorrect. Try again.";
                             return RegistrationValidationResult.BadCredentials;
 
-                        case 1:
+                        case (int)LoginResponse.LoginStatus.Success:
                             // The other-server check runs only when this machine is configured as
                             // primary (isPrimary == 1).
                             if (configData.DistributedSyncData.isPrimary == 1 && IsSyncManagerRegisteredOnAnotherServer(ref otherServerWhereSyncManagerIsRegistered))
