@@ -302,9 +302,7 @@ namespace RedirectorManager
         private int checkedServers(UISite site)
         {
 
-            int checkedServerCount = (from UIServer server in site.Servers where server.IsChecked select server).Count();
-
-            return checkedServerCount;
+            return (from UIServer server in site.Servers where server.IsChecked select server).Count();
 
         }//end function
 

@@ -266,8 +266,7 @@ namespace TELLERA.UI.UserControls.WPF.ViewModels
                         // is only logged.
                         this.Parent.ErrorMessage = this.Parent.ErrorStack = null;
 
-                        CustomerCapabilities capabilties = response.Capabilities;
-                        this.Parent.SetAuthenticationSuccessDetails(capabilties, password);
+                        this.Parent.SetAuthenticationSuccessDetails(response.Capabilities, password);
                     }
                     catch (Exception ex)
                     {
@@ -320,8 +319,7 @@ namespace TELLERA.UI.UserControls.WPF.ViewModels
                             // The status check sends only the email address. The password is
                             // carried through the retries so it can be handed to
                             // SetAuthenticationSuccessDetails if a later check succeeds.
-                            var response1 = registration.checkLoginStatus(emailAddress);
-                            this.ProcessLoginResults(response1, emailAddress, password, interval, maxRetries, numRetries + 1);
+                            this.ProcessLoginResults(registration.checkLoginStatus(emailAddress), emailAddress, password, interval, maxRetries, numRetries + 1);
                           }
                           catch (Exception ex)
                           {

@@ -540,8 +540,7 @@ namespace TELLERA.UI.UserControls.WPF.ViewModels
         /// </summary>
         public AuthTypeResult GetAuthenticationTypeResponse(IAuthenticationTypeService authTypeService)
         {
-            var authResponse = authTypeService.GetAuthenticationType(new RestClient(), EmailAddress);
-            return authResponse;
+            return authTypeService.GetAuthenticationType(new RestClient(), EmailAddress);
         }
 
         [ExcludeFromCodeCoverage]
