@@ -1007,7 +1007,7 @@ namespace TELLERA.Recovery.Archive
         /// directory database a batch at a time instead of going through the
         /// entire directory for each member.
         /// </summary>
-        private Hashtable GetNextBatchOfUsers(TELLERA.Components.Synchronization.Directory.DistributionList group, int indexfrom, int numTofetch)
+        private Hashtable GetNextBatchOfUsers(TELLERA.Components.Synchronization.Directory.DistributionList group, int indexfrom, int batchSize)
         {
             Hashtable ret = null;
             try
@@ -1015,20 +1015,20 @@ namespace TELLERA.Recovery.Archive
                 int numToFetch;
                 // The last batch is shortened so it does not run past the member array. For
                 // example, with 250 members and indexfrom 200, 50 DNs are fetched.
-                if (indexfrom + numTofetch > group.Members.Length)
+                if (indexfrom + batchSize > group.Members.Length)
                 {
                     numToFetch = group.Members.Length - indexfrom;
                 }
                 else
                 {
-                    numToFetch = numTofetch;
+                    numToFetch = batchSize;
                 }
 
                 if (numToFetch > 0)
                 {
                     string[] listMembersDn = new string[numToFetch];
                     int i, j;
-                    for (i = 0, j = indexfrom; i < numTofetch && j < group.Members.Length; ++j)
+                    for (i = 0, j = indexfrom; i < batchSize && j < group.Members.Length; ++j)
                     {
                         listMembersDn[i++] = group.Members[j].DistinguishedName;
                     }
