@@ -198,13 +198,13 @@ namespace TELLERA.Harvester.HarvesterCore
         /// Loads tasks from task files. Depends on file naming convention.
         /// </summary>
         /// <returns>A collection of tasks.</returns>
-        public IEnumerable<Task> LoadTaskFiles(IEnumerable<string> m_taskFileList)
+        public IEnumerable<Task> LoadTaskFiles(IEnumerable<string> taskFileList)
         {
             // For each XML file, create a task.
             List<FileInfo> files = new List<FileInfo>();
             // Names are taken as they are, and relative paths resolve against the current working
             // directory.
-            m_taskFileList.ForEach(fileName => files.Add(new FileInfo(fileName)));
+            taskFileList.ForEach(fileName => files.Add(new FileInfo(fileName)));
             return LoadTasks(files);
         }
 

@@ -267,11 +267,11 @@ namespace TELLERA.Harvester.HarvesterCore
 
                     // One replication message per item, disposed after the copy whether or not it
                     // succeeds.
-                    using ( var veo = new HarvesterReplicationMessage( item, VaultBoxInfo, MailServerAttribute ) )
+                    using ( var replMessage = new HarvesterReplicationMessage( item, VaultBoxInfo, MailServerAttribute ) )
                     {
                         try
                         {
-                            veo.ProcessMessage( StoreDriverParms );
+                            replMessage.ProcessMessage( StoreDriverParms );
                             CurrentStats.MessagesImported += 1;
                         }
                         catch ( Exception ex )

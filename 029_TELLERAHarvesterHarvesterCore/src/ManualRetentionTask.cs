@@ -271,10 +271,10 @@ namespace TELLERA.Harvester.HarvesterCore
             IList<ManualRetentionStats> list = GetTaskStats();
             // The count of policies is reported as the folder count, one per policy entry.
             int foldersScanned = policy.policies.Length;
-            ManualRetentionStats scrambledStats = new ManualRetentionStats();
-            list.ForEach(scrambledStats.Add);
+            ManualRetentionStats totals = new ManualRetentionStats();
+            list.ForEach(totals.Add);
             m_audit.Info(string.Format("Manual classification scan for user {0} {1} at {2:T} on {2:d}", policy.systemID, MailScanStats.InterpretScanStatus(status), DateTime.Now));
-            m_audit.Info(string.Format("Processed {0:N0} folders. {1:counts}", foldersScanned, scrambledStats));
+            m_audit.Info(string.Format("Processed {0:N0} folders. {1:counts}", foldersScanned, totals));
             m_audit.Info("User,Status,Messages Tagged,Messages Imported,Errors");
             foreach (ManualRetentionStats stat in list)
             {
@@ -386,9 +386,8 @@ namespace TELLERA.Harvester.HarvesterCore
         private TimeSpan CalculateInterval(DateTime intervalStart, ManualClassificationPolicyResponse[] policies)
         {
             TimeSpan result;
-            // Holds 30 minutes despite the name; this value is used only when the computed
-            // interval is negative.
-            TimeSpan oneHour = new TimeSpan(0,0,30,0);
+            // Used only when the computed interval is negative.
+            TimeSpan halfHour = new TimeSpan(0,0,30,0);
 
             TimeSpan sinceLastScanInterval = DateTime.UtcNow - intervalStart.ToUniversalTime();
 
@@ -414,7 +413,7 @@ namespace TELLERA.Harvester.HarvesterCore
             // negative.
             if (result.Ticks < 0)
             {
-                result = oneHour;
+                result = halfHour;
             }
             return result;
         }

@@ -326,11 +326,11 @@ namespace TELLERA.Harvester.HarvesterCore
 
         private void ImportMessage(MailScanItem item)
         {
-            using (var veo = new HarvesterReplicationMessage(item, VaultBoxInfo, MailServerAttribute))
+            using (var replMessage = new HarvesterReplicationMessage(item, VaultBoxInfo, MailServerAttribute))
             {
                 try
                 {
-                    veo.ProcessMessage(StoreDriverParms);
+                    replMessage.ProcessMessage(StoreDriverParms);
                     CurrentStats.MessagesImported++;
                 }
                 catch (Exception ex)
