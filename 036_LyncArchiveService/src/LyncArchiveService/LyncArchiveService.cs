@@ -203,11 +203,11 @@ namespace LyncArchiveService
                 InstantMessageService ims = new InstantMessageService(instantMessageRestServiceEntry.Href, archiveParameters.ClientRegistration, archiveParameters.CustomerId);
                 oldestRetentionPolicyDays = ims.GetRetentionPolicyDays();
 
-                DateTime dateToday90YearsAgo = new DateTime(1900, 1, 1);
+                DateTime firstDayOf1900 = new DateTime(1900, 1, 1);
                 // Counts whole days from 1900-01-01 to today. A larger retention is lowered to
                 // this count, so today minus the retention never falls before 1900-01-01. For
                 // example, with 45000 days counted, a retention of 50000 becomes 45000.
-                int daysTillDateToday = (DateTime.Now.Date - dateToday90YearsAgo.Date).Days;
+                int daysTillDateToday = (DateTime.Now.Date - firstDayOf1900.Date).Days;
                 if (oldestRetentionPolicyDays > daysTillDateToday)
                 {
                     //We don't want to let Lync archiver sets the retention policy day to "Never delete" to past year 1900 because it will still 
