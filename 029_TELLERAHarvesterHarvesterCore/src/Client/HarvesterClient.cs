@@ -51,7 +51,7 @@ namespace TELLERA.Harvester.HarvesterCore.Client
         {
             try
             {
-                ServerObjectConfig serverObjectConfig = ConfigManager.Instance.LoadObject<ServerObjectConfig>("HARVESTER_SERVER_COMPONENT", typeof(ServerObjectConfig)) as ServerObjectConfig;
+                ServerObjectConfig serverObjectConfig = ConfigManager.Instance.LoadObject<ServerObjectConfig>("HARVESTER_SERVER_COMPONENT", typeof(ServerObjectConfig));
                 if (null == serverObjectConfig)
                     return false;
 
