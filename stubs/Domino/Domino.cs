@@ -17,19 +17,6 @@ using System.Xml.Linq;
 
 namespace Domino
 {
-    public interface IDatabase
-    {
-        NotesView GetView(string name);
-    }
-
-    public interface IView
-    {
-        NotesDocument GetFirstDocument();
-        int FTSearch(string query, int maxDocs);
-        NotesDocument GetDocumentByKey(object key, bool exactMatch);
-        void Clear();
-    }
-
     public class NotesSessionClass
     {
         public void Initialize(string password)
@@ -69,7 +56,7 @@ namespace Domino
         }
     }
 
-    public class NotesDatabase : IDatabase
+    public class NotesDatabase
     {
         private readonly string m_folder;
 
@@ -112,7 +99,7 @@ namespace Domino
         }
     }
 
-    public class NotesView : IView
+    public class NotesView
     {
         private readonly Func<NotesDocument, string>[] m_columns;
         private readonly List<NotesDocument> m_all;

@@ -547,9 +547,9 @@ namespace TELLERA.Components.Synchronization.Directory.LotusNotes
 			keys = tempKeys;
 
 			// Look up the person in the People view
-			NotesView view = ((IDatabase)namesDb).GetView("($People)");
+			NotesView view = namesDb.GetView("($People)");
 
-			NotesDocument userDoc = ((IView)view).GetDocumentByKey(keys, true);
+			NotesDocument userDoc = view.GetDocumentByKey(keys, true);
 
 			return userDoc;
 		}
@@ -566,15 +566,15 @@ namespace TELLERA.Components.Synchronization.Directory.LotusNotes
 			// is returned.
 			string fullQuery = string.Format("field Fullname contains \"{0}\"", name);
 
-			NotesView view = ((IDatabase)namesDb).GetView("($People)");
+			NotesView view = namesDb.GetView("($People)");
 
-			((IView)view).FTSearch(fullQuery, 0);
+			view.FTSearch(fullQuery, 0);
 
 			// Read the first document before Clear(). Clear() removes the search filter, so later
 			// lookups on this view see every document again.
-			NotesDocument userDoc = ((IView)view).GetFirstDocument();
+			NotesDocument userDoc = view.GetFirstDocument();
 
-			((IView)view).Clear();
+			view.Clear();
 
 			return userDoc;
 		}
@@ -588,9 +588,9 @@ namespace TELLERA.Components.Synchronization.Directory.LotusNotes
 		static public NotesDocument GetGroup(NotesDatabase namesDb, string name)
 		{
 			// Get the only one 
-			NotesView view = ((IDatabase)namesDb).GetView("Groups");
+			NotesView view = namesDb.GetView("Groups");
 			// Exact match on the first sorted column of the Groups view.
-			NotesDocument groupDoc = ((IView)view).GetDocumentByKey(name, true);
+			NotesDocument groupDoc = view.GetDocumentByKey(name, true);
 
 			return groupDoc;
 		}

@@ -115,9 +115,9 @@ namespace TELLERA.Components.Synchronization.Mailbox.LotusNotes
         {
             try
             {
-                Domino.NotesDatabase db = (Domino.NotesDatabase)m_session.GetDatabase(m_user.MailboxLocation, m_user.MailboxID, false);
-                Domino.NotesView nview = (Domino.NotesView)db.GetView("iNotes_Contacts");
-                Domino.NotesViewEntryCollection vec = (Domino.NotesViewEntryCollection)nview.AllEntries;
+                Domino.NotesDatabase db = m_session.GetDatabase(m_user.MailboxLocation, m_user.MailboxID, false);
+                Domino.NotesView nview = db.GetView("iNotes_Contacts");
+                Domino.NotesViewEntryCollection vec = nview.AllEntries;
                 return vec.Count;
             }
             catch (Exception e)
@@ -215,20 +215,20 @@ namespace TELLERA.Components.Synchronization.Mailbox.LotusNotes
             try
             {
                 // Retrieve the database.
-                Domino.NotesDatabase db = (Domino.NotesDatabase)m_session.GetDatabase(m_user.MailboxLocation, m_user.MailboxID, false);
+                Domino.NotesDatabase db = m_session.GetDatabase(m_user.MailboxLocation, m_user.MailboxID, false);
                 if (db != null)
                 {
                     // Retrieve the view 
-                    Domino.NotesView nview = (Domino.NotesView)db.GetView("iNotes_Contacts");
+                    Domino.NotesView nview = db.GetView("iNotes_Contacts");
 
                     if (nview != null)
                     {
-                        Domino.NotesDocument notesDocument = (Domino.NotesDocument)nview.GetFirstDocument();
+                        Domino.NotesDocument notesDocument = nview.GetFirstDocument();
                         while (notesDocument != null)
                         {
                             NotesResult result = NotesUtil.GetNotesResult(notesDocument);
                             results.Add(result);
-                            notesDocument = (Domino.NotesDocument)nview.GetNextDocument(notesDocument);
+                            notesDocument = nview.GetNextDocument(notesDocument);
                         }
                     }
                     else
@@ -266,15 +266,15 @@ namespace TELLERA.Components.Synchronization.Mailbox.LotusNotes
             try
             {
                 // Retrieve the database.
-                Domino.NotesDatabase db = (Domino.NotesDatabase)m_session.GetDatabase(m_user.MailboxLocation, m_user.MailboxID, false);
+                Domino.NotesDatabase db = m_session.GetDatabase(m_user.MailboxLocation, m_user.MailboxID, false);
                 // Retrieve the view 
-                Domino.NotesView nview = (Domino.NotesView)db.GetView("iNotes_Contacts");
+                Domino.NotesView nview = db.GetView("iNotes_Contacts");
                 // The machine culture is used, as for LastModified below, so Notes reads both date
                 // texts in the same format.
                 Domino.NotesDateTime notesDateTimeMSince = m_session.CreateDateTime(modifiedSince.ToString());
 
 
-                Domino.NotesDocument notesDocument = (Domino.NotesDocument)nview.GetFirstDocument();
+                Domino.NotesDocument notesDocument = nview.GetFirstDocument();
                 while (notesDocument != null)
                 {
                     // LastModified is converted through its default string form so both values are
@@ -290,7 +290,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.LotusNotes
                         NotesResult result = NotesUtil.GetNotesResult(notesDocument);
                         results.Add(result);
                     }
-                    notesDocument = (Domino.NotesDocument)nview.GetNextDocument(notesDocument);
+                    notesDocument = nview.GetNextDocument(notesDocument);
                 }
             }
             catch (Exception e)
