@@ -204,8 +204,7 @@ namespace TELLERA.Components.Synchronization.Directory.LotusNotes
 		/// </summary>
 		public AttributeData[] GetUserAttributes()
 		{
-			AttributeData[] attributeDatas = new AttributeData[0];
-			return attributeDatas;
+			return new AttributeData[0];
 		}
     }
 }

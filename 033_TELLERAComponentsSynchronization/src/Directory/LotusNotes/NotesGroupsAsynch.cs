@@ -144,19 +144,14 @@ namespace TELLERA.Components.Synchronization.Directory.LotusNotes
 			DistributionList group = new DistributionList();
             string displayName = NotesUtil.GetItemValue(_currentDoc, "Listname");
 			group.DisplayName = displayName;
-            string description = NotesUtil.GetItemValue(_currentDoc, "ListDescription");
-			group.Description = description;
+			group.Description = NotesUtil.GetItemValue(_currentDoc, "ListDescription");
             // The lowercased UniversalID serves as the DN. Member entries that point to groups use
             // the same form, so the two can be matched.
-            string dn = _currentDoc.UniversalID.ToLower();
-			group.DistinguishedName = dn;
-            string email = NotesUtil.GetItemValue(_currentDoc, "InternetAddress");
-            group.AddEmailAddress(email);
+			group.DistinguishedName = _currentDoc.UniversalID.ToLower();
+            group.AddEmailAddress(NotesUtil.GetItemValue(_currentDoc, "InternetAddress"));
 			// Dates are formatted and parsed again using the current culture.
-			System.DateTime dt = DateTime.Parse(_currentDoc.LastModified.ToString());
-			group.LastModifiedTime = dt;
-			System.DateTime dtc = DateTime.Parse(_currentDoc.Created.ToString());
-			group.CreatedTime = dtc;
+			group.LastModifiedTime = DateTime.Parse(_currentDoc.LastModified.ToString());
+			group.CreatedTime = DateTime.Parse(_currentDoc.Created.ToString());
 
 			// The members of the group are delimited by semi-colons.
 			// A member may be a group, an e-mail address or a user's distinguished name.

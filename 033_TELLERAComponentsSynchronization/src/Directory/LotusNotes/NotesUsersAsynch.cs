@@ -256,9 +256,8 @@ namespace TELLERA.Components.Synchronization.Directory.LotusNotes
 		public bool IsMailboxAccount(NotesDocument doc)
 		{
             string val = NotesUtil.GetFirstItemValue(doc, "MailSystem");
-            bool retVal = ( val == "1" || val == "6")
+            return ( val == "1" || val == "6")
 				&& NotesUtil.HasProperty(doc, "InternetAddress");
-			return retVal;
 		}
 
 		#endregion

@@ -538,20 +538,15 @@ namespace TELLERA.Components.Synchronization.Directory.LotusNotes
 			string lastInitial,
 			string distinguishedName)
 		{
-			object[] keys;
-
 			// The keys are matched in this order against the first two sorted columns of
 			// ($People): last initial, then the distinguished name. The true argument asks for an
 			// exact match.
-			object[] tempKeys = { lastInitial, distinguishedName };
-			keys = tempKeys;
+			object[] keys = { lastInitial, distinguishedName };
 
 			// Look up the person in the People view
 			NotesView view = namesDb.GetView("($People)");
 
-			NotesDocument userDoc = view.GetDocumentByKey(keys, true);
-
-			return userDoc;
+			return view.GetDocumentByKey(keys, true);
 		}
 
 		/// <summary>
@@ -590,9 +585,7 @@ namespace TELLERA.Components.Synchronization.Directory.LotusNotes
 			// Get the only one 
 			NotesView view = namesDb.GetView("Groups");
 			// Exact match on the first sorted column of the Groups view.
-			NotesDocument groupDoc = view.GetDocumentByKey(name, true);
-
-			return groupDoc;
+			return view.GetDocumentByKey(name, true);
 		}
 
 		/// <summary>

@@ -116,8 +116,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.LotusNotes
 			}
 			catch(Exception e)
 			{
-                string errorMessage = "Error importing mail into Lotus Noters";
-				log.Error(errorMessage, e);
+				log.Error("Error importing mail into Lotus Noters", e);
 				throw;
 			}
 			finally
