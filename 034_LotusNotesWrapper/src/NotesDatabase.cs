@@ -52,8 +52,7 @@ namespace LotusNotesWrapper
                 _notesDB = null;
                 // The marshal context is disposed only when a handle was open. With a null handle
                 // it is left alone.
-                IDisposable disposable = _context;
-                disposable?.Dispose();
+                _context?.Dispose();
             }
             else
             {

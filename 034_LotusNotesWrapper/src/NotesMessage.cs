@@ -139,8 +139,7 @@ namespace LotusNotesWrapper
 
                 // Unlike the note, the context is disposed on every Dispose(true) call, whether or
                 // not a note was open.
-                IDisposable disposable = _context;
-                disposable?.Dispose();
+                _context?.Dispose();
             }
         }
 
