@@ -30,9 +30,7 @@ namespace TELLERA.Harvester.HarvesterCore.MessageMatch {
         /// empty batch returns an empty array and a null batch throws.
         /// </summary>
         public MessageMatchResponse[] ResolveMessages(MessageMatchConstraints[] constraintsBatch, int source, int sourceMatches) {
-            int batchSize = constraintsBatch.Length;
-            MessageMatchResponse[] matchResponses = CreateMatchResponses(batchSize);
-            return matchResponses;
+            return CreateMatchResponses(constraintsBatch.Length);
         }
 
         private static MessageMatchResponse[] CreateMatchResponses(int length) {
