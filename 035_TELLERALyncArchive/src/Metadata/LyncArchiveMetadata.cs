@@ -631,8 +631,7 @@ namespace TELLERA.LyncArchive.Metadata
         public static DateTime GetRetentionPolicyDateTime(int oldestRetentionPolicyDays)
         {
             //must be midnight since we also use dates by themselves
-            DateTime oldestRetentionPolicy = DateTime.Today.AddDays(-oldestRetentionPolicyDays);
-            return oldestRetentionPolicy;
+            return DateTime.Today.AddDays(-oldestRetentionPolicyDays);
         }
 
     }
