@@ -1032,10 +1032,9 @@ namespace LoggingManager
 
 			public LogInfo(string key, string shortName, GroupBox groupBox, RadioButton[] buttons, TextBox textBoxFileName, NumericUpDown numericFileSize)
 			{
-                var hKeyLocalMachine = Registry.LocalMachine;
 			    // OpenSubKey opens the key read-only and returns null when the key is absent. In
 			    // that case every service is disabled and shows None.
-			    var hKey = hKeyLocalMachine.OpenSubKey(string.Format(@"SOFTWARE\{0}\{1}\Logging", TELLERA.Components.Utils.Brander.GetBrandCompanyName(), TELLERA.Components.Utils.Brander.GetBrandProductName()));
+			    var hKey = Registry.LocalMachine.OpenSubKey(string.Format(@"SOFTWARE\{0}\{1}\Logging", TELLERA.Components.Utils.Brander.GetBrandCompanyName(), TELLERA.Components.Utils.Brander.GetBrandProductName()));
 				try
 				{
 					// The registry value named by key holds the path of the service's config file.
