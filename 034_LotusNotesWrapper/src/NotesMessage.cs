@@ -107,7 +107,7 @@ namespace LotusNotesWrapper
         public void PutInTrash()
         {
             // Call this before CloseNote, which resets _memoID to 0.
-            UInt16 result = NSFNoteDelete(_notesDB.GetDBHandle(), _memoID, 0x1);
+            UInt16 result = NSFNoteDelete(_notesDB.GetDBHandle(), _memoID, DELETE_SOFT);
         }
 
         public void CloseNote()
