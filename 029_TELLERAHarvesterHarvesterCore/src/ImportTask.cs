@@ -463,7 +463,7 @@ namespace TELLERA.Harvester.HarvesterCore
 		public ManualRetentionTaskState()
 			: base( null, 0 )
 		{
-			m_currentId = -1;
+			m_currentId = ManualRetentionTask.CURRENT_ID_NULL;
 		}
 
 		public int CurrentId

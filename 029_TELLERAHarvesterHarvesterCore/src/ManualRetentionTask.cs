@@ -28,7 +28,7 @@ namespace TELLERA.Harvester.HarvesterCore
         /// Marks "no user in progress"; it is below any user id compared against it, so a pass
         /// starting from this value visits every user.
         /// </summary>
-        private const int CURRENT_ID_NULL = -1;
+        internal const int CURRENT_ID_NULL = -1;
 
         /// <summary>
         /// Set only while ApplyPolicy runs a user's scan; SaveState, GetTags and the tagging

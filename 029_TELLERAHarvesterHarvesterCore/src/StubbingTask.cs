@@ -40,7 +40,7 @@ namespace TELLERA.Harvester.HarvesterCore
         /// Marks "no policy in progress"; below any policy id, so a pass starting from it visits
         /// every policy.
         /// </summary>
-        private const int POLICY_ID_NULL = -1;
+        internal const int POLICY_ID_NULL = -1;
 
         private ScanCycle m_cycle;
         private int m_policyID = POLICY_ID_NULL;
@@ -516,7 +516,7 @@ namespace TELLERA.Harvester.HarvesterCore
             : base(null, 0)
         {
             m_cycle = ScanCycle.Stub;
-            m_policyID = -1;
+            m_policyID = StubbingTask.POLICY_ID_NULL;
             // Uses the default 60-day interval and the local clock, so a new state created on 1
             // March schedules its spin cycle for 30 April, whatever SpinCycleIntervalDays is set
             // to.
