@@ -41,26 +41,26 @@ namespace TELLERA.Harvester.HarvesterCore
       TaskRerunDelayMinutes = Parameters.NextRunDelayMinutes;
       _componentContext = ComponentContext.newInstance();
 
-      var usp = new ValderaSettings();
-      usp.Load();
+      var valderaSettings = new ValderaSettings();
+      valderaSettings.Load();
 
-      TELLERAUnhandledExceptionHandler.RegisterUnhandledExceptionHandler(_componentContext, usp.RegistrationKey);
+      TELLERAUnhandledExceptionHandler.RegisterUnhandledExceptionHandler(_componentContext, valderaSettings.RegistrationKey);
 
       IProviderManager providerManager = _componentContext.synchronizationComponent.ProviderManager;
       _directoryProvider = (IDirectorySyncProvider)providerManager.GetProvider(DirectoryProviderName);
 
       var downloader = new ArchiveUsersDownloader();
       // Only users whose address is on the downloaded archive list get scanned.
-      IList<string> emails = downloader.DownloadArchiveUsers(usp.RegistrationKey);
+      IList<string> emails = downloader.DownloadArchiveUsers(valderaSettings.RegistrationKey);
       var users = GetMailScanUsers(emails);
 
       TaskStatus.CompletionStatus taskStatus = TaskStatus.CompletionStatus.Success;
 
-      using (var psp = (IMailScanProvider)providerManager.GetProvider(Parameters.MailScanProviderID))
+      using (var mailScanProvider = (IMailScanProvider)providerManager.GetProvider(Parameters.MailScanProviderID))
       {
-        var config = CreateSessionConfig(psp, users);
+        var config = CreateSessionConfig(mailScanProvider, users);
 
-        using (var session = psp.StartMailScan(config))
+        using (var session = mailScanProvider.StartMailScan(config))
         {
           try
           {
@@ -73,10 +73,10 @@ namespace TELLERA.Harvester.HarvesterCore
             // State from an earlier run is restored before scanning so the session can pick up
             // where it stopped.
             LoadState(session);
-            ScanState ss = ScanMail(session, MESSAGE_BATCH_SIZE);
+            ScanState scanState = ScanMail(session, MESSAGE_BATCH_SIZE);
             // The run summary is only written after a full scan, and writing it clears the stored
             // task stats; an interrupted scan keeps them for the next run.
-            if(ss == ScanState.Finished)
+            if(scanState == ScanState.Finished)
             {
               DumpStats(MailScanStatus.Completed);
             }
