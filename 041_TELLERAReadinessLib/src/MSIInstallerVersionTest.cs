@@ -45,7 +45,7 @@ namespace TELLERA.ReadinessLib
                 Version msiVersion = new Version(majorVersion, minorVersion);
                 // Short minimums are widened to int for System.Version; for example 4 and 5 give
                 // 4.5.
-                Version minReqMSIVersion = new Version((int)MinMajorVersion, (int)MinMinorVersion);
+                Version minReqMSIVersion = new Version(MinMajorVersion, MinMinorVersion);
 
                 // The pass branch leaves TestPassed at its default of true.
                 if (msiVersion >= minReqMSIVersion)

@@ -110,7 +110,7 @@ namespace TELLERA.StorageManagementUtil
 
                             // Multiplying before dividing keeps the fraction from truncating to 0.
                             // For example, 3 of 8 mailboxes gives 300 / 8 = 37.
-                            _updateProgress((int)((cnt * 100) / StorageManagementUtilApp.Options.SelectedMailboxes.Count));
+                            _updateProgress((cnt * 100) / StorageManagementUtilApp.Options.SelectedMailboxes.Count);
                         }
                     }
 

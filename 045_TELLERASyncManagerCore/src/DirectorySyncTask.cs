@@ -269,7 +269,7 @@ namespace TELLERA.SyncManager.Core
 						object obj;
 						// Null from Dequeue ends the loop; the retriever's finally calls
 						// CancelWait, which is what unblocks this read once all chunks are queued.
-						while ((obj = (object)userQueue.Dequeue()) != null)
+						while ((obj = userQueue.Dequeue()) != null)
 						{
 							if (StopSignalled)
 								break;

@@ -80,7 +80,7 @@ namespace TELLERA.SyncManager.Core
                 // DistributionListDB is truncated at the start of every run, so nested-group
                 // lookups see only this run's lists. If the database test fails, the run continues
                 // anyway and only logs the error.
-                if (((SqlCeDatabase)DistributionListDB.Instance).TestDatabase())
+                if (DistributionListDB.Instance.TestDatabase())
                 {
                     DistributionListDB.Instance.Truncate();
                 }
@@ -302,7 +302,7 @@ namespace TELLERA.SyncManager.Core
                 // Otherwise the run counter is incremented.
                 if (runLog.ShouldScheduleFullDirectory(dirStatusData))
                 {
-                    bFetchDirectory = ((SqlCeDatabase)FullyExpandedDListDB.Instance).TestDatabase();
+                    bFetchDirectory = FullyExpandedDListDB.Instance.TestDatabase();
                     if (bFetchDirectory)
                     {
                         FullyExpandedDListDB.Instance.Truncate();
@@ -312,7 +312,7 @@ namespace TELLERA.SyncManager.Core
                 }
                 else
                 {
-                    bFetchDirectory = ((SqlCeDatabase)FullyExpandedDListDB.Instance).TestDatabase();
+                    bFetchDirectory = FullyExpandedDListDB.Instance.TestDatabase();
                     runLog.DirectoryRuns += 1;
                 }
                 if (!bFetchDirectory)
@@ -717,7 +717,7 @@ namespace TELLERA.SyncManager.Core
                 {
                     m_logger.Debug("Could not find user in cache with dn: " + dn);
                 }
-                user = (DirectoryUser)DirectoryDB.Instance.GetDatabaseObject(dn);
+                user = DirectoryDB.Instance.GetDatabaseObject(dn);
 
                 if (user != null)
                     m_userCache.Add(dn, user);

@@ -170,7 +170,7 @@ namespace TELLERA.SyncManager.Core
                 if (startedDataSend)
                     component.FinishDataSend(m_serial, Desc.Name, SyncDataType.RimUserData, runType, Status.Text);
 
-                ((IDisposable)mobDevSyncProvider).Dispose();
+                mobDevSyncProvider.Dispose();
             }
         }
 

@@ -82,7 +82,7 @@ namespace TELLERA.StorageManagementUtil.UI
 		private void SelectAllUsersCB_CheckedChanged(object sender, System.EventArgs e)
 		{
 			bool value = _selectAllUsersCB.Checked;
-			foreach (DataGridViewRow row in (IEnumerable)_userGrid.Rows)
+			foreach (DataGridViewRow row in _userGrid.Rows)
 			{
 				row.Cells[0].Value = value;
 			}

@@ -172,7 +172,7 @@ namespace MessageServer
                 return;
 
             long grown = Math.Max((long)payload.Length * 2, required);
-            var newPayload = new byte[(int)Math.Min(grown, (long)_messageSize)];
+            var newPayload = new byte[(int)Math.Min(grown, _messageSize)];
             Array.Copy(payload, newPayload, _messageOffset);
             _currentMessage = new RawMessage(_currentMessage.MessageType, newPayload);
         }
@@ -211,7 +211,7 @@ namespace MessageServer
 
             _messageOffset = 0;
             _messageSize = (int)messageDataSize;
-            return new RawMessage(messageType, new byte[Math.Min(messageDataSize, (uint)BUFFER_SIZE)]);
+            return new RawMessage(messageType, new byte[Math.Min(messageDataSize, BUFFER_SIZE)]);
         }
 
         uint GetIntFromBuffer(int offset)
