@@ -805,13 +805,13 @@ namespace SinkMessaging
 				var rMsg = (RewriteStateResponseMessage)msg;
 				switch (rMsg.code)
 				{
-					case 0:
+					case RewriteStateResponseMessage.CODE_DONT_SEND:
 						client.rewriteVersion = Math.Max(client.rewriteVersion, client.lastOfferedRewriteVersion);
 						break;
-					case 1:
+					case RewriteStateResponseMessage.CODE_SEND:
 						SendRewriteMessage(client);
 						break;
-					case 2:
+					case RewriteStateResponseMessage.CODE_TRY_LATER:
 						DateTime tRetry = DateTime.Now;
 						DateTime triggerTimeRetry = tRetry.AddSeconds(TimeoutRepeat);
 						m_timer.addTask(new SendRewriteOfferTask(client.clientGuid, triggerTimeRetry, this));
@@ -828,13 +828,13 @@ namespace SinkMessaging
 				var rMsg = (ReplicationStateResponseMessage)msg;
 				switch (rMsg.code)
 				{
-					case 0:
+					case ReplicationStateResponseMessage.CODE_DONT_SEND:
 						client.ReplicationVersion = Math.Max(client.ReplicationVersion, client.lastOfferedReplicationVersion);
 						break;
-					case 1:
+					case ReplicationStateResponseMessage.CODE_SEND:
 						SendReplicationMessage(client);
 						break;
-					case 2:
+					case ReplicationStateResponseMessage.CODE_TRY_LATER:
 						DateTime tRetry = DateTime.Now;
 						DateTime triggerTimeRetry = tRetry.AddSeconds(TimeoutRepeat);
 						m_timer.addTask(new SendReplicationOfferTask(client.clientGuid, triggerTimeRetry, this));

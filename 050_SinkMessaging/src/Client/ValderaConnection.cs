@@ -295,13 +295,13 @@ namespace SinkMessaging.Client
       // message header has been received; the timer waiting for the
       // corresponding state data is cancelled here
       if ((m_state == ConnectionState.AwaitingRewriteData) &&
-        (msg.MessageType == 259u))
+        (msg.MessageType == RewriteStateDataMessage.TYPE))
       {
         m_logger.Debug("VALDERARewriteStateData header received");
         CancelTimer();
       }
       else if ((m_replicationState == ConnectionState.AwaitingReplicationData) &&
-        (msg.MessageType == 263u))
+        (msg.MessageType == ReplicationStateDataMessage.TYPE))
       {
         m_logger.Debug("VALDERAReplicationStateData header received");
         CancelTimer();
@@ -357,28 +357,28 @@ namespace SinkMessaging.Client
     {
       switch (msg.MessageType)
       {
-        case 256: // greeting
+        case GreetingMessage.TYPE:
           return OnVALDERAGreeting(msg);
 
-        case 257: // config update
+        case ConfigUpdateMessage.TYPE:
           return OnConfigUpdate(msg);
 
-        case 258: // rewrite state update
+        case RewriteStateUpdateMessage.TYPE:
           return OnRewriteStateUpdate(msg);
 
-        case 259: // rewrite state data
+        case RewriteStateDataMessage.TYPE:
           return OnRewriteStateData(msg);
 
-        case 260: // unconnected
+        case ValderaUnconnectedInfoMessage.TYPE:
           return OnValderaUnconnectedInfo(msg);
 
-        case 261: // ping response
+        case PingResponseMessage.TYPE:
           return OnPingResponse(msg);
 
-        case 262: // replication state update
+        case ReplicationStateUpdateMessage.TYPE:
           return OnReplicationStateUpdate(msg);
 
-        case 263: // replication state data
+        case ReplicationStateDataMessage.TYPE:
           return OnReplicationStateData(msg);
 
         // Customer id messages are accepted in any state.
@@ -505,7 +505,7 @@ namespace SinkMessaging.Client
 
         RewriteStateResponseMessage r = new RewriteStateResponseMessage(response);
         // 1: state data is needed
-        if (response == 1)
+        if (response == RewriteStateResponseMessage.CODE_SEND)
         {
           SetTimer("VALDERARewriteStateData", ConnectionState.AwaitingRewriteData, STATUS_DATA_TIMEOUT);
           m_state = ConnectionState.AwaitingRewriteData;
@@ -610,7 +610,7 @@ namespace SinkMessaging.Client
 
         ReplicationStateResponseMessage r = new ReplicationStateResponseMessage(response);
         // 1: state data is needed
-        if (response == 1)
+        if (response == ReplicationStateResponseMessage.CODE_SEND)
         {
           SetTimer("VALDERAReplicationStateData", ConnectionState.AwaitingReplicationData, STATUS_DATA_TIMEOUT);
           m_replicationState = ConnectionState.AwaitingReplicationData;
