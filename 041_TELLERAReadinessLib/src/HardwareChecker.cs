@@ -16,8 +16,7 @@ namespace TELLERA.ReadinessLib
         {
             using (var moreInfo = new ManagementObject("Win32_Processor.DeviceID='CPU0'"))
             {
-                uint speed = (uint)moreInfo["CurrentClockSpeed"];
-                return speed;
+                return (uint)moreInfo["CurrentClockSpeed"];
             }
         }
 

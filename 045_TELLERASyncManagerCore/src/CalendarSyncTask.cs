@@ -237,8 +237,7 @@ namespace TELLERA.SyncManager.Core
 				}
 			}
 
-			string result = $"Found {newCalendarEntries.Count} new calendar entries and {changedCalendarEntries.Count} changed calendar entries out of {allCalendarEntries.Count} total entries for user {userName}.";
-			return result;
+			return $"Found {newCalendarEntries.Count} new calendar entries and {changedCalendarEntries.Count} changed calendar entries out of {allCalendarEntries.Count} total entries for user {userName}.";
 		}
 
 		protected override MailboxSendData AddDataFromProviderToQueue(UserAccount user, IMailboxSyncSession session, RunType runType)

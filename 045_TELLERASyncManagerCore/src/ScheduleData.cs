@@ -147,8 +147,7 @@ namespace TELLERA.SyncManager.Core  {
 
         private string getSuffix(int i)
         {
-            int lastDigit = i;
-            switch (lastDigit)
+            switch (i)
             {
                 case 1:
                 case 21:

@@ -278,8 +278,7 @@ namespace SinkMessaging
 				throw new Exception("Not connected to TELLERA datacenter");
 
 			var regComponent = new TELLERA.Components.Registration.RegistrationComponent(ServicesManager.GetInstance().Registration);
-			string replicationScopeKey = regComponent.GetReplicationScopeKey();
-			return replicationScopeKey;
+			return regComponent.GetReplicationScopeKey();
 		}
 
 		internal string CustomerID
@@ -812,8 +811,7 @@ namespace SinkMessaging
 						SendRewriteMessage(client);
 						break;
 					case RewriteStateResponseMessage.CODE_TRY_LATER:
-						DateTime tRetry = DateTime.Now;
-						DateTime triggerTimeRetry = tRetry.AddSeconds(TimeoutRepeat);
+						DateTime triggerTimeRetry = DateTime.Now.AddSeconds(TimeoutRepeat);
 						m_timer.addTask(new SendRewriteOfferTask(client.clientGuid, triggerTimeRetry, this));
 						break;
 					default:
@@ -835,8 +833,7 @@ namespace SinkMessaging
 						SendReplicationMessage(client);
 						break;
 					case ReplicationStateResponseMessage.CODE_TRY_LATER:
-						DateTime tRetry = DateTime.Now;
-						DateTime triggerTimeRetry = tRetry.AddSeconds(TimeoutRepeat);
+						DateTime triggerTimeRetry = DateTime.Now.AddSeconds(TimeoutRepeat);
 						m_timer.addTask(new SendReplicationOfferTask(client.clientGuid, triggerTimeRetry, this));
 						break;
 					default:
@@ -907,8 +904,7 @@ namespace SinkMessaging
 
 			if (info == null)
 			{
-				var tNow = DateTime.Now;
-				ScheduleTask(new CheckUnconnectedTask(m_lastBackendContact, tNow.AddMinutes(UnconnectedMinutes), this));
+				ScheduleTask(new CheckUnconnectedTask(m_lastBackendContact, DateTime.Now.AddMinutes(UnconnectedMinutes), this));
 				return;
 			}
 			switch (info.status)
@@ -916,14 +912,12 @@ namespace SinkMessaging
 				case 2:
 					LogMessage("Bad registration: backend doesn't recognize us.");
 					valderaService.Disconnect();
-					var tUbrug1 = DateTime.Now;
-					ScheduleTask(new CheckUnconnectedTask(m_lastBackendContact, tUbrug1.AddMinutes(UnconnectedMinutes), this));
+					ScheduleTask(new CheckUnconnectedTask(m_lastBackendContact, DateTime.Now.AddMinutes(UnconnectedMinutes), this));
 					return;
 				default:
 					LogMessage("Unknown response from backend.");
 					valderaService.Disconnect();
-					var tUbrug2 = DateTime.Now;
-					ScheduleTask(new CheckUnconnectedTask(m_lastBackendContact, tUbrug2.AddMinutes(UnconnectedMinutes), this));
+					ScheduleTask(new CheckUnconnectedTask(m_lastBackendContact, DateTime.Now.AddMinutes(UnconnectedMinutes), this));
 					return;
 				case 1:
 					if (m_lostConnectionToBackend)

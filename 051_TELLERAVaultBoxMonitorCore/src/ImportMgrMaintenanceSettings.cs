@@ -294,8 +294,7 @@ namespace TELLERA.VaultBoxMonitor.Core
             // checked for existence here.
             try
             {
-                String expectedPath = Path.Combine(installDir, DefaultDatabaseSubPath);
-                return expectedPath;
+                return Path.Combine(installDir, DefaultDatabaseSubPath);
             }
             catch (Exception e)
             {
@@ -315,8 +314,7 @@ namespace TELLERA.VaultBoxMonitor.Core
             try
             {
                 // Same as GetDatabaseFullPath: the path is built but not checked for existence.
-                string expectedPath = Path.Combine(installDir, DefaultCompactToolSubPath);
-                return expectedPath;
+                return Path.Combine(installDir, DefaultCompactToolSubPath);
             }
             catch (Exception e)
             {

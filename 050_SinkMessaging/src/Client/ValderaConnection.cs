@@ -500,8 +500,7 @@ namespace SinkMessaging.Client
       try
       {
         RewriteStateUpdateMessage update = new RewriteStateUpdateMessage(msg);
-        int newVersion = (int)update.version;
-        int response = m_configManager.StartRewriteStateUpdate(newVersion);
+        int response = m_configManager.StartRewriteStateUpdate(update.version);
 
         RewriteStateResponseMessage r = new RewriteStateResponseMessage(response);
         // 1: state data is needed
