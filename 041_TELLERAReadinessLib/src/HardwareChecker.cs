@@ -58,12 +58,12 @@ namespace TELLERA.ReadinessLib
         {
             double memorySize = 0;
             using (
-                var objvide = new ManagementObjectSearcher
+                var searcher = new ManagementObjectSearcher
                     ("Select * From Win32_ComputerSystem"))
             {
                 // Each object overwrites memorySize, so the last one wins; if parsing fails the
                 // out parameter is reset to 0.
-                foreach (ManagementObject obj in objvide.Get())
+                foreach (ManagementObject obj in searcher.Get())
                 {
                     if (double.TryParse(obj["TotalPhysicalMemory"].ToString(), out memorySize))
                         memorySize /= BYTES_IN_MB;

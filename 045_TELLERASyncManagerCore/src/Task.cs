@@ -191,11 +191,11 @@ namespace TELLERA.SyncManager.Core
         {
             try
             {
-                // The flag is true when the schedules differ, despite its name, so the timer is
-                // updated and the change reported only then.
-                bool sameScheduleData = !m_desc.Schedule.Equals(desc.Schedule);
+                // The flag is true when the schedules differ, so the timer is updated and the
+                // change reported only then.
+                bool scheduleChanged = !m_desc.Schedule.Equals(desc.Schedule);
                 m_desc = desc;
-                if (sameScheduleData)
+                if (scheduleChanged)
                 {
                     m_timer.Schedule = desc.Schedule;
 

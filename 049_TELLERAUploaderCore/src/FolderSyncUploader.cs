@@ -480,10 +480,10 @@ namespace TELLERA.Uploader.Core
             }
         }
 
-        protected bool IsFileInProcess(string file)
+        protected bool IsFileNotInProcess(string file)
         {
-            // Despite the name, this returns true when the file is in neither collection, meaning
-            // it may be queued. The check and the later Add are separate steps, so the scan and
+            // This returns true when the file is in neither collection, meaning it may be
+            // queued. The check and the later Add are separate steps, so the scan and
             // the watcher can still queue the same path twice.
             return !FilesToUpload.Contains(file) && !FilesInProcessing.Contains(new KeyValuePair<string, byte>(file, 0)); //return true if the file not found in both collections
         }
@@ -500,7 +500,7 @@ namespace TELLERA.Uploader.Core
 
             foreach (var file in GetFiles(SourceDirectory, FOLDER_SYNC_PAYLOAD_WILD_CARD))
             {
-                if (IsFileInProcess(file))
+                if (IsFileNotInProcess(file))
                 {
                     FilesToUpload.Add(file);
                     logger.Debug("FolderSyncUploader, as a result of directory scan, added " + file + " to the internal queue for further processing");
@@ -541,7 +541,7 @@ namespace TELLERA.Uploader.Core
                 return;
             }
 
-            if (IsFileInProcess(filename))
+            if (IsFileNotInProcess(filename))
             {
                 FilesToUpload.Add(filename);
                 logger.Debug("FolderSyncUploader, OnRenamed: added " + filename + " to the internal queue for further processing");

@@ -254,8 +254,8 @@ namespace SinkMessaging
 		{
 			lock (client)
 			{
-				var aum = AbstractValderaMessage.createMessage(msg);
-				if (aum == null)
+				var valderaMessage = AbstractValderaMessage.createMessage(msg);
+				if (valderaMessage == null)
 				{
 					LogError("MessageCenter: couldn't get AbstractValderaMessage for RawMessage.");
 					return;
@@ -266,8 +266,8 @@ namespace SinkMessaging
 					LogError(string.Format("MessageCenter: couldn't get WrappedClient {0} for message {1}.", client.StateObject, msg.GetType().FullName));
 					return;
 				}
-				LogMessage(string.Format("Dispatching message {0} from client {1}", aum, wclient.sinkMachineName));
-				DispatchMessage(aum, wclient);
+				LogMessage(string.Format("Dispatching message {0} from client {1}", valderaMessage, wclient.sinkMachineName));
+				DispatchMessage(valderaMessage, wclient);
 			}
 		}
 
@@ -365,7 +365,7 @@ namespace SinkMessaging
 		public bool IsRunning() { return m_started; }
 
 		public void SendMessage(
-			AbstractValderaMessage aum, MessageServer.MessageClient client)
+			AbstractValderaMessage valderaMessage, MessageServer.MessageClient client)
 		{
 			lock (client)
 			{
@@ -375,8 +375,8 @@ namespace SinkMessaging
 					LogError(string.Format("MessageCenter: couldn't get WrappedClient {0}.", client.StateObject));
 					return;
 				}
-				LogMessage(string.Format("MessageCenter: sending message {0} to {1} ...", aum.GetType().FullName, wclient.sinkMachineName));
-				client.SendMessage(aum.toRawMessage());
+				LogMessage(string.Format("MessageCenter: sending message {0} to {1} ...", valderaMessage.GetType().FullName, wclient.sinkMachineName));
+				client.SendMessage(valderaMessage.toRawMessage());
 			}
 		}
 

@@ -89,8 +89,8 @@ namespace TELLERA.VaultBoxMonitor.Core
                 {
                     // A missing service or a failed status query returns false here, so the cycle
                     // logs it as not stopped and does nothing.
-                    bool isImportServiceRunning = IsServiceStopped(settings.ServiceName);
-                    if (isImportServiceRunning)
+                    bool isImportServiceStopped = IsServiceStopped(settings.ServiceName);
+                    if (isImportServiceStopped)
                     {
                         Logger.InfoFormat("Service {0} was Stopped.",
                         settings.ServiceName);
