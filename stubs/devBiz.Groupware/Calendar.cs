@@ -1,4 +1,4 @@
-// Stand-in for devBiz.Groupware (the iCalendar library, also named jallaTia.Groupware): the PDI
+// Stand-in for devBiz.Groupware (the iCalendar library): the PDI
 // object model the calendar importers read. The served Ical.Net needs Portable.System.DateTimeOnly
 // on net48, which no registry here serves, so the RFC 5545 content lines are read here.
 using System;
