@@ -1,6 +1,6 @@
 // Part of the MapiWrapper stand-in (see MapiWrapper.cs): the restriction relations that
 // Folder.AddRestriction takes, and a message's properties read as one row. CalendarFolder (022)
-// calls both; the calendar work may bring the same members: keep one of the two.
+// calls both.
 using System;
 using System.Linq;
 
