@@ -143,17 +143,15 @@ namespace TELLERA.FolderSync.Core
 
                 if (se != null)
                 {
-                    var ser = se;
-                    logger.Error(functionName + ", received ServiceResponseException exception from Exchange. Error message: " + ser.Message + ", ErrorCode: " + ser.ErrorCode);
+                    logger.Error(functionName + ", received ServiceResponseException exception from Exchange. Error message: " + se.Message + ", ErrorCode: " + se.ErrorCode);
 
                     // Exchange rejected the stored sync state, so the user data is reset and saved
                     // now; the next run then starts a full hierarchy sync instead of failing on
                     // the same state again.
-                    if (ser.ErrorCode == ServiceError.ErrorInvalidSyncStateData)
+                    if (se.ErrorCode == ServiceError.ErrorInvalidSyncStateData)
                     {
                         // Reset the user sync state and save out....
-                        var userSeqId = uss.SequenceId;
-                        uss.ResetFolderSyncData(userSeqId);
+                        uss.ResetFolderSyncData(uss.SequenceId);
                         _folderSyncMetadata.SaveUserSyncState(uss);
 
                         logger.Warn(functionName +

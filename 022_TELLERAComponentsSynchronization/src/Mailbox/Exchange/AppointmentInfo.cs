@@ -487,8 +487,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
 
             //But since we no longer refer to Utc time, we should ignore whatever timezone
             //informaiton stored in the .Date property.
-            var result = new DateTime(dateLocal.Year, dateLocal.Month, dateLocal.Day, 0, 0, 0, DateTimeKind.Utc);
-            return result;
+            return new DateTime(dateLocal.Year, dateLocal.Month, dateLocal.Day, 0, 0, 0, DateTimeKind.Utc);
         }
 
         /// <summary>

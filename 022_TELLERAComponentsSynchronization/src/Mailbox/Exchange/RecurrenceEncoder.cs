@@ -1008,9 +1008,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
                     week = 5;
                 }
 
-                MonthRecurrenceInfo info = new MonthRecurrenceInfo(week, daysOfWeek);
-
-                return info;
+                return new MonthRecurrenceInfo(week, daysOfWeek);
             }
 
             private static MonthRecurrenceInfo ParseNoSpace(String recurrence)
@@ -1036,9 +1034,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
                 }
 
                 DaysOfWeek daysOfWeek = DayOfWeekInfo.ConvertRfc2445ToDaysOfWeek(recurrence.Substring(recurrence.Length - RECURRENCE_DAY_LENGTH, RECURRENCE_DAY_LENGTH));
-                MonthRecurrenceInfo info = new MonthRecurrenceInfo(week, daysOfWeek);
-
-                return info;
+                return new MonthRecurrenceInfo(week, daysOfWeek);
             }
 
             public Int32 RecurrenceWeek

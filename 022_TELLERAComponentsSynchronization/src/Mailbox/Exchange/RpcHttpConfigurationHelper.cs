@@ -199,8 +199,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
                 return null;
             }
 
-            String msg = "Completed performing AutoDiscover against Exchange, received a response.";
-            m_logger.Info(msg);
+            m_logger.Info("Completed performing AutoDiscover against Exchange, received a response.");
 
             //Print all found Exchange protocol configuration to the log
             AutodiscoverPOX.WriteExchangeProtocolsToLog(AutoDiscoverResponse);
