@@ -808,9 +808,9 @@ namespace LANDETRO.OneMail.Installation.UI
                         {
                             // Set the account credentials to be passed as MSI properties.
                             _installationHelper.SetInstallProperty("LANDETRO_ACCOUNT_NAME",
-                                ((currentWizardPane as WizardPane).Model as CredentialsViewModel).EmailAddress);
+                                (currentWizardPane.Model as CredentialsViewModel).EmailAddress);
                             _installationHelper.SetInstallProperty("LANDETRO_ACCOUNT_PASSWORD",
-                                ((currentWizardPane as WizardPane).Model as CredentialsViewModel).Password);
+                                (currentWizardPane.Model as CredentialsViewModel).Password);
 
                             var newPane = new CredentialsValidationPane(wizardUIHandlers, _capabilityService);
                             // The validation pane shares the credentials pane's model, so the

@@ -643,7 +643,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
 			// exception data begins.
 			uint occur = BitConverter.ToUInt32(sbMysteryData, kiByteDayOfWeek);
 
-			if (occur >= (uint)0x2021)	// occurs on a specific day (yearly)
+			if (occur >= 0x2021)	// occurs on a specific day (yearly)
 			{
 				pattern.RecurrenceType = RecurrenceType.YearlyFixed;
 				pattern.DayOfMonth = (int)BitConverter.ToUInt32(sbMysteryData, kiByteDayOfMonth);

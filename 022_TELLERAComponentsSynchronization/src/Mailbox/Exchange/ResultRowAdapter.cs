@@ -52,7 +52,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
                 if (m_message == null)
                 {
                     string entryId = m_row.Item(m_entryIdPropInx) as string;
-                    m_message = (m_parentFolder as IFolder).OpenMessage(entryId);
+                    m_message = m_parentFolder.OpenMessage(entryId);
                 }
 
                 return m_message;
