@@ -85,8 +85,8 @@ namespace TELLERA.FolderSyncService
             _logger.Info("Created a timer to run folder sync once every " + syncIntervalInHour + " hour(s)");
 
             // The interval is passed as timer state so the checker can recreate the run timer with
-            // the same period. 5*60 seconds is 300 s, matching SYNC_INTERVAL_CHECKER.
-            _folderSyncRunCheckerTimer = new Timer(state => RunSafely(CheckFolderSyncRun, state), syncIntervalInHour, TimeSpan.FromSeconds(5*60), TimeSpan.FromSeconds(5 * 60));
+            // the same period.
+            _folderSyncRunCheckerTimer = new Timer(state => RunSafely(CheckFolderSyncRun, state), syncIntervalInHour, TimeSpan.FromSeconds(SYNC_INTERVAL_CHECKER * 60), TimeSpan.FromSeconds(SYNC_INTERVAL_CHECKER * 60));
             _logger.Info("Created a timer to check for folder sync run once every " + SYNC_INTERVAL_CHECKER + " minutes - this timer's start will be delayed for " + SYNC_INTERVAL_CHECKER + " minutes.");
         }
 

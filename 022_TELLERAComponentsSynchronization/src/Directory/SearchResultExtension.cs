@@ -413,7 +413,7 @@ namespace TELLERA.Components.Synchronization.Directory
                     ResultPropertyValueCollection components = result.Properties["userAccountControl"];
                     account.DisabledAccount = (components != null)
                         && (components.Count > 0)
-                        && ((Convert.ToInt32(components[0]) & 0x00000002) != 0);
+                        && ((Convert.ToInt32(components[0]) & (int)ADS_USER_FLAG_ENUM.ADS_UF_ACCOUNTDISABLE) != 0);
                 }
                 catch
                 {

@@ -137,7 +137,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
 				// s_distListOutlookProps.
 				UInt32 propValue = (UInt32)messageProps.GetValue(i);
 				// PT_ERROR marks a failed mapping
-				if (propValue == 10)
+				if (propValue == (UInt32)MapiPropTagTypes.PT_ERROR)
 				{
 					s_logger.Debug(String.Format("Couldn't map named property {0:x}", s_distListOutlookProps[i]));
 					// A failed mapping still gets a slot so later indexes do not shift; reading

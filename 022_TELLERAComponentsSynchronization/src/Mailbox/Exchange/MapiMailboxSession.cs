@@ -610,7 +610,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange {
             private MapiFolderInfo CreateMapiFolderInfo(IFolder folder, Folder internalFolder, string path) {
                 // A missing property value becomes an empty string, so MapiFolderInfo never
                 // receives null here.
-                string displayName = (folder.GetProperty(0x3001001Eu) as string) ?? string.Empty;
+                string displayName = (folder.GetProperty(MapiPropTags.PR_DISPLAY_NAME) as string) ?? string.Empty;
                 string entryId = (folder.GetProperty(MapiPropTags.PR_ENTRYID) as string) ?? string.Empty;
                 return new MapiFolderInfo(displayName, entryId, path, internalFolder.FolderType);             
             }           
