@@ -12,7 +12,7 @@ using TELLERA.Components.Synchronization.Directory.Exchange;
 namespace TELLERA.Components.Synchronization.MailScan.Exchange
 {
 	//--------------------------------------------------
-	// class MapiMailScanSession<TItem>
+	// class MapiScanSession<TItem>
 	// 
 	// TELLERA framework:; MAPI backup session base class
 	//--------------------------------------------------

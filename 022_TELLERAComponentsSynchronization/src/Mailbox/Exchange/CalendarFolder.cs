@@ -868,9 +868,9 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
 		/// <summary>
 		/// Decode Undocumented "mystery time" which is stored as minutes since January 1, 1601
 		/// </summary>
-		private DateTime DecodeMysteryTime(uint ticks)
+		private DateTime DecodeMysteryTime(uint minutes)
 		{
-			long newticks = ticks;
+			long newticks = minutes;
 
 			// we have minutes, convert to file time ticks
 			newticks *= 60;   // minutes -> seconds
