@@ -68,11 +68,11 @@ namespace TELLERA.Components.Authentication
             catch (Exception ex)
             {
                 //Make sure the service object is disconnected so a message does not remain in the pipeline
-                ((ITelleraWebService)(Service)).Disconnect();
+                Service.Disconnect();
 
                 // The service is cast to ITelleraWebService here and in the disconnect calls, so it
                 // must implement that interface or this path throws an invalid cast instead.
-                throw new Exception("An error occurred while getting authentication requests from URL " + ((ITelleraWebService)(Service)).WebServiceFullURL, ex);
+                throw new Exception("An error occurred while getting authentication requests from URL " + Service.WebServiceFullURL, ex);
             }
             return authRequests;
         }
@@ -97,7 +97,7 @@ namespace TELLERA.Components.Authentication
             catch (Exception e)
             {
                 //Make sure the service object is disconnected so a message does not remain in the pipeline
-                ((ITelleraWebService)(Service)).Disconnect();
+                Service.Disconnect();
 
                 m_logger.Error("An error occurred while sending authentication replies", e);
                 throw new Exception("An error occurred while sending authentication replies", e);
@@ -108,7 +108,7 @@ namespace TELLERA.Components.Authentication
         /// </summary>
         public void disconnect()
         {            
-            ((ITelleraWebService)(Service)).Disconnect();
+            Service.Disconnect();
         }
     }
 }

@@ -253,7 +253,7 @@ namespace TELLERA.Components.Config
             using (RegistryKey regKey = Registry.LocalMachine.CreateSubKey(GetRegKey(component)))
             {
                 if (regKey != null)
-                    regKey.SetValue(key, (T)value);
+                    regKey.SetValue(key, value);
             }
         }
 

@@ -109,12 +109,12 @@ namespace TELLERA.Components.Converters
 		
 		public static int ToInt32(string HexString)
 		{
-			return (int) HexToByte(HexString);
+			return HexToByte(HexString);
 		}
 
 		public static string ToString(char value)
 		{
-			int intChar = (int) value;
+			int intChar = value;
 			return intChar.ToString("X2");
 		}
 
@@ -135,7 +135,7 @@ namespace TELLERA.Components.Converters
 
 		public static string ToString(byte[] bytes)
 		{
-			return ToString(bytes, 0, (long) bytes.Length);
+			return ToString(bytes, 0, bytes.Length);
 		}
 
 		public static string ToString(byte[] bytes, int offset, long length)
@@ -167,7 +167,7 @@ namespace TELLERA.Components.Converters
 						retVal+=spacer;
 					// Each byte is widened to short and written with four digits, so 0x1F becomes
 					// "001F" and {0x01, 0x02} with '-' gives "0001-0002".
-					retVal+=ToString((short) bytes[i]);
+					retVal+=ToString(bytes[i]);
 				}
 				catch{
 					throw new ApplicationException("Problem with HexEncoding.ToString" + bytes);
@@ -185,7 +185,7 @@ namespace TELLERA.Components.Converters
 				{
 					if(retVal.Length>0)
 						retVal+=spacer;
-					retVal+=ToString((short) bytes[i]);
+					retVal+=ToString(bytes[i]);
 				}
 				catch{
 					throw new ApplicationException("Problem with HexEncoding.ToString" + bytes);

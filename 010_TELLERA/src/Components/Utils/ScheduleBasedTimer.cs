@@ -137,7 +137,7 @@ namespace TELLERA.Components.Utils
 				// timer without going through this setter.
 				lock (this)
 				{
-					m_schedule = (ISchedule)value.clone();
+					m_schedule = value.clone();
 					if (m_isStarted)
 					{
 						// recompute the nextScheduledRun
@@ -186,7 +186,7 @@ namespace TELLERA.Components.Utils
 			m_name = name;
 
 			m_handler = handler;
-			m_schedule = (ISchedule)sched.clone();
+			m_schedule = sched.clone();
 
 			m_taskTimer = new Timer();
 			m_taskTimer.AutoReset = false;			// don't automatically restart on elapsed time

@@ -233,7 +233,7 @@ namespace TELLERA.Utils.Collections
             {
                 // The cast to object allows a null check on an unconstrained generic; null items
                 // are skipped rather than failing.
-                if ((object)item != null)
+                if (item != null)
                     item.Dispose();
             }
         }
@@ -412,7 +412,7 @@ namespace TELLERA.Utils.Collections
         {
             // Used as the validator for the non-null wrappers, so Add, Insert and the indexer
             // setter throw for a null item.
-            if ((object)item == null)
+            if (item == null)
                 throw new ArgumentNullException("item");
         }
 

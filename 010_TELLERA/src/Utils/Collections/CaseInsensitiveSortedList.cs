@@ -8,7 +8,7 @@ namespace TELLERA.Utils.Collections
         /// The comparer ignores case using the current culture, so keys differing only in case
         /// count as duplicates.
         /// </summary>
-        public CaseInsensitiveSortedList() : base((IComparer)new CaseInsensitiveComparer())
+        public CaseInsensitiveSortedList() : base(new CaseInsensitiveComparer())
         {
         }
     }

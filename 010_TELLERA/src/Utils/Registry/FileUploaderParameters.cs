@@ -137,12 +137,12 @@ namespace TELLERA.Utils.Registry
             {
                 if (value < MIN_RETRY_SLEEP)
                 {
-                    _retrySleep = (int)MIN_RETRY_SLEEP;
+                    _retrySleep = MIN_RETRY_SLEEP;
                     _logger.Warn("RetrySleep is set to minimum of " + MIN_RETRY_SLEEP.ToString());
                 }
                 else if (value > MAX_RETRY_SLEEP)
                 {
-                    _retrySleep = (int)MAX_RETRY_SLEEP;
+                    _retrySleep = MAX_RETRY_SLEEP;
                     _logger.Warn("RetrySleep is set to maximum of " + MAX_RETRY_SLEEP.ToString());
                 }
                 else

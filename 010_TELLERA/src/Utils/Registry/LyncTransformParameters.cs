@@ -83,7 +83,7 @@ namespace TELLERA.Utils.Registry
             LyncTransformParameters retConfiguration = ConfigManager.Instance.
                 LoadObject<LyncTransformParameters>(
                 "TRANSFORM_LYNC_ARCHIVE_COMPONENT",
-                typeof(LyncTransformParameters)) as LyncTransformParameters;
+                typeof(LyncTransformParameters));
 
             if(null == retConfiguration)
             {

@@ -67,12 +67,12 @@ namespace TELLERA.Utils.UI
                         case ContentAlignment.MiddleRight:
                             // Example: Height 30 and text height 14 give a top offset of (30 - 14)
                             // / 2 = 8.
-                            height = (((float)base.Height) - stringSize.Height) / 2f;
+                            height = (base.Height - stringSize.Height) / 2f;
                             break;
                         case ContentAlignment.BottomLeft:
                         case ContentAlignment.BottomCenter:
                         case ContentAlignment.BottomRight:
-                            height = ((float)base.Height) - stringSize.Height;
+                            height = base.Height - stringSize.Height;
                             break;
                     }
                     // Left alignment starts at x = -1; in right-to-left mode Left and Right swap
@@ -85,7 +85,7 @@ namespace TELLERA.Utils.UI
                         case ContentAlignment.BottomLeft:
                             if (this.RightToLeft == RightToLeft.Yes)
                             {
-                                width = ((float)base.Width) - stringSize.Width;
+                                width = base.Width - stringSize.Width;
                             }
                             else
                             {
@@ -95,7 +95,7 @@ namespace TELLERA.Utils.UI
                         case ContentAlignment.TopCenter:
                         case ContentAlignment.MiddleCenter:
                         case ContentAlignment.BottomCenter:
-                            width = (((float)base.Width) - stringSize.Width) / 2f;
+                            width = (base.Width - stringSize.Width) / 2f;
                             break;
                         case ContentAlignment.TopRight:
                         case ContentAlignment.MiddleRight:
@@ -106,7 +106,7 @@ namespace TELLERA.Utils.UI
                             }
                             else
                             {
-                                width = ((float)base.Width) - stringSize.Width;
+                                width = base.Width - stringSize.Width;
                             }
                             break;
                     }

@@ -586,7 +586,7 @@ namespace TELLERA.Utils.Registry.Serialization
             if (type == typeof(float))
                 return (float)0.0;
             if (type == typeof(double))
-                return (double)0.0;
+                return 0.0;
             if (type == typeof(bool))
                 return false;
             if (type.BaseType == typeof(System.Enum))
