@@ -87,8 +87,7 @@ namespace TELLERA.Components.ActiveDirectory
 
 					// Returns null when no user matches; when several match, only the first is
 					// returned.
-					SearchResult directoryUser = searcher.FindOne();
-					return directoryUser;
+					return searcher.FindOne();
 				}
 			}
 		}

@@ -302,8 +302,7 @@ namespace TELLERA.Components.Config
                         {
                             try
                             {
-                                T t = (T)value;
-                                dict.Add(key, t);
+                                dict.Add(key, (T)value);
                             }
                             catch (InvalidCastException)
                             {

@@ -83,8 +83,7 @@ namespace TELLERA.Components.Converters
         {
             // ToByteArray puts the first three fields in little-endian order, which is the order
             // the memory style keeps.
-            byte[] toByteArray = originalGuid.ToByteArray();
-            string guid = Hex.ToString(toByteArray);
+            string guid = Hex.ToString(originalGuid.ToByteArray());
             Console.WriteLine(@"guidString = ""{0}""", guid);
 
             // Indexes 0..31 require the hex text to hold at least 32 characters, two per byte of

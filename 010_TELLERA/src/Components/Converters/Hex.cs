@@ -231,8 +231,7 @@ namespace TELLERA.Components.Converters
 			// One or two digits only: "F" gives 15, "FF" gives 255.
 			if (hex.Length > 2 || hex.Length <= 0)
 				throw new ArgumentException("hex must be 1 or 2 characters in length");
-		    byte newByte = byte.Parse(hex, System.Globalization.NumberStyles.HexNumber);
-			return newByte; 
+			return byte.Parse(hex, System.Globalization.NumberStyles.HexNumber);
 		}
 		#endregion
 

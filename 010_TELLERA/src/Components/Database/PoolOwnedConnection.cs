@@ -30,8 +30,7 @@ namespace TELLERA.Components.Database
             {
                 // A compare with null and swap of null only reads the field, giving an atomic read
                 // of the shared reference.
-                var result = Interlocked.CompareExchange(ref m_unmarktime, null, null);
-                return result;
+                return Interlocked.CompareExchange(ref m_unmarktime, null, null);
             }
             set
             {

@@ -15,8 +15,7 @@ namespace TELLERA.Components.Database {
     /// The split is case-sensitive and only splits on "GO" standing alone on its own line.
     /// </summary>
     public static string[] GetCommands(string command) {
-      var sqlCommands = Array.FindAll(Regex.Split(command, @"^[ \t]*GO[ \t]*\r?$", RegexOptions.Multiline), s => s.Length > 0);
-      return sqlCommands;
+      return Array.FindAll(Regex.Split(command, @"^[ \t]*GO[ \t]*\r?$", RegexOptions.Multiline), s => s.Length > 0);
     }
 
     public enum TableExistence {

@@ -62,8 +62,7 @@ namespace TELLERA.Components.Database {
           if (bytesRead == rawdatalen) {
             rawxmldata = Encoding.UTF8.GetString(rawdata);
             DataHolder holder = new DataHolder(systemid, rawxmldata);
-            object data = SerializeData(holder);
-            return data;
+            return SerializeData(holder);
           }
         } else {
           Logger.Debug("SyncDBBase.OnParseDataForEnumerator rawdatainxml was null");

@@ -150,8 +150,7 @@ namespace TELLERA.Components.Database
                 // With no resolver, external entities and DTD references in stored text are not
                 // fetched while parsing.
                 xr.XmlResolver = null;
-                object data = serializer.Deserialize(xr);
-                return data;
+                return serializer.Deserialize(xr);
             }
             catch (Exception e)
             {

@@ -31,8 +31,7 @@ namespace TELLERA.Components.Database
             // Clone builds an empty instance of this concrete type and lets the base
             // Clone(TableScript) fill it, so the copy stays a TableCreateScript rather than a base
             // TableScript.
-            TableCreateScript t = new TableCreateScript();
-            return this.Clone(t);
+            return this.Clone(new TableCreateScript());
         }
     }
 }

@@ -28,8 +28,7 @@ namespace TELLERA.Components.Database
         /// </summary>
         public object Clone()
         {
-            TableInitScript t = new TableInitScript();
-            return this.Clone(t);
+            return this.Clone(new TableInitScript());
         }
     }
 }

@@ -71,8 +71,7 @@ namespace TELLERA.Components.Logging
         {
             if (val != null)
             {
-                NameValue nv = new NameValue(m_name, val, m_type, DateTime.Now);
-                string fnval = nv.ToString();
+                string fnval = new NameValue(m_name, val, m_type, DateTime.Now).ToString();
 
                 if (fnval != null)
                 {

@@ -78,8 +78,7 @@ namespace TELLERA.Utils.Registry
         {
             // The key must match the key used by the save method, or saved settings will not load
             // back.
-            var data = ConfigManager.Instance.LoadObject<CapturePolicySearchParameters>("CAPTURE_POLICY_SEARCH_COMPONENT", typeof(CapturePolicySearchParameters));
-            return data;
+            return ConfigManager.Instance.LoadObject<CapturePolicySearchParameters>("CAPTURE_POLICY_SEARCH_COMPONENT", typeof(CapturePolicySearchParameters));
         }
 
         public static CapturePolicySearchParameters SaveCapturePolicySeacherConfigurationData(

@@ -33,11 +33,9 @@ namespace TELLERA.Utils.Registry.Serialization
             typesToFormatters[typeof(Enum)] = dpf;
             typesToFormatters[typeof(string)] = dpf;
 
-            DefaultDateTimeFormatter difDTft = new DefaultDateTimeFormatter();
-            typesToFormatters[typeof(DateTime)] = difDTft;
+            typesToFormatters[typeof(DateTime)] = new DefaultDateTimeFormatter();
 
-            DefaultGuidFormatter difGft = new DefaultGuidFormatter();
-            typesToFormatters[typeof(Guid)] = difGft;
+            typesToFormatters[typeof(Guid)] = new DefaultGuidFormatter();
         }
 
 
