@@ -335,7 +335,7 @@ namespace TELLERA.Components.Registration
             string targetFileName = Path.Combine(Path.GetTempPath(), zipFile);
 
             BrandingInfo bi = getBrandingInfo(username, password);
-            if (bi.status == 1)
+            if (bi.status == STATUS_OK)
             {
                 if (String.IsNullOrEmpty(bi.downloadURL))
                 {
@@ -377,7 +377,7 @@ namespace TELLERA.Components.Registration
             else
             {
                 string st = "Unknown";
-                if (bi.status == 2)
+                if (bi.status == STATUS_BAD_LOGIN)
                     st = "Could not login";
 
                 m_logger.ErrorFormat("Branding error status {0} {1}", bi.status, st);
@@ -594,7 +594,7 @@ namespace TELLERA.Components.Registration
                 RegistrationResp resp = this.Service.registerSyncManager(
                     m_localRegistration.CustomerID, instanceName, isPrimary, m_localRegistration.MachineName);
 
-                if (resp.status == 1)
+                if (resp.status == STATUS_OK)
                 {
                     // Looks like it work.  Save off the key.
                     m_localRegistration.Key = resp.registrationKey;
@@ -665,7 +665,7 @@ namespace TELLERA.Components.Registration
         public static CustomerReplicationInformation ParseCustomerReplication(CustomerReplicationInfo custRepInfo)
         {
             CustomerReplicationInformation data = new CustomerReplicationInformation(custRepInfo.status);
-            if (custRepInfo.status == 1)
+            if (custRepInfo.status == CustomerReplicationInformation.STATUS_OK)
             {
                 data.RegistrationKey = custRepInfo.registrationKey;
                 data.SFTPLogin = custRepInfo.str1;

@@ -74,7 +74,7 @@ namespace TELLERA.Components.Utils
             // is stepped back one week to 24.
             int newDay = checked(FindFirstDayOfWeekInMonth(year, month, day) + (recurrence - 1) * DaysPerWeek);
             if (newDay > DateTime.DaysInMonth(year, month))
-                newDay = checked(newDay - 7);
+                newDay = checked(newDay - DaysPerWeek);
             return newDay;
         }
 
