@@ -377,16 +377,16 @@ namespace TELLERA.Components.Synchronization
         {
             try
             {
-                AttributeData[] rtn = Service.GetSyncronizationAttributes(_regComponent.LocalRegistration.Key);
+                AttributeData[] attributes = Service.GetSyncronizationAttributes(_regComponent.LocalRegistration.Key);
                 // Only the attribute names are returned, in the order the service gives them.
-                String[] rtn1 = new string[rtn.Length];
+                String[] attributeNames = new string[attributes.Length];
 
-                for(int i=0; i<rtn.Length ; i++)
+                for(int i=0; i<attributes.Length ; i++)
                 {
-                    rtn1[i] =   rtn[i].name;    
+                    attributeNames[i] =   attributes[i].name;    
                 }
 
-                return rtn1;
+                return attributeNames;
             }
             catch
             {
@@ -976,23 +976,23 @@ namespace TELLERA.Components.Synchronization
             int i = 0;
             // The arrays are sized from Count and filled by enumeration, so each list has to
             // enumerate exactly Count ContactAccount items.
-            var ce1 = new ContactAccount[changedContacts.Count];
+            var updatedContacts = new ContactAccount[changedContacts.Count];
             foreach (Mailbox.ContactAccount account in changedContacts)
             {
-                ce1[i] = TranslateContactAccount(account);
+                updatedContacts[i] = TranslateContactAccount(account);
                 ++i;
             }
 
             i = 0;
-            var ce2 = new ContactAccount[newContacts.Count];
+            var addedContacts = new ContactAccount[newContacts.Count];
             foreach (Mailbox.ContactAccount account in newContacts)
             {
-                ce2[i] = TranslateContactAccount(account);
+                addedContacts[i] = TranslateContactAccount(account);
                 ++i;
             }
 
-            data.newContacts = ce2;
-            data.updatedContacts = ce1;
+            data.newContacts = addedContacts;
+            data.updatedContacts = updatedContacts;
             data.contacts = new ContactAccount[0];
             data.isDiff = true;
 
