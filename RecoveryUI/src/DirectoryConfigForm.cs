@@ -453,7 +453,6 @@ namespace TELLERA.Recovery.UI
             else
             {
                 groupBox_Mailbox.Enabled = true;
-                m_profileConfigForm.MailboxGroupBox.Enabled = true;
                 ShowWarningMessage();
             }
             this.ResumeLayout(true);

@@ -291,7 +291,7 @@ namespace TELLERA.Recovery
 			{
 				// Create the journal session
 				JournalMailboxSession journalSession = this.GetJournalSession(mailbox);
-				// The BCC list is set on the shared journal session, so it is set again under a
+				// The BCC list is set on the shared journal session, so it is set under a
 				// lock on that session before each message is journaled.
 				IList bccAddrs = null;
 				if(journalSession != null && RecoveryContext.Instance.ArchiveDirectory.BccJournaling)
@@ -301,8 +301,6 @@ namespace TELLERA.Recovery
 					bccAddrs.Add(new Address(mailbox.DisplayName, mailbox.PrimaryEmail));
 					if(targetAccount.PrimaryEmail != null)
 						bccAddrs.Add(new Address(targetAccount.DisplayName, targetAccount.PrimaryEmail));
-
-					journalSession.JournaledBccAddresses = bccAddrs;
 				}
 
 				// Import each folder
@@ -493,8 +491,6 @@ namespace TELLERA.Recovery
 					bccAddrs.Add(new Address(mailbox.DisplayName, mailbox.PrimaryEmail));
 					if (targetAccount.PrimaryEmail != null)
 						bccAddrs.Add(new Address(targetAccount.DisplayName, targetAccount.PrimaryEmail));
-
-					journalSession.JournaledBccAddresses = bccAddrs;
 				}
 
 				// Import each folder

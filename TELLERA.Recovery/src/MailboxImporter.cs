@@ -138,12 +138,6 @@ namespace TELLERA.Recovery
 
 				lock (this)
 				{
-					// AllThreadsBusy also returns true when nothing can be handed out, so here it
-					// means "nothing to do right now".
-					while (AllThreadsBusy() && (_workerCount > 0 || _promptThreadBusy))
-					{
-						Monitor.Wait(this);
-					}
 					while (_stopSignalled == false && (_promptQueue.Count > 0 || _rse.HasNext))
 					{
 						if(!AllThreadsBusy())

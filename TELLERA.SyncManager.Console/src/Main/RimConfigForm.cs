@@ -233,17 +233,11 @@ namespace TELLERA.SyncManager.Console.Main
                     return;
                 }
 
-                // The order is persist, delete the earlier config when its ID differs, then point
-                // the task at the config. When Persist returns false, the method returns before
-                // anything is deleted or the task changes.
-                string oldProviderID = config.ProviderID;
+                // Persist rewrites the provider's key in place, then the task is pointed at the
+                // config. When Persist returns false, the method returns before the task changes.
                 if (!config.Persist())
                 {
                     return;
-                }
-                if (oldProviderID != config.ProviderID)
-                {
-                    ProviderManager.DeleteProviderConfig(oldProviderID);
                 }
 
                 this.m_rimTask.ProviderID = config.ProviderID;

@@ -215,7 +215,6 @@ namespace TELLERA.SyncManager.Console.Main
                     //continue even if SyncDisabledMailbox and SyncHiddenMailbox are not saved
                 }
 
-                string providerId = m_directoryTask.ProviderID;
 				((DirectoryTaskParameters)m_directoryTask.Parameters).DListEnabled = synchronizeDistributionListsCheckbox.Checked ? 1 : 0;
 				
 				// A false result ends the save without a message. The finally block still restores
@@ -233,7 +232,6 @@ namespace TELLERA.SyncManager.Console.Main
 
 				if ((m_currentContactsEditor != null) && (m_contactsTask != null))
                 {
-					providerId = m_contactsTask.ProviderID;
                     ((ContactTaskParameters)m_contactsTask.Parameters).SyncPDLS = m_checkBoxSyncPDLS.Checked ? 1 : 0;
 					ProviderConfig newContactsConfig = m_currentContactsEditor.ProviderConfig;
 
@@ -252,7 +250,6 @@ namespace TELLERA.SyncManager.Console.Main
 
 				if ((m_currentCalendarEditor != null) && (m_calendarTask != null))
                 {
-					providerId = m_calendarTask.ProviderID;
 					ProviderConfig newContactsConfig = m_currentContactsEditor.ProviderConfig;
 
 					if (!cfgUtils.SaveNewProviderConfig(newContactsConfig, m_calendarTask)) {

@@ -252,7 +252,6 @@ namespace TELLERA.Components.Collections
         }
 
         DateTime start = DateTime.Now;
-        bool bThreadsRunning = true;
 
         do
         {
@@ -292,7 +291,7 @@ namespace TELLERA.Components.Collections
             break;
           }
 
-        } while (bThreadsRunning != false && ProcessorThreads.Count > 0); // end do
+        } while (ProcessorThreads.Count > 0); // end do
       }
       catch(Exception ex)
       {
