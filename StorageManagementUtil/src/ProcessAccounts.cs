@@ -55,6 +55,9 @@ namespace TELLERA.StorageManagementUtil
                     return;
                 }
 
+                // Set once the worker reaches its own call of _finished, so an exception thrown by
+                // that call is not answered with a second one.
+                bool finishing = false;
                 try
                 {
                     int cnt = 0;
@@ -116,12 +119,14 @@ namespace TELLERA.StorageManagementUtil
 
                     // Reached only when every account finished without an unhandled exception; on
                     // error it is logged and _finished is called from the handler.
+                    finishing = true;
                     _finished();
                 }
                 catch (Exception ex)
                 {
                     _logger.Error("Unhandled exception in worker thread. " + Thread.CurrentThread.Name, ex);
-                    _finished();
+                    if (!finishing)
+                        _finished();
                     return;
                 }
                 finally
