@@ -78,9 +78,9 @@ namespace SinkMessaging
             this.m_installedVersion = info.installedVersion;
         }
 
-        public void sendMessage(AbstractValderaMessage aum)
+        public void sendMessage(AbstractValderaMessage valderaMessage)
         {
-            m_msg.SendMessage(aum, m_client);
+            m_msg.SendMessage(valderaMessage, m_client);
         }
 
         public void disconnect(string reason)

@@ -70,8 +70,6 @@ namespace TELLERA.Components.Authentication
                 //Make sure the service object is disconnected so a message does not remain in the pipeline
                 Service.Disconnect();
 
-                // The service is cast to ITelleraWebService here and in the disconnect calls, so it
-                // must implement that interface or this path throws an invalid cast instead.
                 throw new Exception("An error occurred while getting authentication requests from URL " + Service.WebServiceFullURL, ex);
             }
             return authRequests;

@@ -231,8 +231,7 @@ namespace TELLERA.Utils.Collections
 
             foreach (TItem item in items)
             {
-                // The cast to object allows a null check on an unconstrained generic; null items
-                // are skipped rather than failing.
+                // Null items are skipped rather than failing.
                 if (item != null)
                     item.Dispose();
             }
