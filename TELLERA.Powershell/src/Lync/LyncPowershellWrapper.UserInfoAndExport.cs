@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Management.Automation;
 using System.Management.Automation.Runspaces;
+using TELLERA.Components.Utils;
 using TELLERA.Powershell.Lync;
 
 namespace TELLERA.Powershell.Lync
@@ -92,7 +93,7 @@ namespace TELLERA.Powershell.Lync
             if (!String.IsNullOrEmpty(userUri))
             {
                 paramDictionary.Add("UserUri", userUri);
-                userOutputDirectory = Path.Combine(outputDirectory, userUri.Replace(':', '_'));
+                userOutputDirectory = Path.Combine(outputDirectory, FileUtils.CreateValidFileName(userUri));
             }
 
 
@@ -143,7 +144,7 @@ namespace TELLERA.Powershell.Lync
                 paramDictionary.Add("UserUri", userUri);
                 // Per-user subfolder under the output root, built the same way as in the identity
                 // export.
-                userOutputDirectory = Path.Combine(outputDirectory, userUri.Replace(':', '_'));
+                userOutputDirectory = Path.Combine(outputDirectory, FileUtils.CreateValidFileName(userUri));
             }
 
 
