@@ -116,6 +116,21 @@ namespace Backend.Tests.Exchange
         }
 
         [Fact]
+        public void MonthlySeriesOnTheLastFridayGivesTheSameDaysEachTimeTheyAreAskedFor()
+        {
+            string lastFridays = Meeting.Replace("FREQ=WEEKLY;COUNT=10;INTERVAL=1;BYDAY=MO;WKST=MO", "FREQ=MONTHLY;COUNT=3;BYDAY=-1FR").Replace("20270104T", "20270129T");
+            Microsoft.Exchange.WebServices.Data.CalendarFolder calendarFolder = ImportMeeting(lastFridays).GetCalendarFolder();
+            Appointment appointment = calendarFolder.FindAppointments(new CalendarView(new DateTime(2027, 1, 1), new DateTime(2027, 2, 1))).Single();
+            RecurrencePattern pattern = AppointmentConverter.ConvertAppointment(appointment, new DateTime(2026, 12, 1), calendarFolder).RecurrencePattern;
+
+            Assert.Equal(RecurrenceType.MonthlyDayOfWeek, pattern.RecurrenceType);
+            // The calendar sync's days of the last (5th) Friday: Friday's bit, 32, plus 1000.
+            Assert.Equal("1032", pattern.GetRecurranceDays());
+            Assert.Equal("1032", pattern.GetRecurranceDays());
+            Assert.Contains("on the 5th Fri ", pattern.ToString());
+        }
+
+        [Fact]
         public void CalendarOverMapiReadsTheImportedSeriesAsTheCalendarSyncSendsIt()
         {
             DateTime started = DateTime.UtcNow.AddSeconds(-1);

@@ -87,13 +87,12 @@ namespace TELLERA.Components.Synchronization.Mailbox
 				case Synchronization.Mailbox.RecurrenceType.MonthlyDayOfWeek:
 				case Synchronization.Mailbox.RecurrenceType.YearlyDayOfWeek:
 				{
-					// These additions write back to DayOfWeekMask through its setter, so every
-					// call raises the stored value again.
+					int dayOfWeekMask = DayOfWeekMask;
 					if (DayOrdinal == 5) 
-						DayOfWeekMask += 1000;
+						dayOfWeekMask += 1000;
 					else if (DayOrdinal > 0 && CountSetDays(DayOfWeekMask) > 1) 
-						DayOfWeekMask += 10000* DayOrdinal;
-					return DayOfWeekMask.ToString();
+						dayOfWeekMask += 10000* DayOrdinal;
+					return dayOfWeekMask.ToString();
 				}
 				case Synchronization.Mailbox.RecurrenceType.Weekly : return DayOfWeekMask.ToString();
 				// Unknown types return a message string instead of a day value.
@@ -234,8 +233,8 @@ namespace TELLERA.Components.Synchronization.Mailbox
 		}
 		
 		/// <summary>
-		/// Undoes the encoding from GetRecurranceDays before listing the days. Example: 20010 minus
-		/// 10000*2 gives 10, which lists "Mon, Wed".
+		/// Undoes an encoding such as GetRecurranceDays returns before listing the days. Example:
+		/// 20010 minus 10000*2 gives 10, which lists "Mon, Wed".
 		/// </summary>
 		private string DecodeDayOfWeek(int dayOfWeekMask)
 		{
