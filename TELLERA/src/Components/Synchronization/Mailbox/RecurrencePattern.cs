@@ -22,7 +22,7 @@ namespace TELLERA.Components.Synchronization.Mailbox
 		private int m_dayOrdinal = 0;
 		// INT: every Interval weeks etc, not used for Daily pattern
 		private int m_interval = 0;
-		// INT: 0-12
+		// INT: 0-11, January is 0
 		private int m_monthOfYear = 0;
 		// DATETIME: DateTime.Max means forever
 		private DateTime m_patternEndDate = DateTime.MaxValue;
