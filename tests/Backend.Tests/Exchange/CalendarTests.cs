@@ -131,6 +131,23 @@ namespace Backend.Tests.Exchange
         }
 
         [Fact]
+        public void ChangedOccurrenceWithAnAccentedSubjectIsWrittenAsItsLengthsSay()
+        {
+            var calendar = new devBiz.Groupware.iCalendar();
+            calendar.Load(new MemoryStream(Encoding.UTF8.GetBytes(Meeting.Replace("Team sync (moved)", "R\u00e9union d\u00e9plac\u00e9e"))));
+            byte[] record = new RecurrenceExceptionStructure(calendar.Events, calendar.TimeZones).ExceptionInfoList.Single();
+
+            // After the times and flags: the subject's two lengths and its characters, then the location's.
+            var reader = new BinaryReader(new MemoryStream(record));
+            reader.ReadBytes(14);
+            Assert.Equal(17, reader.ReadInt16());
+            Assert.Equal("R\u00e9union d\u00e9plac\u00e9e", Encoding.GetEncoding(1252).GetString(reader.ReadBytes(reader.ReadInt16())));
+            Assert.Equal(new short[] { 7, 6 }, new[] { reader.ReadInt16(), reader.ReadInt16() });
+            Assert.Equal("Room 2", Encoding.ASCII.GetString(reader.ReadBytes(6)));
+            Assert.Equal(record.Length, reader.BaseStream.Position);
+        }
+
+        [Fact]
         public void CalendarOverMapiReadsTheImportedSeriesAsTheCalendarSyncSendsIt()
         {
             DateTime started = DateTime.UtcNow.AddSeconds(-1);

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text;
 
 using devBiz.Groupware;
 using TELLERA.Components.Converters;
@@ -92,9 +93,8 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
 					binaryWriter.Write( SubjectLength );
 					binaryWriter.Write( SubjectLength2 );
 
-					// BinaryWriter writes each Char in its default UTF-8 encoding, so non-ASCII
-					// characters take more than one byte while the length fields count characters.
-					if( SubjectLength2 > 0 ) foreach( Char c in Subject ) binaryWriter.Write( c );
+					// One byte per character (Windows-1252), as the length fields count characters.
+					if( SubjectLength2 > 0 ) binaryWriter.Write( Encoding.GetEncoding( 1252 ).GetBytes( Subject ) );
 				}
 
 				if( LocationLength2 > 0 )
@@ -102,7 +102,7 @@ namespace TELLERA.Components.Synchronization.Mailbox.Exchange
 					binaryWriter.Write( LocationLength );
 					binaryWriter.Write( LocationLength2 );
 
-					foreach( Char c in Location ) binaryWriter.Write( c );
+					binaryWriter.Write( Encoding.GetEncoding( 1252 ).GetBytes( Location ) );
 				}				
 
 				Byte[] buffer = new Byte[memoryStream.Length];
