@@ -602,25 +602,19 @@ namespace TELLERA.SyncManager.Core
                 sendList = new ProviderDistributionList[m_dListSendQueue.Count];
                 m_dListSendQueue.CopyTo(sendList);
 
-                // With AlwaysUseFiles set, nothing is sent here, yet the queue is still cleared
-                // below. Batching then leaves the data to the file manager path and the finish
-                // call.
-                if (!m_parms.AlwaysUseFiles)
+                try
                 {
-                    try
-                    {
-                        m_status.Text = m_statusSendingDistLists;
-                        syncComponent.SendDistributionListData(syncComponent.TranslateDistributionLists(sendList, m_taskDesc.Name, m_serial, m_runType), m_fileManager);
-                        m_chunkCount++;
-                    }
-                    catch (Exception e)
-                    {
-                        m_logger.Error("Error sending distribution lists to TELLERA.", e);
-                        // Rethrowing skips the clear below, so the queued lists and counter stay
-                        // as they were. The exception reaches Process, which reports
-                        // CompletedWithErrors.
-                        throw;
-                    }
+                    m_status.Text = m_statusSendingDistLists;
+                    syncComponent.SendDistributionListData(syncComponent.TranslateDistributionLists(sendList, m_taskDesc.Name, m_serial, m_runType), m_fileManager);
+                    m_chunkCount++;
+                }
+                catch (Exception e)
+                {
+                    m_logger.Error("Error sending distribution lists to TELLERA.", e);
+                    // Rethrowing skips the clear below, so the queued lists and counter stay
+                    // as they were. The exception reaches Process, which reports
+                    // CompletedWithErrors.
+                    throw;
                 }
 
                 m_dlistMembersInQueue = 0;
