@@ -260,54 +260,49 @@ namespace TELLERA.SyncManager.Core
 					m_logger.Error("Unable to load CapturePolicySearchParameters from the registry. CapturePolicy data will not be processed.");
 				}
 
-				// The last argument is true only when files are not always used, matching the
-				// in-memory path below.
+				// The last argument is true only when files are not always used: AlwaysUseFiles
+				// keeps the spooled files after the upload.
 				using (SyncFileManager mgr = new SyncFileManager(syncDataLocation, "Directory-{0}.xml", TaskParameters.RetryCount, TaskParameters.SendTimeout, !(TaskParameters.AlwaysUseFiles)))
 				{
-					if (!(TaskParameters.AlwaysUseFiles))
+					object obj;
+					// Null from Dequeue ends the loop; the retriever's finally calls
+					// CancelWait, which is what unblocks this read once all chunks are queued.
+					while ((obj = userQueue.Dequeue()) != null)
 					{
-						object obj;
-						// Null from Dequeue ends the loop; the retriever's finally calls
-						// CancelWait, which is what unblocks this read once all chunks are queued.
-						while ((obj = userQueue.Dequeue()) != null)
-						{
-							if (StopSignalled)
-								break;
-
-							// The retriever thread queues its exception rather than throwing, so
-							// it is rethrown here on the task thread.
-							if (obj is Exception)
-							{
-								throw new Exception("Exception caught in the send queue.", (Exception)obj);
-							}
-
-							IList chunk = obj as IList;
-							if (chunk == null)
-							{
-								m_logger.Error("Unexpected object queued: " + obj);
-								throw new ApplicationException("Unexpected failure retrieving users");
-							}
-
-							syncComponent.SendUserAccountChunkToTELLERA(Desc.Name, m_serial, runType, chunk, m_statusData, mgr, capturePolicyReport);
-							userCount += chunk.Count;
-						}
-
-						// Cancellation clears the last successful sync time so the run is not
-						// recorded as successful.
 						if (StopSignalled)
+							break;
+
+						// The retriever thread queues its exception rather than throwing, so
+						// it is rethrown here on the task thread.
+						if (obj is Exception)
 						{
-							status.Text = "Directory sync cancelled.";
-                            setLastSuccessfulDirSync("");
-							return TaskState.Cancelled;
+							throw new Exception("Exception caught in the send queue.", (Exception)obj);
 						}
+
+						IList chunk = obj as IList;
+						if (chunk == null)
+						{
+							m_logger.Error("Unexpected object queued: " + obj);
+							throw new ApplicationException("Unexpected failure retrieving users");
+						}
+
+						syncComponent.SendUserAccountChunkToTELLERA(Desc.Name, m_serial, runType, chunk, m_statusData, mgr, capturePolicyReport);
+						userCount += chunk.Count;
+					}
+
+					// Cancellation clears the last successful sync time so the run is not
+					// recorded as successful.
+					if (StopSignalled)
+					{
+						status.Text = "Directory sync cancelled.";
+                        setLastSuccessfulDirSync("");
+						return TaskState.Cancelled;
 					}
 
 					m_logger.Info(string.Format("Pulled {0} user accounts from directory.", userCount));
 
 					// Check for good status
 					string reply;
-					// With AlwaysUseFiles the queue is never read, so userCount stays 0 and the
-					// run ends as "No mailboxes were found".
 					if (userCount > 0)
 					{
 						reply = syncComponent.FinishUserAccountChunks(Desc.Name, m_serial, runType, m_statusData, mgr, TaskParameters.RetryCount, TaskParameters.SendTimeout);

@@ -37,8 +37,11 @@ namespace Backend.Tests.SyncManager
             Assert.True(providerManager.SaveProviderConfig("E2K.Directory", directory));
         }
 
-        [Fact]
-        public void UploadsTheTopologyUsersAndGroupOfActiveDirectoryAndCompletesWhenTheDatacenterHasProcessedThem()
+        /// <summary>Run too with the option that keeps the spooled files after the upload (AlwaysUseFiles).</summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void UploadsTheTopologyUsersAndGroupOfActiveDirectoryAndCompletesWhenTheDatacenterHasProcessedThem(bool alwaysUseFiles)
         {
             using (var datacenter = new DatacenterStandIn("<Datacenter><Customer id='1' name='Example' sendLogs='true'><Key value='SYNC-KEY' /></Customer></Datacenter>"))
             using (var ad = new ActiveDirectoryStandIn("dc=contoso,dc=local", Directory))
@@ -47,7 +50,7 @@ namespace Backend.Tests.SyncManager
                 ConfigManager config = ConfigManager.Instance;
                 config.SaveObject("SYNC_TASKS_COMPONENT", "directory", new TaskDesc { Name = "Directory", ProviderID = "E2K.Directory",
                     ImplTypeName = typeof(DirectorySyncTask).FullName, ParamsTypeName = typeof(DirectoryTaskParameters).FullName, Schedule = new ScheduleData() }, typeof(TaskDesc));
-                config.SaveObject("SYNC_TASKS_COMPONENT", @"directory\Parameters", new DirectoryTaskParameters { FileLocation = ProgramRunner.NewFolder() }, typeof(DirectoryTaskParameters));
+                config.SaveObject("SYNC_TASKS_COMPONENT", @"directory\Parameters", new DirectoryTaskParameters { FileLocation = ProgramRunner.NewFolder(), AlwaysUseFiles = alwaysUseFiles }, typeof(DirectoryTaskParameters));
 
                 // The service's log4net configuration (LOGGING_COMPONENT SyncManagerService): the file that is sent when asked.
                 string logs = ProgramRunner.NewFolder();
