@@ -30,6 +30,7 @@ namespace TELLERA.SyncManager.Core
         private int         m_sendThreshold     = SEND_THRESHOLD;
         private int         m_sizeOfDataInQueue = 0;
         private ArrayList   m_sendQueue         = new ArrayList();
+        private object      m_sendQueueLock     = new object();
         private Hashtable   m_emailToUserMap    = new Hashtable();
         private bool        m_queueData         = true;
 
@@ -313,9 +314,9 @@ namespace TELLERA.SyncManager.Core
         /// <param name="user">User that the send data came from</param>
         protected void AddToQueue(object o, int objectCount, UserAccount user)
         {
-            // Locked on the list object itself. SendDataInQueue swaps in a new list, so a thread
-            // that is waiting on the old lock adds to the old list.
-            lock (m_sendQueue)
+            // Locked on an object of its own, not the list, which SendDataInQueue swaps for a new
+            // one under the same lock.
+            lock (m_sendQueueLock)
             {
                 m_sendQueue.Add(o);
                 m_sizeOfDataInQueue += objectCount;
@@ -398,17 +399,22 @@ namespace TELLERA.SyncManager.Core
                 updateText("Waiting for the server to process data ...");
 
                 // The current queue is taken as a snapshot and replaced before flushing, so other
-                // threads add to the new queue during the slow send. This check and swap are not
-                // done under the queue lock.
-                ArrayList    sendListToFlush = m_sendQueue;
-                Hashtable    emailMapToFlush = m_emailToUserMap;
-                int          sizeInQueue = m_sizeOfDataInQueue;
-                
+                // threads add to the new queue during the slow send. The swap is done under the
+                // queue lock, so two threads never take the same list.
+                ArrayList    sendListToFlush;
+                Hashtable    emailMapToFlush;
+                int          sizeInQueue;
+                lock (m_sendQueueLock)
+                {
+                    sendListToFlush = m_sendQueue;
+                    emailMapToFlush = m_emailToUserMap;
+                    sizeInQueue = m_sizeOfDataInQueue;
 
-                // Reset these so we can get our next round of data
-                m_emailToUserMap    = new Hashtable();
-                m_sizeOfDataInQueue = 0;
-                m_sendQueue         = new ArrayList();
+                    // Reset these so we can get our next round of data
+                    m_emailToUserMap    = new Hashtable();
+                    m_sizeOfDataInQueue = 0;
+                    m_sendQueue         = new ArrayList();
+                }
 
                 // The abstract flush gets the count that was captured before the reset, not the
                 // live counter.
