@@ -217,7 +217,7 @@ namespace TELLERA.Customer
             try
             {
                 PrincipalContext ctx = new PrincipalContext(ContextType.Machine, Domain, Username, Password);
-                return (UserPrincipal.FindByIdentity(ctx, IdentityType.SamAccountName, Username) != null);
+                return (UserPrincipal.FindByIdentity(ctx, IdentityType.SamAccountName, Username) != null && ctx.ValidateCredentials(Username, Password));
             }
             catch (Exception e)
             {
