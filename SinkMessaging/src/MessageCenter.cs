@@ -720,61 +720,61 @@ namespace SinkMessaging
 
 		internal void BroadcastReplicationOffer()
 		{
-			lock (m_clients)
+			foreach (DictionaryEntry value in CopyOfClients())
 			{
-				foreach (DictionaryEntry value in m_clients)
+				var wclient = (WrappedClient)value.Value;
+				lock (wclient.messageClient)
 				{
-					var wclient = (WrappedClient)value.Value;
-					lock (wclient.messageClient)
-					{
-						SendReplicationOffer(wclient);
-					}
+					SendReplicationOffer(wclient);
 				}
 			}
 		}
 
 		internal void BroadcastRewriteOffer()
 		{
-			lock (m_clients)
+			foreach (DictionaryEntry value in CopyOfClients())
 			{
-				foreach (DictionaryEntry value in m_clients)
+				var wclient = (WrappedClient)value.Value;
+				lock (wclient.messageClient)
 				{
-					var wclient = (WrappedClient)value.Value;
-					lock (wclient.messageClient)
-					{
-						SendRewriteOffer(wclient);
-					}
+					SendRewriteOffer(wclient);
 				}
 			}
 		}
 
 		internal void BroadcastUnconnected()
 		{
-			lock (m_clients)
+			foreach (DictionaryEntry value in CopyOfClients())
 			{
-				foreach (DictionaryEntry value in m_clients)
+				var wclient = (WrappedClient)value.Value;
+				lock (wclient.messageClient)
 				{
-					var wclient = (WrappedClient)value.Value;
-					lock (wclient.messageClient)
-					{
-						SendUnconnectedMessage(wclient);
-					}
+					SendUnconnectedMessage(wclient);
 				}
 			}
 		}
 
 		internal void BroadcastValderaConfig()
 		{
+			foreach (DictionaryEntry value in CopyOfClients())
+			{
+				var wclient = (WrappedClient)value.Value;
+				lock (wclient.messageClient)
+				{
+					SendConfigMessage(wclient);
+				}
+			}
+		}
+
+		/// <summary>
+		/// The clients as they are now, so that each can be locked after the table's lock is left:
+		/// connects, disconnects and messages lock the client before the table.
+		/// </summary>
+		private Hashtable CopyOfClients()
+		{
 			lock (m_clients)
 			{
-				foreach (DictionaryEntry value in m_clients)
-				{
-					var wclient = (WrappedClient)value.Value;
-					lock (wclient.messageClient)
-					{
-						SendConfigMessage(wclient);
-					}
-				}
+				return (Hashtable)m_clients.Clone();
 			}
 		}
 
