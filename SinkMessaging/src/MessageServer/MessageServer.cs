@@ -166,20 +166,26 @@ namespace MessageServer
                 // The next accept is queued before the connect handler runs so a slow or failing
                 // handler does not stop new connections.
                 m_listenerSocket.BeginAccept(m_acceptCallbackObj, null);
-                // A handler returning false rejects the client; it is shut down and never added to
-                // the list.
+                // The client is listed before its connect handler runs, so that a disconnect during
+                // the handler takes it off again; a handler returning false rejects the client: it
+                // is taken off the list and shut down.
+                m_clients.Add(newClient);
                 if (ClientConnected(newClient) == false)
                 {
+                    m_clients.Remove(newClient);
                     newClient.Shutdown();
                     return;
                 }
-                m_clients.Add(newClient);
             }
             catch (Exception)
             {
-                // Any failure during setup shuts the half-made client down so its socket is not
-                // leaked.
-                if (newClient != null) newClient.Shutdown();
+                // Any failure during setup takes the half-made client off the list and shuts it down
+                // so its socket is not leaked.
+                if (newClient != null)
+                {
+                    m_clients.Remove(newClient);
+                    newClient.Shutdown();
+                }
             }
         }
 
@@ -191,9 +197,9 @@ namespace MessageServer
             if (!m_isStarted) return;
             try
             {
-                // Iterates over a copy because Shutdown may lead to the client being removed from
-                // the list during the loop.
-                foreach (MessageClient client in new ArrayList(m_clients))
+                // Iterates over a copy, taken under the list's lock, because Shutdown may lead to the
+                // client being removed from the list during the loop.
+                foreach (MessageClient client in ((ArrayList) m_clients).ToArray())
                 {
                     client.Shutdown();
                 }
@@ -287,9 +293,9 @@ namespace MessageServer
         private const int PORT_WEB_SERVICE = 8000;
 
         /// <summary>
-        /// Not synchronized; it is changed from accept callbacks and disconnect paths.
+        /// Synchronized: it is changed from accept callbacks and disconnect paths.
         /// </summary>
-        private readonly IList m_clients = new ArrayList();
+        private readonly IList m_clients = ArrayList.Synchronized(new ArrayList());
         private readonly AsyncCallback m_acceptCallbackObj;
         private static readonly ILog s_logger = LogManager.GetLogger(typeof(MessageServer));
 
