@@ -120,10 +120,11 @@ namespace SinkMessaging
 		{
 			lock (client)
 			{
-				WrappedClient wclient = GetWrappedClient((Guid)client.StateObject);
+				// A client that closes before its connect handler has run has no state yet.
+				WrappedClient wclient = client.StateObject == null ? null : GetWrappedClient((Guid)client.StateObject);
 				lock (m_clients)
 				{
-					m_clients.Remove(client.StateObject);
+					if (wclient != null) m_clients.Remove(client.StateObject);
 				}
 				if (wclient == null)
 				{

@@ -112,6 +112,11 @@ namespace Backend.Tests.Valdera
             registry.SetValue("CONFIGURATION_COMPONENT", "valderaAddresses", "valdera1,127.0.0.1:" + m_server.Port + ";");
             registry.SetValue("CONFIGURATION_COMPONENT", "rewriteSuffix", "");
             registry.SetValue("CONFIGURATION_COMPONENT", "version", 1);
+            // Connections closed at once, before the VALDERA greets them, leave it serving.
+            for (int i = 0; i < 100; i++)
+            {
+                new TcpClient("127.0.0.1", m_server.Port).Close();
+            }
             SinkConfig sink = new SinkConfig();
             Assert.True(sink.Initialize(1));
             try
