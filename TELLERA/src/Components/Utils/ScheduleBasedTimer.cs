@@ -254,9 +254,9 @@ namespace TELLERA.Components.Utils
 				// Stop throws once the timer is closed, so a second Close call throws instead of
 				// doing nothing.
 				Stop();
-				removeDisabledTimer(this);
 				m_isClosed = true;
 			}
+			removeDisabledTimer(this);
 		}
 
 		/// <summary>
