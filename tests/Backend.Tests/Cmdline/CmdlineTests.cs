@@ -58,6 +58,14 @@ namespace Backend.Tests.Cmdline
             Assert.True(report.ReadCapturePolicyData());
             Assert.True(report.IsUserEmailInCapturePolicy("SALES@example.com"));
             Assert.False(report.IsUserEmailInCapturePolicy("old@example.com"));
+
+            // A newer report written elsewhere, with an address in mixed case and spaces around it.
+            string written = Path.Combine(output, "CapturePolicyEmailAddresses_written.txt");
+            File.WriteAllLines(written, new[] { "Environment=Exchange2013Only", "EnvelopeJournalingForAllUsers=false", " Ann@Example.com " });
+            File.SetLastWriteTimeUtc(written, DateTime.UtcNow.AddMinutes(1));
+            report = new CapturePolicyReport();
+            Assert.True(report.ReadCapturePolicyData());
+            Assert.True(report.IsUserEmailInCapturePolicy("ann@example.com"));
         }
 
         [Fact]

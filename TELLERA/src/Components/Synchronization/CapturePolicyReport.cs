@@ -178,10 +178,9 @@ namespace TELLERA.Components.Synchronization
                             // Read the rest of the file
                             while ((s = sr.ReadLine()) != null)
                             {
-                                // Lines are stored as they are, with no trimming or lowercasing,
-                                // while lookups trim and lowercase the query; the file must
-                                // already hold lowercase addresses without surrounding spaces.
-                                CapturePolicySet.Add(s);
+                                // Lines are trimmed and lowercased, as lookups trim and
+                                // lowercase the query.
+                                CapturePolicySet.Add(s.Trim().ToLower());
                             }
                         } // using
 
