@@ -152,9 +152,9 @@ namespace TELLERA.Utils.Collections
         /// <returns>batched list</returns>
         public static IEnumerable<IList<TItem>> RollupList<TItem>(IEnumerable<TItem> itemEnumerable, int batchSize)
         {
-            // The empty handler means an exception from the source silently ends the sequence,
-            // dropping any items of the partial batch.
-            return RollupList(itemEnumerable, batchSize, delegate(Exception ex, IList<TItem> items) { });
+            // The handler throws the source's exception on to the caller; the partial batch is not
+            // yielded.
+            return RollupList(itemEnumerable, batchSize, delegate(Exception ex, IList<TItem> items) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(ex).Throw(); });
         }
 
         /// <summary>
