@@ -6,6 +6,7 @@ using System.Management.Automation;
 using System.Management.Automation.Runspaces;
 using TELLERA.Powershell;
 using TELLERA.Powershell.Exchange;
+using TELLERA.Powershell.Exchange.Models.MailContact;
 using TELLERA.Powershell.Exchange.Models.Mailbox;
 using TELLERA.Powershell.Lync;
 using Xunit;
@@ -61,6 +62,20 @@ namespace Backend.Tests.Powershell
             dynamic mailbox = exchange.ExecuteCmdlet(pool, new GetMailboxArgs("ann@contoso.local"), "Get-Mailbox").Single();
             Assert.Equal("Ann Lee", (string) mailbox.Name);
             Assert.Equal("ann@contoso.local", (string) mailbox.PrimarySmtpAddress);
+        }
+
+        [Fact]
+        public void CreatesAMailContactWithItsExternalAddress()
+        {
+            UseOrganisation("{}");
+            RunspacePool pool = ExchangeRunspacePoolCreator.CreateRunspacePoolUsingKerberos("localhost");
+            pool.Open();
+            var exchange = new ExchangePowershellWrapper();
+
+            exchange.NewMailContact(pool, new NewMailContactArgs("Cy Fox", "cy@fabrikam.com"));
+
+            dynamic contact = exchange.GetMailContact(pool, new GetMailContactArgs { Identity = "Cy Fox" }).Single();
+            Assert.Equal("cy@fabrikam.com", (string) contact.ExternalEmailAddress);
         }
 
         [Fact]

@@ -21,10 +21,10 @@ namespace TELLERA.Powershell.Exchange.Models.MailContact
                 throw new System.ArgumentException("emailAddress cannot be null or empty");
             }
             Name = name;
-            EmailAddress = emailAddress;
+            ExternalEmailAddress = emailAddress;
         }
         public string Name { get; private set; }
-        public string EmailAddress { get; private set; }
+        public string ExternalEmailAddress { get; private set; }
         public string Alias { get; set; }
         public string ArbitrationMailbox { get; set; }
         public string DisplayName { get; set; }
