@@ -288,10 +288,10 @@ namespace TELLERA.Harvester.HarvesterCore
         private TaskStatus.CompletionStatus ApplyPolicy(ManualClassificationUserResponse policy, IMailScanProvider provider, IMailScanSessionState scanSessionState)
         {
             TaskStatus.CompletionStatus rval = TaskStatus.CompletionStatus.Failed;
-            // Saves the state before switching to the new user. The current user is still null
-            // here, so the record holds CURRENT_ID_NULL together with the incoming session state.
-            SaveState(scanSessionState);
+            // Saves the state as the new user's scan begins, so the record names this user together
+            // with the incoming session state.
             m_currentManualClassification = policy;
+            SaveState(scanSessionState);
 
             try
             {

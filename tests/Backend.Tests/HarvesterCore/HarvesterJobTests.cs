@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -177,6 +178,35 @@ namespace Backend.Tests.HarvesterCore
                 Assert.Contains("userID=\"7\" partitionID=\"1\" storageID=\"1\" smtpID=\"\" subject=\"Contract\" tag=\"3\"", classifications);
                 Assert.Contains("subject=\"Order\" tag=\"4\"", classifications);
             }
+        }
+
+        [Fact]
+        public void ManualRetentionSavesTheUserWhoseScanBeginsAsItsResumePoint()
+        {
+            const string customer = "<Customer id='1' name='Example'>" +
+                "<ManualClassification userID='7' systemID='" + AnnId + "'><Policy tag='3' version='1' folder='Inbox' retainDays='365' createFolder='false' /></ManualClassification></Customer>";
+            using (var install = new HarvesterInstall("ManualRetentionTask", "ManualRetention", customer))
+            using (Exchange(install))
+            {
+                var desc = new TaskDesc("task1", "ManualRetention", "Task 1", new Schedule(), "TELLERA.Harvester.HarvesterCore.ManualRetentionTask, TELLERA.Harvester.HarvesterCore",
+                    typeof(ManualRetentionTaskParameters).AssemblyQualifiedName) { Parameters = new ManualRetentionTaskParameters { MailScanProviderID = "E2K.MailScan" } };
+                var status = new MemoryStatus();
+                using (var task = new ManualRetentionTask(desc, new TaskContext(null, TELLERA.Components.ComponentContext.newInstance()), status))
+                    Assert.Equal(TaskStatus.CompletionStatus.Pending, task.Run());
+                // The state a host that dies before the scan's first batch leaves: the next run goes on with ann.
+                Assert.Equal(7, ((ManualRetentionTaskState) status.Saved[0]).CurrentId);
+            }
+        }
+
+        /// <summary>A task's status kept in memory, with each state saved in turn.</summary>
+        private sealed class MemoryStatus : ITaskStatus
+        {
+            public readonly List<ICloneable> Saved = new List<ICloneable>();
+
+            public bool StopSignalled() { return false; }
+            public void SetState(ICloneable value) { Saved.Add(value); }
+            public ICloneable GetState() { return Saved.LastOrDefault(); }
+            public bool HasState() { return GetState() != null; }
         }
     }
 }
