@@ -121,10 +121,12 @@ namespace TELLERA.Harvester.HarvesterCore
                 {
 
                     _logger.Error("Unable to send re-stub requests to the backend", ex);
+                    // The saved state goes back to the start of the policy's scan and the failure
+                    // is passed up, so the next run finds these stubs and sends the requests again.
+                    SaveState(null);
+                    throw;
                 }
 
-                // The batch is cleared even if sending failed, so failed requests are dropped, not
-                // retried.
                 _restubRequests.Clear();
             }
         }

@@ -14,6 +14,7 @@ using TELLERA.Components.Synchronization.MailScan;
 using TELLERA.Components.Synchronization.MailScan.Exchange;
 using TELLERA.EWS;
 using TELLERA.Harvester.HarvesterCore;
+using TELLERA.Harvester.HarvesterCore.MessageMatch;
 using Xunit;
 
 namespace Backend.Tests.HarvesterCore
@@ -149,6 +150,22 @@ namespace Backend.Tests.HarvesterCore
                 Assert.Contains("ArchivedMessages-report.pdf.html", File.ReadAllText(old));
                 Assert.DoesNotContain("ArchivedMessages-", File.ReadAllText(recent));
                 Assert.Contains("stubbed=\"7\"", File.ReadAllText(Path.Combine(install.DataFolder, "messages.xml")));
+
+                // The Datacenter put the message on expiry, and is gone when the spin cycle that found its stub again asks to keep it:
+                // the spin cycle fails, its saved state back at the start, so that the next run asks again.
+                string messages = Path.Combine(install.DataFolder, "messages.xml");
+                File.WriteAllText(messages, File.ReadAllText(messages).Replace("stubbed=\"7\"", "stubbed=\"7\" expiring=\"7\""));
+                var status = new MemoryStatus();
+                using (var finder = new MessageFinder(TELLERA.Components.ComponentContext.newInstance(), "VB-1"))
+                using (var provider = (IMailScanProvider) new ProviderManager().GetProvider("E2K.MailScan"))
+                {
+                    var spin = new DeletedMessagesTask { Status = status, Provider = provider, MessageComponent = finder.MsgComponent };
+                    Assert.Equal(TaskStatus.CompletionStatus.Success, spin.ApplyPolicy(finder.MsgComponent.GetUsersToStubForVaultBox().Single()));
+                    Assert.True(status.HasState());
+                    install.Dispose(); // the Datacenter stand-in stops
+                    Assert.Throws<TELLERA.Components.WebServices.DatacenterAccessException>(() => spin.Dispose());
+                    Assert.False(status.HasState());
+                }
             }
         }
 
