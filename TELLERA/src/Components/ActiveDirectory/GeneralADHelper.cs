@@ -79,8 +79,8 @@ namespace TELLERA.Components.ActiveDirectory
 		{
 			X500DNParser dnParser = new X500DNParser();
 			List<DNComponent> result = dnParser.Parse(dn);
-			// Parsed components come in DN order, most specific first; reversing puts them in the
-			// order they are joined here.
+			// The parser puts each component at the front, so they come out last first; reversing
+			// puts them back in DN order, most specific first, as they are joined here.
 			result.Reverse();			
 			// Only dc= components are kept, matched in any case, and joined with dots; other
 			// components such as ou= or cn= are dropped.
