@@ -194,23 +194,14 @@ namespace Backend.Tests.HarvesterCore
                 string classifications = File.ReadAllText(Path.Combine(install.DataFolder, "classifications.xml"));
                 Assert.Contains("userID=\"7\" partitionID=\"1\" storageID=\"1\" smtpID=\"\" subject=\"Contract\" tag=\"3\"", classifications);
                 Assert.Contains("subject=\"Order\" tag=\"4\"", classifications);
-            }
-        }
 
-        [Fact]
-        public void ManualRetentionSavesTheUserWhoseScanBeginsAsItsResumePoint()
-        {
-            const string customer = "<Customer id='1' name='Example'>" +
-                "<ManualClassification userID='7' systemID='" + AnnId + "'><Policy tag='3' version='1' folder='Inbox' retainDays='365' createFolder='false' /></ManualClassification></Customer>";
-            using (var install = new HarvesterInstall("ManualRetentionTask", "ManualRetention", customer))
-            using (Exchange(install))
-            {
-                var desc = new TaskDesc("task1", "ManualRetention", "Task 1", new Schedule(), "TELLERA.Harvester.HarvesterCore.ManualRetentionTask, TELLERA.Harvester.HarvesterCore",
+                // Run in this process, the first state saved as a scan begins names its user: a host that dies before the scan's
+                // first batch goes on with ann, the first user, next time.
+                var desc = new TaskDesc("task1", "ManualRetention", "Task 1", new Schedule(), typeof(ManualRetentionTask).AssemblyQualifiedName,
                     typeof(ManualRetentionTaskParameters).AssemblyQualifiedName) { Parameters = new ManualRetentionTaskParameters { MailScanProviderID = "E2K.MailScan" } };
                 var status = new MemoryStatus();
                 using (var task = new ManualRetentionTask(desc, new TaskContext(null, TELLERA.Components.ComponentContext.newInstance()), status))
                     Assert.Equal(TaskStatus.CompletionStatus.Pending, task.Run());
-                // The state a host that dies before the scan's first batch leaves: the next run goes on with ann.
                 Assert.Equal(7, ((ManualRetentionTaskState) status.Saved[0]).CurrentId);
             }
         }

@@ -50,7 +50,7 @@ namespace Backend.Tests.Powershell
         }
 
         [Fact]
-        public void CreatesAMailboxAndReadsItBack()
+        public void CreatesAMailboxAndAMailContactAndReadsThemBack()
         {
             UseOrganisation("{}");
             RunspacePool pool = ExchangeRunspacePoolCreator.CreateRunspacePoolUsingKerberos("localhost");
@@ -62,15 +62,6 @@ namespace Backend.Tests.Powershell
             dynamic mailbox = exchange.ExecuteCmdlet(pool, new GetMailboxArgs("ann@contoso.local"), "Get-Mailbox").Single();
             Assert.Equal("Ann Lee", (string) mailbox.Name);
             Assert.Equal("ann@contoso.local", (string) mailbox.PrimarySmtpAddress);
-        }
-
-        [Fact]
-        public void CreatesAMailContactWithItsExternalAddress()
-        {
-            UseOrganisation("{}");
-            RunspacePool pool = ExchangeRunspacePoolCreator.CreateRunspacePoolUsingKerberos("localhost");
-            pool.Open();
-            var exchange = new ExchangePowershellWrapper();
 
             exchange.NewMailContact(pool, new NewMailContactArgs("Cy Fox", "cy@fabrikam.com"));
 
