@@ -37,6 +37,9 @@ namespace Backend.Tests.RedirectorManagerPart
 
         private static void StartOutOfDate()
         {
+            // The machine is registered: the manager's shared context reads it when it is first made.
+            ConfigManager.Instance.SetValue("SYNC_REGISTRATION_COMPONENT", "Registration Key", "SYNC-KEY");
+            ConfigManager.Instance.SetValue("SYNC_REGISTRATION_COMPONENT", "Org Name", "Example");
             // The Datacenter's accounts name no current or supported version: this one is out of date.
             using (new DatacenterStandIn("<Datacenter />"))
             using (Timer closer = new Timer { Interval = 200 })
