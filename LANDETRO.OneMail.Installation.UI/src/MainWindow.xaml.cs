@@ -325,9 +325,9 @@ namespace LANDETRO.OneMail.Installation.UI
 
             if ((pane.Content as TextBlock) != null)
             {
-                // Any install type other than Installing, including Changing from /modify, falls
-                // through to the uninstall pane.
-                if (InstallData.InstallType == OperationInProcess.Installing)
+                // Only Uninstalling goes to the uninstall pane. Changing from /modify takes the
+                // install branch, which shows the installed pane for an installed product.
+                if (InstallData.InstallType != OperationInProcess.Uninstalling)
                 {
                     // Install
                     if (!InstallData.IsInstalled)
