@@ -186,6 +186,20 @@ namespace MessageServer
                     m_clients.Remove(newClient);
                     newClient.Shutdown();
                 }
+                else if (m_isStarted)
+                {
+                    // The accept itself failed (a connection reset during accept, no free socket)
+                    // before the next one was queued: it is queued here, so the server goes on
+                    // accepting. A server stopped meanwhile has closed its socket, which ends the loop.
+                    Socket listener = m_listenerSocket;
+                    try
+                    {
+                        if (listener != null) listener.BeginAccept(m_acceptCallbackObj, null);
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                    }
+                }
             }
         }
 
