@@ -158,11 +158,11 @@ namespace SinkMessaging
 			attrConnectedToBackend.Value = Convert.ToString(!LostConnectionToBackend);
 			var attrCustomerId = xmlDocument.CreateAttribute("CustomerID");
 			configurationResponse.Attributes.Append(attrCustomerId);
-			attrCustomerId.Value = HashedCustomerID;
-			m_logger.Debug("Done appending CustomerID attribute, HashedCustomerID " + HashedCustomerID);
 			
 			try
 			{
+				attrCustomerId.Value = HashedCustomerID;
+				m_logger.Debug("Done appending CustomerID attribute, HashedCustomerID " + HashedCustomerID);
 				sinkMachineName = sinkMachineName.ToLower();
 
 				//only respond to authenticated machines

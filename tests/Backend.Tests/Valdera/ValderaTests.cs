@@ -151,6 +151,11 @@ namespace Backend.Tests.Valdera
             Assert.Contains("Authenticated=\"False\"", unknown);
             Assert.DoesNotContain("GeneralConfiguration", unknown);
             factory.Close();
+
+            // A VALDERA that has not yet had its configuration from the Datacenter answers unauthenticated.
+            new SinkMessaging.MessageCenter(ValderaServer.FreePort(), "valdera2", "1.0", "1.KEY");
+            string early = new QueryVALDERAServiceType().GetConfiguration(ValderaServer.SinkDn, "1.0", "1.0", "0", "0", "0");
+            Assert.Contains("Authenticated=\"False\"", early);
         }
 
         [Fact]
