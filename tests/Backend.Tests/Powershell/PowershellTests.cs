@@ -6,6 +6,7 @@ using System.Management.Automation;
 using System.Management.Automation.Runspaces;
 using TELLERA.Powershell;
 using TELLERA.Powershell.Exchange;
+using TELLERA.Powershell.Exchange.Models.DistributionList;
 using TELLERA.Powershell.Exchange.Models.MailContact;
 using TELLERA.Powershell.Exchange.Models.Mailbox;
 using TELLERA.Powershell.Lync;
@@ -67,6 +68,21 @@ namespace Backend.Tests.Powershell
 
             dynamic contact = exchange.GetMailContact(pool, new GetMailContactArgs { Identity = "Cy Fox" }).Single();
             Assert.Equal("cy@fabrikam.com", (string) contact.ExternalEmailAddress);
+        }
+
+        [Fact]
+        public void SetDistributionGroupChangesOnlyWhatIsSet()
+        {
+            UseOrganisation("{ DistributionGroups: [ { Identity: 'Staff', Name: 'Staff', BypassNestedModerationEnabled: true } ] }");
+            RunspacePool pool = ExchangeRunspacePoolCreator.CreateRunspacePoolUsingKerberos("localhost");
+            pool.Open();
+            var exchange = new ExchangePowershellWrapper();
+
+            exchange.SetDistributionGroup(pool, new SetDistributionGroupArgs("Staff") { ManagedBy = "ann" });
+
+            dynamic group = exchange.GetDistributionGroup(pool, new GetDistributionGroupArgs("Staff")).Single();
+            Assert.Equal("ann", (string) group.ManagedBy);
+            Assert.True((bool) group.BypassNestedModerationEnabled);
         }
 
         [Fact]

@@ -12,9 +12,9 @@ namespace TELLERA.Powershell.Exchange.Models.DistributionList
                 throw new System.ArgumentException("identity cannot be null or empty");
             }
             Identity = identity;
-            // BypassNestedModerationEnabled always starts as false, so it is a defined value even
-            // when the caller never sets it.
-            BypassNestedModerationEnabled = false;
+            // BypassNestedModerationEnabled starts as null, so it is sent only when the caller sets
+            // it and an update of other attributes leaves the server's setting as it is.
+            BypassNestedModerationEnabled = null;
         }
         public string Identity { get; private set; }
         public string ManagedBy { get; set; }
@@ -23,9 +23,9 @@ namespace TELLERA.Powershell.Exchange.Models.DistributionList
         public string AcceptMessagesOnlyFromSendersOrMembers { get; set; }
         public string BypassModerationFromSendersOrMembers { get; set; }
         /// <summary>
-        /// This is a plain bool, so false cannot be told apart from "not set".
+        /// Null means "not set" and is not sent.
         /// </summary>
-        public bool BypassNestedModerationEnabled { get; set; }
+        public bool? BypassNestedModerationEnabled { get; set; }
         public string Alias { get; set; }
         public string ArbitrationMailbox { get; set; }
         public string PrimarySmtpAddress { get; set; }
