@@ -78,11 +78,12 @@ namespace Backend.Tests.Powershell
             pool.Open();
             var exchange = new ExchangePowershellWrapper();
 
-            exchange.SetDistributionGroup(pool, new SetDistributionGroupArgs("Staff") { ManagedBy = "ann" });
+            exchange.SetDistributionGroup(pool, new SetDistributionGroupArgs("Staff") { ManagedBy = "ann", AcceptMessagesOnlyFromDLMembers = "Managers" });
 
             dynamic group = exchange.GetDistributionGroup(pool, new GetDistributionGroupArgs("Staff")).Single();
             Assert.Equal("ann", (string) group.ManagedBy);
             Assert.True((bool) group.BypassNestedModerationEnabled);
+            Assert.Equal("Managers", (string) group.AcceptMessagesOnlyFromDLMembers);
         }
 
         [Fact]

@@ -19,7 +19,7 @@ namespace TELLERA.Powershell.Exchange.Models.DistributionList
         public string Identity { get; private set; }
         public string ManagedBy { get; set; }
         public string AcceptMessagesOnlyFrom { get; set; }
-        public string AcceptMessagesOnlyFromDistroListMembers { get; set; }
+        public string AcceptMessagesOnlyFromDLMembers { get; set; }
         public string AcceptMessagesOnlyFromSendersOrMembers { get; set; }
         public string BypassModerationFromSendersOrMembers { get; set; }
         /// <summary>

@@ -16,7 +16,7 @@ namespace TELLERA.Powershell.Exchange.Models.MailContact
         }
         public string Identity { get; private set; }
         public string AcceptMessagesOnlyFrom { get; set; }
-        public string AcceptMessagesOnlyFromDistroListMembers { get; set; }
+        public string AcceptMessagesOnlyFromDLMembers { get; set; }
         public string AcceptMessagesOnlyFromSendersOrMembers { get; set; }
         public string Alias { get; set; }
         public string ArbitrationMailbox { get; set; }
@@ -31,7 +31,7 @@ namespace TELLERA.Powershell.Exchange.Models.MailContact
         public string MailTip { get; set; }
         public string Name { get; set; }
         public string RejectMessagesFrom { get; set; }
-        public string RejectMessagesFromDistroListMembers { get; set; }
+        public string RejectMessagesFromDLMembers { get; set; }
         public string RejectMessagesFromSendersOrMembers { get; set; }
         public string SecondaryAddress { get; set; }
         public string SimpleDisplayName { get; set; }
