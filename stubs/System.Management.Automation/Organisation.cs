@@ -151,10 +151,12 @@ namespace System.Management.Automation
             {
                 string filter = Text(parameters, "Filter");
                 string ldapFilter = Text(parameters, "LdapFilter");
+                // Anr (ambiguous name resolution) keeps the objects with a name or address that starts with it.
+                string anr = Text(parameters, "Anr");
                 foreach (var item in found)
                 {
                     bool lyncUser = !command.Equals("Get-CsUser", StringComparison.OrdinalIgnoreCase) || Text(item, "SipAddress") != null;
-                    if (lyncUser && (filter == null || Filter(item, filter)) && (ldapFilter == null || Ldap(item, ldapFilter)) && Switches(item, parameters))
+                    if (lyncUser && (filter == null || Filter(item, filter)) && (ldapFilter == null || Ldap(item, ldapFilter)) && (anr == null || IdentityMembers.Any(m => Like(Text(item, m) ?? "", anr + "*"))) && Switches(item, parameters))
                     {
                         output.Add((PSObject) ToValue(item, null));
                     }

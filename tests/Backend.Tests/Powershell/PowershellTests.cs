@@ -68,6 +68,10 @@ namespace Backend.Tests.Powershell
 
             dynamic contact = exchange.GetMailContact(pool, new GetMailContactArgs { Identity = "Cy Fox" }).Single();
             Assert.Equal("cy@fabrikam.com", (string) contact.ExternalEmailAddress);
+
+            exchange.NewMailContact(pool, new NewMailContactArgs("Dan Roe", "dan@fabrikam.com"));
+            dynamic found = exchange.GetMailContact(pool, new GetMailContactArgs { Anr = "dan" }).Single();
+            Assert.Equal("Dan Roe", (string) found.Name);
         }
 
         [Fact]

@@ -8,7 +8,7 @@ namespace TELLERA.Powershell.Exchange.Models.MailContact
     /// </summary>
     public class GetMailContactArgs : ExchangeBaseArgs
     {
-        public string AmbiguousNameResolution { get; set; }
+        public string Anr { get; set; }
         public string DomainController { get; set; }
         public string Filter { get; set; }
         public string Identity { get; set; }

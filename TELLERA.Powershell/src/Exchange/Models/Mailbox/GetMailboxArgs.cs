@@ -19,7 +19,7 @@ namespace TELLERA.Powershell.Exchange.Models.Mailbox
             Identity = identity;
 
         }
-        public string AmbiguousNameResolution { get; set; }
+        public string Anr { get; set; }
         public string DomainController { get; set; }
         public string Filter { get; set; }
         public string Identity { get; set; }
