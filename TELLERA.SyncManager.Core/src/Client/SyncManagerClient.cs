@@ -67,29 +67,15 @@ namespace TELLERA.SyncManager.Core.Client
 
                 // NOTE: TCP port number cannot be static, because we need to allow one client to create multiple channels
                 // for different hosts at the same time
-                m_channel = new TcpClientChannel();
+                m_channel = new TcpClientChannel(Guid.NewGuid().ToString(), null);
                 ChannelServices.RegisterChannel(m_channel, false);
 
-                // Each wrapper type is registered as a well-known client type, so constructing it
-                // below yields a proxy to the configured URI rather than a local object.
-                WellKnownClientTypeEntry taskManagerRemote = new WellKnownClientTypeEntry(typeof(TaskManagerWrapper), config.TaskManagerUri);
-                RemotingConfiguration.RegisterWellKnownClientType(taskManagerRemote);
-
-                WellKnownClientTypeEntry taskStatusManagerRemote = new WellKnownClientTypeEntry(typeof(TaskStatusManagerWrapper), config.TaskStatusManagerUri);
-                RemotingConfiguration.RegisterWellKnownClientType(taskStatusManagerRemote);
-
-                WellKnownClientTypeEntry providerManagerRemote = new WellKnownClientTypeEntry(typeof(ProviderManagerWrapper), config.ProviderManagerUri);
-                RemotingConfiguration.RegisterWellKnownClientType(providerManagerRemote);
-
-                WellKnownClientTypeEntry ewsAutodiscoveryManagerRemote = new WellKnownClientTypeEntry(typeof(EwsAutodiscoveryManagerWrapper), config.EwsAutodiscoveryManagerUri);
-                RemotingConfiguration.RegisterWellKnownClientType(ewsAutodiscoveryManagerRemote);
-                
-                // Must come after the registrations, or the wrappers would be created as plain
-                // local objects.
-                m_taskManager = new TaskManagerWrapper();
-                m_taskStatusManager = new TaskStatusManagerWrapper();
-                m_providerManager = new ProviderManagerWrapper();
-                m_ewsAutodiscoveryManager = new EwsAutodiscoveryManagerWrapper();
+                // Each manager is a proxy of this client's own to the configured URI; a well-known
+                // client type would map the wrapper type to one URI for the whole process.
+                m_taskManager = (ITaskManager)Activator.GetObject(typeof(TaskManagerWrapper), config.TaskManagerUri);
+                m_taskStatusManager = (ITaskStatusManager)Activator.GetObject(typeof(TaskStatusManagerWrapper), config.TaskStatusManagerUri);
+                m_providerManager = (IProviderManager)Activator.GetObject(typeof(ProviderManagerWrapper), config.ProviderManagerUri);
+                m_ewsAutodiscoveryManager = (IEwsAutodiscoveryManager)Activator.GetObject(typeof(EwsAutodiscoveryManagerWrapper), config.EwsAutodiscoveryManagerUri);
             }
             catch (Exception e)
             {

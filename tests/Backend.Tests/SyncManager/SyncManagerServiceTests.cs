@@ -57,6 +57,12 @@ namespace Backend.Tests.SyncManager
                     var client = new SyncManagerClient();
                     Assert.True(client.Initialize());
                     Assert.Equal("RIM", client.TaskManager.Tasks["rim"].Name);
+                    // A second client in the same process (the directory settings editor's, beside the console's) connects too.
+                    using (var second = new SyncManagerClient())
+                    {
+                        Assert.True(second.Initialize());
+                        Assert.Equal("RIM", second.TaskManager.Tasks["rim"].Name);
+                    }
 
                     client.TaskManager.ExecuteTask("rim", RunType.MANUAL);
                     TaskStatus status = client.TaskManager.GetTaskStatus("rim");

@@ -74,7 +74,7 @@ namespace Backend.Tests.SyncManagerConsole
             return shown;
         }
 
-        /// <summary>A process registers the service's Remoting types once (as the console does): each run gets an application domain of its own.</summary>
+        /// <summary>A process makes the console's ApplicationState once: each run gets an application domain of its own.</summary>
         internal static void InDomainOfItsOwn(CrossAppDomainDelegate run)
         {
             XDisplay.Ensure();
