@@ -305,7 +305,7 @@ namespace TELLERA.Customer
             changes.Add("SmtpRemoteNDRExpireMinutes", "1");
 
 
-            XmlElement e = (XmlElement)docroot.SelectSingleNode("MBProperty", ns);
+            XmlElement e = (XmlElement)docroot.SelectSingleNode("iis:MBProperty/iis:IIsSmtpServer[@Location='/LM/SmtpSvc/1']", ns);
             if (e == null)
             {
                 Error = "Unable to find the /LM/SmtpSvc/1 node in the IIS metabase";

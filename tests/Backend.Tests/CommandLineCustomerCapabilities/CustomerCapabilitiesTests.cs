@@ -167,9 +167,10 @@ namespace Backend.Tests.CommandLineCustomerCapabilities
         {
             string folder = ProgramRunner.NewFolder();
             Directory.CreateDirectory(Path.Combine(folder, "d:"));
-            File.WriteAllText(Path.Combine(folder, "d:", "orig_metabase.xml"), "<configuration><MBProperty MaxMessageSize='1' MaxSessionSize='1' " +
+            File.WriteAllText(Path.Combine(folder, "d:", "orig_metabase.xml"), "<configuration xmlns='urn:microsoft-catalog:XML_Metabase_V64_0'><MBProperty>" +
+                "<IIsSmtpService Location='/LM/SmtpSvc' MaxMessageSize='2' /><IIsSmtpServer Location='/LM/SmtpSvc/1' MaxMessageSize='1' MaxSessionSize='1' " +
                 "MaxBatchedMessages='1' MaxRecipients='1' HopCount='1' SmartHost='' SmtpLocalDelayExpireMinutes='1' SmtpLocalNDRExpireMinutes='1' " +
-                "SmtpRemoteDelayExpireMinutes='1' SmtpRemoteNDRExpireMinutes='1' DropDirectory='C:\\Drop' /></configuration>");
+                "SmtpRemoteDelayExpireMinutes='1' SmtpRemoteNDRExpireMinutes='1' DropDirectory='C:\\Drop' /></MBProperty></configuration>");
             string current = System.Environment.CurrentDirectory;
             System.Environment.CurrentDirectory = folder;
             try
@@ -182,8 +183,10 @@ namespace Backend.Tests.CommandLineCustomerCapabilities
             }
 
             XElement metabase = XElement.Load(Path.Combine(folder, "d:", "MetaBase_storedriver_modified.xml"));
-            Assert.Equal("[127.0.0.99]", (string) metabase.Element("MBProperty").Attribute("SmartHost"));
-            Assert.Null(metabase.Element("MBProperty").Attribute("DropDirectory"));
+            XNamespace iis = "urn:microsoft-catalog:XML_Metabase_V64_0";
+            XElement server = metabase.Element(iis + "MBProperty").Element(iis + "IIsSmtpServer");
+            Assert.Equal("[127.0.0.99]", (string) server.Attribute("SmartHost"));
+            Assert.Null(server.Attribute("DropDirectory"));
             Assert.Equal(5, metabase.Elements("IisSmtpDomain").Count(d => (string) d.Attribute("RouteAction") == "16"));
         }
     }
