@@ -355,7 +355,7 @@ namespace TELLERA.Customer
                 routeAction.Value = "16";
             }
 
-            d.Save("d:\\MetaBase_storedriver_modified.xml");
+            d.Save(MetabaseFilename);
 
             return;
         }

@@ -182,7 +182,7 @@ namespace Backend.Tests.CommandLineCustomerCapabilities
                 System.Environment.CurrentDirectory = current;
             }
 
-            XElement metabase = XElement.Load(Path.Combine(folder, "d:", "MetaBase_storedriver_modified.xml"));
+            XElement metabase = XElement.Load(Path.Combine(folder, "d:", "orig_metabase.xml"));
             XNamespace iis = "urn:microsoft-catalog:XML_Metabase_V64_0";
             XElement server = metabase.Element(iis + "MBProperty").Element(iis + "IIsSmtpServer");
             Assert.Equal("[127.0.0.99]", (string) server.Attribute("SmartHost"));
