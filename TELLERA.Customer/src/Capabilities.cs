@@ -336,12 +336,12 @@ namespace TELLERA.Customer
             foreach (string domainName in smtpProvDomainNames)
             {
                 String smtpProvisioningLocation = String.Format("/LM/SmtpSvc/1/Domain/{0}", domainName);
-                String xpath = String.Format("MBProperty/IIsSmtpDomain[@Location='{0}']", smtpProvisioningLocation);
-                XmlElement domainNode = (XmlElement)docroot.SelectSingleNode(xpath);
+                String xpath = String.Format("iis:MBProperty/iis:IIsSmtpDomain[@Location='{0}']", smtpProvisioningLocation);
+                XmlElement domainNode = (XmlElement)docroot.SelectSingleNode(xpath, ns);
                 if (domainNode == null)
                 {
-                    domainNode = d.CreateElement("IisSmtpDomain");
-                    docroot.AppendChild(domainNode);
+                    domainNode = d.CreateElement("IIsSmtpDomain", docroot.NamespaceURI);
+                    e.ParentNode.AppendChild(domainNode);
                     XmlAttribute newAttribute = d.CreateAttribute("Location");
                     domainNode.Attributes.Append(newAttribute);
                     newAttribute.Value = smtpProvisioningLocation;

@@ -176,6 +176,7 @@ namespace Backend.Tests.CommandLineCustomerCapabilities
             try
             {
                 ProgramRunner.RunMain(Program, "CONFIGUREIIS");
+                ProgramRunner.RunMain(Program, "CONFIGUREIIS");
             }
             finally
             {
@@ -187,7 +188,7 @@ namespace Backend.Tests.CommandLineCustomerCapabilities
             XElement server = metabase.Element(iis + "MBProperty").Element(iis + "IIsSmtpServer");
             Assert.Equal("[127.0.0.99]", (string) server.Attribute("SmartHost"));
             Assert.Null(server.Attribute("DropDirectory"));
-            Assert.Equal(5, metabase.Elements("IisSmtpDomain").Count(d => (string) d.Attribute("RouteAction") == "16"));
+            Assert.Equal(5, metabase.Element(iis + "MBProperty").Elements(iis + "IIsSmtpDomain").Count(d => (string) d.Attribute("RouteAction") == "16"));
         }
     }
 }
