@@ -513,6 +513,7 @@ namespace TELLERA.Customer
             }
             catch (WebException ex)
             {
+                throw;
             }
             finally
             {
