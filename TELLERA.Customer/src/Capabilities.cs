@@ -1224,7 +1224,21 @@ namespace TELLERA.Customer
                 {
                     if (archive != null)
                     {
-                        archive.ExtractToDirectory(destDir);
+                        // overwrites the files of an earlier install; each entry stays inside destDir
+                        string root = Path.GetFullPath(destDir).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+                        foreach (ZipArchiveEntry entry in archive.Entries)
+                        {
+                            string path = Path.GetFullPath(Path.Combine(root, entry.FullName));
+                            if (!path.StartsWith(root, StringComparison.Ordinal))
+                            {
+                                throw new IOException("Extracting " + entry.FullName + " would write outside " + destDir);
+                            }
+                            Directory.CreateDirectory(Path.GetDirectoryName(path));
+                            if (entry.Name.Length > 0)
+                            {
+                                entry.ExtractToFile(path, true);
+                            }
+                        }
                     }
                     else
                         returnValue = "Unable to recognize " + fileName + " as a zip file";

@@ -137,6 +137,7 @@ namespace Backend.Tests.CommandLineCustomerCapabilities
                 ProgramRunner.RunMain(Program, "BRAND", destination, "root@example", "secret", datacenter.Url + "/tellera");
                 Assert.Equal("Unable to connect to back end to back end.", Fails("BRAND", destination, "root@example", "secret", datacenter.Url + "/tellera", "missing.zip"));
                 ProgramRunner.RunMain(Program, "BRANDINSTALL", destination + "branding.zip", destination + "installed");
+                ProgramRunner.RunMain(Program, "BRANDINSTALL", destination + "branding.zip", destination + "installed");
 
                 Assert.Equal("EULA.rtf", File.ReadAllText(Path.Combine(destination, "installed", "EULA.rtf")));
             }
