@@ -4,7 +4,8 @@
 // <NOTES_DATA>/<server>/<file>/ (names matched without case, as Notes does), each document is
 // notes/<note id>.xml (<Note id=".." [unid=".."] [created=".."] [modified=".."]> with one
 // <Item name="..">value</Item> per value; an item of several values repeats its name). A view
-// selects the documents of one form, sorted by its key columns. No Notes ID password is checked.
+// selects the documents of one form, sorted by its key columns; a database whose folder holds views.txt
+// has only the views it names, one a line (else every view below). No Notes ID password is checked.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -65,9 +66,12 @@ namespace Domino
             m_folder = folder;
         }
 
-        /// <summary>The views of the Domino Directory and of a mail file that the callers name; null for any other.</summary>
+        /// <summary>The views of the Domino Directory and of a mail file that the callers name; null for any other or one views.txt leaves out.</summary>
         public NotesView GetView(string name)
         {
+            string views = Path.Combine(m_folder, "views.txt");
+            if (File.Exists(views) && !File.ReadAllLines(views).Contains(name, StringComparer.OrdinalIgnoreCase))
+                return null;
             switch (name)
             {
                 case "($People)": return new NotesView(Documents("Person"), LastInitial, d => d.First("FullName"));

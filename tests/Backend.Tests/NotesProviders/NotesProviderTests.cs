@@ -135,6 +135,11 @@ namespace Backend.Tests.NotesProviders
                 Assert.Equal("555-0101", contacts[1].cellPhone);
                 Assert.Equal(new[] { "dora@example.com" }, contacts[1].emailAddresses);
                 Assert.Equal(new[] { "Dora Nyx" }, session.GetModifiedContacts(new DateTime(2020, 3, 1, 12, 0, 0)).Cast<ContactAccount>().Select(c => c.name));
+
+                // A new user's mail file may lack the contacts view: no contacts, modified or not.
+                File.WriteAllText(Path.Combine(s_data, mailFile, "views.txt"), "");
+                Assert.Equal(0, session.GetCountOfContacts());
+                Assert.Empty(session.GetModifiedContacts(new DateTime(2020, 3, 1, 12, 0, 0)));
             }
         }
 

@@ -108,8 +108,8 @@ namespace TELLERA.Components.Synchronization.Mailbox.LotusNotes
         }
 
         /// <summary>
-        /// Counts entries in the iNotes_Contacts view; errors are logged and rethrown to the
-        /// caller.
+        /// Counts entries in the iNotes_Contacts view, 0 when the mail file has no such view;
+        /// errors are logged and rethrown to the caller.
         /// </summary>
         public int GetCountOfContacts()
         {
@@ -117,6 +117,10 @@ namespace TELLERA.Components.Synchronization.Mailbox.LotusNotes
             {
                 Domino.NotesDatabase db = m_session.GetDatabase(m_user.MailboxLocation, m_user.MailboxID, false);
                 Domino.NotesView nview = db.GetView("iNotes_Contacts");
+                if (nview == null)
+                {
+                    return 0;
+                }
                 Domino.NotesViewEntryCollection vec = nview.AllEntries;
                 return vec.Count;
             }
@@ -256,8 +260,8 @@ namespace TELLERA.Components.Synchronization.Mailbox.LotusNotes
 
         /// <summary>
         /// Keeps only documents modified after modifiedSince, as judged by Notes date comparison. A
-        /// missing database or view is not checked here, so it surfaces as an exception that is
-        /// logged and rethrown.
+        /// missing view, as in GetResults, gives an empty result; a missing database is not checked
+        /// here, so it surfaces as an exception that is logged and rethrown.
         /// </summary>
         private NotesResults GetModifiedResults(DateTime modifiedSince)
         {
@@ -269,6 +273,10 @@ namespace TELLERA.Components.Synchronization.Mailbox.LotusNotes
                 Domino.NotesDatabase db = m_session.GetDatabase(m_user.MailboxLocation, m_user.MailboxID, false);
                 // Retrieve the view 
                 Domino.NotesView nview = db.GetView("iNotes_Contacts");
+                if (nview == null)
+                {
+                    return results;
+                }
                 // The machine culture is used, as for LastModified below, so Notes reads both date
                 // texts in the same format.
                 Domino.NotesDateTime notesDateTimeMSince = m_session.CreateDateTime(modifiedSince.ToString());
