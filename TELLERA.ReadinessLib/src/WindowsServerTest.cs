@@ -43,9 +43,9 @@ namespace TELLERA.ReadinessLib
                     ? osInfo.ServicePack.Substring(lastIndexOfServicePack + "Service Pack".Length)
                     : "0";
                 // On 32-bit, version 5.2 needs at least service pack 1, while any major above 5
-                // passes without a server check.
+                // must be a server edition, as on 64-bit.
                 if ((osInfo.Version.Major == 5 && osInfo.Version.Minor >= 2 && Convert.ToInt32(servicePackVersion) >= 1) ||
-                    (osInfo.Version.Major > 5))
+                    (osInfo.Version.Major > 5 && SoftwareChecker.IsWindowsServer()))
                 {
                     result.TestPassed = true;
                 }
