@@ -126,8 +126,9 @@ namespace TELLERA.Harvester.HarvesterCore.Database
             return results;
         }
         /// <summary>
-        /// Returns how many items SaveOrUpdate accepted, or 0 when the input is null or empty. An
-        /// item that throws is logged and skipped while the rest still go through.
+        /// Returns how many items SaveOrUpdate accepted, or 0 when the input is null or empty or
+        /// the commit fails, as nothing is saved then. An item that throws is logged and skipped
+        /// while the rest still go through.
         /// </summary>
         public int SaveItems(ICollection<MessageCacheData> cacheItems)
         {
@@ -178,6 +179,7 @@ namespace TELLERA.Harvester.HarvesterCore.Database
             catch (Exception e)
             {
                 Logger.Error("SaveItems encountered an error", e);
+                results = 0;
             }
             return results;
         }
@@ -282,6 +284,7 @@ namespace TELLERA.Harvester.HarvesterCore.Database
             catch (Exception e)
             {
                 Logger.Error("DeleteItemsByStatus", e);
+                results = -1;
             }
             return results;
         }
@@ -328,6 +331,7 @@ namespace TELLERA.Harvester.HarvesterCore.Database
             catch (Exception e)
             {
                 Logger.Error("LimitMessageCount Failed", e);
+                results = false;
             }
             return results;
         }

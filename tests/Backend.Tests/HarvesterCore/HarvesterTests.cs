@@ -148,6 +148,7 @@ namespace Backend.Tests.HarvesterCore
                     domain.DoCallBack(TrimACacheOfThreeToTwo);
                     Assert.Equal("NotFound,Found,Found", domain.GetData("statuses"));
                     Assert.Equal(2, domain.GetData("rows"));
+                    Assert.Equal(0, domain.GetData("saved"));
                 }
                 finally
                 {
@@ -160,6 +161,7 @@ namespace Backend.Tests.HarvesterCore
         {
             string[] ids = { Guid.NewGuid().ToString("N"), Guid.NewGuid().ToString("N"), Guid.NewGuid().ToString("N") };
             MessageCacheDatabase database = MessageCacheDatabaseInstancer.Instance.Database;
+            MessageCacheData oldest;
             using (MessageCacheRecordset cache = new MessageCacheRecordset(database))
             {
                 foreach (string id in ids)
@@ -167,6 +169,7 @@ namespace Backend.Tests.HarvesterCore
                     cache.SaveItems(new[] { new MessageCacheData { MessageID = id, ImportStatus = MessageImportStatus.Found } });
                     System.Threading.Thread.Sleep(20);
                 }
+                oldest = cache.GetMessageCacheItems(new[] { ids[0] }).Single();
             }
             // The limit of HARVESTER_DATABASE_COMPONENT, which each task's run trims the cache to first, where an install allows it.
             TELLERA.Components.Config.ConfigManager.Instance.SetValue("HARVESTER_CONFIG_DEBUG_COMPONENT", "DisableCacheClearance", false);
@@ -179,6 +182,9 @@ namespace Backend.Tests.HarvesterCore
             {
                 TELLERA.Components.Config.ConfigManager.Instance.SetValue("HARVESTER_DATABASE_COMPONENT", "MsgCountLimit", -1);
             }
+            // An update of the row the trim removed fails at commit: nothing is saved.
+            using (MessageCacheRecordset cache = new MessageCacheRecordset(database))
+                AppDomain.CurrentDomain.SetData("saved", cache.SaveItems(new[] { oldest }));
             using (MessageFinder finder = new MessageFinder(TELLERA.Components.ComponentContext.newInstance(), "VB-1"))
             using (NHibernate.ISession session = database.OpenSession())
             {
